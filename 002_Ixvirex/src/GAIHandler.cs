@@ -1,0 +1,8 @@
+using UnityEngine;
+using Ixvirex;
+
+/// <summary>
+/// Declares no members.
+/// </summary>
+public class GAIHandler{
+}

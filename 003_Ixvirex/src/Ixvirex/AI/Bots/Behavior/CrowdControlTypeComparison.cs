@@ -1,0 +1,29 @@
+using UnityEngine;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+
+namespace Ixvirex.AI.Bots.Behavior
+{
+	[TaskCategory("單人Bot對戰")]
+	public class CrowdControlTypeComparison : Conditional
+	{
+		public SharedCrowdControlType Type1;
+		public SharedCrowdControlType Type2;
+		public SharedBool IsEqual;
+	
+		public override TaskStatus OnUpdate()
+		{
+			if(IsEqual.Value)
+			{
+				if(Type1.Value == Type2.Value) return TaskStatus.Success;
+				else  return TaskStatus.Failure;
+			}
+			else
+			{
+				if(Type1.Value != Type2.Value) return TaskStatus.Success;
+				else return TaskStatus.Failure;
+			}
+			
+		}
+	}
+}

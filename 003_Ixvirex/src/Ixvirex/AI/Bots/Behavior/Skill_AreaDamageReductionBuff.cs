@@ -1,0 +1,16 @@
+using UnityEngine;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using Ixvirex.SampleFPS;
+
+namespace Ixvirex.AI.Bots.Behavior
+{
+    /// <summary>
+    /// Identical to its base apart from the attribute text.
+    /// </summary>
+    [TaskCategory("單人Bot對戰/Azel專用")]
+    [TaskDescription("神佑")]
+    public class Skill_AreaDamageReductionBuff : Skill_BuffOrDebuff
+    {
+    }
+}

@@ -1,0 +1,49 @@
+namespace Ixvirex
+{
+  /// <summary>
+  /// Input command sequence info
+  /// </summary>
+  public struct GSCommandSeq
+  {
+    public int Rid;
+    public int Seq;
+
+    public GSCommandSeq(int rid, int seq)
+    {
+      Rid = rid;
+      Seq = seq;
+    }
+
+    public override string ToString()
+    {
+      return "GSCommandSeq(" + Rid.ToString() + ", " + Seq.ToString() + ")";
+    }
+  }
+
+  /// <summary>
+  /// RPC info about an action
+  /// </summary>
+  public struct GSRPCInfo
+  {
+    public GSCommandSeq CommandSeq;
+
+    public GSRPCInfo(GSCommandSeq cmdSeq)
+    {
+      CommandSeq = cmdSeq;
+    }
+
+    public GSRPCInfo(int rid, int seq)
+    {
+      CommandSeq = new GSCommandSeq(rid, seq);
+    }
+
+    public int Rid { get { return CommandSeq.Rid; } set { CommandSeq.Rid = value; } }
+    public int Seq { get { return CommandSeq.Seq; } set { CommandSeq.Seq = value; } }
+
+    public override string ToString()
+    {
+      return "GSRPCInfo(" + CommandSeq.Rid.ToString() + ", " + CommandSeq.Seq.ToString() + ")";
+    }
+  }
+
+}

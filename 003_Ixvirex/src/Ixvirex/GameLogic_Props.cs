@@ -1,0 +1,9 @@
+namespace Ixvirex
+{
+    #region Data
+    internal partial class GameLogic
+    {
+    }
+    #endregion Data
+
+}

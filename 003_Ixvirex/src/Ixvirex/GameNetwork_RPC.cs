@@ -1,0 +1,6 @@
+namespace Ixvirex
+{
+    internal partial class GameNetwork
+    {
+    }
+}

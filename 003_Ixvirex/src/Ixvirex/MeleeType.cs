@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Ixvirex{
+	/// <summary>
+	/// Kinds of melee weapon.
+	/// </summary>
+	public enum MeleeType{
+		Sword,
+		Fist,
+	}
+}

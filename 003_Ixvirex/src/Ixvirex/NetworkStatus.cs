@@ -1,0 +1,18 @@
+using System;
+
+namespace Ixvirex
+{
+  public static class NetworkStatus
+  {
+    public static GSNetwork GetNetwork(ClientType _type, int _localRid, int _updateInterval)
+    {
+      switch (_type)
+      {
+        case ClientType.Single:
+          return new SingleClient(_localRid);
+        default:
+          return new GSNetworkClientSocket(_localRid, _updateInterval);
+      }
+    }
+  }
+}

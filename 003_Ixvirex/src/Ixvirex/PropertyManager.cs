@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Ixvirex
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public static class PropertyManager
+    {}
+}

@@ -1,0 +1,11 @@
+namespace Ixvirex
+{
+    /// <summary>
+    /// Kind of goods a purchase covers.
+    /// </summary>
+    public enum PurchaseItemType
+    {
+        StoreItems,
+		Fragments
+    }
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using UnityEngine.UI;
+using EnhancedUI.EnhancedScroller;
+
+namespace Ixvirex.UI.Lobby.Mission
+{
+	public class FrontMissionCell : EnhancedScrollerCellView
+	{
+		[SerializeField] Text m_MissionName;
+		[SerializeField] Text m_MissionDescription; 
+
+		public void UpdateData(FrontCellData _data)
+		{
+			m_MissionName.text = _data.Name;
+			m_MissionDescription.text = _data.Tip;
+			SetColor(_data.State);
+		}
+
+		/// <summary>
+		/// Complete is gray, Progressing is green, NotComplete is white; any other state keeps the
+		/// previous colors of a reused cell.
+		/// </summary>
+		void SetColor(MissionState _state)
+		{
+			switch(_state)
+			{
+				case MissionState.Complete:
+				{
+					m_MissionDescription.color = m_MissionName.color = new Color(120f/255, 120f/255, 120f/255, 1);
+				}
+				break;
+	            case MissionState.Progressing:
+	            {
+	                m_MissionDescription.color = m_MissionName.color = new Color(100f / 255, 1f, 0, 1);
+	            }
+	            break;
+	            case MissionState.NotComplete:
+				{
+
+					m_MissionDescription.color = m_MissionName.color = Color.white;
+				}
+				break;
+			}
+		}
+
+	}
+}

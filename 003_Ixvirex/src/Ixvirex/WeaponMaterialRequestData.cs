@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using JsonFx.Json;
+using UnityEngine;
+
+namespace Ixvirex
+{
+	public class WeaponMaterialRequestData : System.IComparable<WeaponMaterialRequestData>
+	{
+		public string UId
+		{
+			get;
+			private set;
+		}
+
+		public string ItemId
+		{
+			get;
+			private set;
+		}
+
+		public string Nickname
+		{
+			get; // 材料requests提出人的名字(好友
+			private set;
+		}
+
+		public int Level
+		{
+			get;// 材料requests提出人的等級(好友)
+			private set;
+		}
+
+		public int[] Amount
+		{
+			get; private set; //數量(使用)
+		}
+
+		public int[] Support
+		{
+			get; private set; //數量(支援)
+		}
+
+
+		public int CreateUnixTime // 訊息第一筆產生時間
+		{
+			get;
+			private set;
+		}
+
+
+		public int Until // 訊息結束時間
+		{
+			get;
+			private set;
+		}
+
+		public WeaponMaterialRequestData(Dictionary<string, object> dict)
+		{
+			this.UId = DataExtension.GetString(dict, "fuid");
+			this.ItemId = DataExtension.GetString(dict, "item_id");
+			this.Nickname = DataExtension.GetString(dict, "name");
+			this.Level = DataExtension.GetInt(dict, "level");
+			List<object> listValue = ObjectUtility.GetListValue<string, object>(dict, "amount", null);
+			this.Amount = new int[2];
+			this.Amount[0] = ((listValue != null && listValue.Count > 0) ? DataTools.ToInt32(listValue[0]) : 0);
+			this.Amount[1] = ((listValue != null && listValue.Count > 1) ? DataTools.ToInt32(listValue[1]) : 0);
+			listValue = ObjectUtility.GetListValue<string, object>(dict, "support", null);
+			this.Support = new int[2];
+			this.Support[0] = ((listValue != null && listValue.Count > 0) ? DataTools.ToInt32(listValue[0]) : 0);
+			this.Support[1] = ((listValue != null && listValue.Count > 1) ? DataTools.ToInt32(listValue[1]) : 0);
+			this.CreateUnixTime = ObjectUtility.GetIntValue<string, object>(dict, "ctime", 0);
+			this.Until = ObjectUtility.GetIntValue<string, object>(dict, "until", 0);
+		}
+
+		public int CompareTo(WeaponMaterialRequestData other)
+		{
+			int itemCountInBackpack = ClientData.Instance.GetItemCountInBackpack(this.ItemId, null);
+			bool flag = itemCountInBackpack > 0 && this.Support[0] < this.Support[1];
+			int itemCountInBackpack2 = ClientData.Instance.GetItemCountInBackpack(other.ItemId, null);
+			bool flag2 = itemCountInBackpack2 > 0 && other.Support[0] < other.Support[1];
+			if (flag)
+			{
+				if (flag2)
+				{
+					int num = itemCountInBackpack2.CompareTo(itemCountInBackpack);
+					if (num == 0)
+					{
+						return other.CreateUnixTime.CompareTo(this.CreateUnixTime);
+					}
+					return num;
+				}
+				else
+				{
+					return -1;
+				}
+			}
+			else
+			{
+				if (flag2)
+				{
+					return 1;
+				}
+				return other.CreateUnixTime.CompareTo(this.CreateUnixTime);
+			}
+		}
+
+		public void UpdateAmount(WeaponMaterialRequestData data)
+		{
+			this.Amount = data.Amount;
+			this.Support = data.Support;
+		}
+
+		public void MarkAsComplete()
+		{
+			this.Amount[0] = this.Amount[1];
+		}
+	}
+}
