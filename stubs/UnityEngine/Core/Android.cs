@@ -1,0 +1,60 @@
+// Stand-in for the engine's Android JNI bridge (AndroidJavaObject/Class/Proxy/Runnable, AndroidJNI(Helper)); engine and
+// device not available, the platform is not Android: objects hold their class name, calls do nothing and answer defaults.
+using System;
+
+namespace UnityEngine
+{
+    public delegate void AndroidJavaRunnable();
+
+    public partial class AndroidJavaObject : IDisposable
+    {
+        internal readonly string m_ClassName;
+        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+        public void Call(string methodName, params object[] args) { }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public void CallStatic(string methodName, params object[] args) { }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
+        public void Set<FieldType>(string fieldName, FieldType val) { }
+        public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+        public void SetStatic<FieldType>(string fieldName, FieldType val) { }
+        public IntPtr GetRawObject() { return IntPtr.Zero; }
+        public IntPtr GetRawClass() { return IntPtr.Zero; }
+        public void Dispose() { }
+    }
+
+    public partial class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    public partial class AndroidJavaProxy
+    {
+        public readonly string javaInterface;
+        public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
+        public virtual AndroidJavaObject Invoke(string methodName, object[] args) { return null; }
+    }
+
+    public static partial class AndroidJNIHelper
+    {
+        public static bool debug { get; set; }
+        public static IntPtr GetMethodID(IntPtr javaClass, string methodName, string signature = "", bool isStatic = false) { return IntPtr.Zero; }
+        public static IntPtr GetFieldID(IntPtr javaClass, string fieldName, string signature = "", bool isStatic = false) { return IntPtr.Zero; }
+        public static IntPtr GetMethodID<ReturnType>(IntPtr javaClass, string methodName, object[] args, bool isStatic) { return IntPtr.Zero; }
+        public static jvalue[] CreateJNIArgArray(object[] args) { return new jvalue[args == null ? 0 : args.Length]; }
+    }
+
+    public partial struct jvalue { public IntPtr l; }
+
+    public static partial class AndroidJNI
+    {
+        public static int AttachCurrentThread() { return 0; }
+        public static int DetachCurrentThread() { return 0; }
+        public static IntPtr FindClass(string name) { return IntPtr.Zero; }
+        public static void CallStaticVoidMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { }
+        public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { }
+        public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return null; }
+        public static string CallStaticStringMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { return null; }
+        public static IntPtr NewStringUTF(string bytes) { return IntPtr.Zero; }
+    }
+}
