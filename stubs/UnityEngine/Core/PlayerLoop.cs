@@ -40,6 +40,7 @@ namespace UnityEngine
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyLater = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
 
         /// <summary>Set by Application.Quit; the host stops driving frames.</summary>
@@ -81,6 +82,8 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             RunInvokes();
+            foreach (Tuple<Func<bool>, Action, int> w in s_Waits.ToArray())
+                if (w.Item3 < Time.frameCount && w.Item1()) { s_Waits.Remove(w); w.Item2(); }
             StepCoroutines(Phase.Update);
             if (Updated != null)
                 try { Updated(); } catch (Exception e) { Debug.LogException(e); }
@@ -90,6 +93,9 @@ namespace UnityEngine
                 if (s_DestroyLater[i].Value <= Time.time) { Object o = s_DestroyLater[i].Key; s_DestroyLater.RemoveAt(i); Object.Destroy(o); }
             RunDestroyQueue();
         }
+
+        /// <summary>Runs done once ready() says true, checked in a frame's update phase (never sooner than the next frame).</summary>
+        internal static void WhenDone(Func<bool> ready, Action done) { s_Waits.Add(Tuple.Create(ready, done, Time.frameCount)); }
 
         // ---- lifecycle ----
         internal static void Added(Component c)
