@@ -220,7 +220,7 @@ namespace Ixvirex
 
             // Disconnects before the pop-up is shown, so the client is already offline while it is
             // on screen.
-            if (NetworkManager.Instance.ConnectionStatus != ConnectionState.DisConnected) {
+            if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) {
                 // 强制断线并登出。
                 NetworkManager.Instance.Disconnect();
             }

@@ -85,7 +85,7 @@ namespace Ixvirex
                     {
                         // Purchases are only sent while logged in; otherwise the box switches to
                         // an error notice and closes itself.
-                        if (NetworkManager.Instance.ConnectionStatus != ConnectionState.CONNECTION_STATE_LOGIN)
+                        if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
                         {
                             // The coroutine runs on the UIManager singleton because this
                             // serializable class is not a MonoBehaviour and cannot start

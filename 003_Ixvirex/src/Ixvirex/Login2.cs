@@ -53,13 +53,13 @@ namespace Ixvirex
 
             switch (Ixvirex.Networking.NetworkManager.Instance.ConnectionStatus)
             {
-                case Ixvirex.Networking.ConnectionState.DISCONNECTED:
+                case Ixvirex.Networking.ConnectionState.Disconnected:
                     Step_1_StartLogin();
                     break;
 
-                case Ixvirex.Networking.ConnectionState.ERROR:
+                case Ixvirex.Networking.ConnectionState.Reconnecting:
                     // A connection in the error state is dropped before reconnecting.
-                    if (Ixvirex.Networking.NetworkManager.Instance != null && Ixvirex.Networking.NetworkManager.Instance.ConnectionStatus != Ixvirex.Networking.ConnectionState.DISCONNECTED)
+                    if (Ixvirex.Networking.NetworkManager.Instance != null && Ixvirex.Networking.NetworkManager.Instance.ConnectionStatus != Ixvirex.Networking.ConnectionState.Disconnected)
                     {
                         Ixvirex.Networking.NetworkManager.Instance.Disconnect();
                     }

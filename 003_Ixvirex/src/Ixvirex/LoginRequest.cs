@@ -74,7 +74,7 @@ namespace Ixvirex
 
                     // While a connection is open or opening no new attempt starts; the callbacks
                     // queued above wait for the one in progress.
-                    if (NetworkManager.Instance.ConnectionStatus == ConnectionState.Close)
+                    if (NetworkManager.Instance.ConnectionStatus == ConnectionState.Disconnected)
                     {
                         mInstance.ConfirmHandler();
                     }
@@ -161,7 +161,7 @@ namespace Ixvirex
 
         void ReLogin()
         {
-            if (NetworkManager.Instance.ConnectionStatus == ConnectionState.Close)
+            if (NetworkManager.Instance.ConnectionStatus == ConnectionState.Disconnected)
             {
                 // Unsubscribing before subscribing keeps exactly one subscription even if ReLogin
                 // runs again before a reply.

@@ -65,7 +65,7 @@ namespace Ixvirex.Networking
             // exposed by Data.
             if (type == 130)
             {
-                Ixvirex.Networking.TrafficMonitor.EnTrafficQueue(mData);
+                Ixvirex.TrafficMonitor.EnTrafficQueue(mData);
             }
         }
 
