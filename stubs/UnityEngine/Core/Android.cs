@@ -33,6 +33,8 @@ namespace UnityEngine
         public readonly string javaInterface;
         public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
         public virtual AndroidJavaObject Invoke(string methodName, object[] args) { return null; }
+        /// <summary>Handed to Java calls as an object standing for the proxy.</summary>
+        public static implicit operator AndroidJavaObject(AndroidJavaProxy proxy) { return proxy == null ? null : new AndroidJavaObject(proxy.javaInterface); }
     }
 
     public static partial class AndroidJNIHelper
@@ -42,6 +44,7 @@ namespace UnityEngine
         public static IntPtr GetFieldID(IntPtr javaClass, string fieldName, string signature = "", bool isStatic = false) { return IntPtr.Zero; }
         public static IntPtr GetMethodID<ReturnType>(IntPtr javaClass, string methodName, object[] args, bool isStatic) { return IntPtr.Zero; }
         public static jvalue[] CreateJNIArgArray(object[] args) { return new jvalue[args == null ? 0 : args.Length]; }
+        public static ArrayType ConvertFromJNIArray<ArrayType>(IntPtr array) { return default(ArrayType); }
     }
 
     public partial struct jvalue { public IntPtr l; }
@@ -53,6 +56,7 @@ namespace UnityEngine
         public static IntPtr FindClass(string name) { return IntPtr.Zero; }
         public static void CallStaticVoidMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { }
         public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { }
+        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return IntPtr.Zero; }
         public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return null; }
         public static string CallStaticStringMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { return null; }
         public static IntPtr NewStringUTF(string bytes) { return IntPtr.Zero; }

@@ -162,10 +162,21 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
     }
 
+    public partial struct LOD
+    {
+        public float screenRelativeTransitionHeight;
+        public Renderer[] renderers;
+        public LOD(float screenRelativeTransitionHeight, Renderer[] renderers) { this.screenRelativeTransitionHeight = screenRelativeTransitionHeight; this.renderers = renderers; }
+    }
+
     public partial class LODGroup : Component
     {
+        private LOD[] m_Lods = new LOD[0];
         public bool enabled { get; set; } = true;
-        public int lodCount { get { return 0; } }
+        public int lodCount { get { return m_Lods.Length; } }
+        public LOD[] GetLODs() { return (LOD[])m_Lods.Clone(); }
+        public void SetLODs(LOD[] lods) { m_Lods = lods == null ? new LOD[0] : (LOD[])lods.Clone(); }
+        public void RecalculateBounds() { }
         public void ForceLOD(int index) { }
         public static float crossFadeAnimationDuration { get; set; } = 0.5f;
     }
@@ -219,6 +230,8 @@ namespace UnityEngine
         public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
         public Rect pixelRect { get { return new Rect(0f, 0f, pixelWidth, pixelHeight); } }
         public void Render() { }
+        public void SetReplacementShader(Shader shader, string replacementTag) { }
+        public void ResetReplacementShader() { }
 
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
