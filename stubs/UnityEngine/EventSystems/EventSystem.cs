@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
-        [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private bool m_sendNavigationEvents = true;
         [SerializeField] private int m_DragThreshold = 5;
 
@@ -28,7 +27,6 @@ namespace UnityEngine.EventSystems
         public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
         public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get; private set; }
 
@@ -104,7 +102,6 @@ namespace UnityEngine.EventSystems
                     if (m_CurrentInputModule != null) m_CurrentInputModule.DeactivateModule();
                     m_CurrentInputModule = module;
                     module.ActivateModule();
-                    if (m_CurrentSelected == null && m_FirstSelected != null) SetSelectedGameObject(m_FirstSelected);
                 }
                 module.Process();
                 return;

@@ -16,6 +16,7 @@ namespace UnityEngine.UI
         bool IsDestroyed();
     }
 
+    [RequireComponent(typeof(RectTransform), typeof(CanvasRenderer))]
     public abstract partial class Graphic : UIBehaviour, ICanvasElement
     {
         protected static Texture2D s_WhiteTexture = Texture2D.whiteTexture;

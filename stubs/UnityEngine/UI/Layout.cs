@@ -25,6 +25,10 @@ namespace UnityEngine.UI
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
         public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
+
+        // No layout is computed: the children keep the sizes and places they have.
+        public virtual void CalculateLayoutInputHorizontal() { }
+        public virtual void SetLayoutHorizontal() { }
     }
 
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup

@@ -19,7 +19,8 @@ namespace UnityEngine.UI
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        [SerializeField] private ToggleGroup m_Group;
+        // Not [SerializeField]: a blank placeholder group would hold the toggle on.
+        private ToggleGroup m_Group;
         [SerializeField] private bool m_IsOn;
 
         public ToggleGroup group
