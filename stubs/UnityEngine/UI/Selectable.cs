@@ -79,14 +79,17 @@ namespace UnityEngine.UI
             }
         }
 
-        // Not interactable when switched off here or by a CanvasGroup above.
+        // Not interactable when switched off here or by a CanvasGroup above (up to one that ignores
+        // its parent groups).
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
             for (var t = transform; t != null; t = t.parent)
             {
                 var group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.interactable) return false;
+                if (group == null || !group.enabled) continue;
+                if (!group.interactable) return false;
+                if (group.ignoreParentGroups) break;
             }
             return true;
         }
