@@ -6,7 +6,6 @@ using Ixvirex;
 using System;
 using Ixvirex.Iap;
 using Ixvirex.Networking;
-using Socket.Quobject.SocketIoClientDotNet.Client;
 using JsonFx.Json;
 using System.Linq;
 using DebugLog = console;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using JsonFx.Json;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 using Ixvirex;
 using Ixvirex.Data;

@@ -1,5 +1,4 @@
 using JsonFx.Json;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 using Ixvirex;

@@ -1,6 +1,5 @@
 namespace Ixvirex
 {
-    using DoozyUtility;
 
     using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EnhancedScrollerDemos.CellSelection;
 using Ixvirex.UI;
 using TTLobby;
 using UnityEngine;

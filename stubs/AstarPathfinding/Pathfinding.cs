@@ -1,0 +1,85 @@
+// Stand-in for the A* Pathfinding Project parts the tree does not carry (namespace Pathfinding):
+// there is no navigation graph, so a path is the straight line from start to end.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Pathfinding
+{
+    public delegate void OnPathDelegate(Path p);
+
+    public enum GraphUpdateThreading { UnityThread, SeparateThread, SeparateAndUnityInit }
+
+    public struct Int3
+    {
+        public int x, y, z;
+    }
+
+    public class GraphNode { }
+
+    public struct GraphHitInfo
+    {
+        public Vector3 point;
+        public GraphNode node;
+    }
+
+    public class GraphUpdateObject
+    {
+        public Bounds bounds;
+    }
+
+    public class Path
+    {
+        public List<Vector3> vectorPath = new List<Vector3>();
+        public bool error;
+    }
+
+    // Path requests are answered on the next frame, as a search would be.
+    public class Seeker : MonoBehaviour
+    {
+        private readonly List<KeyValuePair<Path, OnPathDelegate>> pending = new List<KeyValuePair<Path, OnPathDelegate>>();
+
+        public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback = null)
+        {
+            Path path = new Path();
+            path.vectorPath.Add(start);
+            path.vectorPath.Add(end);
+            pending.Add(new KeyValuePair<Path, OnPathDelegate>(path, callback));
+            return path;
+        }
+
+        void Update()
+        {
+            KeyValuePair<Path, OnPathDelegate>[] done = pending.ToArray();
+            pending.Clear();
+            foreach (KeyValuePair<Path, OnPathDelegate> request in done)
+            {
+                if (request.Value != null) request.Value(request.Key);
+            }
+        }
+    }
+
+    public class AstarData
+    {
+        public TextAsset file_cachedStartup;
+
+        public void LoadFromCache() { }
+    }
+}
+
+// The scene's pathfinding object; it is the active one while enabled.
+public class AstarPath : MonoBehaviour
+{
+    public static AstarPath active;
+
+    public Pathfinding.AstarData astarData = new Pathfinding.AstarData();
+
+    void OnEnable()
+    {
+        active = this;
+    }
+
+    void OnDisable()
+    {
+        if (active == this) active = null;
+    }
+}
