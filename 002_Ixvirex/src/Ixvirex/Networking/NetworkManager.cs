@@ -299,7 +299,7 @@ namespace Ixvirex.Networking
         {
             // Both timeouts are infinite, so a server list fetch that stalls ends only through
             // TerminateServerListRequest.
-            HttpWebRequest mHttpWebRequest = new HttpWebRequest(new Uri(url));
+            HttpWebRequest mHttpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
             mHttpWebRequest.Method = "GET";
             mHttpWebRequest.AllowAutoRedirect = true;
             mHttpWebRequest.Timeout = -1; // infinite
