@@ -342,7 +342,7 @@ public partial class ClientData {
                 if (id < 0) {
                     continue;
                 }
-                string fuid = DataTools.ToString(friend[rid]);
+                string fuid = Tools.ToString(friend[rid]);
                 if (String.IsNullOrEmpty(fuid)) {
                     continue;
                 }

@@ -327,7 +327,7 @@ public partial class ClientData
             {
                 // The mail key is converted to an unsigned id. Two keys that convert to the same
                 // id overwrite each other.
-                mailId = DataTools.ToUInt32(kv.Key);
+                mailId = Tools.ToUInt32(kv.Key);
                 mailDict = kv.Value as Dictionary<string, object>;
                 if (null != mailDict)
                     this.mMails[mailId] = new MailData(mailId, mailDict);
@@ -348,7 +348,7 @@ public partial class ClientData
             foreach (var kv in dict)
             {
                 // A toggle is on only when its value converts to exactly 1.
-                this.mToggle[kv.Key] = DataTools.ToInt32(kv.Value) == 1;
+                this.mToggle[kv.Key] = Tools.ToInt32(kv.Value) == 1;
             }
         }
     }
@@ -647,7 +647,7 @@ public partial class ClientData
             return;
         }
 
-        string result = DataTools.ToString(jsonObject[0]);
+        string result = Tools.ToString(jsonObject[0]);
         if (result == "1")
         {
             // The bind list is always rebuilt with exactly two entries, google first, then fb. An
@@ -673,7 +673,7 @@ public partial class ClientData
         {
             if (LobbyModal.Instance != null)
             {
-                string reason = DataTools.ToString(jsonObject[1]);
+                string reason = Tools.ToString(jsonObject[1]);
                 LobbyModal.Instance.SystemMessageDialog.Show(string.Empty, reason);
             }
         }
@@ -696,12 +696,12 @@ public partial class ClientData
             return;
         }
 
-        string result = DataTools.ToString(jsonObject[0]);
+        string result = Tools.ToString(jsonObject[0]);
         if (result == "1")
         {
             var bindPlatform = new SocialPlatform();
-            bindPlatform.Name = DataTools.ToString(jsonObject[1]);
-            bindPlatform.UserID = DataTools.ToString(jsonObject[2]);
+            bindPlatform.Name = Tools.ToString(jsonObject[1]);
+            bindPlatform.UserID = Tools.ToString(jsonObject[2]);
 
             if (Event_BindInfo != null)
                 Event_BindInfo(bindPlatform);
@@ -709,7 +709,7 @@ public partial class ClientData
 
         if (LobbyModal.Instance != null)
         {
-            string reason = DataTools.ToString(jsonObject[3]);
+            string reason = Tools.ToString(jsonObject[3]);
             LobbyModal.Instance.SystemMessageDialog.Show(string.Empty, reason);
         }
     }
@@ -729,17 +729,17 @@ public partial class ClientData
             return;
         }
 
-        string result = DataTools.ToString(jsonObject[0]);
+        string result = Tools.ToString(jsonObject[0]);
         if (result == "1")
         {
-            string platformID = DataTools.ToString(jsonObject[1]);
+            string platformID = Tools.ToString(jsonObject[1]);
             if (Event_UnBindInfo != null)
                 Event_UnBindInfo(platformID);
         }
 
         if (LobbyModal.Instance != null)
         {
-            string reason = DataTools.ToString(jsonObject[2]);
+            string reason = Tools.ToString(jsonObject[2]);
             LobbyModal.Instance.SystemMessageDialog.Show(string.Empty, reason);
         }
     }
@@ -760,23 +760,23 @@ public partial class ClientData
             return;
         }
 
-        string result = DataTools.ToString(jsonObject[0]);
+        string result = Tools.ToString(jsonObject[0]);
         if (result == "1")
         {
             var bindPlatform = new SocialPlatform();
-            bindPlatform.Name = DataTools.ToString(jsonObject[1]);
-            bindPlatform.UserID = DataTools.ToString(jsonObject[2]);
+            bindPlatform.Name = Tools.ToString(jsonObject[1]);
+            bindPlatform.UserID = Tools.ToString(jsonObject[2]);
 
             if (Event_BindInfo != null)
                 Event_BindInfo(bindPlatform);
 
             string title = string.Empty;
-            string reason = DataTools.ToString(jsonObject[3]);
+            string reason = Tools.ToString(jsonObject[3]);
             Undead.StartCo(BackToLauncher(title, reason));
         }
         else
         {
-            string reason = DataTools.ToString(jsonObject[3]);
+            string reason = Tools.ToString(jsonObject[3]);
             HintPanel.Show("ERROR", reason, HintPanel.ButtonType.確認);
         }
     }

@@ -85,7 +85,7 @@ public class FailureHandle : MonoBehaviour
         Hashtable _hash = new Hashtable();
         _hash["log"] = finalmsg;
 
-        UnityHttpRequest request = new UnityHttpRequest(Undead.Instance, "http://www.issuelog.example/.cgi27?", UnityHttpRequest.emHttpMethod.POST);
+        UnityHttpRequest request = new UnityHttpRequest(Undead.Instance, "http://www.issuelog.example/.cgi27?", UnityHttpRequest.emHttpMethod.Post);
         request.SetParam("serverIP", "255.255.255.255");
         request.SetParam("act", "add_unity_A9_issue_log");
         request.SetParam("issue", "2016");

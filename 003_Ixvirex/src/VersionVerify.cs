@@ -55,7 +55,7 @@ public class VersionVerify : MonoBehaviour
 		var isOk = false;
 		var validInfo = new VerifyInfo ();
 
-		var req = new UnityHttpRequest ( this, VERSION_CHECK_URL, UnityHttpRequest.emHttpMethod.POST );
+		var req = new UnityHttpRequest ( this, VERSION_CHECK_URL, UnityHttpRequest.emHttpMethod.Post );
 		req.SetParam ( "ver", Platform.getAppVersion () );
 		req.SetParam ( "lang", Platform.getSystemLanguage () );
 		req.SetParam ( "appid", Platform.getAppBundleId () );

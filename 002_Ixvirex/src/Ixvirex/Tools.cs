@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Ixvirex
 {
-    public partial class Tools
+    public static partial class Tools
     {
         public class _Static
         {
@@ -765,7 +765,7 @@ namespace Ixvirex
             }
             return r;
         }
-        public static int ToInt32(object _obj)
+        public static int ToInt32(this object _obj)
         {
             if (null != _obj)
             {
@@ -807,7 +807,7 @@ namespace Ixvirex
             }
             return System.Convert.ToSingle(_txt);
         }
-        public static float ToSingle(object _obj)
+        public static float ToSingle(this object _obj)
         {
             if (null != _obj)
             {
@@ -938,6 +938,32 @@ namespace Ixvirex
             }
             return _default;
         }
+        /// <summary>A null or unparsable value gives _default.</summary>
+        public static int ToInt32Default(this object _obj, int _default)
+        {
+            int result;
+            if (_obj is string)
+            {
+                return int.TryParse((string)_obj, out result) ? result : _default;
+            }
+            try
+            {
+                return null != _obj ? System.Convert.ToInt32(_obj) : _default;
+            }
+            catch (Exception)
+            {
+                return _default;
+            }
+        }
+        public static uint ToUInt32(this object _obj)
+        {
+            return null != _obj ? System.Convert.ToUInt32(_obj) : 0u;
+        }
+        /// <summary>Table times are in milliseconds, e.g. 1500 gives 1.5 seconds.</summary>
+        public static float TableTimeToSecend(this float _time)
+        {
+            return _time * 0.001f;
+        }
         public static float[] ToSingleArray(string[] _ss)
         {
             var ss = new float[_ss.Length];
@@ -969,7 +995,7 @@ namespace Ixvirex
             }
             return result;
         }
-        public static string[] ToStringArray(ArrayList _list)
+        public static string[] ToStringArray(this ArrayList _list)
         {
             if (null == _list || _list.Count <= 0)
             {
@@ -1018,12 +1044,12 @@ namespace Ixvirex
             }
             return result;
         }
-        public static Hashtable ToHashtable(object _obj)
+        public static Hashtable ToHashtable(this object _obj)
         {
             var result = _obj as Hashtable;
             return result;
         }
-        public static ArrayList ToArrayList(object _obj)
+        public static ArrayList ToArrayList(this object _obj)
         {
             var result = _obj as ArrayList;
             return result;

@@ -5,7 +5,7 @@ using Random = UnityEngine.Random;
 
 namespace Ixvirex
 {
-    public partial class Tools
+    public static partial class Tools
     {
         #region XML坐標轉換系列
         public class Xml

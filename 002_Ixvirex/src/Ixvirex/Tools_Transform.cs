@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Ixvirex
 {
-    public partial class Tools
+    public static partial class Tools
     {
         public class _Transform
         {

@@ -18,7 +18,7 @@ public class BuffCommand_BuffTrigger : BuffCommand {
 		mParam1 = _param1 == 0 ? string.Empty : _param1.ToString();
 		mParam2 = _param2 == 0 ? string.Empty : _param2.ToString();
 		// Every effect opened below gets this one shared duration, converted from table time.
-		mParam3 = DataTools.TableTimeToSecend( _param3 );
+		mParam3 = Tools.TableTimeToSecend( _param3 );
 		mParam4 = _param4 == 0 ? string.Empty : _param4.ToString();
 		mParam5 = _param5 == 0 ? string.Empty : _param5.ToString();
 		mParam6 = _param6 == 0 ? string.Empty : _param6.ToString();

@@ -190,7 +190,7 @@ namespace Ixvirex
             if (mBuffData != null)
             {
                 if (mBuffData.作用間隔 != float.NaN)
-                    Freq = DataTools.TableTimeToSecend(mBuffData.作用間隔);
+                    Freq = Tools.TableTimeToSecend(mBuffData.作用間隔);
 
                 // Elapsed starts at a full interval, so the first periodic Exec comes one interval
                 // after Begin rather than immediately.

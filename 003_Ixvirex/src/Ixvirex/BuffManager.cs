@@ -321,7 +321,7 @@ namespace Ixvirex
 			buff.IsOpen = true;
 			buff.BuffID = _data.id;
 			// The server duration is in table time units and is converted to seconds here.
-			buff.Duration = DataTools.TableTimeToSecend(_data.duration);
+			buff.Duration = Tools.TableTimeToSecend(_data.duration);
 
             return OpenPlayerEffect(buff, _data);
         }

@@ -26,48 +26,48 @@ namespace Ixvirex
 
 		public static bool GetBool(this IList _container, int _pk)
 		{
-			return DataTools.ToBoolean(GetObject(_container, _pk));
+			return Tools.ToBoolean(GetObject(_container, _pk));
 		}
 
 		public static string GetString(this IList _container, int _pk)
 		{
-			return DataTools.ToString(GetObject(_container, _pk));
+			return Tools.ToString(GetObject(_container, _pk));
 		}
 
 		public static string GetString(this IList _container, int _pk, string _default)
 		{
-			return DataTools.ToStringDefault(GetObject(_container, _pk), _default);
+			return Tools.ToStringDefault(GetObject(_container, _pk), _default);
 		}
 
 		public static int GetInt(this IList _container, int _pk)
 		{
-			return DataTools.ToInt32(GetObject(_container, _pk));
+			return Tools.ToInt32(GetObject(_container, _pk));
 		}
 
 		public static int GetInt(this IList _container, int _pk, int _default)
 		{
-			return DataTools.ToInt32Default(GetObject(_container, _pk), _default);
+			return Tools.ToInt32Default(GetObject(_container, _pk), _default);
 		}
 
 		public static float GetSingle(this IList _container, int _pk)
 		{
-			return DataTools.ToSingle(GetObject(_container, _pk));
+			return Tools.ToSingle(GetObject(_container, _pk));
 		}
 
 		public static string[] GetStringArray(this IList _container, int _pk)
 		{
-			ArrayList _arrayList = DataTools.ToArrayList(GetObject(_container, _pk));
-			return DataTools.ToStringArray(_arrayList);
+			ArrayList _arrayList = Tools.ToArrayList(GetObject(_container, _pk));
+			return Tools.ToStringArray(_arrayList);
 		}
 
 		public static Hashtable GetHashtable(this IList _container, int _pk)
 		{
-			return DataTools.ToHashtable(GetObject(_container, _pk));
+			return Tools.ToHashtable(GetObject(_container, _pk));
 		}
 
 		public static ArrayList GetArrayList(this IList _container, int _pk)
 		{
-			return DataTools.ToArrayList(GetObject(_container, _pk));
+			return Tools.ToArrayList(GetObject(_container, _pk));
 		}
 
 		/// <summary>
@@ -86,38 +86,38 @@ namespace Ixvirex
 
 		public static bool GetBool(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToBoolean(GetObject(_container, _pk));
+			return Tools.ToBoolean(GetObject(_container, _pk));
 		}
 
 		public static string GetString(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToString(GetObject(_container, _pk));
+			return Tools.ToString(GetObject(_container, _pk));
 		}
 
 		public static int GetInt(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToInt32(GetObject(_container, _pk));
+			return Tools.ToInt32(GetObject(_container, _pk));
 		}
 
 		public static float GetSingle(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToSingle(GetObject(_container, _pk));
+			return Tools.ToSingle(GetObject(_container, _pk));
 		}
 
 		public static string[] GetStringArray(this IDictionary _container, string _pk)
 		{
-			ArrayList _arrayList = DataTools.ToArrayList(GetObject(_container, _pk));
-			return DataTools.ToStringArray(_arrayList);
+			ArrayList _arrayList = Tools.ToArrayList(GetObject(_container, _pk));
+			return Tools.ToStringArray(_arrayList);
 		}
 
 		public static Hashtable GetHashtable(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToHashtable(GetObject(_container, _pk));
+			return Tools.ToHashtable(GetObject(_container, _pk));
 		}
 
 		public static ArrayList GetArrayList(this IDictionary _container, string _pk)
 		{
-			return DataTools.ToArrayList(GetObject(_container, _pk));
+			return Tools.ToArrayList(GetObject(_container, _pk));
 		}
 
 		/// <summary>

@@ -207,7 +207,7 @@ namespace Ixvirex
         /// </summary>
         void OnCurrentPageInputEndEdit(string _txt)
         {
-            mCurrentPage = DataTools.ToInt32Default(_txt, 0);
+            mCurrentPage = Tools.ToInt32Default(_txt, 0);
             RefreshLog();
         }
         void OnShowTimeToggleChanged(bool _active)

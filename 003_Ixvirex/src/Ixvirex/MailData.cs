@@ -150,9 +150,9 @@ namespace Ixvirex
 			/// </summary>
 			public RewardInfo(List<object> list)
 			{
-				id = DataTools.ToString(list[0]);
-				num = DataTools.ToInt32(list[1]);
-				livetime = DataTools.ToInt32(list[2]);
+				id = Tools.ToString(list[0]);
+				num = Tools.ToInt32(list[1]);
+				livetime = Tools.ToInt32(list[2]);
 			}
 
 			public RewardInfo(Dictionary<string, object> dic)

@@ -56,7 +56,7 @@ namespace Ixvirex
 					});
 					return string.Empty;
 				}
-				int[] array = DataTools.ToInt32Array(_version.Split(new char[]
+				int[] array = Tools.ToInt32Array(_version.Split(new char[]
 				{
 					'.'
 				}));
@@ -73,7 +73,7 @@ namespace Ixvirex
 				for (int i = 0; i < this.bundle_mapping.Length; i++)
 				{
 					Param.DataClass.Bundle_Mapping bundle_Mapping = this.bundle_mapping[i];
-					float num2 = DataTools.ToSingle(bundle_Mapping.ver);
+					float num2 = Tools.ToSingle(bundle_Mapping.ver);
 					if (num >= num2)
 					{
 						return bundle_Mapping.bundle;

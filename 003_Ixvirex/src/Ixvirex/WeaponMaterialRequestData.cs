@@ -63,12 +63,12 @@ namespace Ixvirex
 			this.Level = DataExtension.GetInt(dict, "level");
 			List<object> listValue = ObjectUtility.GetListValue<string, object>(dict, "amount", null);
 			this.Amount = new int[2];
-			this.Amount[0] = ((listValue != null && listValue.Count > 0) ? DataTools.ToInt32(listValue[0]) : 0);
-			this.Amount[1] = ((listValue != null && listValue.Count > 1) ? DataTools.ToInt32(listValue[1]) : 0);
+			this.Amount[0] = ((listValue != null && listValue.Count > 0) ? Tools.ToInt32(listValue[0]) : 0);
+			this.Amount[1] = ((listValue != null && listValue.Count > 1) ? Tools.ToInt32(listValue[1]) : 0);
 			listValue = ObjectUtility.GetListValue<string, object>(dict, "support", null);
 			this.Support = new int[2];
-			this.Support[0] = ((listValue != null && listValue.Count > 0) ? DataTools.ToInt32(listValue[0]) : 0);
-			this.Support[1] = ((listValue != null && listValue.Count > 1) ? DataTools.ToInt32(listValue[1]) : 0);
+			this.Support[0] = ((listValue != null && listValue.Count > 0) ? Tools.ToInt32(listValue[0]) : 0);
+			this.Support[1] = ((listValue != null && listValue.Count > 1) ? Tools.ToInt32(listValue[1]) : 0);
 			this.CreateUnixTime = ObjectUtility.GetIntValue<string, object>(dict, "ctime", 0);
 			this.Until = ObjectUtility.GetIntValue<string, object>(dict, "until", 0);
 		}

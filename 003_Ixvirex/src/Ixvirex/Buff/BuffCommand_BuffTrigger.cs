@@ -21,7 +21,7 @@ namespace Ixvirex.Buff
             //params
             mParam1 = (_param[0] == 0) ? string.Empty : _param[0].ToString();
             mParam2 = (_param[1] == 0) ? string.Empty : _param[1].ToString();
-            mParam3 = DataTools.TableTimeToSecend(_param[2]);
+            mParam3 = Tools.TableTimeToSecend(_param[2]);
             mParam4 = (_param[3] == 0) ? string.Empty : _param[3].ToString();
             mParam5 = (_param[4] == 0) ? string.Empty : _param[4].ToString();
             mParam6 = (_param[5] == 0) ? string.Empty : _param[5].ToString();

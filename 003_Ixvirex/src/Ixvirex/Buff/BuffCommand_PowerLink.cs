@@ -42,7 +42,7 @@ namespace Ixvirex.Buff
 			if( 0 != mParams[2] )
 			{
 				//mParams[2] = buff time .( should be table format 00.00.00 )
-				mFinalBuffTime = DataTools.TableTimeToSecend( mParams[2] );
+				mFinalBuffTime = Tools.TableTimeToSecend( mParams[2] );
 			}
 			
 			mIsBroken = false;

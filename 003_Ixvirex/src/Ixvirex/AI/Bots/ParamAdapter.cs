@@ -149,7 +149,7 @@ namespace Ixvirex.AI.Bots
         /// </summary>
         private void SetSkillBehavior(string _id)
         {
-            int id = DataTools.ToInt32(_id);
+            int id = Tools.ToInt32(_id);
             int length = m_SkillMapping.Length;
             ExternalBehavior result = (length > 0 && id < length) ? m_SkillMapping[id] : m_SkillMapping[0];
             m_Skill.ExternalBehavior = (result == null) ? m_SkillMapping[0] : result;

@@ -835,10 +835,10 @@ namespace Ixvirex.UI.Lobby.Battle
             // even in custom games, and the override is logged.
             if (PlayerPrefsManager.CustomBattleEnable.Value)
             {
-                _teamCreate.mode = DataTools.ToInt32(PlayerPrefsManager.CustomBattleMode.Value);
+                _teamCreate.mode = Tools.ToInt32(PlayerPrefsManager.CustomBattleMode.Value);
                 _teamCreate.map = PlayerPrefsManager.CustomBattleMap.Value;
-                _teamCreate.teamNO = DataTools.ToInt32(PlayerPrefsManager.CustomBattleTeamNO.Value);
-                _teamCreate.region = mIsCustomGame ? _teamCreate.region : string.IsNullOrEmpty(PlayerPrefsManager.CustomBattleRegion.Value) ? 1 : DataTools.ToInt32(PlayerPrefsManager.CustomBattleRegion.Value);
+                _teamCreate.teamNO = Tools.ToInt32(PlayerPrefsManager.CustomBattleTeamNO.Value);
+                _teamCreate.region = mIsCustomGame ? _teamCreate.region : string.IsNullOrEmpty(PlayerPrefsManager.CustomBattleRegion.Value) ? 1 : Tools.ToInt32(PlayerPrefsManager.CustomBattleRegion.Value);
                 DebugHelper.LogWarningFormat("使用自訂戰鬥: mode[{0}], map[{1}], teamNO[{2}], region[{3}]", _teamCreate.mode, _teamCreate.map, _teamCreate.teamNO, _teamCreate.region);
             }
 

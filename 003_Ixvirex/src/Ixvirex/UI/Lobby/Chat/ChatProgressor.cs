@@ -129,7 +129,7 @@ namespace Ixvirex.UI.Lobby.Chat
             m_ChannelDropdown.onValueChanged.RemoveAllListeners();
             m_ChannelDropdown.onValueChanged.AddListener((i) =>
             {
-                mSpeakerType = (SpeakerType)DataTools.ToInt32(mChannelDatas.GetData(i));
+                mSpeakerType = (SpeakerType)Tools.ToInt32(mChannelDatas.GetData(i));
                 switch (mSpeakerType)
                 {
                     case SpeakerType.Team:

@@ -473,7 +473,7 @@ namespace Ixvirex.UI.Lobby.Information
             m_NextRankTitle.text = Localization.Get("介面文字/結算文字提示2");
             // The score still needed is the next-rank score minus the current score. For example,
             // 1500 - 1200 shows 300. A value of 0 or below shows the alternate text instead.
-            var requireScore = DataTools.ToInt32(_rankData.NextRankScore) - DataTools.ToInt32(_rankData.Score);
+            var requireScore = Tools.ToInt32(_rankData.NextRankScore) - Tools.ToInt32(_rankData.Score);
             m_NextRankRequireScore.text = (requireScore > 0) ? requireScore.ToString() : Localization.Get("介面文字/結算文字提示3");
 
 			// The not-open text and the next-rank object are only switched for groups above 2.
@@ -936,7 +936,7 @@ namespace Ixvirex.UI.Lobby.Information
             {
                 int last = _version.LastIndexOf('.');
                 string versionCode = _version.Substring(0, last);
-                return DataTools.ToSingle(versionCode);
+                return Tools.ToSingle(versionCode);
             }
             return 0.0f;
         }

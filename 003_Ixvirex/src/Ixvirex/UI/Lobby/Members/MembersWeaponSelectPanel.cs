@@ -472,13 +472,13 @@ namespace Ixvirex.UI.Lobby.Members
                         continue;
                     }
 
-                    if (_item_type.Count == 0 || DataTools.ToInt32(_item_type[0]) != (int)ItemDataType.Weapon)
+                    if (_item_type.Count == 0 || Tools.ToInt32(_item_type[0]) != (int)ItemDataType.Weapon)
                     {
                         continue;
                     }
 
                     object _itemID = null;
-                    if (_itemDict.TryGetValue("item_id", out _itemID) && DataTools.ToString(_itemID) == LobbyModal.Instance.VoucherModel.TargetWeaponItemID)
+                    if (_itemDict.TryGetValue("item_id", out _itemID) && Tools.ToString(_itemID) == LobbyModal.Instance.VoucherModel.TargetWeaponItemID)
                     {
                         _backpackID = _item.Key;
                         break;

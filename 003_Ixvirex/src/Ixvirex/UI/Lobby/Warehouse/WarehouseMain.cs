@@ -127,7 +127,7 @@ namespace Ixvirex.UI.Lobby.Warehouse
                     // Owned and required counts are compared as floats because the required count
                     // is converted from its stored form by DataTools.ToSingle.
                     float hasCount = global::ClientData.Instance.GetItemCountInBackpack(skinDatas[i].RequireMaterial);
-                    float requireCount = DataTools.ToSingle(skinDatas[i].RequireCount);
+                    float requireCount = Tools.ToSingle(skinDatas[i].RequireCount);
 
                     if (hasCount >= requireCount)
                         skinExchangeCount += 1;

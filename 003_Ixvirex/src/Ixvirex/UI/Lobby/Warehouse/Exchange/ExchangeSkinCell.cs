@@ -151,7 +151,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
                 // Owned and required counts are both floats, so the fill ratio is not truncated.
                 // For example, 3 owned and 10 required gives a fill of 0.3. A surplus above the
                 // requirement fills the bar completely.
-                float boundCount = DataTools.ToSingle(itemData.RequireCount);
+                float boundCount = Tools.ToSingle(itemData.RequireCount);
 
                 // MaterialProgress
                 m_SkinInfo.MaterialBar.fillAmount = askCount / boundCount;

@@ -161,7 +161,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
             var currentExchamgePartsOwnsCount = ClientData.Instance.GetItemCountInBackpack(this.mSkinData.RequireMaterial);
             // Converted to float so the division gives a fraction rather than an integer result;
             // for example owning 3 of 10 fills the bar to 0.3.
-            var maxCount = DataTools.ToSingle(this.mSkinData.RequireCount);
+            var maxCount = Tools.ToSingle(this.mSkinData.RequireCount);
             this.m_MaterialInfo.MaterialProgress.text = currentExchamgePartsOwnsCount.ToString() + "/" + this.mSkinData.RequireCount;
             // The fill may exceed 1 when more than enough is owned; a fillAmount above 1 shows as
             // full.

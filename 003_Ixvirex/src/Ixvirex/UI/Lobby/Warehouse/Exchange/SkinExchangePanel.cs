@@ -63,7 +63,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
             if (Data.Skin.TryGet(mSelectedData.ID, out sytle))
             {
                 var currentExchamgePartsOwnsCount = ClientData.Instance.GetItemCountInBackpack(sytle.RequireMaterial);
-                var maxCount = DataTools.ToSingle(sytle.RequireCount);
+                var maxCount = Tools.ToSingle(sytle.RequireCount);
                 // With too little material the item detail dialog opens instead and no request is
                 // sent.
                 if (currentExchamgePartsOwnsCount < maxCount)
