@@ -1,0 +1,4 @@
+/// <summary>Names of the events that EventData dispatches; none is defined yet.</summary>
+public enum EventDef
+{
+}
