@@ -9,7 +9,6 @@ using System.Reflection;
 using Ixvirex.Iap;
 using Ixvirex;
 
-using Ixvirex.Param;
 using Ixvirex.UI.Lobby;
 using Ixvirex.Networking;
 
@@ -505,7 +504,7 @@ public partial class ClientData
         {
             if (NetworkManager.Instance.ConnectionStatus == ConnectionState.Disconnected)
             {
-                NetworkManager.Instance.Connect(Data.testServer);
+                NetworkManager.Instance.Connect(Param.Data.testServer);
             }
             // The command is queued even when a connection is already in progress. Queued commands
             // keep the order in which they were written.

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Ixvirex.Json;
-using Ixvirex.Data;
-using Ixvirex.Queue;
 using JsonFx.Json;
-using DefenceRes;
 using Ixvirex;
 using System.Linq;
 
@@ -483,7 +479,7 @@ public partial class ClientData
 
     void com_buy_stamina_ask(string value)
     {
-        UI.RequestBase.HideUI();
+        Ixvirex.UI.RequestBase.HideUI();
         var json = JsonReader.Deserialize(value) as Dictionary<string, object>;
         if (json != null)
         {
@@ -491,7 +487,7 @@ public partial class ClientData
             {
                 int cost = ObjectUtility.GetIntValue(json, "cost");
                 int recover = ObjectUtility.GetIntValue(json, "recover");
-                LobbyModal.Instance.EnergyDialogPanel.Show(UI.Lobby.EnergyDialog.emEnergyDialog.ConfirmBuy, cost, recover);
+                LobbyModal.Instance.EnergyDialogPanel.Show(Ixvirex.UI.Lobby.EnergyDialog.emEnergyDialog.ConfirmBuy, cost, recover);
             }
             else
             {
@@ -516,7 +512,7 @@ public partial class ClientData
             {
                 var err = json.GetString("err");
                 // E0014 gets its own energy dialog instead of the generic error popup.
-                if (err == "E0014") { LobbyModal.Instance.EnergyDialogPanel.Show(UI.Lobby.EnergyDialog.emEnergyDialog.E0014); }
+                if (err == "E0014") { LobbyModal.Instance.EnergyDialogPanel.Show(Ixvirex.UI.Lobby.EnergyDialog.emEnergyDialog.E0014); }
                 else                { ErrorHandler.ShowError(err); }
             }
         }
@@ -619,7 +615,7 @@ public partial class ClientData
 
     void com_rename(string value)
     {
-        UI.RequestBase.HideUI();
+        Ixvirex.UI.RequestBase.HideUI();
         var json = JsonTools.FromJson<SRename>(value);
         if (json.IsSucceed)
         {

@@ -9,14 +9,10 @@ using Ixvirex;
 using Pathfinding;
 using Pathfinding.Util;
 using UnityEngine;
-using Ixvirex.Data;
 using Ixvirex.UI;
 using System.Net.Sockets;
 using Ixvirex.UI.Lobby;
-using Ixvirex.UI.Lobby.Redeem;
-using Ixvirex.UI.Lobby.ChestDrop;
 using Ixvirex.UI.Lobby.SocialUtility;
-using Ixvirex.UI.Lobby.PvPBattle;
 
 public partial class ClientData
 {

@@ -7,8 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JsonFx.Json;
 using Ixvirex;
-using Behavior;
-using Fever;
+using Ixvirex.Networking;
 
 /// <summary>
 /// 處理 Server 回傳的資訊
@@ -330,7 +329,7 @@ public partial class ClientData
 			SItemPoint.Data data = _data.data[i];
 
 			// Any open value other than Open closes the point.
-			if (data.open == (int)Common.emItemPointOpen.Open)
+			if (data.open == (int)emItemPointOpen.Open)
 			{
 				ItemPointManager.Instance.SetItemOpen(data.id);
 			}
@@ -795,7 +794,7 @@ public partial class ClientData
 
 	IEnumerator GetTeamInviteCodeHandle_co(string _json)
 	{
-		UI.RequestBase.HideUI();
+		Ixvirex.UI.RequestBase.HideUI();
 
 		var data = new SGetTeamInviteCode();
 		data.FromDict(_json.ToStrObjDictionary());
@@ -819,7 +818,7 @@ public partial class ClientData
 		if (Socket_JoinTeamByCode != null)
 			Socket_JoinTeamByCode();
 
-		UI.RequestBase.HideUI();
+		Ixvirex.UI.RequestBase.HideUI();
 
 		Undead.StartCo(TeamJoinHandle_co(_json));
 	}

@@ -5,11 +5,8 @@ using Ixvirex;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Ixvirex.UI.Lobby;
-using Ixvirex.CharacterConfig;
-using Ixvirex.LobbyConfig;
 using UnityEngine.Networking;
 using DG.Tweening;
-using Ixvirex.UI.Lobby.HomePage;
 using Ixvirex.UI.Lobby.SocialUtility;
 
 using Ixvirex.Iap;

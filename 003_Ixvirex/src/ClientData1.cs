@@ -6,12 +6,10 @@ using Ixvirex;
 using System;
 using Ixvirex.Iap;
 using Ixvirex.Networking;
-using Socket.Quobject.SocketIoClientDotNet.Client;
 using JsonFx.Json;
 using System.Linq;
 using DebugLog = console;
-using Ixvirex.Payment;
-using Ixvirex.Tools;
+using static Ixvirex.Tools;
 
 public partial class ClientData {
 
@@ -273,7 +271,7 @@ public partial class ClientData {
 
     #region client send hits
     public void SendHitInfo(int _shooterID, string _id, DamageSource _source, csHitCollection _hits, Vector3 _fromPos, Vector3 _hitPos, bool _isDistanceDecay = false) {
-        if (GameRoom.NetworkType == NetworkType.Local) {
+        if (GameRoom.NetworkType == ClientType.SinglePlayer) {
             return;
         }
 

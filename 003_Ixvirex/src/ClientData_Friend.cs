@@ -7,7 +7,6 @@ using DOTWeen = DG.Tweening;
 using Ixvirex;
 using Ixvirex.UI;
 using Ixvirex.UI.Lobby;
-using game;
 
 public partial class ClientData
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 using JsonFx.Json;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 using Ixvirex;
-using Ixvirex.Data;
 
 public partial class ClientData
 {

@@ -1,9 +1,7 @@
 using JsonFx.Json;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 using Ixvirex;
-using Ixvirex.Data;
 
 public partial class ClientData
 {

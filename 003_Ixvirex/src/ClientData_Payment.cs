@@ -6,13 +6,10 @@ using JsonFx.Json;
 using UnityEngine;
 
 using Ixvirex;
-using Ixvirex.Data;
 using Ixvirex.Iap;
 using Ixvirex.UI;
 using Ixvirex.UI.Lobby;
-using Ixvirex.UI.Npc;
 
-using game;
 
 public partial class ClientData
 {

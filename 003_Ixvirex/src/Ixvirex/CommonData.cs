@@ -822,7 +822,7 @@ namespace Ixvirex
     #region AttendanceData
     public class AttendanceData
     {
-        private Data.Item mRewardItem;
+        private Data_Item mRewardItem;
 
         public AttendanceData(int _dayIndex, List<object> _list)
         {
@@ -857,7 +857,7 @@ namespace Ixvirex
         /// <summary>
         /// item detail data
         /// </summary>
-        public Data.Item RewardItem { get { return mRewardItem; } }
+        public Data_Item RewardItem { get { return mRewardItem; } }
 
         /// <summary>
         /// data has no end date
@@ -1171,7 +1171,7 @@ namespace Ixvirex
         protected LeftTimeType mLeftType;
         protected int mLeftTime;
 
-        protected Data.Item mDetail;
+        protected Data_Item mDetail;
 
         public ItemData(List<object> type, Dictionary<string, object> dict)
         {
@@ -1208,7 +1208,7 @@ namespace Ixvirex
         public LeftTimeType LeftType { get { return mLeftType; } }
         public int LeftTime { get { return mLeftTime; } }
         public string BackPackID { get; set; }
-        public Data.Item Detail { get { return mDetail; } }
+        public Data_Item Detail { get { return mDetail; } }
 
         public bool IsExpired()
         {

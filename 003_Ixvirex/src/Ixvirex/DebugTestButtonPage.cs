@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using System;
 using System.Collections;
 using System.Reflection;
-using Ixvirex.LocalDebug;
+using LocalDebug;
 using Ixvirex.Networking;
 using Ixvirex.UI.LevelUp;
 

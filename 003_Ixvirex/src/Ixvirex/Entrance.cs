@@ -1,4 +1,3 @@
-using Ixvirex.HTTPWebRequest;
 using UnityEngine;
 
 namespace Ixvirex

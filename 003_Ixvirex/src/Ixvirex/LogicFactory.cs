@@ -1,4 +1,3 @@
-using gs;
 namespace Ixvirex
 {
     internal class LogicFactory

@@ -8,7 +8,7 @@ namespace Ixvirex
     {
       switch (_type)
       {
-        case ClientType.Single:
+        case ClientType.SinglePlayer:
           return new SingleClient(_localRid);
         default:
           return new GSNetworkClientSocket(_localRid, _updateInterval);

@@ -4,13 +4,9 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.Events;
 using Ixvirex.UI.LevelUp;
-using JsonFx.Serialization;
 using Ixvirex.UI;
-using Ixvirex.UI.Achievements;
 using JsonFx.Json;
-using MiniJSON;
 using System.Linq;
-using MonsterScene;
 
 namespace Ixvirex
 {

@@ -1,5 +1,4 @@
 using System;
-using GunsRushServer.Data;
 
 namespace Ixvirex.Iap
 {
