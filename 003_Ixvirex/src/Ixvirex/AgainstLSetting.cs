@@ -6,7 +6,7 @@ namespace Ixvirex
 /// A marker type for the left side of the arena; it adds nothing to ZoneSetting.
 /// </summary>
 [ExecuteInEditMode]
-public class AgainstLSetting : global::ZoneSetting
+public class AgainstLSetting : ZoneSetting
 {
 
 }

@@ -6,7 +6,7 @@ namespace Ixvirex
 /// A marker type for the right side of the arena; it adds nothing to ZoneSetting.
 /// </summary>
 [ExecuteInEditMode]
-public class AgainstRSetting : global::ZoneSetting
+public class AgainstRSetting : ZoneSetting
 {
 }
 }

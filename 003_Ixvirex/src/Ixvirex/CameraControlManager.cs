@@ -221,7 +221,7 @@ namespace Ixvirex
         {
             // An active attack or a forced face-turn overrides every camera mode. The mode and
             // pose are looked at only when idle.
-            if (AttackManager.Instance.AttackState != AttackState.Idle)
+            if (AttackManager.Instance.AttackState != AttackManager.AttackStatus.Idle)
                 return RightScreenControl.CamControlRole;
             if (IsFixingRoleFace)
                 return RightScreenControl.RoleControlCam;

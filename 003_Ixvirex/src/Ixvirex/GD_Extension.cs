@@ -1,5 +1,5 @@
 using UnityEngine;
-using Tools;
+using static Ixvirex.Tools;
 using System.Runtime.InteropServices;
 
 namespace Ixvirex
@@ -11,17 +11,17 @@ namespace Ixvirex
             _GameObject.MoveTo(_destinationRoot, _thisGO, _option);
         }
 
-        public static void ResetTransform(this GameObject _thisGO, [Optional] [DefaultParameterValue(emMoveToOption.AllLocal)] emMoveToOption _option)
+        public static void ResetTransform(this GameObject _thisGO, [Optional] [DefaultParameterValue(emMoveToOption.PosRotScale)] emMoveToOption _option)
         {
             _GameObject.ResetTransform(_thisGO, _option);
         }
 
-        public static void CopyTransformWorld(this GameObject _thisGO, GameObject _source, [Optional] [DefaultParameterValue(emMoveToOption.AllLocal)] emMoveToOption _option)
+        public static void CopyTransformWorld(this GameObject _thisGO, GameObject _source, [Optional] [DefaultParameterValue(emMoveToOption.PosRotScale)] emMoveToOption _option)
         {
             _GameObject.CopyTransformWorld(_thisGO, _source, _option);
         }
 
-        public static void CopyTransformLocal(this GameObject _thisGO, GameObject _source, [Optional] [DefaultParameterValue(emMoveToOption.AllLocal)] emMoveToOption _option)
+        public static void CopyTransformLocal(this GameObject _thisGO, GameObject _source, [Optional] [DefaultParameterValue(emMoveToOption.PosRotScale)] emMoveToOption _option)
         {
             _GameObject.CopyTransformLocal(_thisGO, _source, _option);
         }
@@ -76,7 +76,7 @@ namespace Ixvirex
             _Transform.MoveTo(_destinationRoot, _thisTrans, _option);
         }
 
-        public static void ResetTransform(this Transform _thisTrans, [Optional] [DefaultParameterValue(emMoveToOption.AllLocal)] emMoveToOption _option)
+        public static void ResetTransform(this Transform _thisTrans, [Optional] [DefaultParameterValue(emMoveToOption.PosRotScale)] emMoveToOption _option)
         {
             _Transform.Reset(_thisTrans, _option);
         }

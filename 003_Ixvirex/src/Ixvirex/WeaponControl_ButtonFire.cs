@@ -18,7 +18,7 @@ namespace Ixvirex
         {
             // Counts as moving fire only while an attack is in progress and firing is still
             // allowed.
-            get { return mAttackMan.AttackState != AttackState.None && CanFire(); }
+            get { return mAttackMan.AttackState != AttackManager.AttackStatus.Idle && CanFire(); }
         }
 
         public override bool CanFirePose_InputEnd() { return false; }
