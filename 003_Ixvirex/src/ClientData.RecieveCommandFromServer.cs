@@ -329,7 +329,7 @@ public partial class ClientData
 			SItemPoint.Data data = _data.data[i];
 
 			// Any open value other than Open closes the point.
-			if (data.open == (int)emItemPointOpen.Open)
+			if (data.open == (int)Common.emItemPointOpen.Open)
 			{
 				ItemPointManager.Instance.SetItemOpen(data.id);
 			}

@@ -1,9 +1,11 @@
-namespace Ixvirex
+namespace Common
 {
-    /// <summary>SItemPoint.Data.open: whether an item point is open.</summary>
+    /// <summary>
+    /// Whether the server says an item point on the map is open (its item can be picked up).
+    /// </summary>
     public enum emItemPointOpen
     {
         Close = 0,
-        Open = 1
+        Open = 1,
     }
 }
