@@ -65,13 +65,13 @@ namespace Ixvirex
 
         private void GameLogin_ConnectInfo(int _result, string _msg)
         {
-            if (ClientData.Instance.GameRoom.NetworkType != SocketConnector.NetworkType.GameLogin)
+            if (ClientData.Instance.GameRoom.NetworkType != ClientType.SinglePlayer)
             {
                 DebugHelper.LogErrorFormat("TutorialStageMain.GameLogin_ConnectInfo 不該是這狀態... {0}", ClientData.Instance.GameRoom.NetworkType);
                 return;
             }
 
-            // Login is only sent while the room is in the GameLogin state; any other state is
+            // Login is only sent while the room is a single-player one; any other state is
             // logged and ignored.
             string[] _args = new string[] { };
             ClientData.Instance.StartLogin(2, _args);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Ixvirex.Utility;
 using System;
 using Ixvirex.Tutorials.Game;
 using System.Collections.Generic;

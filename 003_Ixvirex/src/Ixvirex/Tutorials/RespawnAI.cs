@@ -1,4 +1,3 @@
-using Ixvirex.GameAI;
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;

@@ -4,7 +4,6 @@ using UnityEngine;
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
 
-using Ixvirex.AI.Message;
 
 namespace Ixvirex.AI.Bots
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Ixvirex.AI.Message;
 
 namespace Ixvirex.AI.Bots
 {

@@ -1,5 +1,5 @@
 using Ixvirex.AI.Bots;
-using Skill_TimeRevert;
+using static Ixvirex.Skill_TimeRevert;
 using System;
 using System.Collections;
 using System.Collections.Generic;

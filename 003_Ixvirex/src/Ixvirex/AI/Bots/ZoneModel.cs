@@ -124,7 +124,7 @@ namespace Ixvirex.AI.Bots
                 case "AgainstZone":
                     AgainstZone against = _zoneObj.GetComponent<AgainstZone>();
                     if(against == null) { return RolePose.Stand; }
-                        return ((against.ShootSide == AgainstSide.Left)? RolePose.ForwardLeft : RolePose.ForwardRight);
+                        return ((against.ShootSide == AgainstZone.eShootSide.Left)? RolePose.ForwardLeft : RolePose.ForwardRight);
                 default:
                     CrouchZone crouch = _zoneObj.GetComponent<CrouchZone>();
                     // A crouch zone with zero durability gives no cover, so the role stands.

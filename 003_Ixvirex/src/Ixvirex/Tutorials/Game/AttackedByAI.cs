@@ -1,4 +1,3 @@
-using Ixvirex.GameAI;
 using System.Collections;
 using UnityEngine;
 

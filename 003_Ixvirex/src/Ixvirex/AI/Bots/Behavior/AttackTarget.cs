@@ -1,6 +1,5 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Common;
 using UnityEngine;
 using Ixvirex.Role;
 

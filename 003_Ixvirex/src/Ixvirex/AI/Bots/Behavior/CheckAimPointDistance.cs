@@ -4,7 +4,6 @@ using UnityEngine;
 using Ixvirex.AI;
 using Ixvirex.AI.Bots;
 using Ixvirex.AI.Bots.Behavior;
-using Ixvirex.AI.Bots.PublicBehaviorLogic;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

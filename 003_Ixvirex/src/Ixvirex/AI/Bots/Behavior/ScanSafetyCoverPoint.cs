@@ -3,8 +3,7 @@ using Ixvirex.Role;
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Ixvirex.SampleFPS;
-using PlayerIntComparer = Ixvirex.AI.Bots.Behavior.PlayerIntComparer;
+using PlayerIntComparer = Ixvirex.AI.Bots.PlayerIntComparer;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -5,7 +5,6 @@ using Ixvirex.Role;
 using Ixvirex.AI;
 using Ixvirex.AI.Bots;
 using Ixvirex.AI.Bots.Behavior;
-using Ixvirex.AI.Bots.PublicBehaviorLogic;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Ixvirex.SampleFPS;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,5 +1,4 @@
 using Ixvirex.AI.Bots.Behavior;
-using Ixvirex.AI.Bots.Behavior.Navigation;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

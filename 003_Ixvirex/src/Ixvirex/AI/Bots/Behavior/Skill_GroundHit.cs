@@ -2,7 +2,6 @@ using Ixvirex.Role;
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Ixvirex.SampleFPS;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

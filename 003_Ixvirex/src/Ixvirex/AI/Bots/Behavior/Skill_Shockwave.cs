@@ -1,7 +1,5 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using Ixvirex.AI.Bots.Behavior.Navigation;
-using LorikeetLib;
 using UnityEngine;
 
 namespace Ixvirex.AI.Bots.Behavior
