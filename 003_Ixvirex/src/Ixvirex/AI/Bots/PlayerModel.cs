@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots
 {

@@ -1,5 +1,6 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
+using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -4,6 +4,7 @@ using UnityEngine;
 using Ixvirex.AI;
 using Ixvirex.AI.Bots;
 using Ixvirex.AI.Bots.Behavior;
+using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -4,6 +4,7 @@ using Ixvirex.AI.Bots.Behavior;
 using Ixvirex.Role;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
+using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,6 +1,7 @@
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
 using UnityEngine;
+using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,6 +1,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
+using static Ixvirex.SBuff;
 namespace Ixvirex.AI.Bots.Behavior
 {
     /// <summary>
