@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Localization = ClientData.Localization_ct;
-using UserData = ClientData.UserData_ct;
-using TableSeeder = ClientData.GameServerTableSeeder_ct;
+using Localization = Ixvirex.Localization;
 
 namespace Ixvirex.UI.Lobby
 {

@@ -1,4 +1,3 @@
-using SocketCommand;
 
 namespace Ixvirex.UI.Lobby
 {

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Data;
-using Ixvirex.Common;
 using UnityEngine.Events;
 
 namespace Ixvirex.UI.Lobby

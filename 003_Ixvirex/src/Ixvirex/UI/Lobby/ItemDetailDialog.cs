@@ -1,4 +1,3 @@
-using Data;
 using EnhancedUI;
 using EnhancedUI.EnhancedScroller;
 using System;

@@ -1,4 +1,3 @@
-using Data;
 using EnhancedUI.EnhancedScroller;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Data;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;
 using UnityEngine.Events;

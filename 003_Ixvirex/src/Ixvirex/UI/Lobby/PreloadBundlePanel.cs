@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using Localization = ClientData.Localization_ct;
+using Localization = Ixvirex.Localization;
 
 
 namespace Ixvirex.UI.Lobby

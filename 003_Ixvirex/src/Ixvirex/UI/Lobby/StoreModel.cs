@@ -44,7 +44,7 @@ namespace Ixvirex.UI.Lobby
         public static MallItemData GetAvailableFreeChest()
         {
             List<MallItemData> _datas = null;
-            if (!ClientData.Instance.MallItems.TryGetValue((int)E_GoodsWindowType.Free_Chest, out _datas))
+            if (!ClientData.Instance.MallItems.TryGetValue((int)StoreCategory.FreeChest, out _datas))
             {
                 return null;
             }

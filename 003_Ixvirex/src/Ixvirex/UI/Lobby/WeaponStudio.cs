@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Data;
 using Ixvirex.UI.Lobby.FXMaker;
 
 namespace Ixvirex.UI.Lobby

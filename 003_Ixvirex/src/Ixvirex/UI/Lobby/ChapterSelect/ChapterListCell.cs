@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Ixvirex;
-using Ixvirex.JsonData;
 using EnhancedUI.EnhancedScroller;
 
 namespace Ixvirex.UI.Lobby.ChapterSelect

@@ -1,4 +1,3 @@
-using Ixvirex.JsonData;
 using System;
 using EnhancedUI;
 

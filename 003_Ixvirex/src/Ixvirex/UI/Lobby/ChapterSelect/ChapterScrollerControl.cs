@@ -4,7 +4,6 @@ using Ixvirex.UI.Lobby.ChapterSelect;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System;
-using Ixvirex.LobbyUI.DynamicChapterScrollerLogic;
 
 namespace Ixvirex.UI.Lobby.ChapterSelect {
     /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 using EnhancedUI.EnhancedScroller;
-using ArabicSupport;
 
 namespace Ixvirex.UI.Lobby.Chat
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tools;
+using static Ixvirex.Tools;
 using UnityEngine;
 
 namespace Ixvirex.UI.Lobby.Chat

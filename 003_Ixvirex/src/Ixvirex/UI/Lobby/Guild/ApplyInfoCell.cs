@@ -1,4 +1,5 @@
 using EnhancedUI.EnhancedScroller;
+using Ixvirex.LobbyUI;
 
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,6 @@
 using EnhancedUI.EnhancedScroller;
 
-using gs;
+using Ixvirex.LobbyUI;
 
 using System;
 using System.Collections.Generic;

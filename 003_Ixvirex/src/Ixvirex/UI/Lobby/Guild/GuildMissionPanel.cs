@@ -1,6 +1,5 @@
 using EnhancedUI.EnhancedScroller;
 
-using gs;
 
 using System.Collections.Generic;
 using System.Linq;

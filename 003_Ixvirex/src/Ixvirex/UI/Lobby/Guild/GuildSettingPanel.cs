@@ -1,4 +1,3 @@
-using Ixvirex.UI.Lobby.Task;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

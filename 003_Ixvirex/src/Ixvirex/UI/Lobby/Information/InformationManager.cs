@@ -666,7 +666,7 @@ namespace Ixvirex.UI.Lobby.Information
             }
             else
             {              
-                Lobby.Instance.SwitchPage(LobbyPage.StoreMallItem, Ixvirex.UI.Lobby.Store.StoreCategory.Chests);
+                Lobby.Instance.SwitchPage(LobbyPage.StoreMallItem, Ixvirex.StoreCategory.Chests);
                 Action backAction = () =>
                 {
                     Lobby.Instance.SwitchPage(LobbyPage.Main);

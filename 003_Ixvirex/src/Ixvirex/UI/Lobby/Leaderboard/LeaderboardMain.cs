@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Ixvirex.Lobby;
-using Ixvirex.UI.Lobby.Utility;
-using Ixvirex.UI.Modal;
-using Tools;
+using static Ixvirex.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -226,11 +223,11 @@ namespace Ixvirex.UI.Lobby.Leaderboard
 
         private void Callback_ViewPlayer()
         {
-            if (Lobby.Lobby.Instance != null)
+            if (Ixvirex.Lobby.Instance != null)
             {
                 // Passes the page that was open so Show can restore it when the player comes back
                 // from the profile page.
-                Lobby.Lobby.Instance.SwitchPage(LobbyPage.CommunityRanking, mCurrentPage);
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.CommunityRanking, mCurrentPage);
             }
         }
 
@@ -247,7 +244,7 @@ namespace Ixvirex.UI.Lobby.Leaderboard
             };
             // Own info opens with no detail data; the callback brings the player back to this page
             // afterwards.
-            Lobby.Lobby.Instance.SwitchPage(LobbyPage.PlayerInfo, null, callback);
+            Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.PlayerInfo, null, callback);
         }
 
         #region SocketCallback
@@ -264,7 +261,7 @@ namespace Ixvirex.UI.Lobby.Leaderboard
             {
                 Callback_ViewPlayer();
             };
-            Lobby.Lobby.Instance.SwitchPage(LobbyPage.PlayerInfo, _playerData, callback);
+            Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.PlayerInfo, _playerData, callback);
         }
 
         private void Socket_PlayerDetailDataFailed()

@@ -1,6 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using Ixvirex.Lobby;
-using Tools;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using Ixvirex.UI.Lobby.Utility;
-using Ixvirex.UI.Modal;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using EnhancedUI.EnhancedScroller;
-using EnhancedUI.EasingCore;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using Localization = Ixvirex.Localization;
 
-using Ixvirex.Socket.Request;
-using Ixvirex.Common.Dialogs;
 
 namespace Ixvirex.UI.Lobby.Members
 {

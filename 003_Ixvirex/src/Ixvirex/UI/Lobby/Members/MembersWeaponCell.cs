@@ -144,7 +144,7 @@ namespace Ixvirex.UI.Lobby.Members
             }
 
             // Timed weapons never show the notify icon, whatever their material or upgrade state.
-            if(mCellData.LeftType != FC.NetWorkData.BackpackItem.LEFT_TYPE.NONE)
+            if(mCellData.LeftType != ItemData.LeftTimeType.Forever)
             {
                 m_NotifyIcon.enabled = false;
             }
@@ -218,7 +218,7 @@ namespace Ixvirex.UI.Lobby.Members
                 m_EquipInfo.EquipedText.color = m_Color.ExpiredTxtColor;
                 m_EquipInfo.EquipedImage.color = m_Color.ExpiredBgColor;
             }
-            else if(weaponItem.LeftType != FC.NetWorkData.BackpackItem.LEFT_TYPE.NONE)
+            else if(weaponItem.LeftType != ItemData.LeftTimeType.Forever)
             {
                 double remainSec = weaponItem.GetRemainTime();
                 // Boundaries are inclusive on the lower band: 86400 s exactly counts as hours,

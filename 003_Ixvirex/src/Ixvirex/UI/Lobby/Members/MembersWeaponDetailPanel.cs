@@ -1,4 +1,4 @@
-using ClientData;
+using static ClientData;
 using Ixvirex.UI.Lobby.Parameter;
 using System;
 using System.Collections.Generic;
@@ -400,7 +400,7 @@ namespace Ixvirex.UI.Lobby.Members
             bool equiped = mWeaponCell.State == MemberItemState.Equiped;
             // Normal means the weapon is not rented; rented weapons that are still active can be
             // equipped but not upgraded.
-            if (mWeaponItem.LeftType == WeaponActionType.Normal)
+            if (mWeaponItem.LeftType == ItemData.LeftTimeType.Forever)
             {
                 m_UpgradeButton.ButtonRoot.SetActive(true);
                 m_UpgradeButton.NotifyIcon.enabled = mWeaponItem.IsUpgradable();
@@ -450,7 +450,7 @@ namespace Ixvirex.UI.Lobby.Members
             m_ExtraInfo.DescriptionText.text = Localization.Get(string.Format("tip/{0}", mWeaponItem.Id));
             Ixvirex.Lobby.SetStarSpritesByWeaponLevel(mWeaponItem.Value.level, m_ExtraInfo.StarImages);
 
-            if (mWeaponItem.LeftType == WeaponActionType.Normal)
+            if (mWeaponItem.LeftType == ItemData.LeftTimeType.Forever)
             {
                 m_LockImage.enabled = false;
                 m_RemainTimeBg.gameObject.SetActive(false);

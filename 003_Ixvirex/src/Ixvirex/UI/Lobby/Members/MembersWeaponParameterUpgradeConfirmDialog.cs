@@ -1,5 +1,4 @@
 using System;
-using ClientData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using AwesomeNamespace;
 using EnhancedUI.EnhancedScroller;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using Ixvirex.WebApi;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -609,13 +608,13 @@ namespace Ixvirex.UI.Lobby.Members
         {
             for (int i = 0; i < mData.Count; i++)
             {
-                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Permanent)
+                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Forever)
                 {
                     return true;
                 }
             }
 
-            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Permanent)
+            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Forever)
             {
                 return true;
             }

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EnhancedUI.EnhancedScroller;
-using gs;
 using UnityEngine.UI;
 using UnityEngine;
-using Notifies = global::ClientData.LobbyNoticeData.Notify;
 using Localization = Ixvirex.Localization;
 
-using Ixvirex.Socket.Request;
 
 namespace Ixvirex.UI.Lobby.Members
 {

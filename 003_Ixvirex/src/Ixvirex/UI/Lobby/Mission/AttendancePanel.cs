@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using EnhancedScrollerDemos.CellSelection;
 using Ixvirex.UI;
-using TTLobby;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using EnhancedScrollerDemos.CellSelection;
-using Ixvirex.Loader;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using EnhancedUI.EnhancedScroller;
-using TTLobby;
 using System;
 namespace Ixvirex.UI.Lobby.Mission
 {

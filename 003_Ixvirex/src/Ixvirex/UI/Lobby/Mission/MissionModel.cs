@@ -1,4 +1,3 @@
-using Data;
 using Ixvirex.UI.Lobby.Mission.DailyMission;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Localization = ClientData.Localization_ct;
-using UserData = ClientData.UserData_ct;
-using TableSeeder = ClientData.GameServerTableSeeder_ct;
-using Tools = Ixvirex.Common.Tools;
+using Localization = Ixvirex.Localization;
+using Tools = Ixvirex.Tools;
 
 
 namespace Ixvirex.UI.Lobby.Rename

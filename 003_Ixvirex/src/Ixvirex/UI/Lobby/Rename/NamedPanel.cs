@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Localization = ClientData.Localization_ct;
-using UserData = ClientData.UserData_ct;
-using TableSeeder = ClientData.GameServerTableSeeder_ct;
+using Localization = Ixvirex.Localization;
 
 
 namespace Ixvirex.UI.Lobby.Rename

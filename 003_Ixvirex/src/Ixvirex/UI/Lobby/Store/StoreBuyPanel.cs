@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Ixvirex.UI.Lobby.Store
 {
-	using Localization = Store.Localization;
+	using Localization = Ixvirex.Localization;
 
 	/// <summary>
 	/// Lets the player choose among an item's sale bundles and sends the purchase once the currency

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Localization = ClientData.Localization_ct;
+using Localization = Ixvirex.Localization;
 
 namespace Ixvirex.UI.Lobby.Store
 {

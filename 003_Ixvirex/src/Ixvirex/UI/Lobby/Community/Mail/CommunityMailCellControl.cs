@@ -1,6 +1,5 @@
 namespace Ixvirex.UI.Lobby.Community.Mail
 {
-    using Candlelight;
     using UnityEngine;
     using UnityEngine.Events;
     using UnityEngine.EventSystems;

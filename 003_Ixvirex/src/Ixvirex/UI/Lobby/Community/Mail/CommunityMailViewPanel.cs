@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Ixvirex.UI.Lobby.BeBetter;
-using Ixvirex.UI.Lobby.Treasure;
-using UIAnim;
 
 namespace Ixvirex.UI.Lobby.Community.Mail
 {

@@ -1,7 +1,6 @@
 using EnhancedUI;
 using EnhancedUI.EnhancedScroller;
 using Ixvirex;
-using Tools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

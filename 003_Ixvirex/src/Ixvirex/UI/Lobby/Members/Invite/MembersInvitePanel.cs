@@ -3,7 +3,7 @@ using EnhancedUI.EnhancedScroller;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Tools;
+using static Ixvirex.Tools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

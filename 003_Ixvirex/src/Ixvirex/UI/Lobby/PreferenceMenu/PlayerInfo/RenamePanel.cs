@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Tools;
+using static Ixvirex.Tools;
 
 namespace Ixvirex.UI.Lobby.PreferenceMenu.PlayerInfo
 {

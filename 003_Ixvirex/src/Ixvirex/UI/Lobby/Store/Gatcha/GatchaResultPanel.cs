@@ -7,7 +7,7 @@ using DG.Tweening;
 
 namespace Ixvirex.UI.Lobby.Store.Gatcha
 {
-    using Localization = Ixvirex.UI.Lobby.Store.Localization;
+    using Localization = Ixvirex.Localization;
 
     /// <summary>
     /// One class serves both the single and the ten result dialogs. The item count decides which

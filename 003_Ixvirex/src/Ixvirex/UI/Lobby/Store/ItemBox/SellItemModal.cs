@@ -1,4 +1,3 @@
-using Ixvirex.Connect.Pub;
 using UnityEngine;
 using UnityEngine.UI;
 namespace Ixvirex.UI.Lobby.Store.ItemBox

@@ -7,7 +7,6 @@ using EnhancedUI.EnhancedScroller;
 using Ixvirex.UI.Lobby.Store.ItemBox.ItemList;
 using Ixvirex.UI.Lobby.Store.ItemBox.LuckyBag;
 
-using gs;
 
 namespace Ixvirex.UI.Lobby.Store.ItemBox
 {

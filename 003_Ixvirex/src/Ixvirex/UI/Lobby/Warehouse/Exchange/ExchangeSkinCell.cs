@@ -1,6 +1,5 @@
 using System;
 using EnhancedUI.EnhancedScroller;
-using gs;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -199,7 +199,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
             // the exchange modal with the payload built in SetMaterialInfo.
             if (mNowCellData.exchange_parts_owns < mNowCellData.data.所需數量)
             {
-                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.StoreMallItem, StoreCategory.Weapons, mNowCellData.data.兌換道具編號);
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.StoreMallItem, StoreCategory.WeaponMats, mNowCellData.data.兌換道具編號);
             }
             else if (LobbyModal.Instance != null)
             {

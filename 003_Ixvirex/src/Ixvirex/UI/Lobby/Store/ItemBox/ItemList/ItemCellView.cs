@@ -1,5 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using gs;
 using UnityEngine;
 using UnityEngine.UI;
 

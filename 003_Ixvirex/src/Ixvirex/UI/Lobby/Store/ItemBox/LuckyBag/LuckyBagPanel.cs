@@ -1,4 +1,3 @@
-using Ixvirex.Connect.Pub;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;
 using UnityEngine.UI;
