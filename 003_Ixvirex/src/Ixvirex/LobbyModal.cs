@@ -311,6 +311,13 @@ namespace Ixvirex
 
         public CheckApplyModal CheckApplyModal { get { return m_CheckApplyModal; } }
 
+        [SerializeField] private Ixvirex.UI.Lobby.Store.Gatcha.GatchaResultPanel m_GashaOneDrawModal;
+        [SerializeField] private Ixvirex.UI.Lobby.Store.Gatcha.GatchaResultPanel m_GashaTenDrawModal;
+        [SerializeField] private GachaAnimModal m_GachaAnimModal;
+        public Ixvirex.UI.Lobby.Store.Gatcha.GatchaResultPanel GashaOneDrawModal { get { return m_GashaOneDrawModal; } }
+        public Ixvirex.UI.Lobby.Store.Gatcha.GatchaResultPanel GashaTenDrawModal { get { return m_GashaTenDrawModal; } }
+        public GachaAnimModal GachaAnimModal { get { return m_GachaAnimModal; } }
+
         /// <summary>
         /// The last instance to wake becomes the shared one; a second LobbyModal in the scene would
         /// replace the first without a warning.

@@ -99,7 +99,7 @@ namespace Ixvirex.LobbyUI {
         IEnumerator AddReward_co(int _fightIndex, SGameSweep _sweepData) {
             var newReward = Instantiate(m_RewardSetSample);
             newReward.transform.SetParent(m_RewardSetSample.transform.parent);
-            newReward.transform.ResetTransform(Tools.emMoveToOption.StandardAdjust);
+            newReward.transform.ResetTransform(Tools.emMoveToOption.PosRotScale);
             newReward.gameObject.SetActive(true);
 
             newReward.SetData(_fightIndex, _sweepData);
@@ -135,7 +135,7 @@ namespace Ixvirex.LobbyUI {
         IEnumerator Completed_co() {
             var ui = Instantiate(m_CompletedSample);
             ui.transform.SetParent(m_CompletedSample.transform.parent);
-            ui.transform.ResetTransform(Tools.emMoveToOption.StandardAdjust);
+            ui.transform.ResetTransform(Tools.emMoveToOption.PosRotScale);
             ui.gameObject.SetActive(true);
 
             RecordItem(ui.gameObject);

@@ -61,7 +61,7 @@ namespace Ixvirex.UI.Lobby
 		{
 			// Waits 1 s, then shows rewards only if the lobby page is still current.
 			yield return new WaitForSeconds(1f);
-			if (Ixvirex.Lobby.Instance.currentPage == LobbyPage.Lobby)
+			if (Ixvirex.Lobby.Instance.currentPage == LobbyPage.Main)
 			{
 				CheckNextReward();
 			}
@@ -130,7 +130,7 @@ namespace Ixvirex.UI.Lobby
 
 			switch (_page)
 			{
-				case LobbyPage.Lobby:
+				case LobbyPage.Main:
 					mCoroutine = StartCoroutine(DelayToCheck());
 					break;
 				case LobbyPage.SinglePlayRole:

@@ -53,7 +53,7 @@ namespace Ixvirex.UI.Lobby
                 {
                     return LobbyModal.Instance.LoadingModal;
                 }
-                else if (UIManager.IsInstanceExist)
+                else if (UIManager.IsExists)
                 {
                     return UIManager.Instance.LoadingUI;
                 }
@@ -73,7 +73,7 @@ namespace Ixvirex.UI.Lobby
                 {
                     return LobbyModal.Instance.ConnectionRetry;
                 }
-                else if (UIManager.IsInstanceExist)
+                else if (UIManager.IsExists)
                 {
                     return UIManager.Instance.ConnectionRetryUI;
                 }

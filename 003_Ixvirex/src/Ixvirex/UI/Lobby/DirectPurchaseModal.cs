@@ -81,7 +81,7 @@ namespace Ixvirex.UI.Lobby
 
                 // On the privilege page, the dialog only informs: price and confirm button are
                 // hidden.
-                if(Ixvirex.Lobby.Instance.currentPage == LobbyPage.Privilege)
+                if(Ixvirex.Lobby.Instance.currentPage == LobbyPage.Main)
                 {
                     m_Price.enabled = false;
                     m_PriceImage.enabled = false;

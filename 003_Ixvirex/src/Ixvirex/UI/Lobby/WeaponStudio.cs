@@ -130,7 +130,7 @@ namespace Ixvirex.UI.Lobby
         void Initial()
         {
             // Reset
-            m_LocalPoint.ResetTransform(Tools.emMoveToOption.All);
+            m_LocalPoint.ResetTransform(Tools.emMoveToOption.PosRotScale);
             // 重置偏移位置
             m_DetectPoint.transform.localPosition = mDetectPointPos;
 

@@ -33,11 +33,11 @@ namespace Ixvirex.UI.Lobby.Chat
         private static bool CheckMission()
         {
             Dictionary<string, MissionData>.ValueCollection missions = ClientData.Instance.Missions.Values;
-			// Order: Complete first, then MustMatching or Progressing, then GotReward, then by
+			// Order: Complete first, then NotComplete or Progressing, then GotReward, then by
 			// check order; the first match broadcasts and ends the loop.
 			List<MissionData> data = missions.Where(_ => _.Detail != null && _.Detail.系統通知 && _.State != MissionState.Disable)
 			                                 .OrderByDescending(_ => _.State == MissionState.Complete)
-			                                 .ThenByDescending(_ => _.State == MissionState.MustMatching || _.State == MissionState.Progressing)
+			                                 .ThenByDescending(_ => _.State == MissionState.NotComplete || _.State == MissionState.Progressing)
 			                                 .ThenByDescending(_ => _.State == MissionState.GotReward)
 			                                 .ThenBy(_ => _.Detail.檢查順序)
 			                                 .ToList();
@@ -53,7 +53,7 @@ namespace Ixvirex.UI.Lobby.Chat
                     return true;
                 }
 
-                if (mission.State == MissionState.MustMatching ||
+                if (mission.State == MissionState.NotComplete ||
                     mission.State == MissionState.Progressing)
                 {
                     if (type == MissionType.Daily ||

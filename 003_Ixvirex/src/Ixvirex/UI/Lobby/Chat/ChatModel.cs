@@ -394,7 +394,7 @@ namespace Ixvirex.UI.Lobby.Chat
         private void Event_MissionBroadcast(MissionType _missionType, string _missionID)
         {
             string mMissionName = Localization.GetFormat("任務名稱/{0}", _missionID);
-            string mMessage = _missionType == MissionType.COMPLETE ? Localization.Get("系統訊息/解任務提示") : string.Format(Localization.Get("系統訊息/任務領獎提示"), mMissionName);
+            string mMessage = _missionType == MissionType.Daily ? Localization.Get("系統訊息/解任務提示") : string.Format(Localization.Get("系統訊息/任務領獎提示"), mMissionName);
             System.Action mCallBack = CallbackModel.GetMissionPageCallback(_missionType);
             // Without a target page callback the broadcast is dropped entirely.
             if (mCallBack == null)

@@ -51,7 +51,7 @@ namespace Ixvirex.UI.Lobby.Chat {
             mClient.Socket_MatchingBroadcast += Event_MatchingBroadcast;
             mClient.Socket_SystemBroadcast += Event_SystemBroadcast;
             LobbyModal.Instance.TeamInvitePanel.Event_AutoReject += Event_AutoReject;
-            LobbyEventDispatcher.Event_OnServicesReportPage += Event_OnServicesReportPage;
+            LobbyEventDispatcher.Event_OnWebViewPage += Event_OnServicesReportPage;
 
             m_ConfirmButton.onClick.AddListener(OnConfirmButton_Click);
         }
@@ -68,7 +68,7 @@ namespace Ixvirex.UI.Lobby.Chat {
             if (LobbyModal.Instance != null) {
                 LobbyModal.Instance.TeamInvitePanel.Event_AutoReject -= Event_AutoReject;
             }
-            LobbyEventDispatcher.Event_OnServicesReportPage -= Event_OnServicesReportPage;
+            LobbyEventDispatcher.Event_OnWebViewPage -= Event_OnServicesReportPage;
 
             m_ConfirmButton.onClick.RemoveListener(OnConfirmButton_Click);
         }

@@ -493,7 +493,7 @@ namespace Ixvirex.UI.Lobby.Chat
 				// raise it only on the World channel or when they match the current channel.
 				if (_type == MessageType.TeamRequest
 					|| _type == MessageType.LobbyTeamRequest 
-					|| mChannelMessageType == MessageType.World
+					|| mChannelMessageType == MessageType.Public
 					|| _type == mChannelMessageType)
 				{
 					m_RefreshButton.gameObject.SetActive(true);

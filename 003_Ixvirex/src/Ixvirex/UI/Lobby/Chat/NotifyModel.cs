@@ -256,7 +256,7 @@ namespace Ixvirex.UI.Lobby.Chat
 			}
 
 			string missionName = Localization.GetFormat("任務名稱/{0}", _missionID);
-			string message = (_missionType == MissionType.Day) ? (Localization.Get("系統訊息/解任務提示")) : (string.Format(Localization.Get("系統訊息/任務領獎提示"), missionName));
+			string message = (_missionType == MissionType.Daily) ? (Localization.Get("系統訊息/解任務提示")) : (string.Format(Localization.Get("系統訊息/任務領獎提示"), missionName));
 			
 			NotifyData notify = new NotifyData
 			{

@@ -838,7 +838,7 @@ namespace Ixvirex.UI.Lobby.Information
             }
 
             // Second pass over types 4 and 1. The first completed mission wins. Otherwise the
-            // first one in None or Progressing is featured, and missions at GotReward are skipped.
+            // first one in NotComplete or Progressing is featured, and missions at GotReward are skipped.
             HashSet<int> mTodayTypeSet = new HashSet<int>() { 4, 1 };
             List<MissionListPanel.CellData> mNowList = MissionModel.GetMissionList(mTodayTypeSet);
             if (mNowList.Count == 0)
@@ -855,7 +855,7 @@ namespace Ixvirex.UI.Lobby.Information
                     _isComplete = true;
                     break;
                 }
-                else if (item.Detail.State == MissionState.None
+                else if (item.Detail.State == MissionState.NotComplete
                     || item.Detail.State == MissionState.Progressing)
                 {
                     mShowMission = item.Detail;

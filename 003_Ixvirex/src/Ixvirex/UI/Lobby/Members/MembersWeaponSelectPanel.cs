@@ -578,7 +578,7 @@ namespace Ixvirex.UI.Lobby.Members
                     cellData.IsUpgradable = false;
                     // For example, owning 30 with 30 required is exchangeable, while 29 is not.
                     cellData.IsExchangeable = owned >= required;
-                    cellData.State = owned < required ? MemberItemState.NotEnoughToExchange : MemberItemState.EnoughToExchange;
+                    cellData.State = owned < required ? MemberItemState.NotOwned : MemberItemState.EnoughToExchange;
 
                     mData.Add(cellData);
                 }

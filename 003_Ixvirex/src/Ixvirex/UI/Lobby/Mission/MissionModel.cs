@@ -122,8 +122,8 @@ namespace Ixvirex.UI.Lobby.Mission
             if (aIsNull) { return -1; }
 
             // 生命體
-            bool isALife = _aData.mission.任務類型 == (int)MissionType.LifeTime;
-            bool isBLife = _bData.mission.任務類型 == (int)MissionType.LifeTime;
+            bool isALife = _aData.mission.任務類型 == (int)MissionType.Archivement;
+            bool isBLife = _bData.mission.任務類型 == (int)MissionType.Archivement;
             // Returning 1 sorts lifetime missions after the others, so after Reverse they show on
             // top.
             if (isALife && !isBLife)

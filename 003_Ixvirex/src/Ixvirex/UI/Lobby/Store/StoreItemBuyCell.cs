@@ -81,7 +81,7 @@ namespace Ixvirex.UI.Lobby.Store
             }
             m_CurrencyImg.sprite = SpriteSheet.GetSprite(_data.CurrencyImg);
             m_CurrencyImg.enabled = m_CurrencyImg.sprite == null ? false : true;
-			m_BgImage.sprite = Ixvirex.Lobby.GetRankSprite(_data.Rank);
+			m_BgImage.sprite = Ixvirex.Lobby.GetBGRankSprite(_data.Rank);
         }
 
         private IEnumerator LoadIcon(string _iconPath)

@@ -880,7 +880,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
                 foreach (var _data in _allFriends.Values)
                 {
                     // Only players with an invitation pending toward this player are listed.
-                    if (_data.Relationship == FriendData.RelationType.Invited)
+                    if (_data.Relationship == FriendData.RelationType.BeInvited)
                     {
                         _friends.Add(_data);
                     }
