@@ -107,7 +107,7 @@ namespace Ixvirex.UI.Lobby.Battle
         public void Show(GameMode _mode, bool _isCustomGame)
         {
             m_Root.SetActive(true);
-            Ixvirex.Window.GD_Extension.SetActiveWithAlpha(m_CanvasGroup, true);
+            Ixvirex.GD_Extension.SetActiveWithAlpha(m_CanvasGroup, true);
 
             // Only a custom game shows the map picker and team 2; a party shows team 1 alone.
             this.ChangeBackground(_isCustomGame);
@@ -128,7 +128,7 @@ namespace Ixvirex.UI.Lobby.Battle
         public void Hide()
         {
             m_Root.SetActive(false);
-            Ixvirex.Window.GD_Extension.SetActiveWithAlpha(m_CanvasGroup, false);
+            Ixvirex.GD_Extension.SetActiveWithAlpha(m_CanvasGroup, false);
         }
 
         public void ChangePartySize(GameMode _mode, int _size)

@@ -319,7 +319,7 @@ namespace Ixvirex.UI.Lobby.Battle
             data.item = itemDatas;
             // The wait dialog is shown before the request is sent, so replies that arrive right
             // away find it open.
-            LobbyModal.Instance.MatchWaitPanel.Show(false);
+            LobbyModal.Instance.MatchWaitPanel.Show();
             NetworkManager.Instance.WriteSocket ("team_create " + JsonTools.ToJson (data));
         }
 
