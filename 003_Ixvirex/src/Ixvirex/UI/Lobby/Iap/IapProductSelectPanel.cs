@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using Ixvirex.Iap;
 using EnhancedUI.EnhancedScroller;
 
