@@ -1,5 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using Ixvirex.WebApi;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -579,7 +578,7 @@ namespace Ixvirex.UI.Lobby.Members
                     cellData.IsUpgradable = false;
                     // For example, owning 30 with 30 required is exchangeable, while 29 is not.
                     cellData.IsExchangeable = owned >= required;
-                    cellData.State = owned < required ? MemberItemState.NotEnoughToExchange : MemberItemState.EnoughToExchange;
+                    cellData.State = owned < required ? MemberItemState.NotOwned : MemberItemState.EnoughToExchange;
 
                     mData.Add(cellData);
                 }
@@ -609,13 +608,13 @@ namespace Ixvirex.UI.Lobby.Members
         {
             for (int i = 0; i < mData.Count; i++)
             {
-                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Permanent)
+                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Forever)
                 {
                     return true;
                 }
             }
 
-            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Permanent)
+            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Forever)
             {
                 return true;
             }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Ixvirex.UI;
-using TTLobby;
 using UnityEngine;
 using UnityEngine.UI;
 
