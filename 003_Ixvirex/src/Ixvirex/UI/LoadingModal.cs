@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace Ixvirex.UI
+namespace Ixvirex.UI.Lobby
 {
     /// <summary>
     /// Blocks input at once but shows the visuals only after 0.5 s. Once shown, it stays visible
