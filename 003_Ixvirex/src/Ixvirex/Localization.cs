@@ -6,7 +6,6 @@ using UnityEngine;
 using Ixvirex;
 using Ixvirex.UI;
 
-using Ixvirex.ThirdParty.Encoding;
 
 namespace Ixvirex
 {

@@ -4,7 +4,6 @@ namespace Ixvirex
     using System.Collections;
     using UnityEngine;
     using UnityEngine.UI;
-    using SGameSocketEnum;
 
     public class MatchWaitPanel : MonoBehaviour
     {

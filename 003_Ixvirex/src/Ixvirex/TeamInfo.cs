@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ixvirex.MissionEngine;
 using Ixvirex.LobbyUI;
 using UnityEngine;
 using Ixvirex.UI.Lobby;

@@ -1,6 +1,4 @@
-using Ixvirex.UI.Google;
 using Ixvirex.UI.Lobby.Members.Invite;
-using Ixvirex.UI.Lobby.Other;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -11,10 +11,6 @@ using Ixvirex.Game;
 namespace Ixvirex
 {
     #region IxvirexHeader
-    using Ixvirex.Common;
-    using Ixvirex.Protocol;
-    using Ixvirex.Protocol.Model;
-    using Ixvirex.Util;
     #endregion
     public sealed class UIManager : MonoSingletonBase<UIManager>
     {
@@ -417,7 +413,7 @@ namespace Ixvirex
 			if (_weapon.WeaponType == WeaponType.Gun)
 			{
 				var gun = (IGun) _weapon;
-				bool use = gun.GunType == Protocol.GunType.Bow;
+				bool use = gun.GunType == GunType.Bow;
 				mIsGunBow = use;
 			}
         }

@@ -1,5 +1,4 @@
 using Ixvirex.Networking;
-using SocketCommand;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -193,7 +193,7 @@ namespace Ixvirex.UI.Common.SystemSettings
             PlayerPrefsManager.NormalSensitivity = _value;
 
             // 同步送出靈敏度改變訊號
-            Game.GameEventDispatcher.OnSensitivityChange();
+            Ixvirex.Game.GameEventDispatcher.OnSensitivityChange();
         }
 
         private void OnValueChanged_SniperSensitivity(float _value)
@@ -201,7 +201,7 @@ namespace Ixvirex.UI.Common.SystemSettings
             PlayerPrefsManager.SniperSensitivity = _value;
 
             // 同步送出靈敏度改變訊號
-            Game.GameEventDispatcher.OnSensitivityChange();
+            Ixvirex.Game.GameEventDispatcher.OnSensitivityChange();
         }
 
         private void Event_OpenPerformanceSettings()

@@ -604,15 +604,15 @@ namespace Ixvirex.UI.Common.SystemSettings
             // off.
             if (_isOn && !PermissionManager.IsPermitted(UserPermission.Location))
             {
-                UI.Common.HintPanel.Show(
+                Ixvirex.HintPanel.Show(
                     Localization.Get("介面文字/定位權限"), 
                     Localization.Get("系統訊息/定位權限內文"), 
-                    UI.Common.HintPanel.ButtonType.確認_取消, 40);
+                    Ixvirex.HintPanel.ButtonType.確認_取消, 40);
                 
                 // A new handler is added on every such click and is never removed in this class.
-                UI.Common.HintPanel.Event_OnClosed += (button) =>
+                Ixvirex.HintPanel.Event_OnClosed += (button) =>
                 {
-                    if (button == UI.Common.HintPanel.ButtonType.確認)
+                    if (button == Ixvirex.HintPanel.ButtonType.確認)
                     {
                         this.StartCoroutine(this.WaitLocationPermission_co());
                     }
@@ -653,14 +653,14 @@ namespace Ixvirex.UI.Common.SystemSettings
             // Same flow as location: nothing is stored until the permission is granted.
             if (_isOn && !PermissionManager.IsPermitted(UserPermission.RecordAudio))
             {
-                UI.Common.HintPanel.Show(
+                Ixvirex.HintPanel.Show(
                     Localization.Get("介面文字/錄音權限"), 
                     Localization.Get("系統訊息/錄音權限內文"), 
-                    UI.Common.HintPanel.ButtonType.確認_取消, 40);
+                    Ixvirex.HintPanel.ButtonType.確認_取消, 40);
                     
-                UI.Common.HintPanel.Event_OnClosed += (button) =>
+                Ixvirex.HintPanel.Event_OnClosed += (button) =>
                 {
-                    if (button == UI.Common.HintPanel.ButtonType.確認)
+                    if (button == Ixvirex.HintPanel.ButtonType.確認)
                     {
                         this.StartCoroutine(this.WaitRecordAudioPermission_co());
                     }
