@@ -1,5 +1,4 @@
 using UnityEngine;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex
 {

@@ -1,6 +1,5 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using Ixvirex.AI;
 using Ixvirex.AI.Bots;
 using Ixvirex.AI.Bots.Behavior;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

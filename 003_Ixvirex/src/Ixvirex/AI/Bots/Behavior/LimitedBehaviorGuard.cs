@@ -4,7 +4,6 @@ using Ixvirex.AI.Bots.Behavior;
 using Ixvirex.Role;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using PlayerIntComparer = Ixvirex.AI.Bots.PlayerIntComparer;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,7 +1,6 @@
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
 using UnityEngine;
-using static Ixvirex.SBuff;
 
 namespace Ixvirex.AI.Bots.Behavior
 {

@@ -1,7 +1,6 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using static Ixvirex.SBuff;
 namespace Ixvirex.AI.Bots.Behavior
 {
     /// <summary>
