@@ -124,12 +124,12 @@ namespace Ixvirex.AI.Bots
                 case "AgainstZone":
                     AgainstZone against = _zoneObj.GetComponent<AgainstZone>();
                     if(against == null) { return RolePose.Stand; }
-                        return ((against.ShootSide == AgainstZone.eShootSide.Left)? RolePose.ForwardLeft : RolePose.ForwardRight);
+                        return ((against.ShootSide == AgainstZone.eShootSide.Left)? RolePose.AgainstL : RolePose.AgainstR);
                 default:
                     CrouchZone crouch = _zoneObj.GetComponent<CrouchZone>();
                     // A crouch zone with zero durability gives no cover, so the role stands.
                     if(crouch == null || crouch.Durability == 0) { return RolePose.Stand; }
-                        return (IsRightSide(_zoneObj.transform.position, _roleTrans) ? RolePose.DownRight : RolePose.DownLeft);
+                        return (IsRightSide(_zoneObj.transform.position, _roleTrans) ? RolePose.CrouchR : RolePose.CrouchL);
             }
         }
 
