@@ -383,8 +383,8 @@ namespace Ixvirex.Networking
                  {
                      LingerState = new System.Net.Sockets.LingerOption(true, 0),
                      NoDelay = true,
-                     SendTimeout = -1, // infinite
-                     ReceiveTimeout = -1, // infinite
+                     SendTimeout = 0, // infinite (-1 is refused on Linux)
+                     ReceiveTimeout = 0, // infinite
                  };
         }
 
