@@ -17,6 +17,12 @@ namespace BehaviorDesigner.Runtime
 
         public bool HasSerialized { get; set; }
 
+        // The tree is held as objects, so it is ready as soon as it is checked.
+        public void CheckForSerialization(bool force, BehaviorSource behaviorSource = null)
+        {
+            HasSerialized = true;
+        }
+
         public SharedVariable GetVariable(string name)
         {
             return Variables.Find(v => v.Name == name);

@@ -20,7 +20,6 @@ namespace EnhancedUI
         }
 
         public void Add(T item) { items.Add(item); }
-        public void Insert(T item, int position) { items.Insert(position, item); }
         public void Clear() { items.Clear(); }
         public bool Contains(T item) { return items.Contains(item); }
         public void Remove(T item) { items.Remove(item); }

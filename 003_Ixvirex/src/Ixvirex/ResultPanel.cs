@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Plugins;
 using Ixvirex.UI;
 using Ixvirex.UI.Game;
 using Ixvirex.UI.Game.Assault;
