@@ -146,7 +146,7 @@ namespace EnhancedUI.EnhancedScroller
         {
             for (int i = 0; i < _cellViewOffsetArray.Count; i++)
             {
-                if (position <= PaddingStart + _cellViewOffsetArray[i]) return i;
+                if (position < PaddingStart + _cellViewOffsetArray[i]) return i;
             }
             return _cellViewOffsetArray.Count - 1;
         }

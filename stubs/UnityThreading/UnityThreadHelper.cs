@@ -1,39 +1,30 @@
-// Stand-in for UnityThreading's UnityThreadHelper: a hidden object whose Update runs, on the main
-// thread, the work other threads queued on its Dispatcher.
+// Stand-in for UnityThreading's UnityThreadHelper: its Dispatcher takes work from any thread, and
+// the player loop runs that work on the main thread once a frame.
 using System;
 using UnityEngine;
 using UnityThreading;
 
-public class UnityThreadHelper : MonoBehaviour
+public static class UnityThreadHelper
 {
     private static readonly Dispatcher dispatcher = new Dispatcher();
-    private static UnityThreadHelper instance;
+
+    static UnityThreadHelper()
+    {
+        PlayerLoopDriver.Updated += dispatcher.ProcessTasks;
+    }
 
     public static Dispatcher Dispatcher
     {
         get { return dispatcher; }
     }
 
-    // Called from the main thread; also run at start, so work queued by other threads is drained.
-    [RuntimeInitializeOnLoadMethod]
-    public static void EnsureHelper()
-    {
-        if (instance == null)
-        {
-            instance = new GameObject("[UnityThreadHelper]").AddComponent<UnityThreadHelper>();
-            DontDestroyOnLoad(instance.gameObject);
-        }
-    }
+    // Touching the class hooks the dispatcher into the player loop (static constructor).
+    public static void EnsureHelper() { }
 
     public static ActionThread CreateThread(Action<ActionThread> action)
     {
         ActionThread thread = new ActionThread(action);
         thread.Start();
         return thread;
-    }
-
-    void Update()
-    {
-        dispatcher.ProcessTasks();
     }
 }
