@@ -2,7 +2,6 @@ using JsonFx.Json;
 using UnityEngine;
 
 using Ixvirex;
-using Ixvirex.Data;
 
 public partial class ClientData
 {
