@@ -50,7 +50,7 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-        public static void Quit() { PlayerLoopDriver.QuitRequested = true; }
+        public static void Quit() { PlayerLoopDriver.Quit(); }
         public static bool HasUserAuthorization(UserAuthorization mode) { return false; }
         /// <summary>Nobody is there to grant it: the request finishes at once, not granted.</summary>
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { AsyncOperation op = new AsyncOperation(); op.Finish(); return op; }

@@ -236,7 +236,7 @@ namespace UnityEngine
             {
                 copy = CopyNode(source, map);
                 foreach (KeyValuePair<Object, Object> pair in map)
-                    if (pair.Value is Component && !(pair.Value is Transform)) Remap((Component)pair.Value, map);
+                    if (pair.Key is Component && !(pair.Key is Transform)) CopyFields((Component)pair.Key, (Component)pair.Value, map);
                 if (parent != null) copy.m_Transform.SetParent(parent, worldPositionStays);
             }
             finally { s_Suspended--; }
@@ -254,7 +254,8 @@ namespace UnityEngine
             foreach (Component c in src.m_Components)
             {
                 if (c is Transform || c.m_Destroyed) continue;
-                Component k = c.CloneFor(go);
+                Component k = (Component)Activator.CreateInstance(c.GetType(), true);
+                k.m_GameObject = go;
                 go.m_Components.Add(k);
                 map[c] = k;
                 PlayerLoopDriver.Added(k);
@@ -266,32 +267,40 @@ namespace UnityEngine
             }
             return go;
         }
-        /// <summary>Points fields that held objects of the copied tree at their copies (single fields, arrays, lists).</summary>
-        private static void Remap(Component c, Dictionary<Object, Object> map)
+        /// <summary>Copies what a prefab would hold: the serialized fields of project scripts, all state of engine components
+        /// (not lifecycle state). References into the copied tree point at the copies; arrays and lists are copied; UnityEvents
+        /// stay the new component's own (listeners added at run time are not copied, as in the engine).</summary>
+        private static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
-            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+            for (Type t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
             {
+                if (t == typeof(MonoBehaviour)) continue;
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object v = f.GetValue(c);
-                    Object o = v as Object;
-                    Object m;
-                    if (!ReferenceEquals(o, null)) { if (map.TryGetValue(o, out m)) f.SetValue(c, m); continue; }
-                    System.Collections.IList list = v as System.Collections.IList;
-                    if (list == null || !typeof(Object).IsAssignableFrom(ElementType(f.FieldType))) continue;
-                    System.Collections.IList copy = v is Array ? (System.Collections.IList)((Array)v).Clone()
-                        : (System.Collections.IList)Activator.CreateInstance(v.GetType(), v);
-                    for (int i = 0; i < copy.Count; i++)
-                        if (copy[i] is Object && map.TryGetValue((Object)copy[i], out m)) copy[i] = m;
-                    f.SetValue(c, copy);
+                    if (!engine && (f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)))) continue;
+                    object v = f.GetValue(src);
+                    if (v is Events.UnityEventBase) continue;
+                    f.SetValue(dst, CopyValue(v, map, !engine));
                 }
             }
         }
-        internal static Type ElementType(Type t)
+        private static readonly MethodInfo s_Clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static object CopyValue(object v, Dictionary<Object, Object> map, bool cloneData)
         {
-            if (t.IsArray) return t.GetElementType();
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return t.GetGenericArguments()[0];
-            return typeof(void);
+            Object o = v as Object;
+            Object m;
+            if (!ReferenceEquals(o, null)) return map.TryGetValue(o, out m) ? m : o;
+            if (v == null || v is string || v.GetType().IsValueType) return v;
+            System.Collections.IList list = v as System.Collections.IList;
+            if (list != null && (v is Array || (v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))))
+            {
+                System.Collections.IList copy = v is Array ? (System.Collections.IList)((Array)v).Clone() : (System.Collections.IList)Activator.CreateInstance(v.GetType(), v);
+                for (int i = 0; i < copy.Count; i++)
+                    if (copy[i] is Object && map.TryGetValue((Object)copy[i], out m)) copy[i] = m;
+                return copy;
+            }
+            return cloneData && v.GetType().IsSerializable ? s_Clone.Invoke(v, null) : v;
         }
 
         internal override void DestroyNow()
@@ -345,20 +354,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
 
-        /// <summary>A shallow copy of this component for another GameObject (Instantiate).</summary>
-        internal virtual Component CloneFor(GameObject go)
-        {
-            Component c = (Component)MemberwiseClone();
-            c.ResetCopy(go);
-            return c;
-        }
-        internal virtual void ResetCopy(GameObject go)
-        {
-            m_GameObject = go;
-            m_Destroyed = false;
-            m_DestroyQueued = false;
-            SetNewId();
-        }
         internal virtual void DestroyComponent()
         {
             if (m_Destroyed) return;

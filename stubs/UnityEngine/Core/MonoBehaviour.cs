@@ -54,13 +54,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { PlayerLoopDriver.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return PlayerLoopDriver.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return PlayerLoopDriver.IsInvoking(this, methodName); }
-
-        internal override void ResetCopy(GameObject go)
-        {
-            base.ResetCopy(go);
-            m_Awoken = m_Live = m_Started = m_StartQueued = false;
-            m_Coroutines = new List<Coroutine>();
-        }
     }
 
     public partial class ScriptableObject : Object

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         private static int s_NextId;
         private int m_InstanceID = --s_NextId;
-        internal void SetNewId() { m_InstanceID = --s_NextId; }
         private string m_Name = "";
         internal bool m_Destroyed;
         internal bool m_DestroyQueued;

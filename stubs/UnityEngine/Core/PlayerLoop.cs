@@ -45,6 +45,26 @@ namespace UnityEngine
 
         /// <summary>Set by Application.Quit; the host stops driving frames.</summary>
         public static bool QuitRequested { get; internal set; }
+        /// <summary>Application.Quit: scripts get OnApplicationQuit once, then the host sees QuitRequested.</summary>
+        internal static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (MonoBehaviour b in s_Behaviours.ToArray())
+                if (b.m_Awoken && !b.m_Destroyed) Call(b, "OnApplicationQuit", null, false);
+        }
+        /// <summary>For a host that runs the game more than once in a process: destroys every object (DontDestroyOnLoad ones
+        /// too) and clears the loop's queues, pending loads and clocks.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in GameObject.s_All.ToArray())
+                if (go.transform.parent == null) go.DestroyNow();
+            s_StartQueue.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear(); s_DestroyLater.Clear(); s_Waits.Clear();
+            SceneLoader.Clear();
+            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.frameCount = 0;
+            QuitRequested = false;
+        }
         /// <summary>Runs once a frame after the scripts' Update (stand-ins of plugins that tick over the loop hook in here).</summary>
         public static event Action Updated;
 
@@ -230,8 +250,18 @@ namespace UnityEngine
             {
                 if (c.m_Done || c.m_Owner.m_Destroyed) { c.Stop(); s_Coroutines.Remove(c); continue; }
                 if (Ready(c, phase)) Advance(c);
-                if (c.m_Done) s_Coroutines.Remove(c);
+                if (c.m_Done) { s_Coroutines.Remove(c); ResumeWaiters(c); }
             }
+        }
+        /// <summary>A coroutine waiting on one that just finished goes on in the same frame.</summary>
+        private static void ResumeWaiters(Coroutine done)
+        {
+            foreach (Coroutine w in s_Coroutines.ToArray())
+                if (w.m_Wait == done && !w.m_Done)
+                {
+                    Advance(w);
+                    if (w.m_Done) { s_Coroutines.Remove(w); ResumeWaiters(w); }
+                }
         }
         /// <summary>Runs a coroutine on until its next yield (nested enumerators run inside it).</summary>
         private static void Advance(Coroutine c)

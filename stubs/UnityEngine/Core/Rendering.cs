@@ -209,7 +209,6 @@ namespace UnityEngine
         public static Camera[] allCameras { get { return s_All.FindAll(c => c != null && c.isActiveAndEnabled).ToArray(); } }
         public static int allCamerasCount { get { return allCameras.Length; } }
         public Camera() { s_All.Add(this); }
-        internal override void ResetCopy(GameObject go) { base.ResetCopy(go); s_All.Add(this); }
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;

@@ -46,6 +46,7 @@ namespace UnityEngine
             s_Pending.Add(r);
             return r.op;
         }
+        internal static void Clear() { s_Pending.Clear(); s_Current = ""; }
         internal static string NameOf(int index)
         {
             return index >= 0 && index < SceneTable.s_Names.Count ? SceneTable.s_Names[index] : "#" + index;
