@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
+    [RequireComponent(typeof(EventSystem))]
     public abstract partial class BaseInputModule : UIBehaviour
     {
         protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
