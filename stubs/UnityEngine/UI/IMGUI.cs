@@ -1,6 +1,6 @@
-// Stand-in for the immediate-mode GUI of UnityEngine (GUI, GUILayout) and TouchScreenKeyboard
-// (engine not available): nothing is drawn, so no button is ever pressed and a toggle keeps its
-// value; there is no on-screen keyboard.
+// Stand-in for the immediate-mode GUI of UnityEngine (GUI, GUILayout, GUIContent, TextEditor) and
+// TouchScreenKeyboard (engine not available): nothing is drawn, so no button is ever pressed and a
+// toggle keeps its value; there is no on-screen keyboard; the clipboard lives in the process.
 namespace UnityEngine
 {
     public partial class GUI
@@ -21,5 +21,37 @@ namespace UnityEngine
     public partial class TouchScreenKeyboard
     {
         public static bool hideInput { get; set; }
+    }
+
+    public partial class GUIContent
+    {
+        public string text;
+        public GUIContent() { text = string.Empty; }
+        public GUIContent(string text) { this.text = text; }
+    }
+
+    public partial class TextEditor
+    {
+        private static string s_Clipboard = string.Empty;
+        private bool m_AllSelected;
+
+        public GUIContent content = new GUIContent();
+
+        // Focusing selects the whole text.
+        public void OnFocus() { m_AllSelected = true; }
+
+        // Copies the selection (nothing when nothing is selected) to the clipboard.
+        public void Copy()
+        {
+            if (m_AllSelected) s_Clipboard = content.text ?? string.Empty;
+        }
+
+        // Replaces the selection (or appends) with the clipboard text.
+        public bool Paste()
+        {
+            content.text = (m_AllSelected ? string.Empty : content.text) + s_Clipboard;
+            m_AllSelected = false;
+            return s_Clipboard.Length > 0;
+        }
     }
 }
