@@ -325,13 +325,13 @@ public partial class ClientData
     public event UnityAction<int, string> Socket_AcceptAllFriend;
     public event UnityAction<int, string> Socket_GetFriendList;
 
-    public delegate void DelegateGetWeaponMaterialList(int id, int arg);
+    public delegate void DelegateGetWeaponMaterialList(int result, string msg, WeaponMaterialRequestData self, List<WeaponMaterialRequestData> others, List<WeaponMaterialSupportData> support);
     public event DelegateGetWeaponMaterialList Socket_GetWeaponMaterialRequestList;
 
-    public delegate void DelegateSupportWeaponMaterial(int id, int arg);
+    public delegate void DelegateSupportWeaponMaterial(int result, string msg, WeaponMaterialRequestData self, List<WeaponMaterialRequestData> others, string supportFUID, List<object> rewards);
     public event DelegateSupportWeaponMaterial Socket_SupportWeaponMaterial;
 
-    public delegate void DelegateAskWeaponMaterial(int id, int arg);
+    public delegate void DelegateAskWeaponMaterial(int result, string msg, WeaponMaterialRequestData self, List<WeaponMaterialRequestData> others);
     public event DelegateAskWeaponMaterial Socket_AskWeaponMaterial;
 
     public event UnityAction<bool> Socket_UpdateBirthday;

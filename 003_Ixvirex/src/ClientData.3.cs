@@ -410,7 +410,7 @@ public partial class ClientData {
 
         // The local player's energy is stored, cut to an int, before end-of-game listeners run;
         // with no CharacterStatus nothing happens, Socket_GameEnd included.
-        Instance.GameStatus.hp_keeping = (int) CharacterStatus.Instance.GetPlayerEnergy(GameRoom.Rid);
+        Instance.GameStatus.hp_keeping = (int) CharacterStatus.Instance.GetPlayerEnergy(GameRoom.Rid, 0);
 
         Socket_GameEnd();
     }

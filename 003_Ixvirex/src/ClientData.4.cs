@@ -29,7 +29,7 @@ public partial class ClientData
 
         foreach (var item in mBackpack)
         {
-            if (item.Value.Type == ITEM_TYPE.GUN && item.Value is WeaponItem)
+            if (item.Value.Type == (int)ItemDataType.Weapon && item.Value is WeaponItem)
             {
                 ids.Add(item.Key);
             }
@@ -58,7 +58,7 @@ public partial class ClientData
                 var data_item = default(Data_Item);
                 if (Data.Item.TryGet(_itemID, out data_item))
                 {
-                    if (data_item.道具類別 == ITEM_TYPE.GUN) return RewardType.Gun;
+                    if (data_item.道具類別 == (int)ItemDataType.Weapon) return RewardType.Gun;
 
                     return RewardType.Item;
                 }

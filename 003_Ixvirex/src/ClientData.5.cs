@@ -296,7 +296,7 @@ public partial class ClientData
         this.mStages.Clear();
 
         // Stage tables are nested three levels: owner key, then chapter, then section.
-        foreach (var section2 in Single_section_2.rawData.Values)
+        foreach (var section2 in Data.Single_section_2.rawData.Values)
         {
             StageDataDictionary.ChapterDict chapter = this.mStages.GetOrNewDict(section2.誰的關卡);
             StageDataDictionary.SectionDict section = chapter.GetOrNewDict(section2.關卡章);
@@ -533,16 +533,16 @@ public partial class ClientData
     {
         switch (_data.Type)
         {
-            case RewardType.SkinCard:
+            case (int)ItemDataType.SkinMaterial:
                 LobbyNotice.UpdateSkinExchangeCount();
                 break;
 
-            case RewardType.Weapon:
+            case (int)ItemDataType.Weapon:
                 LobbyNotice.UpdateWeaponUpgradableCount();
                 LobbyNotice.UpdateWeaponExchangeCount();
                 break;
 
-            case RewardType.Chest:
+            case (int)ItemDataType.ChestItem:
                 LogFreeChestGA(_data);
                 break;
         }
@@ -954,7 +954,7 @@ public partial class ClientData
 
         foreach (var friend in mFriends.Values)
         {
-            if (friend.Relationship == FriendData.RelationType.Receive)
+            if (friend.Relationship == FriendData.RelationType.BeInvited)
             {
                 CompanyInviteRequest++;
             }

@@ -27,8 +27,8 @@ public partial class ClientData
 		// values unchanged.
 		if (msg.shield != null && msg.shield.Length >= 2)
 		{
-			CharacterStatus.Instance.SetPlayerShieldPoint(msg.rid, (int)CharacterStatus.emShieldType.NormalShield, msg.shield[0]);
-			CharacterStatus.Instance.SetPlayerShieldPoint(msg.rid, (int)CharacterStatus.emShieldType.AdvancedShield, msg.shield[1]);
+			CharacterStatus.Instance.SetPlayerShieldPoint(msg.rid, (int)CharacterStatus.PlayerStatus.EnergyType.SEP, msg.shield[0]);
+			CharacterStatus.Instance.SetPlayerShieldPoint(msg.rid, (int)CharacterStatus.PlayerStatus.EnergyType.SBP, msg.shield[1]);
 		}
 
 		if (!string.IsNullOrEmpty(msg.effect) && SpawnManager.IsExists && CharacterStatus.IsExists)

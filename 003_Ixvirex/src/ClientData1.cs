@@ -8,7 +8,6 @@ using Ixvirex.Iap;
 using Ixvirex.Networking;
 using JsonFx.Json;
 using System.Linq;
-using DebugLog = console;
 using static Ixvirex.Tools;
 
 public partial class ClientData {
@@ -111,7 +110,7 @@ public partial class ClientData {
         for (int i = 0; i < _data.player.Length; i++) {
             var player = _data.player[i];
             CharacterStatus.Instance.SetPlayerHP(player.who, player.hp);
-            var reboundState = player.hp > 0 ? CharacterStatus.PlayerStatus.AliveState.Alive : CharacterStatus.PlayerStatus.AliveState.Dead;
+            var reboundState = player.hp > 0 ? CharacterStatus.PlayerStatus.AliveState.ALIVE : CharacterStatus.PlayerStatus.AliveState.DIED;
 
             if (CharacterStatus.Instance.GetAliveState(player.who) != reboundState) {
                 CharacterStatus.Instance.SetAliveState(player.who, reboundState);
@@ -356,7 +355,7 @@ public partial class ClientData {
 
         string title = Localization.GetFormat("錯誤代碼/標題/{0}", "C0019");
         string body = Localization.GetFormat("錯誤代碼/{0}", "C0019");
-        UIManager.Instance.MessageUI.BlockScreenMsg(GameMessageUI.emGameMsgType.Waiting, title, body, string.Empty, null, string.Empty, null);
+        UIManager.Instance.MessageUI.BlockScreenMsg(GameMessageUI.emGameMsgType.Waiting, title, body, string.Empty, null, string.Empty, null, null);
 
         DebugHelper.LogFormat("InGame Login ... Connect to {0}", Param.Data.testServer);
         NetworkManager.Instance.Connect(Param.Data.testServer);
@@ -437,7 +436,7 @@ public partial class ClientData {
         switch (_finalData.multi_play_times) {
             case 1:
                 GoogleAnalyticsHelper.LogScreen("多人遊戲結算1", string.Empty);
-                AppsFlyerHelper.LogEvent("G1F");
+                AppsFlyerHelper.LogEvent("G1F", null);
                 break;
             case 2:
                 GoogleAnalyticsHelper.LogScreen("多人遊戲結算2", string.Empty);

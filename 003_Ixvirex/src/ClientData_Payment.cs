@@ -132,10 +132,10 @@ public partial class ClientData
             mChestRewardList.Clear();
             var itemList = data.backpack;
             
-            if(null == itemList || itemList.Count<1)
+            if(null == itemList || itemList.Length<1)
                 return;
             
-            for(int i=0;i<itemList.Count;i++)
+            for(int i=0;i<itemList.Length;i++)
             {
                 var unit = itemList[i];
                 
@@ -165,7 +165,7 @@ public partial class ClientData
                     mBackpack.Remove(unit.id);
                 }
                 
-                if(item.Type==(int)EItemType.CTChest)
+                if(item.Type==(int)ItemDataType.ChestItem)
                 {
                     mChestRewardList.Add(item);
                     // Shows the accumulated chest list each time one is added, so three chests

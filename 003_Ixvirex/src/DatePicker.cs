@@ -133,7 +133,7 @@ public class DatePicker : UIBehaviour
     private void CreateDatePickerDialog()
     {
         UnityEngine.AndroidJavaObject currentActivity = DatePicker.currentActivity;
-        UnityEngine.AndroidJavaObject dateSetListener = new OnDateSetListener(OnDateSet);
+        UnityEngine.AndroidJavaProxy dateSetListener = new OnDateSetListener(OnDateSet);
 
         // Sends month - 1 because the Android dialog takes 0-based months; for example, March (3)
         // is sent as 2.
@@ -147,7 +147,7 @@ public class DatePicker : UIBehaviour
                                                );
 
         // Without this listener mIsShowing would stay true and Show would never open again.
-        UnityEngine.AndroidJavaObject dismissListener = new OnDismissListener(OnDismiss);
+        UnityEngine.AndroidJavaProxy dismissListener = new OnDismissListener(OnDismiss);
         dialog.Call("setOnDismissListener", dismissListener);
         dialog.Call("show");
     }

@@ -38,7 +38,7 @@ public class FailureHandle : MonoBehaviour
     {
         // The connection is closed before leaving so the launcher does not start with a live
         // socket.
-        if (NetworkManager.Instance != null && NetworkManager.Instance.ConnectionStatus != ConnectionState.DISCONNECTED)
+        if (NetworkManager.Instance != null && NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected)
         {
             NetworkManager.Instance.Disconnect();
         }

@@ -973,7 +973,7 @@ namespace Ixvirex
             }
             return ss;
         }
-        public static int[] ToInt32Array(string[] _ss)
+        public static int[] ToInt32Array(this string[] _ss)
         {
             var ss = new int[_ss.Length];
             for (int i = 0; i < ss.Length; i++)
@@ -1059,7 +1059,7 @@ namespace Ixvirex
             var result = new ArrayList(_list);
             return result;
         }
-        public static List<T> ToList<T>(object _obj)
+        public static List<T> ToList<T>(this object _obj)
         {
             var list = Tools.ToArrayList(_obj);
             var listResult = new List<T>(list.Count);

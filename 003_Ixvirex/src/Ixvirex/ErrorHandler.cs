@@ -167,14 +167,14 @@ namespace Ixvirex
             string title = GetTitle(_handler);
             string msg = GetMessage(_handler);
 
-            // The first Args element picks the button: absent or 0 shows 前往商店, any other value
-            // shows 前往道具. It must be a boxed int, or the cast throws InvalidCastException.
+            // The first Args element names the target (0 the store, else the items); both show the
+            // 儲值 button that leads there. It must be a boxed int, or the cast throws InvalidCastException.
             int buttonType = 0;
             if (null != _handler.Args && _handler.Args.Length > 0) {
                 buttonType = (int)_handler.Args[0];
             }
             
-            HintPanel.Show(title, msg, buttonType == 0 ? HintPanel.ButtonType.前往商店 : HintPanel.ButtonType.前往道具);
+            HintPanel.Show(title, msg, HintPanel.ButtonType.確認_儲值);
             yield return HintPanel.Wait();
 
             var button = HintPanel.LastResult;

@@ -125,7 +125,7 @@ namespace Ixvirex
 			if (!_isPause)
 			{
                  string api = "remainingTime";
-                 SocketRequestFactory.Create(Game.SocketReqMode.Background, api)
+                 SocketRequestFactory.Create(SocketReqMode.Background, api)
                     .Send();
 			}
 		}

@@ -16,6 +16,12 @@ namespace Ixvirex
             return JsonWriter.Serialize(_obj);
         }
 
+        /// <summary>A reply's JSON object as a dictionary (null when it is not an object).</summary>
+        public static Dictionary<string, object> ToStrObjDictionary(this string _json)
+        {
+            return JsonReader.Deserialize(_json) as Dictionary<string, object>;
+        }
+
         /// <summary>Boxes each value, e.g. the money array of a reply, for the List&lt;object&gt; readers.</summary>
         public static List<object> ToListObject<T>(IEnumerable<T> _values)
         {

@@ -4,7 +4,7 @@ using System.IO;
 namespace Ixvirex
 {
   // simply convert endian formart
-  public class MyHelper
+  public static class MyHelper
   {
     public static int UnsafeToInt32(byte[] buffer, int offset)
     {
@@ -52,7 +52,7 @@ namespace Ixvirex
       return MyHelper.UnsafeToInt32(b, 0);
     }
 
-    public static byte[] GetBytes(int val)
+    public static byte[] GetBytes(this int val)
     {
       byte[] bytes = BitConverter.GetBytes(val);
 

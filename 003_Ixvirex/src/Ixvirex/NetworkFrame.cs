@@ -214,7 +214,7 @@ namespace Ixvirex
 
             if (WeaponEffect[index].WeaponEffect != null)
             {
-                if(WeaponEffect[index].mStateType == WeaponState.WeaponStateType.WEAPONSTATE_ENTER){
+                if(WeaponEffect[index].mStateType == WeaponState.WeaponEffectType.PlayOnAwake){
                     WeaponEffect[index].WeaponEffect.transform.SetParent(_characterOperator.transform);
                     WeaponEffect[index].WeaponEffect.transform.localPosition = Vector3.zero;
                     WeaponEffect[index].WeaponEffect.transform.localRotation = Quaternion.identity; 
@@ -862,7 +862,7 @@ namespace Ixvirex
 
             switch ((LockTargetType)_targetType)
             {
-                case LockTargetType.LOCK_CHARACTER:
+                case LockTargetType.Player:
                     SkillManager.Instance.SkillItemCollect[_itemID].AttackTarget = CharacterStatus.Instance.Table[_targetID];
                     break;
             }

@@ -367,7 +367,7 @@ namespace Ixvirex
 
             // If the reward data is not yet updated the click does nothing and the panel stays;
             // the user must press again.
-            if (ClientData.Instance.Final == null || ClientData.Instance.Final.reward == null || !ClientData.Instance.Final.reward.Updated) 
+            if (ClientData.Instance.Final == null || ClientData.Instance.Final.reward == null || !((ISDataUpdated)ClientData.Instance.Final.reward).Updated) 
             {
                 yield break;
             }
