@@ -3,7 +3,7 @@ using Ixvirex.Buff;
 using System;
 using System.Linq;
 
-namespace Ixvirex
+namespace Ixvirex.Buff
 {
     /// <summary>
     /// 在這邊定義Buff的行為邏輯
