@@ -67,7 +67,7 @@ public partial class ClientData
     public string RequestMailDetail(uint _mailId)
     {
         mLastRequestedMailId = _mailId;
-        return string.Format("get_mail_detail {{\"id\":{0}}}", _mailId);
+        return string.Format("get_mail_detail {{\"mail_id\":{0}}}", _mailId);
     }
 
     private void com_get_mail_detail(string _value)
