@@ -117,4 +117,58 @@ public partial class ClientData
             Event_OnCoinMallBuySuccess(price);
         }
     }
+
+    /// <summary>
+    /// player_data {"result":1,"fuid","name","level","exp","fire_power","mugshot":{"url"},
+    /// "record":{..},"rank":{"group","record":{"tier":best rank}},"roles":[{"role","id","level",
+    /// "exp","arm","skin","weapon_id","weapon_level"}]}: another player's details.
+    /// </summary>
+    private void com_player_data(string _value)
+    {
+        var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
+        if (json == null || json.GetIntValue("result") != 1)
+        {
+            if (Socket_PlayerDetailDataFailed != null) Socket_PlayerDetailDataFailed();
+            return;
+        }
+        var user = new UserDataUnit();
+        user.UpdateRecord(json.GetDictionaryValue("record", new Dictionary<string, object>()));
+        var data = new PlayerDetailData
+        {
+            UID = json.GetStringValue("fuid", string.Empty),
+            Nickname = json.GetStringValue("name", string.Empty),
+            IsMe = json.GetStringValue("fuid", string.Empty) == mUserData.fuid,
+            Level = json.GetIntValue("level"),
+            Exp = json.GetIntValue("exp"),
+            FirePower = json.GetFloatValue("fire_power"),
+            HeadIconURL = json.GetDictionaryValue("mugshot").GetStringValue("url", string.Empty),
+            GameRecord = user.record,
+        };
+        var rank = json.GetDictionaryValue("rank");
+        data.RankGroup = (RankGroupType)rank.GetIntValue("group");
+        for (RankGroupType t = RankGroupType.Bronze; t <= RankGroupType.Diamond; t++)
+        {
+            data.RankRecord[t] = rank.GetDictionaryValue("record").GetIntValue(((int)t).ToString(), -1);
+        }
+        foreach (object o in json.GetListValue("roles", new List<object>()))
+        {
+            var role = o as Dictionary<string, object>;
+            Data_Item weapon;
+            Data.Item.TryGet(role.GetStringValue("weapon_id", string.Empty), out weapon);
+            data.Roles.Add(new PlayerDetailData.RoleData
+            {
+                Role = role.GetStringValue("role", string.Empty),
+                TableID = role.GetStringValue("id", string.Empty),
+                Level = role.GetIntValue("level"),
+                Exp = role.GetIntValue("exp"),
+                Force = role.GetIntValue("arm"),
+                EquippedSkin = role.GetStringValue("skin", string.Empty),
+                WeaponID = weapon == null ? string.Empty : weapon.Id,
+                WeaponIcon = weapon == null ? string.Empty : weapon.ICON圖號,
+                WeaponLevel = role.GetIntValue("weapon_level", 1),
+                WeaponRank = weapon == null ? 0 : weapon.品級,
+            });
+        }
+        if (Socket_PlayerDetailData != null) Socket_PlayerDetailData(data);
+    }
 }
