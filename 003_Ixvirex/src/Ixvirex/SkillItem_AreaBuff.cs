@@ -73,7 +73,7 @@ namespace Ixvirex
 		protected virtual void CheckSendAttack()
 		{
 			// Copies without a network controller send no hits and give no buff.
-			if (this.mController == NetworkController.None) return ;
+			if (this.mController == emControlMaster.None) return ;
 			Vector3 pos = CharacterStatus.Instance.GetPlayerOperator(this.UserID).RoleBodyPt.position;
 			MonoSingletonBase<SkillManager>.Instance.SendSkillShoot(this.UserID, this.SkillItemRID, pos , this.transform.forward, this.SkillID, ShootType.Explosion_Sphere, this.WeaponIndex);
 			this.EnsureSelfBuff();

@@ -1,4 +1,3 @@
-using MapTool;
 using Pathfinding;
 using UnityEngine;
 
@@ -99,8 +98,9 @@ namespace Ixvirex
             CharacterStatus.Event_RoleKilled += OnRoleKilled;
         }
 
-        protected override void UpdateBehavior()
+        protected override void Update()
         {
+            base.Update();
             if (AttackTarget != null)
             {
                 // While stuck, the bomb follows the target's body each frame in place of normal
@@ -109,7 +109,7 @@ namespace Ixvirex
             }
         }
 
-        protected override void OnColliderEnterCallback(Collider _col)
+        protected override void OnTriggerEnterCallback(Collider _col)
         {
             int skillHitLayer = AttackManager.Instance.GetSkillHitLayer(UserID, SkillID);
 
@@ -122,18 +122,20 @@ namespace Ixvirex
             }
         }
 
-        protected override void BroadcastTarget(ILockableTarget _target)
+        protected override void SetTarget(ILockableTarget _target)
         {
+            base.SetTarget(_target);
+            if (_target == null) return;
             // On lock the flying projectile part is recycled; the object then acts as the stuck
             // bomb.
-            mGrenade.Recycle();
+            mGrenadeBullet.Recycle();
 
             AttachSetting();
         }
 
         public override void Despawn()
         {
-            if (mController != EnumController.None)
+            if (mController != emControlMaster.None)
             {
                 // The explosion is sent only when a controller owns this bomb, so it is sent once
                 // and not by every client.

@@ -92,7 +92,7 @@ namespace Ixvirex
 			_physicsMaterial.frictionCombine = PhysicMaterialCombine.Minimum;
 			mCollier.material = _physicsMaterial;
 			//初始化角色剛體
-			if (mController != PREDICT_CONTROLER.None)
+			if (mController != emControlMaster.None)
 			{
 				if (mRigidbody == null) mRigidbody = gameObject.AddComponent<Rigidbody>();
 

@@ -84,7 +84,7 @@ namespace Ixvirex
 		protected virtual void SendAttack()
 		{
 			// Only a controlling instance sends the explosion, so it is not sent twice.
-			if (mController != PREDICT_CONTROLER.None)
+			if (mController != emControlMaster.None)
 				MonoSingletonBase<SkillManager>.Instance.SendSkillShoot(UserID, SkillItemRID, transform.position,
 					transform.forward, SkillID, ShootType.Explosion_Sphere, WeaponIndex);
 		}

@@ -62,7 +62,7 @@ namespace Ixvirex
 			if (_hitCol.gameObject.layer == _checkLayer)
 			{
 				mIsActive = true;
-				if (mController != PREDICT_CONTROLER.None)
+				if (mController != emControlMaster.None)
 				{
 					var myPt = transform.position;
 					var hitPt = _hitCol.ClosestPointOnBounds(myPt);

@@ -66,7 +66,7 @@ namespace Ixvirex
 
 		protected virtual void TriggerDamage(Collider _col)
 		{
-			if (mController == PREDICT_CONTROLER.None)
+			if (mController == emControlMaster.None)
 				return;
 			if (HP <= 0f) return;
 			// The Default layer is masked out so scenery on Default cannot take hits.

@@ -1,5 +1,4 @@
 using Ixvirex.Networking;
-using Ixvirex.TableSystem;
 using UnityEngine;
 
 namespace Ixvirex
@@ -14,11 +13,16 @@ namespace Ixvirex
         {
         }
 
+        public override void PerformSkillEffect(UseSkillData _data)
+        {
+            SkillManager.Instance.CreateSkillItem(_data.User, _data.SkItemID, _data.Pos, _data.Rot, _data.SkillData, _data.WeaponIndex, _data.IsServerObject, 0);
+        }
+
         /// <summary>
         /// The start point and angle come from the last UpdateSkill, so the throw matches the
         /// preview the player saw.
         /// </summary>
-        public override void UseSkill()
+        protected override void UseSkill()
         {
             base.UseSkill();
 
@@ -28,7 +32,7 @@ namespace Ixvirex
         public override bool CanUseSkill()
         {
             // Leaning against a wall on either side blocks this skill.
-            if (RoleController.Instance.CurRolePose == NetworkFrame.RolePose.AgainstL || RoleController.Instance.CurRolePose == NetworkFrame.RolePose.AgainstR)
+            if (RoleController.Instance.CurRolePose == Role.RolePose.AgainstL || RoleController.Instance.CurRolePose == Role.RolePose.AgainstR)
             {
                 return false;
             }
@@ -49,7 +53,7 @@ namespace Ixvirex
                 // 顯示預測拋物線
                 if (mThrowLine == null)
                 {
-                    mThrowLine = SpawnManager.Instance.SpawnUnit(AssetType.Effect, "ThrowLine01", Vector3.zero, Quaternion.identity, null, 30.0f) as ThrowLine;
+                    mThrowLine = SpawnManager.Instance.SpawnUnit(AssetType.OtherEffect, "ThrowLine01", Vector3.zero, Quaternion.identity, null, 30.0f) as ThrowLine;
                 }
 
                 if (mThrowLine == null)

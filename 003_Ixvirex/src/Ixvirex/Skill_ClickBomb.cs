@@ -1,5 +1,4 @@
 using Ixvirex.Networking;
-using Ixvirex.TableSystem;
 using UnityEngine;
 
 namespace Ixvirex
@@ -21,7 +20,12 @@ namespace Ixvirex
         {
         }
 
-        public override void UseSkill()
+        public override void PerformSkillEffect(UseSkillData _data)
+        {
+            SkillManager.Instance.CreateSkillItem(_data.User, _data.SkItemID, _data.Pos, _data.Rot, _data.SkillData, _data.WeaponIndex, _data.IsServerObject, 0);
+        }
+
+        protected override void UseSkill()
         {
             if (mCanDynamite)
             {
@@ -41,14 +45,14 @@ namespace Ixvirex
 
             // While a bomb is out, the button is not blocked by cooldown, so detonation is always
             // possible.
-            mIsCdBlockButton = !mCanDynamite;
+            mIsCdBlockUse = !mCanDynamite;
 
             if (mIsPressingButton && !mCanDynamite && CanUseSkill())
             {
                 // 顯示預測拋物線
                 if (mThrowLine == null)
                 {
-                    mThrowLine = SpawnManager.Instance.SpawnUnit(AssetType.Effect, "ThrowLine01", Vector3.zero, Quaternion.identity, null, 30.0f) as ThrowLine;
+                    mThrowLine = SpawnManager.Instance.SpawnUnit(AssetType.OtherEffect, "ThrowLine01", Vector3.zero, Quaternion.identity, null, 30.0f) as ThrowLine;
                 }
 
                 if (mThrowLine == null)

@@ -21,6 +21,11 @@ namespace Ixvirex
 			mDetectLayer = (int) ( LayerManager.AttackHitLayer | LayerManager.PlayerLayer | LayerManager.PlayerSkillItemLayer );
 		}
 
+		public override void PerformSkillEffect(UseSkillData _data)
+		{
+			SkillManager.Instance.CreateSkillItem(_data.User, _data.SkItemID, _data.Pos, _data.Rot, _data.SkillData, _data.WeaponIndex, _data.IsServerObject, 0);
+		}
+
 		public override bool CanUseSkill()
 		{
 			if ( !base.CanUseSkill() )
