@@ -1,5 +1,4 @@
 using EnhancedUI.EnhancedScroller;
-using Ixvirex.WebApi;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -472,13 +471,13 @@ namespace Ixvirex.UI.Lobby.Members
                         continue;
                     }
 
-                    if (_item_type.Count == 0 || DataTools.ToInt32(_item_type[0]) != (int)ItemDataType.Weapon)
+                    if (_item_type.Count == 0 || Tools.ToInt32(_item_type[0]) != (int)ItemDataType.Weapon)
                     {
                         continue;
                     }
 
                     object _itemID = null;
-                    if (_itemDict.TryGetValue("item_id", out _itemID) && DataTools.ToString(_itemID) == LobbyModal.Instance.VoucherModel.TargetWeaponItemID)
+                    if (_itemDict.TryGetValue("item_id", out _itemID) && Tools.ToString(_itemID) == LobbyModal.Instance.VoucherModel.TargetWeaponItemID)
                     {
                         _backpackID = _item.Key;
                         break;
@@ -579,7 +578,7 @@ namespace Ixvirex.UI.Lobby.Members
                     cellData.IsUpgradable = false;
                     // For example, owning 30 with 30 required is exchangeable, while 29 is not.
                     cellData.IsExchangeable = owned >= required;
-                    cellData.State = owned < required ? MemberItemState.NotEnoughToExchange : MemberItemState.EnoughToExchange;
+                    cellData.State = owned < required ? MemberItemState.NotOwned : MemberItemState.EnoughToExchange;
 
                     mData.Add(cellData);
                 }
@@ -609,13 +608,13 @@ namespace Ixvirex.UI.Lobby.Members
         {
             for (int i = 0; i < mData.Count; i++)
             {
-                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Permanent)
+                if (mData[i].Detail.Id.Equals(id) && mData[i].LeftType == ItemData.LeftTimeType.Forever)
                 {
                     return true;
                 }
             }
 
-            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Permanent)
+            if (mEquipedCell != null && mEquipedCell.Detail.Id.Equals(id) && mEquipedCell.LeftType == ItemData.LeftTimeType.Forever)
             {
                 return true;
             }
