@@ -100,6 +100,7 @@ namespace UnityEngine
                 GameObject.s_BuildingAsset++;
                 try { o = AsType(new GameObject(name, type == typeof(GameObject) || type == typeof(Object) ? Type.EmptyTypes : new[] { type }), type); }
                 finally { GameObject.s_BuildingAsset--; }
+                if (o is Component) foreach (Component c in ((Component)o).GetComponents<Component>()) PlaceholderFill.Fill(c);
                 return o;
             }
             if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(2, 2), new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
