@@ -5,7 +5,10 @@
 // (Sprite, Texture2D, AudioClip, Material, GameObject, components...) is a blank placeholder named after the path.
 // AssetBundle format (plain data, no art): a UTF-8 JSON object {"assetName": content, ...}; a string content is a
 // TextAsset's text; an object or array content is JSON filled into the requested ScriptableObject type (or a TextAsset
-// holding that JSON). Asset names match whole, or by file name with or without extension, ignoring case.
+// holding that JSON); an object {"$base64": "..."} is a TextAsset holding those bytes. Asset names match whole, or by file
+// name with or without extension, ignoring case. mainAsset is the entry named "mainAsset", else the first entry.
+// Art asked of a bundle (GameObject, components, Sprite, Texture, Material, AudioClip...) is taken like Resources.Load by
+// asset name (host prefab table, else a blank placeholder); data that is not in the bundle is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +45,7 @@ namespace UnityEngine
             if (file != null) return FromText(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), File.ReadAllBytes(file), type);
             return Placeholder(path, type);
         }
+        internal static bool IsArt(Type t) { return t != typeof(Object) && t != typeof(TextAsset) && !typeof(ScriptableObject).IsAssignableFrom(t); }
         private static bool IsSceneType(Type t) { return t == typeof(Object) || t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
         private static Object AsType(GameObject go, Type type)
         {
@@ -224,19 +228,30 @@ namespace UnityEngine
             foreach (KeyValuePair<string, JToken> p in m_Data) names.Add(p.Key.ToLowerInvariant());
             return names.ToArray();
         }
-        public Object mainAsset { get { return null; } }
+        public Object mainAsset
+        {
+            get
+            {
+                if (m_Data["mainAsset"] != null) return LoadAsset("mainAsset", typeof(Object));
+                foreach (KeyValuePair<string, JToken> p in m_Data) return LoadAsset(p.Key, typeof(Object));
+                return null;
+            }
+        }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name, Type type)
         {
+            if (AssetLoader.IsArt(type)) return AssetLoader.Load(name, type);
             string key = Key(name);
             if (key == null) return null;
             string cacheKey = key + "|" + type.FullName;
             Object o;
             if (m_Loaded.TryGetValue(cacheKey, out o)) return o;
             JToken token = m_Data[key];
-            string text = token.Type == JTokenType.String ? (string)token : token.ToString(Formatting.None);
-            o = AssetLoader.FromText(Path.GetFileNameWithoutExtension(key), text, Encoding.UTF8.GetBytes(text), type);
+            JToken b64 = token.Type == JTokenType.Object ? token["$base64"] : null;
+            byte[] bytes = b64 != null ? Convert.FromBase64String((string)b64) : null;
+            string text = bytes != null ? Encoding.UTF8.GetString(bytes) : token.Type == JTokenType.String ? (string)token : token.ToString(Formatting.None);
+            o = AssetLoader.FromText(Path.GetFileNameWithoutExtension(key), text, bytes ?? Encoding.UTF8.GetBytes(text), type);
             m_Loaded[cacheKey] = o;
             return o;
         }

@@ -39,7 +39,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyLater = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
 
@@ -192,7 +192,7 @@ namespace UnityEngine
         // ---- messages ----
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.FullName + ":" + name + (withArg ? "/1" : "/0");
+            (Type, string, bool) key = (type, name, withArg);
             MethodInfo m;
             if (s_Methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
