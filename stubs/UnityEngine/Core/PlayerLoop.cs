@@ -73,7 +73,7 @@ namespace UnityEngine
         {
             List<MethodInfo> before = new List<MethodInfo>(), after = new List<MethodInfo>();
             foreach (Assembly a in assemblies)
-                foreach (Type t in a.GetTypes())
+                foreach (Type t in LoadableTypes(a))
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         RuntimeInitializeOnLoadMethodAttribute at = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
@@ -82,6 +82,12 @@ namespace UnityEngine
                     }
             foreach (MethodInfo m in before) Invoke(m, null, null);
             foreach (MethodInfo m in after) Invoke(m, null, null);
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
         }
 
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
