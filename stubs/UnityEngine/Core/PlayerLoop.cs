@@ -39,12 +39,32 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyLater = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
 
         /// <summary>Set by Application.Quit; the host stops driving frames.</summary>
         public static bool QuitRequested { get; internal set; }
+        /// <summary>Application.Quit: scripts get OnApplicationQuit once, then the host sees QuitRequested.</summary>
+        internal static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (MonoBehaviour b in s_Behaviours.ToArray())
+                if (b.m_Awoken && !b.m_Destroyed) Call(b, "OnApplicationQuit", null, false);
+        }
+        /// <summary>For a host that runs the game more than once in a process: destroys every object (DontDestroyOnLoad ones
+        /// too) and clears the loop's queues, pending loads and clocks.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in GameObject.s_All.ToArray())
+                if (go.transform.parent == null) go.DestroyNow();
+            s_StartQueue.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear(); s_DestroyLater.Clear(); s_Waits.Clear();
+            SceneLoader.Clear();
+            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.frameCount = 0;
+            QuitRequested = false;
+        }
         /// <summary>Runs once a frame after the scripts' Update (stand-ins of plugins that tick over the loop hook in here).</summary>
         public static event Action Updated;
 
@@ -53,7 +73,7 @@ namespace UnityEngine
         {
             List<MethodInfo> before = new List<MethodInfo>(), after = new List<MethodInfo>();
             foreach (Assembly a in assemblies)
-                foreach (Type t in a.GetTypes())
+                foreach (Type t in LoadableTypes(a))
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         RuntimeInitializeOnLoadMethodAttribute at = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
@@ -62,6 +82,12 @@ namespace UnityEngine
                     }
             foreach (MethodInfo m in before) Invoke(m, null, null);
             foreach (MethodInfo m in after) Invoke(m, null, null);
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
         }
 
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
@@ -172,7 +198,7 @@ namespace UnityEngine
         // ---- messages ----
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.FullName + ":" + name + (withArg ? "/1" : "/0");
+            (Type, string, bool) key = (type, name, withArg);
             MethodInfo m;
             if (s_Methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -230,8 +256,18 @@ namespace UnityEngine
             {
                 if (c.m_Done || c.m_Owner.m_Destroyed) { c.Stop(); s_Coroutines.Remove(c); continue; }
                 if (Ready(c, phase)) Advance(c);
-                if (c.m_Done) s_Coroutines.Remove(c);
+                if (c.m_Done) { s_Coroutines.Remove(c); ResumeWaiters(c); }
             }
+        }
+        /// <summary>A coroutine waiting on one that just finished goes on in the same frame.</summary>
+        private static void ResumeWaiters(Coroutine done)
+        {
+            foreach (Coroutine w in s_Coroutines.ToArray())
+                if (w.m_Wait == done && !w.m_Done)
+                {
+                    Advance(w);
+                    if (w.m_Done) { s_Coroutines.Remove(w); ResumeWaiters(w); }
+                }
         }
         /// <summary>Runs a coroutine on until its next yield (nested enumerators run inside it).</summary>
         private static void Advance(Coroutine c)
