@@ -9,8 +9,7 @@ using Ixvirex.Networking;
 using JsonFx.Json;
 using System.Linq;
 using DebugLog = console;
-using Ixvirex.Payment;
-using Ixvirex.Tools;
+using static Ixvirex.Tools;
 
 public partial class ClientData {
 
@@ -272,7 +271,7 @@ public partial class ClientData {
 
     #region client send hits
     public void SendHitInfo(int _shooterID, string _id, DamageSource _source, csHitCollection _hits, Vector3 _fromPos, Vector3 _hitPos, bool _isDistanceDecay = false) {
-        if (GameRoom.NetworkType == NetworkType.Local) {
+        if (GameRoom.NetworkType == ClientType.SinglePlayer) {
             return;
         }
 

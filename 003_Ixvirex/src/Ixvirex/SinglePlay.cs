@@ -5,10 +5,8 @@ using System;
 using UnityEngine.Events;
 using Ixvirex.UI.LevelUp;
 using Ixvirex.UI;
-using Ixvirex.UI.Achievements;
 using JsonFx.Json;
 using System.Linq;
-using MonsterScene;
 
 namespace Ixvirex
 {
