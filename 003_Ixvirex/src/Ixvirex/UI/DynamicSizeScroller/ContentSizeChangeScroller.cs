@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using EnhancedUI;
 using EnhancedUI.EnhancedScroller;
 using System;
 using System.Collections.Generic;
