@@ -170,7 +170,7 @@ namespace Ixvirex.UI.Lobby
 				mBuyData.item_id = mBuyItem.Id;
 				mBuyData.amount = mBuyCount;
 				// The unit price is sent, not the total; the total is only shown in UpdateInfo.
-				mBuyData.price = mBuyItem.IGrocery.BuyPrice;
+				mBuyData.price = mBuyItem.IGrocery.BuyPrice1;
 				string str = JsonTools.ToJson(mBuyData);
 				string text = $"buy_grocery {str}";
 				LobbyModal.Instance.LoadingModal.Show(Localization.Get("介面文字/處理中"), 15f, new UnityAction(new DefaultTimeoutHandler(text).TimeoutHandler));
@@ -178,7 +178,7 @@ namespace Ixvirex.UI.Lobby
 			}
 			else
 			{
-				switch (mBuyItem.IGrocery.BuyCurrency)
+				switch ((Currency)mBuyItem.IGrocery.BuyCurrency1)
 				{
 				case Currency.Diamond:
 					Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Iap, 1);
@@ -192,7 +192,7 @@ namespace Ixvirex.UI.Lobby
 
 		private void SetCurrencyIcon()
 		{
-			switch (mBuyItem.IGrocery.BuyCurrency)
+			switch ((Currency)mBuyItem.IGrocery.BuyCurrency1)
 			{
 			case Currency.Diamond:
 				m_CurrencyImage.sprite = SpriteSheet.GetSprite("pic_coin_GS");
@@ -214,10 +214,10 @@ namespace Ixvirex.UI.Lobby
 		{
 			m_BuyAdj.BuyCount.text = mBuyCount.ToString();
 			// Plain int multiply; a large count times a large price can overflow.
-			int num = mBuyCount * mBuyItem.IGrocery.BuyPrice;
+			int num = mBuyCount * mBuyItem.IGrocery.BuyPrice1;
 			int num2 = 0;
 			string arg = string.Empty;
-			switch (mBuyItem.IGrocery.BuyCurrency)
+			switch ((Currency)mBuyItem.IGrocery.BuyCurrency1)
 			{
 			case Currency.Diamond:
 				num2 = ClientData.Instance.UserData.Diamond;

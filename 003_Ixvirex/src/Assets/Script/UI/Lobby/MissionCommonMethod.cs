@@ -86,7 +86,7 @@ namespace Assets.Script.UI.Lobby
                     }
                 default:
                     {
-                        HintPanel.Show("任務前往類型", string.Format("尚未處理的前往類型: {0}", _type));
+                        HintPanel.Show("任務前往類型", string.Format("尚未處理的前往類型: {0}", _type), HintPanel.ButtonType.確認);
                         break;
                     }
             }

@@ -167,7 +167,7 @@ namespace Ixvirex.UI.Lobby.Battle
         private void SetMapList ()
         {
             mMaps.options.Clear();
-            for (var i = 0; i < Param.Data.mapList.Count; ++i)
+            for (var i = 0; i < Param.Data.mapList.Length; ++i)
             {
                 mMaps.options.Add(new Dropdown.OptionData(Param.Data.mapList[i]));
             }

@@ -244,7 +244,7 @@ namespace Ixvirex.UI.Lobby.Guild
 				string title = Localization.GetFormat("介面文字/公會建立標題");
 				string content = Localization.GetFormat("介面文字/公會建立說明");
 
-				HintPanel.Show(title, content);
+				HintPanel.Show(title, content, HintPanel.ButtonType.確認);
 				// On confirm, the lobby switches to the club page with the club returned by the
 				// server.
 				HintPanel.Event_OnClosed += delegate(HintPanel.ButtonType button)

@@ -219,7 +219,7 @@ namespace Ixvirex.UI.Lobby.Information
 
             mPageTweener = LobbyPageTweener.CreateAlphaOnlyTweener(this.m_Canvas,
                                                                     this.m_CanvasGroup,
-                                                                    tweenDuration: 0.2f);
+                                                                    _tweenTime: 0.2f);
 
             mPageTweener.Init();
 

@@ -604,7 +604,7 @@ namespace Ixvirex.UI.Lobby.Members
             data.MaterialID = mWeaponItem.Detail.兌換道具編號;
             data.WeaponType = mWeaponItem.WeaponType;
             data.owned = global::ClientData.Instance.GetItemCountInBackpack(mWeaponItem.Detail.兌換道具編號);
-            data.value = mWeaponItem.GetParameterValue(paramOption.Option); // 0為原始數值
+            data.value = mWeaponItem.GetParameterValue(paramOption.Option, 0); // 0為原始數值
             data.next_value = mWeaponItem.GetParameterValue(paramOption.Option, 1); // 1為強化後數值
             data.level = mWeaponItem.GetParameterLevel(paramOption.Option);
             // True while level does not exceed the option's level table length; e.g. 3 levels

@@ -68,13 +68,13 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
 			// Back acts as confirm while the popup is open; OnConfirm removes the listener so it
 			// is not left registered.
 			GlobalBack.AddListener(OnConfirm);
-			m_Canvas.SetActiveWithAlpha(_value: true);
+			m_Canvas.SetActiveWithAlpha(true);
 		}
 
 		private void OnConfirm()
 		{
 			GlobalBack.RemoveListener(OnConfirm);
-			m_Canvas.SetActiveWithAlpha(_value: false);
+			m_Canvas.SetActiveWithAlpha(false);
 			this.Event_OnDone();
 		}
 	}

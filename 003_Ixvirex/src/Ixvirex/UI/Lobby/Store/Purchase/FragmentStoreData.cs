@@ -91,7 +91,7 @@ namespace Ixvirex.UI.Lobby.Store.Purchase
             mBuyJsonData.money_type = ((data.CurrencyType == Currency.Diamond) ? 0 : 1);
             mBuyJsonData.amount = data.Amount;
             mBuyJsonData.price = data.Price;
-            string buyString = mBuyJsonData.ToJson();
+            string buyString = JsonTools.ToJson(mBuyJsonData);
             // The command name comes first, followed by the JSON payload separated by a space.
             string arg = string.Format("buy_grocery {0}", buyString);
             ISocketRequest request = SocketRequestFactory.Create(SocketReqMode.Default, arg);

@@ -100,7 +100,7 @@ namespace Ixvirex.UI.Lobby.Store.Purchase
             mBuyJsonData.price = data.Price;
             mBuyJsonData.item_num = data.Count;
             mBuyJsonData.item_livetime = data.ValidDays;
-            string buyString = mBuyJsonData.ToJson();
+            string buyString = JsonTools.ToJson(mBuyJsonData);
             string arg = string.Format("mall_buy {0}", buyString);
             SocketRequestFactory.Create(SocketReqMode.Default, arg).Send();
 
