@@ -246,7 +246,7 @@ public class LobbyBannerController : MonoBehaviour, IEndDragHandler, IBeginDragH
     void CellButton_OnClick(NewsData.NewsContent content)
     {
         System.Action fallbackCB = null;
-        switch (content.action)
+        switch ((NewsData.NewsContent.ActionEventType)content.action)
         {
             case NewsData.NewsContent.ActionEventType.None:
                 break;

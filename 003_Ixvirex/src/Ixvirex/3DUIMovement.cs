@@ -146,7 +146,7 @@ namespace Ixvirex
                 return true;
             }
 
-            if (AttackManager.Instance.AttackState == FireState.RelBullet && rolePose == Ixvirex.Role.RolePose.CrouchR)
+            if (AttackManager.Instance.AttackState == AttackManager.AttackStatus.RelBullet && rolePose == Ixvirex.Role.RolePose.CrouchR)
             {
                 return true;
             }
@@ -173,7 +173,7 @@ namespace Ixvirex
                 return true;
             }
             //近戰站立
-            if (aMgr.Weapon.WeaponType == WeaponType.Meele && CharacterStatus.Instance.GetLocalPlayerRolePose() == Ixvirex.Role.RolePose.Idle)
+            if (aMgr.Weapon.WeaponType == WeaponType.Meele && CharacterStatus.Instance.GetLocalPlayerRolePose() == Ixvirex.Role.RolePose.Stand)
             {
                 return true;
             }
@@ -209,7 +209,7 @@ namespace Ixvirex
             }
 
             //近戰站立
-            if (aMgr.Weapon.WeaponType == WeaponType.Meele && CharacterStatus.Instance.GetLocalPlayerRolePose() == Ixvirex.Role.RolePose.Idle)
+            if (aMgr.Weapon.WeaponType == WeaponType.Meele && CharacterStatus.Instance.GetLocalPlayerRolePose() == Ixvirex.Role.RolePose.Stand)
             {
                 return true;
             }

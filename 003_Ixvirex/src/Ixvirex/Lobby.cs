@@ -720,7 +720,7 @@ namespace Ixvirex
         }
 
         /// <summary>
-        /// Skins use one grade field and other items another. Unknown ids fall to -1, which gives
+        /// Weapons use one grade field and other items another. Unknown ids fall to -1, which gives
         /// the plain background.
         /// </summary>
         public static Sprite GetBGRankSprite(string _itemID)
@@ -729,7 +729,7 @@ namespace Ixvirex
 
             if (Data.Item.TryGet(_itemID, out item))
             {
-                if (item.道具類別 == (int)ItemClass.Skin)
+                if (item.道具類別 == (int)ItemDataType.Weapon)
                 {
                     return GetBGRankSprite(item.品級);
                 }

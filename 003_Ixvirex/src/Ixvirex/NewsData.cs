@@ -88,6 +88,20 @@ namespace Ixvirex
             public int action;
             public string img_url;
             public string target_url;
+
+            /// <summary>
+            /// What a click on the content does; the values are the server's action codes.
+            /// </summary>
+            public enum ActionEventType
+            {
+                None,
+                Jump_Link,
+                GotoStore,
+                BuyDiamond,
+                GotoMatch5Game,
+                Webview,
+                DirectPurchase,
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Ixvirex
             }
         }
 
-        private void OnSocket_MemberCancel()
+        private void OnSocket_MemberCancel(SMemberCancel _data)
         {
             HidePanel();
         }

@@ -335,7 +335,7 @@ namespace Ixvirex
 		{
 			if (mTweener != null) mTweener.Kill(false);
 
-			Tweener t = m_RootGroup.DOFade(1f, 0.5f).OnComplete(() =>
+			Tweener t = null; t = m_RootGroup.DOFade(1f, 0.5f).OnComplete(() =>
 			{
 				m_RootGroup.interactable = m_RootGroup.blocksRaycasts = true;
 
@@ -361,7 +361,7 @@ namespace Ixvirex
 			if (mShowCo != null) StopCoroutine(mShowCo);
 			if (mTweener != null) mTweener.Kill(false);
 
-			Tweener t = m_RootGroup.DOFade(0f, 0.25f).OnComplete(() =>
+			Tweener t = null; t = m_RootGroup.DOFade(0f, 0.25f).OnComplete(() =>
 			{
 				if (mTweener.Equals(t)) mTweener = null;
 			});
