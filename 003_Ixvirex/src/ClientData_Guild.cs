@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JsonFx.Json;
 using UnityEngine;
 using Ixvirex;
-using Ixvirex.Data;
 
 public partial class ClientData
 {

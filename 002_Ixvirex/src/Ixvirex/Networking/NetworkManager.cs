@@ -299,7 +299,7 @@ namespace Ixvirex.Networking
         {
             // Both timeouts are infinite, so a server list fetch that stalls ends only through
             // TerminateServerListRequest.
-            HttpWebRequest mHttpWebRequest = new HttpWebRequest(new Uri(url));
+            HttpWebRequest mHttpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
             mHttpWebRequest.Method = "GET";
             mHttpWebRequest.AllowAutoRedirect = true;
             mHttpWebRequest.Timeout = -1; // infinite
@@ -383,8 +383,8 @@ namespace Ixvirex.Networking
                  {
                      LingerState = new System.Net.Sockets.LingerOption(true, 0),
                      NoDelay = true,
-                     SendTimeout = -1, // infinite
-                     ReceiveTimeout = -1, // infinite
+                     SendTimeout = 0, // infinite (-1 is refused on Linux)
+                     ReceiveTimeout = 0, // infinite
                  };
         }
 
