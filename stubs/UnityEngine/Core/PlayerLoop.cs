@@ -39,7 +39,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyLater = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
 
@@ -73,7 +73,7 @@ namespace UnityEngine
         {
             List<MethodInfo> before = new List<MethodInfo>(), after = new List<MethodInfo>();
             foreach (Assembly a in assemblies)
-                foreach (Type t in a.GetTypes())
+                foreach (Type t in LoadableTypes(a))
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         RuntimeInitializeOnLoadMethodAttribute at = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
@@ -82,6 +82,12 @@ namespace UnityEngine
                     }
             foreach (MethodInfo m in before) Invoke(m, null, null);
             foreach (MethodInfo m in after) Invoke(m, null, null);
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
         }
 
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
@@ -192,7 +198,7 @@ namespace UnityEngine
         // ---- messages ----
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.FullName + ":" + name + (withArg ? "/1" : "/0");
+            (Type, string, bool) key = (type, name, withArg);
             MethodInfo m;
             if (s_Methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
