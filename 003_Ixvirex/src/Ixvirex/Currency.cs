@@ -9,12 +9,4 @@ namespace Ixvirex
         Cash = 3,
         Unknown
     }
-
-    public static class CurrencyExtension
-    {
-        public static string GetCurrencySpriteName(this Currency _type)
-        {
-            return Lobby.GetCurrencySpriteName(_type);
-        }
-    }
 }
