@@ -2,7 +2,7 @@ using UnityEngine;
 
 using UnityEngine.UI;
 
-using Ixvirex.OccupyMode;
+using static Ixvirex.OccupyMode;
 
 
 

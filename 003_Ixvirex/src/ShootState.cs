@@ -1,5 +1,4 @@
 using UnityEngine;
-using DeanExtension;
 
 public class ShootState : StateMachineBehaviour {
     public enum ShootStyle {

@@ -1,4 +1,3 @@
-using gs;
 using UnityEngine;
 using System;
 using System.Linq;

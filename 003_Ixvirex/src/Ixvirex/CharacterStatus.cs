@@ -1900,7 +1900,7 @@ namespace Ixvirex
         }
 
         #region Player Motion
-        public void AddForceToPlayer(int _playerID, Vector3 _direction, float _magnitude, bool _useOriginalDirection, RepulseType _repulseType = RepulseType.NORMAL)
+        public void AddForceToPlayer(int _playerID, Vector3 _direction, float _magnitude, bool _useOriginalDirection, RepulseType _repulseType = RepulseType.NormalRepulse)
         {
             // Forces, seeking and pulls are applied only to the local player, because only its
             // RoleController is driven here.
@@ -2077,7 +2077,7 @@ namespace Ixvirex
         /// <param name="_murderer"></param>
         /// <param name="_damageAmount"></param>
         /// <returns></returns>
-        public float DamagePlayer(int _victimID, int _murdererID, float _damageAmount, emHitType _hitType = emHitType.Body ,bool directDamage = false)
+        public float DamagePlayer(int _victimID, int _murdererID, float _damageAmount, emHitType _hitType = emHitType.Normal ,bool directDamage = false)
         {
             // Damage is passed as a negative number. Zero or positive values are rejected, so -25
             // means 25 points of damage.

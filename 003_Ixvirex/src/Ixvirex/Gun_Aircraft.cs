@@ -1,5 +1,3 @@
-using WelviZo.AppPattern;
-using WelviZo.ResourceManagement;
 using UnityEngine;
 
 namespace Ixvirex

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 
-using Ixvirex.OccupyMode;
+using static Ixvirex.OccupyMode;
 
 
 

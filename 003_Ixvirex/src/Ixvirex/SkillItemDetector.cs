@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ixvirex.Character;
 using UnityEngine;
 namespace Ixvirex
 {

@@ -1,4 +1,3 @@
-using Ixvirex.Character;
 using UnityEngine;
 namespace Ixvirex
 {

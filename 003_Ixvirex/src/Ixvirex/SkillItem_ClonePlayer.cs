@@ -486,7 +486,7 @@ namespace Ixvirex
 			}
 		}
 
-		public void OnObserve(GS.GSStream _stream, bool _writing)
+		public void OnObserve(GSStream _stream, bool _writing)
 		{
 			if (this == null) return;
 

@@ -77,7 +77,7 @@ namespace Ixvirex
             PrintNowImplementError(MethodBase.GetCurrentMethod().Name);
         }
 
-        public virtual void AddForce(Vector3 _direction, float _magnitude, bool _useOriginalDirection, RepulseType _repulseType = RepulseType.Normal)
+        public virtual void AddForce(Vector3 _direction, float _magnitude, bool _useOriginalDirection, RepulseType _repulseType = RepulseType.NormalRepulse)
         {
             PrintNowImplementError(MethodBase.GetCurrentMethod().Name);
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using VoiceChat;
-using GameNetwork;
+using static Ixvirex.GameNetwork;
 
 namespace Ixvirex.Role
 {
