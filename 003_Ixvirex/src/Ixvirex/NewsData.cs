@@ -85,17 +85,6 @@ namespace Ixvirex
 
         public class NewsContent
         {
-            /// <summary>What tapping the banner does: the values of action.</summary>
-            public static class ActionEventType
-            {
-                public const int None = 0;
-                public const int Jump_Link = 1;
-                public const int GotoStore = 2;
-                public const int BuyDiamond = 3;
-                public const int GotoMatch5Game = 4;
-                public const int Webview = 5;
-                public const int DirectPurchase = 6;
-            }
 
             public int action;
             public string img_url;
