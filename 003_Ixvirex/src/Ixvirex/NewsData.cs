@@ -85,7 +85,6 @@ namespace Ixvirex
 
         public class NewsContent
         {
-
             public int action;
             public string img_url;
             public string target_url;
