@@ -24,7 +24,7 @@ public class AttackButton : CustomButton
 
         if (onPointerDown != null)
         {
-            onPointerDown();
+            onPointerDown.Invoke();
         }
     }
 
@@ -37,7 +37,7 @@ public class AttackButton : CustomButton
 
         if (onPointerUp != null)
         {
-            onPointerUp();
+            onPointerUp.Invoke();
         }
     }
 
@@ -54,7 +54,7 @@ public class AttackButton : CustomButton
         // 如果回退進教學，boardcast會報錯，故預先檢查.
         if (onPointerExit != null)
         {
-            onPointerExit();
+            onPointerExit.Invoke();
         }
     }
 }

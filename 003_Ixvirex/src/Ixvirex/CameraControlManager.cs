@@ -1196,7 +1196,7 @@ namespace Ixvirex
             }
 
             // Players under Stealth or Fake cannot be locked.
-            if (_target.GetTargetType() == LockTargetType.LocalPlayer)
+            if (_target.GetTargetType() == LockTargetType.Player)
             {
                 CharacterStatus.PlayerStatus status = null;
                 if (CharacterStatus.Instance.Table.TryGetValue(targetID,out status))

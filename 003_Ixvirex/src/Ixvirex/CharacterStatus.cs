@@ -1970,7 +1970,7 @@ namespace Ixvirex
             {
                 // A missing KD entry is created on demand from RoleInfo, which must contain the
                 // id.
-                _kdData = _playerKdDict[_rid] = new PlayerKD(ClientData.Instance.GameRoom.RoleInfo[_rid], _rid);
+                _kdData = _playerKdDict[_rid] = new PlayerKD(ClientData.Instance.GameRoom.RoleInfo[_rid], _rid, 0, 0, 0, 0, 0);
             }
 
             return _kdData;

@@ -106,7 +106,7 @@ namespace Ixvirex
                 {
                     // In single mode the cover gets a new serial ID and is re-keyed in the
                     // ZoneManager table, which also updates its FieldItem RID.
-                    ZoneManager.Instance.SetServerZoneID(RidManager.GetSerialRID(), this.ZoneID);
+                    ZoneManager.Instance.SetServerZoneID(RidManager.GetSerialRID(GameNetwork.MyRid), this.ZoneID);
                 }
             }
 

@@ -65,8 +65,8 @@ namespace Ixvirex
             StageTimer.TimeModel.Pause();
             this.LoadModeUI();
             // Both team scores start at zero. Team indexes 0 and 1 are the two sides.
-            MonoSingletonBase<global::UIManager>.Instance.ScoreUI.SetScore(0, 0, false);
-            MonoSingletonBase<global::UIManager>.Instance.ScoreUI.SetScore(1, 0, false);
+            MonoSingletonBase<global::Ixvirex.UIManager>.Instance.ScoreUI.SetScore(0, 0, false);
+            MonoSingletonBase<global::Ixvirex.UIManager>.Instance.ScoreUI.SetScore(1, 0, false);
             yield break;
         }
 
@@ -80,7 +80,7 @@ namespace Ixvirex
             if (component != null)
             {
                 RectTransform transform = component.GetComponent<RectTransform>();
-                transform.SetParent(MonoSingletonBase<global::UIManager>.Instance.Canvas3.transform, false);
+                transform.SetParent(MonoSingletonBase<global::Ixvirex.UIManager>.Instance.Canvas3.transform, false);
                 GD_Extension.ResetAnchorAll(transform);
                 transform.offsetMin = Vector2.zero;
                 transform.offsetMax = Vector2.zero;
@@ -176,7 +176,7 @@ namespace Ixvirex
                 {
                     // Releases a held trigger so the weapon does not keep firing through the round
                     // transition.
-                    MonoSingletonBase<global::AttackManager>.Instance.Weapon.FireReleased();
+                    MonoSingletonBase<global::Ixvirex.AttackManager>.Instance.Weapon.FireReleased();
                 }
             }
         }
@@ -236,9 +236,9 @@ namespace Ixvirex
                     MonoSingletonBase<CameraControlManager>.Instance.SetFollowPlayer(gameRoom.Rid);
                     MonoSingletonBase<CameraControlManager>.Instance.SwitchAliveCamera();
                 }
-                if (MonoSingletonBase<global::CharacterStatus>.IsExists)
+                if (MonoSingletonBase<global::Ixvirex.CharacterStatus>.IsExists)
                 {
-                    MonoSingletonBase<global::CharacterStatus>.Instance.SetPlayerFreeze(gameRoom.Rid, false);
+                    MonoSingletonBase<global::Ixvirex.CharacterStatus>.Instance.SetPlayerFreeze(gameRoom.Rid, false);
                 }
                 // Cleared only after the full sequence, so a round change that arrives during
                 // those 6 s is ignored.

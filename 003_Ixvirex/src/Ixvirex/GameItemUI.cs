@@ -202,9 +202,9 @@ namespace Ixvirex
 
             m_ItemUseButton.RemoveActions();
 
-            switch ((ItemEnum.Type)iCfg.Type)
+            switch (iCfg.Type)
             {
-                case ItemEnum.Type.PickUp:
+                case DataType.ThrowItemType.StickyBullet:
                     m_ItemUseButton.SetButtonType(1);
                     m_ItemUseButton.SetButtonPress(_buttonPress);
                     m_ItemUseButton.SetDragTrigger(_use);

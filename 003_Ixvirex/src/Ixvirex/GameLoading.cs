@@ -544,7 +544,7 @@ namespace Ixvirex
 
             if (TutorialSwitch.IsTutorialCompleted())
             {
-                if (ClientData.Instance.GameRoom.NetworkType == ClientType.SingleGame)
+                if (ClientData.Instance.GameRoom.NetworkType == ClientType.SinglePlayer)
                 {
                     GoogleAnalyticsHelper.LogScreen("單人遊戲場景", "Game_Single");
                 }

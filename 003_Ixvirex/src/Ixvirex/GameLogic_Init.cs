@@ -71,7 +71,7 @@ namespace Ixvirex
                 if (SpawnPointManager.IsExists) // 進到房間不一定有spawn點
                 {
                     SpawnPointManager spawnManager = SpawnPointManager.Instance;
-                    Transform spawnTrans = _fixedSpawnPoint ? spawnManager.GetUnrepeatableSpawnPoint_Cube(GameNetwork.MyRid)
+                    Transform spawnTrans = _fixedSpawnPoint ? spawnManager.GetUnrepeatableSpawnPoint_Cube(GameNetwork.MyRid, 0)
                                                             : spawnManager.GetSpawnPoint_Cube(GameNetwork.MyRid);
 
                     if (spawnTrans != null)
@@ -113,7 +113,7 @@ namespace Ixvirex
 
                     if (spawnManager != null)
                     {
-                        Transform spawnTrans = _fixedSpawnPoint ? spawnManager.GetUnrepeatableSpawnPoint_Cube(GameNetwork.MyRid)
+                        Transform spawnTrans = _fixedSpawnPoint ? spawnManager.GetUnrepeatableSpawnPoint_Cube(GameNetwork.MyRid, 0)
                                                                 : spawnManager.GetSpawnPoint_Cube(GameNetwork.MyRid);
 
                         if (spawnTrans != null)

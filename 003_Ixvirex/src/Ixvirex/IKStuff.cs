@@ -48,7 +48,7 @@ namespace Ixvirex
 
         private void AdjustHead()
         {
-            if (RoleController.Instance == null)
+            if (CharacterStatus.Instance.GetRoleController() == null)
             {
                 return;
             }
@@ -58,7 +58,7 @@ namespace Ixvirex
                 return;
             }
 
-            if (RoleController.Instance.GetLockTarget() == null)
+            if (CharacterStatus.Instance.GetRoleController().GetLockTarget() == null)
             {
                 // With no lock target the head eases back to straight ahead at SMOOTH_SPEED
                 // degrees per second, about 1.67 degrees at 60 fps.
@@ -66,7 +66,7 @@ namespace Ixvirex
             }
             else
             {
-                Vector3 target = RoleController.Instance.GetLockTarget().position;
+                Vector3 target = CharacterStatus.Instance.GetRoleController().GetLockTarget().position;
                 Vector3 dir_toTarget = (target - mNeck.Part.position).normalized;
                 Vector3 forward_neck = mNeck.Forward;
                 // Angles are measured in the XZ plane only, so target height never affects the
@@ -105,7 +105,7 @@ namespace Ixvirex
         {
             // Leaving the Fire state resets the weight, so the next shot blends in again from
             // zero.
-            if (mGun.Invalid() || mFrame.CurActState != NetworkFrame.ActionState.Fire)
+            if (mGun.Invalid() || mFrame.CurrentActionState != Role.ActionState.Fire)
             {
                 mLastWeight = 0.0f;
                 return;

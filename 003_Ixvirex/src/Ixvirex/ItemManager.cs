@@ -209,7 +209,7 @@ public sealed class ItemManager : MonoSingletonBase<ItemManager>
     /// </summary>
     void Instance_Event_OnStep(GameLogic _g) {
 #pragma warning restore IDE1006 // Naming Styles
-        if (_g.CurrentStep >= GameStep.TimesUp) {
+        if (_g.CurrentStep >= GameLogic.Step.GameOver) {
             GameLogic.Instance.Event_OnStep -= Instance_Event_OnStep;
             OpenAllItem();
         }
@@ -222,7 +222,7 @@ public sealed class ItemManager : MonoSingletonBase<ItemManager>
         UpdateItemSpawn(Time.deltaTime);
         // Throw line and pickup respawn keep running before the Ready step; only the cooldown UI
         // waits for it.
-        if (GameLogic.Instance.CurrentStep < GameStep.Ready) {
+        if (GameLogic.Instance.CurrentStep < GameLogic.Step.GameBegin) {
             return;
         }
         if (MonoSingletonBase<UIManager>.IsExists && mUI != null) {

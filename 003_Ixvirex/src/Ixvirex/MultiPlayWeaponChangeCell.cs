@@ -185,7 +185,7 @@ namespace Ixvirex
                                 equipedImage.color = m_ExpiredBgColor;
                                 equipedText.color = m_ExpiredTxtColor;
                             }
-                            else if (weapon.LeftType != WeaponItem.eLeftType.Unlimit)
+                            else if (weapon.LeftType != WeaponItem.LeftTimeType.Forever)
                             {
                                 var time = weapon.GetRemainTime();
                                 // 86400 seconds is one day; above that the tag shows days,

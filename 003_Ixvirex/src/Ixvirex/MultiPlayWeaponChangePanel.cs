@@ -347,7 +347,7 @@ namespace Ixvirex
 
                         Lobby.SetStarSpritesByWeaponLevel(weaponData.Value.level, starImages);
 
-                        if (weaponData.LeftType == WeaponItem.eLeftType.Unlimit)
+                        if (weaponData.LeftType == WeaponItem.LeftTimeType.Forever)
                         {
                             m_RemainTimeBg.gameObject.SetActive(false);
                             renewButton.gameObject.SetActive(false);

@@ -370,13 +370,13 @@ namespace Ixvirex
 
             switch (_weapon.WeaponType)
             {
-                case global::WeaponType.Gun:
+                case global::Ixvirex.WeaponType.Gun:
                     IGun gun = _weapon as IGun;
-                    mAbility = Role.AbilityFactory.GetAbility(gun.GunType, this);
+                    mAbility = AbilityFactory.GetAbility(gun.GunType, this);
                     break;
-                case global::WeaponType.Meele:
+                case global::Ixvirex.WeaponType.Meele:
                     IMelee meele = _weapon as IMelee;
-                    mAbility = Role.AbilityFactory.GetAbility(meele.MeeleType, this);
+                    mAbility = AbilityFactory.GetAbility(meele.MeeleType, this);
                     break;
             }
 
@@ -630,11 +630,7 @@ namespace Ixvirex
                 case Role.ActionState.ClimbR:
                     t_isProhibit = MonoSingletonBase<CharacterStatus>.Instance.HasBuff(PlayerID, BuffStatus.ProhibitMove);
                     break;
-                case Role.ActionState.Jet:
-                    break;
                 case Role.ActionState.Throw:
-                    break;
-                case Role.ActionState.Melee:
                     break;
                 case Role.ActionState.Dodge:
                     t_isProhibit = MonoSingletonBase<CharacterStatus>.Instance.HasBuff(PlayerID, BuffStatus.ProhibitDodge);
@@ -642,10 +638,6 @@ namespace Ixvirex
                 case Role.ActionState.Reload:
                     break;
                 case Role.ActionState.Repulse:
-                    break;
-                case Role.ActionState.Weak:
-                    break;
-                case Role.ActionState.Die:
                     break;
                 default:
                     break;
@@ -1669,7 +1661,7 @@ namespace Ixvirex
 
             switch (other.tag)
             {
-                case Tagname.CrouchZone:
+                case CrouchZone.ZONE_TAG:
                     // This is a refresh for the crouch zone already occupied. A different crouch
                     // trigger is ignored while any zone is active.
                     if (IsStayZone(StayZoneType.CROUCH) && mZonePt == other.gameObject.transform)
@@ -1701,7 +1693,7 @@ namespace Ixvirex
                         }
                     }
                     break;
-                case Tagname.AgainstZone:
+                case AgainstZone.ZONE_TAG:
                     if (IsStayZone(StayZoneType.AGAINST) && mZonePt == other.gameObject.transform)
                     {
                         EntranceStayZone(StayZoneType.AGAINST);
@@ -2098,7 +2090,7 @@ namespace Ixvirex
 
         private void OnPlayerReload(bool _isReload)
         {
-            SetActionState(_isReload ? Role.ActionState.Reload : Role.ActionState.StopReload);
+            SetActionState(_isReload ? Role.ActionState.Reload : Role.ActionState.CompleteReload);
         }
 
         private void OnPlayerShoot(int _shooter)
@@ -2266,7 +2258,7 @@ namespace Ixvirex
                     SetRoleDodge();
                 }
             }
-            else if (!t_isAgainstZone && mZonePt != null && mZonePt.tag.Equals(Tagname.CrouchZone))
+            else if (!t_isAgainstZone && mZonePt != null && mZonePt.tag.Equals(CrouchZone.ZONE_TAG))
             {
                 float t_angle = Vector2.Angle(new Vector2(this.mMovDir.x, this.mMovDir.z), new Vector2(mZonePt.forward.x, mZonePt.forward.z));
                 // The outside-of-cover climb applies only when movement runs within 45 degrees of

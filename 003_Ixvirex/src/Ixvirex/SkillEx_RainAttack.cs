@@ -23,7 +23,7 @@ namespace Ixvirex
 			AreaAlarmUnit areaAlarmObj = SpawnManager.Instance.SpawnUnit("effect/other_effect" , "EF_Hurt_Alert01", this.mTransform.position, Quaternion.identity, null, 30f) as AreaAlarmUnit ;
 			// Warning ring sized to the diameter and shown for the attack delay; blue for
 			// teammates and red otherwise.
-			areaAlarmObj.SetParam(mRawData.影響半徑 * 2f, this.mAttackDelay, MonoSingletonBase<CharacterStatus>.Instance.IsTeammate(this.mUser) ? AreaAlarmUnit.emColorType.Blue : AreaAlarmUnit.emColorType.Red);
+			areaAlarmObj.SetParam(mRawData.影響半徑 * 2f, this.mAttackDelay, MonoSingletonBase<CharacterStatus>.Instance.IsTeammate(this.mUser) ? AreaAlarmUnit.emColorType.Allay : AreaAlarmUnit.emColorType.Enemy);
 			AudioMixerManager.Instance.PlaySound( this.mTransform.position , null , this.mRawData.擊中音效 , "sound/skill_sound" , "sound" , true , false);
 			this.mIsRaining = false;
 

@@ -35,7 +35,7 @@ namespace Ixvirex
 
             //招中即出
             AreaAlarmUnit areaAlarm = SpawnManager.Instance.SpawnUnit("effect/other_effect", "EF_Hurt_Alert01", transform.position, Quaternion.identity) as AreaAlarmUnit;
-            areaAlarm.SetParam(RawData.影響半徑 * 2f, mAttackDelay, CharacterStatus.Instance.IsTeammate(UserID) ? AreaAlarmUnit.emColorType.Blue : AreaAlarmUnit.emColorType.Red);
+            areaAlarm.SetParam(RawData.影響半徑 * 2f, mAttackDelay, CharacterStatus.Instance.IsTeammate(UserID) ? AreaAlarmUnit.emColorType.Allay : AreaAlarmUnit.emColorType.Enemy);
             // Raised after the alarm is placed, so the alarm stays on the ground.
             transform.position += Vector3.up * 0.5f;
         }

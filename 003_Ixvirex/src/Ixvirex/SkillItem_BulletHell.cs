@@ -175,7 +175,7 @@ namespace Ixvirex
 
             // Only the owner's side sends the explosion damage; every client plays the sound and
             // effect.
-            if (mController != SkillItemBase.emControlMaster.Other)
+            if (mController != SkillItemBase.emControlMaster.None)
             {
                 MonoSingletonBase<SkillManager>.Instance.SendSkillShoot(UserID, SkillItemRID, _pos, Vector3.forward, SkillID, ShootType.Explosion_Sphere, this.WeaponIndex);
             }

@@ -148,7 +148,7 @@ namespace Ixvirex
             base.Despawn();
         }
 
-        private void OnRoleKilled(int _victim, int _murderer, string _itemID, bool _isHeahShot)
+        private void OnRoleKilled(int _victim, int _murderer)
         {
             // Killing the carrier sets HP to zero, cutting short the fuse instead of waiting out
             // its life.

@@ -32,7 +32,7 @@ namespace Ixvirex
 
                 if (targetP == null) continue;
 
-                if (targetP.AliveState != NetworkFrame.emAliveState.Alive) continue;
+                if (CharacterStatus.Instance.GetAliveState(targetP.PlayerID) != CharacterStatus.PlayerStatus.AliveState.ALIVE) continue;
 
                 targets.Add(targetP);
             }

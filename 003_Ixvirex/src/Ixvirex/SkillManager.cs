@@ -638,7 +638,7 @@ namespace Ixvirex
 
 			switch (_aliveState)
 			{
-				case CharacterStatus.PlayerStatus.AliveState.Alive:
+				case CharacterStatus.PlayerStatus.AliveState.ALIVE:
 					ResetAllSkills();
 					break;
 			}

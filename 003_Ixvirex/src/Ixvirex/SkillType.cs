@@ -70,5 +70,6 @@ namespace Ixvirex
         ShieldAegis       = 52,
         BlastHunter       = 53,
         HatredBlood       = 54,
+        HexagramHand      = 55,
     }
 }

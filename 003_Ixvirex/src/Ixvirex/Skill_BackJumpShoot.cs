@@ -32,7 +32,7 @@ namespace Ixvirex
         public override bool CanUseSkill()
         {
             // Leaning against a wall on either side blocks this skill.
-            if (RoleController.Instance.CurRolePose == Role.RolePose.AgainstL || RoleController.Instance.CurRolePose == Role.RolePose.AgainstR)
+            if (CharacterStatus.Instance.GetRoleController().CurRolePose == Role.RolePose.AgainstL || CharacterStatus.Instance.GetRoleController().CurRolePose == Role.RolePose.AgainstR)
             {
                 return false;
             }

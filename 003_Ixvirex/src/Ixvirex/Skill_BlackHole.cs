@@ -29,7 +29,7 @@ namespace Ixvirex
         public override bool CanUseSkill()
         {
             // Usable only while standing.
-            if (CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.Pose.Stand)
+            if (CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand)
             {
                 return false;
             }

@@ -63,8 +63,8 @@ namespace Ixvirex
                 // The angle is refreshed only while the preview shows, so UseSkill throws along
                 // the last previewed direction.
                 mUseAngle = Quaternion.LookRotation((AttackManager.Instance.AimHitPoint - mUseTrans.position).normalized);
-                Vector3 vec3Throw = mUseAngle * Vector3.forward * mSkillData.Speed;
-                mThrowLine.SetThrowLine(mUseTrans.position, mUseAngle, vec3Throw, mSkillData.AliveTime, 0);
+                Vector3 vec3Throw = mUseAngle * Vector3.forward * SData.Speed;
+                mThrowLine.SetThrowLine(mUseTrans.position, mUseAngle, vec3Throw, SData.AliveTime, 0);
             }
             else
             {

@@ -31,7 +31,7 @@ namespace Ixvirex
                 return false;
             }
             // Usable only while standing.
-            if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.Pose.Stand)
+            if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand)
             {
                 return false;
             }

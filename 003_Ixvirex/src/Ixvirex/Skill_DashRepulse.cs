@@ -29,7 +29,7 @@ namespace Ixvirex
             {
                 return false;
             }
-            if (CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.Pose.Stand)
+            if (CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand)
             {
                 return false;
             }

@@ -32,7 +32,7 @@ namespace Ixvirex
 		{
 			if (!base.CanUseSkill())
 				return false;
-			if (MonoSingletonBase<CharacterStatus>.Instance.GetLocalPlayerRolePose() != ERolePose.Stand)
+			if (MonoSingletonBase<CharacterStatus>.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand)
 				return false;
 			return true;
 		}

@@ -47,7 +47,7 @@ namespace Ixvirex
 			if (!base.CanUseSkill())
 				return false;
 
-			if (MonoSingletonBase<CharacterStatus>.Instance.GetLocalPlayerRolePose() != ERolePose.Stand)
+			if (MonoSingletonBase<CharacterStatus>.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand)
 				return false;
 			// Not allowed while in the ClimbF action state.
 			if (MonoSingletonBase<CharacterStatus>.Instance.GetLocalPlayerActionState() == ActionState.ClimbF)

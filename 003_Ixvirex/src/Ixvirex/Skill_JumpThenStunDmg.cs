@@ -36,7 +36,7 @@ namespace Ixvirex
 			
 			// Only usable while standing, so crouching or other poses are refused before the
 			// climbing check.
-			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.Pose.Stand)
+			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.RolePose.Stand)
 				return false;
 			
 			// 不能在爬牆時使用這個技能

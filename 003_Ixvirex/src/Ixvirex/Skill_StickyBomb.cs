@@ -15,7 +15,7 @@ namespace Ixvirex
 		public override bool CanUseSkill()
 		{
 			// Pose is checked before the base checks, so non-standing users are refused first.
-			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.Pose.Stand)
+			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.RolePose.Stand)
 				return false;
 			
 			return base.CanUseSkill();

@@ -18,7 +18,7 @@ namespace Ixvirex
 			if(base.CanUseSkill() == false)
 				return false;
 			
-			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.Pose.Stand)
+			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.RolePose.Stand)
 				return false;
 			
 			return true;

@@ -166,7 +166,7 @@ namespace Ixvirex
 				return;
 			
 			// 允許重生後才使用時光回溯
-			if(_aliveStatus == CharacterStatus.PlayerStatus.AliveState.Alive)
+			if(_aliveStatus == CharacterStatus.PlayerStatus.AliveState.ALIVE)
 			{
 				// Reviving restarts the wait, so the rewind cannot reach records from before
 				// death.

@@ -46,7 +46,7 @@ namespace Ixvirex
 		/// </summary>
 		public override bool CanUseSkill()
 		{
-			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.Pose.Stand)
+			if(CharacterStatus.Instance.GetLocalPlayerRolePose() != Ixvirex.Role.RolePose.Stand)
 				return false;
 			
 			if(CharacterStatus.Instance.GetLocalPlayerActionState() == Ixvirex.Role.ActionState.Skill)

@@ -208,7 +208,7 @@ namespace Ixvirex
                 return;
 
             // 死掉
-            if (_aliveState != CharacterStatus.PlayerStatus.AliveState.Alive)
+            if (_aliveState != CharacterStatus.PlayerStatus.AliveState.ALIVE)
             {
                 // 解除鎖定目標
                 mCameraContorl.SetLockTarget(null);

@@ -263,7 +263,7 @@ namespace Ixvirex
             }
         }
 
-        public SpawnUnit SpawnUnit( string _type , string _name , Vector3 _pos , Quaternion _rot , Transform _fatherTrans , float _deathTime = 30 )
+        public SpawnUnit SpawnUnit( string _type , string _name , Vector3 _pos , Quaternion _rot , Transform _fatherTrans = null , float _deathTime = 30 )
         {
             if( string.IsNullOrEmpty(_name) ) return null;
 

@@ -192,7 +192,7 @@ namespace Ixvirex
             TimeModel = mModel;
 
             // PickITem之後才能使用
-            if (GameLogic.Instance.CurrentStep >= GameLogic.Step.PickItem)
+            if (GameLogic.Instance.CurrentStep >= GameLogic.Step.GameBegin)
             {
                 m_View.TimerButton.onClick.AddListener(OnTimerButtonClick);
             }
@@ -204,7 +204,7 @@ namespace Ixvirex
 
         private void GameLogic_Event_OnStep(GameLogic _g)
         {
-            if (_g.CurrentStep >= GameLogic.Step.PickItem)
+            if (_g.CurrentStep >= GameLogic.Step.GameBegin)
             {
                 m_View.TimerButton.onClick.AddListener(OnTimerButtonClick);
                 // The handler unsubscribes after wiring the button, so the listener is added only

@@ -125,7 +125,7 @@ namespace Ixvirex
             }
 
             // Hidden when the local player is not standing and is within 5 units of the zone.
-            return CharacterStatus.Instance.GetLocalPlayerRolePose() != MecanimController.RolePose.Stand
+            return CharacterStatus.Instance.GetLocalPlayerRolePose() != Role.RolePose.Stand
                  && Vector3.Distance(this.transform.position, CharacterStatus.Instance.Table[CharacterStatus.Instance.MinePlayerID].Owner.transform.position) < 5.0f;
         }
 

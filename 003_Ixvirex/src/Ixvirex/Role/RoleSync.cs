@@ -254,7 +254,7 @@ namespace Ixvirex.Role
                     LockTargetType attackType = (LockTargetType)_targetType;
                     switch (attackType)
                     {
-                        case LockTargetType.Character:
+                        case LockTargetType.Player:
                             if (CharacterStatus.Instance.Table.ContainsKey(_targetID))
                                 SkillManager.Instance.SkillItemCollect[_itemID].AttackTarget = CharacterStatus.Instance.Table[_targetID];
                             else
