@@ -58,7 +58,7 @@ namespace Ixvirex
                 return;
             }
 
-            if (CharacterStatus.Instance.GetRoleController().GetLockTarget() == null)
+            if (CameraControlManager.Instance.LockTarget == null)
             {
                 // With no lock target the head eases back to straight ahead at SMOOTH_SPEED
                 // degrees per second, about 1.67 degrees at 60 fps.
@@ -66,7 +66,7 @@ namespace Ixvirex
             }
             else
             {
-                Vector3 target = CharacterStatus.Instance.GetRoleController().GetLockTarget().position;
+                Vector3 target = CameraControlManager.Instance.LockTarget.LockTrans.position;
                 Vector3 dir_toTarget = (target - mNeck.Part.position).normalized;
                 Vector3 forward_neck = mNeck.Forward;
                 // Angles are measured in the XZ plane only, so target height never affects the

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JsonFx.Json;
 using UnityEngine;
 
 namespace Ixvirex

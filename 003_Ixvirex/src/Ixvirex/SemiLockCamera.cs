@@ -103,7 +103,7 @@ namespace Ixvirex
             mLerpFactor += mLerpSpeed * Time.deltaTime;
             mLerpFactor = Mathf.Clamp(mLerpFactor, 0, 1);
 
-            Vector3 playerAngle = CharacterStatus.Instance.GetRoleController().RoleLookPt.rotation.eulerAngles;
+            Vector3 playerAngle = CharacterStatus.Instance.GetLocalPlayerLookPtTrans().rotation.eulerAngles;
             Vector3 camAngle = mCameraContorl.CachedTrans.rotation.eulerAngles;
 
             if (IsSemiLocking)
