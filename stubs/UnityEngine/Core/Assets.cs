@@ -18,6 +18,26 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>JSON as the engine's serializer sees a class: public fields and [SerializeField] private ones.</summary>
+    internal sealed class SerializedFieldResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+    {
+        internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new SerializedFieldResolver() };
+        protected override List<System.Reflection.MemberInfo> GetSerializableMembers(Type type)
+        {
+            List<System.Reflection.MemberInfo> members = base.GetSerializableMembers(type);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (f.IsDefined(typeof(SerializeField), false) && !members.Contains(f)) members.Add(f);
+            return members;
+        }
+        protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+        {
+            Newtonsoft.Json.Serialization.JsonProperty p = base.CreateProperty(member, memberSerialization);
+            if (member.IsDefined(typeof(SerializeField), false)) p.Readable = p.Writable = true;
+            return p;
+        }
+    }
+
     internal static partial class AssetLoader
     {
         private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -82,7 +102,7 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 ScriptableObject so = ScriptableObject.CreateInstance(type);
-                try { JsonConvert.PopulateObject(text, so); }
+                try { JsonConvert.PopulateObject(text, so, SerializedFieldResolver.Settings); }
                 catch (JsonException e) { Debug.LogError("Asset '" + name + "' is not JSON for " + type.Name + ": " + e.Message); }
                 o = so;
             }
@@ -316,10 +336,10 @@ namespace UnityEngine
         public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {
-            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None);
+            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, SerializedFieldResolver.Settings);
         }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite); }
+        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, SerializedFieldResolver.Settings); }
+        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, SerializedFieldResolver.Settings); }
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, SerializedFieldResolver.Settings); }
     }
 }
