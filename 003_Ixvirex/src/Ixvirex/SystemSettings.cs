@@ -18,7 +18,7 @@ namespace Ixvirex
             Custom
         }
 
-        public static event Action Event_ResolutionChanged = delegate { };
+        public static event Action<float> Event_ResolutionChanged = delegate { };
 
         private static int mNativeWidth;
         private static int mNativeHeight;
@@ -46,7 +46,7 @@ namespace Ixvirex
                 Screen.SetResolution(Mathf.RoundToInt(mNativeWidth * rate), Mathf.RoundToInt(mNativeHeight * rate), true);
             }
             ScaleFactor = rate;
-            Event_ResolutionChanged();
+            Event_ResolutionChanged(ScaleFactor);
         }
 
         /// <summary>Quality 2 is full-size textures, 1 half, 0 quarter.</summary>
