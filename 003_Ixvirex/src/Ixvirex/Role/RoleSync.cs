@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using VoiceChat;
-using GameNetwork;
+using static Ixvirex.GameNetwork;
 
 namespace Ixvirex.Role
 {
@@ -254,7 +254,7 @@ namespace Ixvirex.Role
                     LockTargetType attackType = (LockTargetType)_targetType;
                     switch (attackType)
                     {
-                        case LockTargetType.Character:
+                        case LockTargetType.Player:
                             if (CharacterStatus.Instance.Table.ContainsKey(_targetID))
                                 SkillManager.Instance.SkillItemCollect[_itemID].AttackTarget = CharacterStatus.Instance.Table[_targetID];
                             else
