@@ -78,7 +78,7 @@ public partial class ClientData
             }
             catch (Exception e)
             {
-                DebugHelper.LogException(e);
+                Debug.LogException(e);
             }
         }
         else
