@@ -235,6 +235,7 @@ namespace UnityEngine
             try
             {
                 copy = CopyNode(source, map);
+                copy.name = source.name + "(Clone)";
                 foreach (KeyValuePair<Object, Object> pair in map)
                     if (pair.Key is Component && !(pair.Key is Transform)) CopyFields((Component)pair.Key, (Component)pair.Value, map);
                 if (parent != null) copy.m_Transform.SetParent(parent, worldPositionStays);

@@ -69,7 +69,6 @@ namespace UnityEngine
                 return copy;
             }
             GameObject clone = GameObject.CloneTree(go, parent, worldPositionStays);
-            clone.name = go.name + "(Clone)";
             if (comp == null) return clone;
             int index = go.m_Components.IndexOf(comp);
             return clone.m_Components[index];
