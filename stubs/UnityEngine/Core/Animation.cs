@@ -117,8 +117,8 @@ namespace UnityEngine
         public int GetInteger(int id) { return Get(id, 0); }
         public void SetBool(string name, bool value) { m_Params[Key(name)] = value; }
         public void SetBool(int id, bool value) { m_Params[id] = value; }
-        public bool GetBool(string name) { return Get(StringToHash(name), false); }
-        public bool GetBool(int id) { return Get(id, false); }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { Trigger t = Get<Trigger>(id, null); return t != null ? t.set : Get(id, false); }
         public void SetTrigger(string name) { m_Params[Key(name)] = new Trigger { set = true }; }
         public void SetTrigger(int id) { m_Params[id] = new Trigger { set = true }; }
         public void ResetTrigger(string name) { m_Params[Key(name)] = new Trigger(); }
