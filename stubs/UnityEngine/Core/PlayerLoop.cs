@@ -109,7 +109,11 @@ namespace UnityEngine
             Broadcast("Update");
             RunInvokes();
             foreach (Tuple<Func<bool>, Action, int> w in s_Waits.ToArray())
-                if (w.Item3 < Time.frameCount && w.Item1()) { s_Waits.Remove(w); w.Item2(); }
+                if (w.Item3 < Time.frameCount && w.Item1())
+                {
+                    s_Waits.Remove(w);
+                    try { w.Item2(); } catch (Exception e) { Debug.LogException(e); }
+                }
             StepCoroutines(Phase.Update);
             if (Updated != null)
                 try { Updated(); } catch (Exception e) { Debug.LogException(e); }

@@ -68,7 +68,7 @@ namespace UnityEngine
                     try { build(); } catch (Exception e) { Debug.LogException(e); }
                 }
                 else Debug.LogWarning("Scene '" + r.name + "' is not in the scene table: loaded as an empty scene.");
-                r.op.Finish();
+                try { r.op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
         }
     }
