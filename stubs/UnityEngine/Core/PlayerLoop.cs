@@ -93,7 +93,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
         public static void Frame(float deltaTime)
         {
-            float dt = Mathf.Min(deltaTime, Time.maximumDeltaTime);
+            float dt = Mathf.Max(0f, deltaTime);
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.unscaledTime += dt;
