@@ -65,6 +65,8 @@ namespace UnityEngine
             Time.frameCount = 0;
             QuitRequested = false;
         }
+        /// <summary>Runs once a frame after the scripts' Update (stand-ins of plugins that tick over the loop hook in here).</summary>
+        public static event Action Updated;
 
         /// <summary>Runs every static method marked [RuntimeInitializeOnLoadMethod] in the assemblies (BeforeSceneLoad ones first).</summary>
         public static void RunInitializeOnLoadMethods(params Assembly[] assemblies)
@@ -113,6 +115,8 @@ namespace UnityEngine
                     try { w.Item2(); } catch (Exception e) { Debug.LogException(e); }
                 }
             StepCoroutines(Phase.Update);
+            if (Updated != null)
+                try { Updated(); } catch (Exception e) { Debug.LogException(e); }
             Broadcast("LateUpdate");
             StepCoroutines(Phase.EndOfFrame);
             for (int i = s_DestroyLater.Count - 1; i >= 0; i--)
