@@ -65,7 +65,7 @@ namespace Ixvirex
         public Vector3 PlayerFirePoint { get { return CharacterStatus.Instance.GetLocalPlayerShootPoint(); } }
 
         #region weapons
-        /// <summary>The weapon in a player's slot; a player's weapons are made from the room's role info the first time they are asked for.</summary>
+        /// <summary>The weapon in a player's slot; a player's weapons are made from the room's role info the first time it is there to read.</summary>
         public IWeapon GetPlayerWeapon(int _rid, int _index = 0)
         {
             List<IWeapon> weapons;
@@ -83,7 +83,8 @@ namespace Ixvirex
                             weapons.Add(w);
                     }
                 }
-                mPlayerWeapons[_rid] = weapons;
+                if (weapons.Count > 0)
+                    mPlayerWeapons[_rid] = weapons;
             }
             return _index >= 0 && _index < weapons.Count ? weapons[_index] : null;
         }
