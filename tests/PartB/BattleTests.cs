@@ -135,6 +135,45 @@ namespace Ixvirex.Tests.PartB
             AttackManager.Event_SomebodyShoot -= onShoot;
             Object.DestroyImmediate(attack.gameObject);
         }
+
+        [Fact]
+        public void TheFireButtonTakesThePoseThenShootsUntilReleased()
+        {
+            var status = Battle.Status();
+            var me = Battle.AddPlayer(status, 0, 100f);
+            me.Frame = new GameObject("me").AddComponent<RoleController>();
+            Battle.Rifle("W3");
+            ClientData.Instance.GameRoom.RoleInfo[0] = new GameRoleData { WeaponList = new List<WeaponExtra> { new WeaponExtra { ItemID = "W3" } } };
+            var attack = new GameObject("attack").AddComponent<AttackManager>();
+            int poses = 0, stops = 0, shots = 0;
+            System.Action onPose = () => poses++, onStop = () => stops++;
+            System.Action<int> onShoot = rid => shots++;
+            AttackManager.Event_PlayerReadyAttackPose += onPose;
+            AttackManager.Event_PlayerStopAttackPose += onStop;
+            AttackManager.Event_SomebodyShoot += onShoot;
+
+            PlayerLoopDriver.Frame(0.1f);
+            Assert.IsType<Gun_Dual>(attack.Weapon);
+            attack.ButtonFire();
+            PlayerLoopDriver.Frame(0.1f);
+            Assert.Equal(1, poses);
+            attack.FirePoseReady(true);
+            Assert.Equal(1, shots);
+            Assert.Equal(29, ((IGun)attack.Weapon).RemainBullet);
+            attack.ButtonStopFire();
+            PlayerLoopDriver.Frame(0.1f);
+            Assert.Equal(0, stops);     // the pose holds until the gun could fire again (0.5 s)
+            for (int i = 0; i < 5; i++)
+                PlayerLoopDriver.Frame(0.1f);
+            Assert.Equal(1, stops);
+            Assert.Equal(AttackManager.AttackStatus.Idle, attack.AttackState);
+
+            AttackManager.Event_PlayerReadyAttackPose -= onPose;
+            AttackManager.Event_PlayerStopAttackPose -= onStop;
+            AttackManager.Event_SomebodyShoot -= onShoot;
+            Object.DestroyImmediate(attack.gameObject);
+            Object.DestroyImmediate(me.Frame.gameObject);
+        }
     }
 
     [Collection("Battle")]

@@ -45,6 +45,7 @@ namespace Ixvirex
         private IWeapon mWeapon;
         private bool mPoseRequested;
         private bool mWasReloading;
+        private WeaponControlType mOperateType = WeaponControlType.None;
 
         public IWeapon Weapon { get { return mWeapon; } }
         public WeaponControlBase WeaponControl { get; private set; }
@@ -52,7 +53,7 @@ namespace Ixvirex
         public GunType CurrentGunType { get { IGun gun = mWeapon as IGun; return gun != null ? gun.GunType : GunType.None; } }
         public bool IsUseSniper
         {
-            get { return WeaponControl != null && (WeaponControl.ControlType == WeaponControlType.ScopeFire || WeaponControl.ControlType == WeaponControlType.ScopeCanFire); }
+            get { return mOperateType == WeaponControlType.ScopeFire || mOperateType == WeaponControlType.ScopeCanFire; }
         }
         public bool IsSniperScopeOn { get; private set; }
         public bool IsPressFireButton { get; private set; }
@@ -128,7 +129,8 @@ namespace Ixvirex
             if (mWeapon != null)
                 mWeapon.Deactivate();
             mWeapon = _weapon;
-            WeaponControl = CreateControl(_weapon);
+            mOperateType = GetOperateType(_weapon);
+            WeaponControl = CreateControl(mOperateType);
             AttackState = AttackStatus.Idle;
             mPoseRequested = false;
             if (mWeapon != null)
@@ -137,14 +139,19 @@ namespace Ixvirex
                 Event_WeaponChanged(mWeapon);
         }
 
-        /// <summary>The item's 武器操作模組 says how the weapon is operated.</summary>
-        private static WeaponControlBase CreateControl(IWeapon _weapon)
+        /// <summary>The item's 武器操作模組 says how the weapon is operated (scoped weapons aim through the sniper scope).</summary>
+        private static WeaponControlType GetOperateType(IWeapon _weapon)
         {
             Data_Item item;
-            WeaponControlType type = WeaponControlType.ButtonFire;
             if (_weapon != null && Data.Item != null && Data.Item.TryGet(_weapon.WData.ID, out item) && item != null)
-                type = (WeaponControlType)item.IWeapon.OperateModule;
-            switch (type)
+                return (WeaponControlType)item.IWeapon.OperateModule;
+            return WeaponControlType.ButtonFire;
+        }
+
+        /// <summary>Operations without a control of their own are fired by the button.</summary>
+        private static WeaponControlBase CreateControl(WeaponControlType _type)
+        {
+            switch (_type)
             {
                 case WeaponControlType.None: return new WeaponControl_None();
                 case WeaponControlType.HoldSkill: return new WeaponControl_LinkSkill();
