@@ -174,6 +174,27 @@ namespace Ixvirex.Tests.PartB
             Object.DestroyImmediate(attack.gameObject);
             Object.DestroyImmediate(me.Frame.gameObject);
         }
+
+        [Fact]
+        public void TheServersHitResultSetsWhatIsLeftAndIsOfferedOnlyToItsOwnKindOfTarget()
+        {
+            var status = Battle.Status(GameMode.Occupy);
+            Battle.AddPlayer(status, 2, 100f);
+            var attack = new GameObject("attack").AddComponent<AttackManager>();
+            var hits = new List<int>();
+            System.Action<int, int, string, emHitType> onHit = (shooter, victim, id, type) => hits.Add(victim);
+            AttackManager.Event_SomebodyHit += onHit;
+            Transform trans = null;
+
+            Assert.True(attack.DealWithPlayerHit(1, 2, "W1", -35f, 65f, Vector3.zero, Vector3.forward, Vector3.zero, emHitType.HeadShot, ref trans, false));
+            Assert.Equal(65f, status.Table[2].GetCurEnergy(CharacterStatus.PlayerStatus.EnergyType.HP), 3);
+            Assert.False(attack.DealWithPlayerHit(1, 9, "W1", -35f, 65f, Vector3.zero, Vector3.forward, Vector3.zero, emHitType.Normal, ref trans, false));
+            Assert.False(attack.DealWithSkillItemHit(1, 2, "W1", -35f, 65f, Vector3.zero, Vector3.forward, Vector3.zero, emHitType.Normal, ref trans, false));
+            Assert.Equal(new[] { 2 }, hits);
+
+            AttackManager.Event_SomebodyHit -= onHit;
+            Object.DestroyImmediate(attack.gameObject);
+        }
     }
 
     [Collection("Battle")]

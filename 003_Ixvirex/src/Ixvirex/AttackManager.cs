@@ -568,6 +568,7 @@ namespace Ixvirex
                 amount *= Mathf.Max(0f, 2f - status.GetDefenceAdjusting(hit.RID));
                 if (amount < 0f)
                     status.DamagePlayer(hit.RID, _shooter, amount, hit.DamageType);
+                ApplySkillForce(hit.RID, _id, _hitPos);
                 if (Event_SomebodyHit != null) Event_SomebodyHit(_shooter, hit.RID, _id, hit.DamageType);
             }
             foreach (var hit in _hits.Monsters)
@@ -603,6 +604,7 @@ namespace Ixvirex
                 return false;
             CharacterStatus.Instance.SetPlayerHP(_target, _hpLeft);
             _trans = status.TargetBody();
+            ApplySkillForce(_target, _itemID, _hitPos);
             if (_showEffect && _hpPatch < 0f)
                 ShowHitBloodEffect(HIT_BLOOD_EFFECT, _hitPos, _fireDir, _itemID);
             if (GameLogic.IsMonster(_target))
@@ -614,6 +616,31 @@ namespace Ixvirex
             if (_hpPatch > 0f && Event_SomebodyDrainBlood != null)
                 Event_SomebodyDrainBlood(_shooter, _target, _itemID);
             return true;
+        }
+
+        /// <summary>
+        /// A skill hit that gives force (擊中給力) knocks the unit away from where it hit; a black
+        /// hole instead pulls it there over the skill's flight time (技能作用飛行時間, ms).
+        /// </summary>
+        private void ApplySkillForce(int _target, string _skillID, Vector3 _hitPos)
+        {
+            Data_CharacterSkill skill;
+            CharacterStatus.PlayerStatus status;
+            if (Data.CharacterSkill == null || !Data.CharacterSkill.TryGet(_skillID, out skill) || skill.擊中給力 <= 0f ||
+                !CharacterStatus.Instance.Table.TryGetValue(_target, out status) || status.TargetBody() == null)
+                return;
+            SkillType type = (SkillType)skill.技能群組;
+            if (type == SkillType.BlackHole)
+            {
+                float duration = skill.技能作用飛行時間 * 0.001f;
+                CharacterStatus.Instance.PullPlayerToDestination(_target, _hitPos, duration);
+                if (Event_PullPlayer != null) Event_PullPlayer(_target, type, _hitPos, duration);
+                return;
+            }
+            Vector3 dir = status.TargetBody().position - _hitPos;
+            CharacterStatus.Instance.AddForceToPlayer(_target, dir, skill.擊中給力, false);
+            if (Event_AddForceToPlayer != null) Event_AddForceToPlayer(_target, type, dir, skill.擊中給力);
+            if (Event_PlayerKnockBack != null) Event_PlayerKnockBack(_target, dir, skill.擊中給力);
         }
 
         public bool DealWithZoneHit(int _shooter, int _target, float _hpPatch, float _hpLeft, emHitType _hitType, ref Transform _trans, bool _showEffect)
