@@ -1,0 +1,502 @@
+// Stand-in for the game server's command handlers (not available): the client's socket commands (ClientData,
+// Login2, the lobby pages) answered from the player's record (PlayerState.cs) and the design tables the client
+// loads too (data/data/*.gs). Replies have the shapes of ClientData's com_* handlers. Payment answers "unpaid";
+// unknown commands are logged and get no answer.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    internal sealed class Commands
+    {
+        private readonly Server mServer;
+        private readonly Dictionary<string, Action<Session, JsonNode, string>> mHandlers;
+        private Dictionary<string, JsonObject> mItems;
+
+        public Commands(Server _server)
+        {
+            mServer = _server;
+            mHandlers = new Dictionary<string, Action<Session, JsonNode, string>>
+            {
+                { "_ping", (s, a, raw) => s.Send("_pong") },
+                { "_PONG", (s, a, raw) => { } },
+                { "!ping", (s, a, raw) => { } },
+                { "login", Login },
+                { "get_player_initial_data", (s, a, raw) => InitialData(s) },
+                { "delete_user", DeleteUser },
+                { "set_tutorial", SetTutorial },
+                { "rename", Rename },
+                { "news", (s, a, raw) => s.Send("news", new JsonObject { ["result"] = 1, ["list"] = new JsonArray() }.ToJsonString()) },
+                { "news_v2", (s, a, raw) => s.Send("news_v2", new JsonObject { ["result"] = 1, ["list"] = new JsonArray() }.ToJsonString()) },
+                { "do_guestID_info", (s, a, raw) => s.Send("do_guestID_info", new JsonArray(1, new JsonObject { ["google"] = "", ["fb"] = "" }).ToJsonString()) },
+                { "mall_buy", MallBuy },
+                { "get_mail_detail", MailDetail },
+                { "get_mail_reward", MailReward },
+                { "del_mail", DeleteMail },
+                { "daily_check_in", DailyCheckIn },
+                { "request_bill_options", (s, a, raw) => s.Send("set_bill_options", new JsonArray(Table("iap").Keys.Select(k => (JsonNode)k).ToArray()).ToJsonString()) },
+                { "begin_bill", Unpaid },
+                { "iapp_bill_plan", Unpaid },
+                { "finish_bill", Unpaid },
+                { "ios_bill_pre", Unpaid },
+                { "team_create", TeamCreate },
+                { "team_start", TeamStart },
+                { "loading_complete", (s, a, raw) => s.Send("scene_transition", Ok().ToJsonString()) },
+                { "game_finish", GameFinish },
+            };
+        }
+
+        public void Handle(Session _session, string _name, string _arg)
+        {
+            Action<Session, JsonNode, string> handler;
+            if (!mHandlers.TryGetValue(_name, out handler))
+            {
+                Server.Log("unknown command " + _name + " " + _arg);
+                return;
+            }
+            if (_session.Player == null && _name != "login" && _name[0] != '_' && _name[0] != '!')
+            {
+                Server.Log("not logged in: " + _name);
+                return;
+            }
+            JsonNode arg = null;
+            try { arg = _arg.Length > 0 && (_arg[0] == '{' || _arg[0] == '[') ? JsonNode.Parse(_arg) : null; }
+            catch (Exception) { }
+            try { handler(_session, arg, _arg); }
+            catch (Exception e) { Server.Log(_name + " failed: " + e.Message); }
+        }
+
+        private static JsonObject Ok()
+        {
+            return new JsonObject { ["result"] = 1 };
+        }
+
+        private static JsonObject Fail(string _err)
+        {
+            return new JsonObject { ["result"] = 0, ["err"] = _err };
+        }
+
+        private static string Str(JsonNode _node, string _key, string _default = "")
+        {
+            JsonNode v = _node == null ? null : _node[_key];
+            return v == null ? _default : v.ToString();
+        }
+
+        private static int Int(JsonNode _node, string _key, int _default = 0)
+        {
+            int v;
+            return int.TryParse(Str(_node, _key, null), out v) ? v : _default;
+        }
+
+        private static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        /// <summary>A design table's rows by Id, read from the same bundle file the client loads.</summary>
+        private Dictionary<string, JsonObject> Table(string _name)
+        {
+            string file = Path.Combine(mServer.DataDir, "data", _name.ToLowerInvariant() + ".gs");
+            var rows = new Dictionary<string, JsonObject>();
+            if (!File.Exists(file)) return rows;
+            JsonObject bundle = (JsonObject)JsonNode.Parse(File.ReadAllText(file));
+            foreach (var asset in bundle)
+                foreach (JsonNode row in (JsonArray)asset.Value["Content"])
+                    rows[(string)row["Id"]] = (JsonObject)row;
+            return rows;
+        }
+
+        // ---- login ----
+
+        /// <summary>login {type, uuid, account, session_key, ver, args}: the device id names the account.</summary>
+        private void Login(Session _s, JsonNode _arg, string _raw)
+        {
+            string account = Str(_arg, "uuid");
+            if (account == string.Empty) account = Str(_arg, "account");
+            if (account == string.Empty) account = Guid.NewGuid().ToString("N");
+            if (mServer.RefuseLogin || account == "refused")
+            {
+                Server.Log("login refused: " + account);
+                _s.Send("login", Fail("C0005").ToJsonString());
+                return;
+            }
+            _s.Account = account;
+            _s.Player = mServer.Players.Find(account, File.ReadAllText(Path.Combine(mServer.DataDir, "new_player.json")));
+            var reply = Ok();
+            reply["account"] = account;
+            reply["session_key"] = mServer.Players.NewSession(account);
+            reply["review"] = 0;
+            _s.Send("login", reply.ToJsonString());
+            _s.Tcp.SetReconnectKey(_s);
+            Server.Log("login " + account + " as " + _s.Player["user"]["name"]);
+        }
+
+        private void InitialData(Session _s)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p => (JsonObject)p.DeepClone());
+            reply["result"] = 1;
+            reply["server_time"] = Now();
+            _s.Send("get_player_initial_data", reply.ToJsonString());
+        }
+
+        /// <summary>delete_user: the record starts over; the login flow then gets the new player's data.</summary>
+        private void DeleteUser(Session _s, JsonNode _arg, string _raw)
+        {
+            mServer.Players.Delete(_s.Account);
+            _s.Player = mServer.Players.Find(_s.Account, File.ReadAllText(Path.Combine(mServer.DataDir, "new_player.json")));
+            InitialData(_s);
+        }
+
+        private void SetTutorial(Session _s, JsonNode _arg, string _raw)
+        {
+            int step = Int(_arg, "step", -1);
+            if (step < 0)
+            {
+                _s.Send("set_tutorial", Fail("E0001").ToJsonString());
+                return;
+            }
+            mServer.Players.Change(_s.Player, p => p["user"]["tutorial"] = step);
+            var reply = Ok();
+            reply["step"] = step;
+            _s.Send("set_tutorial", reply.ToJsonString());
+        }
+
+        private void Rename(Session _s, JsonNode _arg, string _raw)
+        {
+            string name = Str(_arg, "name").Trim();
+            JsonObject reply;
+            if (name.Length == 0 || name.Length > 12)
+                reply = Fail("E0047");
+            else if (mServer.Players.Change(_s.Player, p => p["user"]["name"].ToString() != name && (int)p["user"]["money"][2] < 1 && !p["user"]["name"].ToString().StartsWith("Guest")))
+                reply = Fail("E0146");
+            else
+            {
+                reply = Ok();
+                mServer.Players.Change(_s.Player, p =>
+                {
+                    JsonObject user = (JsonObject)p["user"];
+                    if (!user["name"].ToString().StartsWith("Guest")) user["money"][2] = (int)user["money"][2] - 1;
+                    user["name"] = name;
+                    reply["money"] = user["money"].DeepClone();
+                    return 0;
+                });
+                reply["name"] = name;
+            }
+            _s.Send("rename", reply.ToJsonString());
+        }
+
+        // ---- backpack and money ----
+
+        /// <summary>Puts items into the backpack (a stack of the same item grows) and returns the changed entries.</summary>
+        private JsonObject AddItem(JsonObject _player, string _itemId, int _count, int _days, JsonObject _changed = null)
+        {
+            _changed = _changed ?? new JsonObject();
+            if (mItems == null) mItems = Table("item");
+            JsonObject backpack = (JsonObject)_player["backpack"];
+            JsonObject row;
+            mItems.TryGetValue(_itemId, out row);
+            int category = Int(row, "道具類別");
+            string key = category == 11 ? null : backpack.Where(kv => Str(kv.Value, "item_id") == _itemId).Select(kv => kv.Key).FirstOrDefault();
+            if (key == null)
+            {
+                int next = backpack.Select(kv => int.TryParse(kv.Key, out int n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+                key = next.ToString();
+                backpack[key] = new JsonObject
+                {
+                    ["item_type"] = new JsonArray(category, ItemSubType(row)),
+                    ["item_id"] = _itemId,
+                    ["item_num"] = 0,
+                    ["ctime"] = Now(),
+                    ["left_type"] = _days > 0 ? 1 : 0,
+                    ["left_time"] = _days * 86400,
+                };
+            }
+            backpack[key]["item_num"] = (int)backpack[key]["item_num"] + _count;
+            _changed[key] = backpack[key].DeepClone();
+            return _changed;
+        }
+
+        private static int ItemSubType(JsonObject _row)
+        {
+            string[] weapons = { "步槍", "狙擊槍", "雙槍", "獵弓", "雙刀", "撲克牌", "火焰槍", "重機槍", "粒子槍", "巨型砲", "連狙槍", "拳套", "霰彈槍", "連弩", "飛行器" };
+            return Array.IndexOf(weapons, Str(_row, "物品類型")) + 1;
+        }
+
+        /// <summary>Takes money (0 diamond, 1 gold); false when there is not enough.</summary>
+        private static bool Pay(JsonObject _player, int _moneyType, int _price)
+        {
+            JsonArray money = (JsonArray)_player["user"]["money"];
+            if (_price < 0 || (int)money[_moneyType] < _price) return false;
+            money[_moneyType] = (int)money[_moneyType] - _price;
+            return true;
+        }
+
+        /// <summary>mall_buy {idx, item_id, money_type 0/1, price, item_num, item_livetime}: the price is the mall's, not the client's.</summary>
+        private void MallBuy(Session _s, JsonNode _arg, string _raw)
+        {
+            string mallId = Str(_arg, "idx"), itemId = Str(_arg, "item_id");
+            int moneyType = Int(_arg, "money_type"), amount = Int(_arg, "item_num", 1);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode item = p["mall"].AsObject().Select(c => c.Value[mallId]).FirstOrDefault(i => i != null);
+                if (item == null || Str(item, "item_id") != itemId) return Fail("E0001");
+                JsonNode sell = item["sell"].AsArray().FirstOrDefault(o => Int(o, "amount") == amount);
+                int price = sell == null ? -1 : (int)sell["price"][moneyType];
+                if (price <= 0) return Fail("E0001");
+                if (!Pay(p, moneyType, price)) return Fail("E0014");
+                JsonObject r = Ok();
+                r["money_type"] = moneyType == 0 ? 2 : 1; // the reply names the Currency (2 diamond, 1 gold)
+                r["price"] = price;
+                r["backpack"] = AddItem(p, itemId, amount, Int(sell, "day"));
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("mall_buy", reply.ToJsonString());
+        }
+
+        // ---- mail ----
+
+        private void MailDetail(Session _s, JsonNode _arg, string _raw)
+        {
+            string id = Str(_arg, "mail_id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode mail = p["mail"][id];
+                if (mail == null) return Fail("E0001");
+                if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
+                JsonObject r = Ok();
+                r["mail"] = mail.DeepClone();
+                return r;
+            });
+            _s.Send("get_mail_detail", reply.ToJsonString());
+        }
+
+        /// <summary>get_mail_reward {"mail_id":n}: the attached items go into the backpack once.</summary>
+        private void MailReward(Session _s, JsonNode _arg, string _raw)
+        {
+            string id = Str(_arg, "mail_id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode mail = p["mail"][id];
+                JsonArray items = mail == null ? null : mail["item"] as JsonArray;
+                if (items == null || items.Count == 0) return Fail("E0001");
+                JsonObject changed = new JsonObject();
+                foreach (JsonNode i in items) AddItem(p, Str(i, "id"), Int(i, "num", 1), Int(i, "livetime") / 86400, changed);
+                mail["item"] = new JsonArray();
+                if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
+                JsonObject r = Ok();
+                r["mail_id"] = int.Parse(id);
+                r["backpack"] = changed;
+                return r;
+            });
+            _s.Send("get_mail_reward", reply.ToJsonString());
+        }
+
+        private void DeleteMail(Session _s, JsonNode _arg, string _raw)
+        {
+            string id = Str(_arg, "mail_id");
+            bool removed = mServer.Players.Change(_s.Player, p => p["mail"].AsObject().Remove(id));
+            JsonObject reply = removed ? Ok() : Fail("E0001");
+            reply["mail_id"] = Int(_arg, "mail_id");
+            _s.Send("del_mail", reply.ToJsonString());
+        }
+
+        /// <summary>daily_check_in: today's attendance reward, once a day.</summary>
+        private void DailyCheckIn(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode att = p["attendance"];
+                if (Int(att, "got") == 1) return Fail("E0001");
+                int day = Int(att, "index") + 1;
+                JsonArray reward = att["days"][day.ToString()] as JsonArray;
+                if (reward == null) return Fail("E0001");
+                att["got"] = 1;
+                JsonObject r = Ok();
+                r["day"] = day;
+                r["backpack"] = AddItem(p, reward[0].ToString(), (int)reward[1], 0);
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("daily_check_in", reply.ToJsonString());
+        }
+
+        private void Unpaid(Session _s, JsonNode _arg, string _raw)
+        {
+            Server.Log("payment refused (unpaid): " + _raw);
+            _s.Send("begin_bill", new JsonArray(0, "unpaid").ToJsonString());
+        }
+
+        // ---- rooms ----
+
+        /// <summary>team_create {mode, weapon, role, skin, map, chapter, section, region, ...}: a room with this player.</summary>
+        private void TeamCreate(Session _s, JsonNode _arg, string _raw)
+        {
+            if (_s.Room != null) _s.Room.Leave(_s);
+            string role = Str(_arg, "role");
+            if (_s.Player["roles"][role] == null)
+            {
+                _s.Send("team_create", Fail("E0001").ToJsonString());
+                return;
+            }
+            Room room = new Room(Int(_arg, "mode"), Str(_arg, "map"), role, Int(_arg, "chapter"), Int(_arg, "section"));
+            room.Join(_s);
+            JsonObject reply = Ok();
+            reply["mode"] = room.Mode;
+            reply["weapon_id"] = Str(_arg, "weapon");
+            reply["team_id"] = room.Id;
+            reply["role"] = role;
+            reply["skin"] = Str(_arg, "skin");
+            reply["nteam"] = Int(_arg, "nteam", 1);
+            reply["team_size"] = Int(_arg, "team_size", 1);
+            reply["region"] = Int(_arg, "region", 1);
+            reply["teamNO"] = Int(_arg, "teamNO");
+            _s.Send("team_create", reply.ToJsonString());
+        }
+
+        /// <summary>team_start: a single-player stage costs its energy and starts at once (match_start).</summary>
+        private void TeamStart(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null)
+            {
+                _s.Send("team_start", Fail("E0001").ToJsonString());
+                return;
+            }
+            JsonObject stage = room.Mode == 4 ? Stage(room) : null;
+            if (room.Mode == 4 && (stage == null || !mServer.Players.Change(_s.Player, p => UseStamina(p, Int(stage, "消耗能量")))))
+            {
+                _s.Send("team_start", Fail(stage == null ? "E0001" : "E0014").ToJsonString());
+                return;
+            }
+            JsonObject reply = Ok();
+            reply["map"] = stage != null ? Str(stage, "關卡地圖") : room.Map;
+            reply["region"] = 1;
+            reply["mode"] = room.Mode;
+            reply["team_id"] = room.Id;
+            _s.Send("team_start", reply.ToJsonString());
+            JsonObject match = Ok();
+            match["mode"] = room.Mode;
+            match["region"] = 1;
+            match["item"] = new JsonArray();
+            if (room.Mode == 4) match["stamina"] = _s.Player["user"]["stamina"].DeepClone();
+            _s.Send("match_start", match.ToJsonString());
+        }
+
+        private JsonObject Stage(Room _room)
+        {
+            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _room.Chapter && Int(r, "關卡節") == _room.Section);
+            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _room.Role) ?? rows.FirstOrDefault();
+        }
+
+        private static bool UseStamina(JsonObject _player, int _cost)
+        {
+            JsonArray stamina = (JsonArray)_player["user"]["stamina"];
+            if ((int)stamina[0] < _cost) return false;
+            stamina[0] = (int)stamina[0] - _cost;
+            return true;
+        }
+
+        /// <summary>
+        /// game_finish {mode, score:[mine, foe], gameStatus:{death_count, hp_keeping, ...}}: a won stage pays its gold,
+        /// experience and drops, and keeps its best medals (bit 1 per star condition met: clear, death, hp).
+        /// </summary>
+        private void GameFinish(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            JsonObject stage = room == null ? null : Stage(room);
+            if (stage == null)
+            {
+                _s.Send("game_finish", Fail("E0001").ToJsonString());
+                return;
+            }
+            JsonNode score = _arg == null ? null : _arg["score"], status = _arg == null ? null : _arg["gameStatus"];
+            bool win = score is JsonArray && score.AsArray().Count > 1 && (int)score[0] > (int)score[1];
+            int medal = 0;
+            for (int i = 1; win && i <= 3; i++)
+            {
+                string condition = Str(stage, "星" + i + "條件"), value = Str(stage, "星" + i + "值");
+                int.TryParse(value, out int limit);
+                bool met = condition == "clear" || (condition == "death" && Int(status, "death_count") <= limit) || (condition == "hp" && Int(status, "hp_keeping") >= limit);
+                if (met) medal |= 1 << (i - 1);
+            }
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject r = Ok();
+                r["role"] = room.Role;
+                r["chapter"] = room.Chapter;
+                r["section"] = room.Section;
+                r["victory"] = win ? 1 : 0;
+                r["medal"] = medal;
+                JsonArray drops = new JsonArray();
+                if (win)
+                {
+                    JsonObject user = (JsonObject)p["user"];
+                    user["money"][1] = (int)user["money"][1] + Int(stage, "獎勵戰幣");
+                    user["exp"] = (int)user["exp"] + Int(stage, "獎勵經驗");
+                    r["gamoney"] = Int(stage, "獎勵戰幣");
+                    r["exp"] = Int(stage, "獎勵經驗");
+                    for (int i = 1; i <= 4; i++)
+                    {
+                        string item = Str(stage, "隨機掉落" + i);
+                        if (item.Length == 0 || Random.Shared.Next(2) == 0) continue;
+                        AddItem(p, item, Int(stage, "隨機掉落" + i + "數量", 1), 0);
+                        drops.Add(new JsonObject { ["item_id"] = item, ["item_num"] = Int(stage, "隨機掉落" + i + "數量", 1), ["left_time"] = "0" });
+                    }
+                }
+                r["drop"] = drops;
+                string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
+                JsonObject stages = (JsonObject)p["stage"];
+                stages[owner] = stages[owner] ?? new JsonObject();
+                stages[owner][chapter] = stages[owner][chapter] ?? new JsonObject();
+                JsonNode old = stages[owner][chapter][section];
+                stages[owner][chapter][section] = new JsonObject { ["medal"] = Int(old, "medal") | medal, ["times"] = Int(old, "times") + 1 };
+                return r;
+            });
+            room.Leave(_s);
+            _s.Send("game_finish", reply.ToJsonString());
+        }
+    }
+
+    /// <summary>A team: its members get each other's battle frames.</summary>
+    internal sealed class Room
+    {
+        private static int sNextId = 1000;
+        public readonly string Id;
+        public readonly int Mode, Chapter, Section;
+        public readonly string Map, Role;
+        public readonly List<Session> Members = new List<Session>();
+
+        public Room(int _mode, string _map, string _role, int _chapter, int _section)
+        {
+            Role = _role;
+            Id = System.Threading.Interlocked.Increment(ref sNextId).ToString();
+            Mode = _mode;
+            Map = _map;
+            Chapter = _chapter;
+            Section = _section;
+        }
+
+        public void Join(Session _s)
+        {
+            lock (Members) Members.Add(_s);
+            _s.Room = this;
+        }
+
+        public void Leave(Session _s)
+        {
+            lock (Members) Members.Remove(_s);
+            if (_s.Room == this) _s.Room = null;
+        }
+
+        public void Relay(Session _from, byte[] _frame)
+        {
+            Session[] others;
+            lock (Members) others = Members.Where(m => m != _from).ToArray();
+            foreach (Session m in others) m.Write(_frame);
+        }
+    }
+}

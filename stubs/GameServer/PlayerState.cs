@@ -1,0 +1,104 @@
+// Stand-in for the game server's player records (not available): one JSON object per account, in memory, started
+// from data/new_player.json and kept in an optional JSON file so a second start finds the same player. The keys are
+// those of get_player_initial_data: user, roles, backpack, mall, mail, attendance, ... (see ClientData.5.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public sealed class Players
+    {
+        private readonly string mFile;
+        private readonly JsonObject mAll;
+        private readonly Dictionary<string, string> mSessions = new Dictionary<string, string>();
+
+        public Players(string _file)
+        {
+            mFile = _file;
+            mAll = _file != null && File.Exists(_file) ? (JsonObject)JsonNode.Parse(File.ReadAllText(_file)) : new JsonObject();
+        }
+
+        /// <summary>The account of a device (or a known account name), made from the new-player record the first time.</summary>
+        public JsonObject Find(string _account, string _template)
+        {
+            lock (mAll)
+            {
+                JsonObject player = mAll[_account] as JsonObject;
+                if (player == null)
+                {
+                    player = (JsonObject)JsonNode.Parse(_template);
+                    JsonObject user = (JsonObject)player["user"];
+                    string userId = (10000 + mAll.Count + 1).ToString();
+                    user["userid"] = userId;
+                    user["fuid"] = userId;
+                    if ((string)user["name"] == string.Empty) user["name"] = "Guest" + userId;
+                    mAll[_account] = player;
+                    Save();
+                }
+                return player;
+            }
+        }
+
+        public void Delete(string _account)
+        {
+            lock (mAll)
+            {
+                mAll.Remove(_account);
+                Save();
+            }
+        }
+
+        public JsonObject ByFuid(string _fuid)
+        {
+            lock (mAll)
+            {
+                foreach (var kv in mAll)
+                    if ((string)kv.Value["user"]["fuid"] == _fuid) return (JsonObject)kv.Value;
+                return null;
+            }
+        }
+
+        public string NewSession(string _account)
+        {
+            string key = Guid.NewGuid().ToString("N");
+            lock (mSessions) mSessions[key] = _account;
+            return key;
+        }
+
+        public string AccountOfSession(string _key)
+        {
+            string account;
+            lock (mSessions) return mSessions.TryGetValue(_key ?? string.Empty, out account) ? account : null;
+        }
+
+        public void SetMugshot(string _account, string _url)
+        {
+            lock (mAll)
+            {
+                JsonObject user = (JsonObject)mAll[_account]["user"];
+                user["mugshot"] = new JsonObject { ["customized"] = 1, ["url"] = _url };
+                Save();
+            }
+        }
+
+        /// <summary>Writes every player to the state file, when there is one (call with the lock held or after a change).</summary>
+        public void Save()
+        {
+            if (mFile == null) return;
+            lock (mAll) File.WriteAllText(mFile, mAll.ToJsonString());
+        }
+
+        /// <summary>Runs a change on a player under the lock and keeps it.</summary>
+        public T Change<T>(JsonObject _player, Func<JsonObject, T> _change)
+        {
+            lock (mAll)
+            {
+                T result = _change(_player);
+                Save();
+                return result;
+            }
+        }
+    }
+}

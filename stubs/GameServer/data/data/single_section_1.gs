@@ -1,0 +1,1 @@
+{"single_section_1":{"Content":[{"Id":"1","是否開放":true}]}}

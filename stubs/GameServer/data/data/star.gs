@@ -1,0 +1,1 @@
+{"star":{"Content":[{"Id":"20001","Info":[{"Level":1,"Gold":1000,"RequireMaterials":[]}]}]}}
