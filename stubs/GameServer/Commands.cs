@@ -29,8 +29,20 @@ namespace GameServer
                 { "delete_user", DeleteUser },
                 { "set_tutorial", SetTutorial },
                 { "rename", Rename },
-                { "news", (s, a, raw) => s.Send("news", new JsonObject { ["result"] = 1, ["list"] = new JsonArray() }.ToJsonString()) },
-                { "news_v2", (s, a, raw) => s.Send("news_v2", new JsonObject { ["result"] = 1, ["list"] = new JsonArray() }.ToJsonString()) },
+                { "news", (s, a, raw) => s.Send("news", News()) },
+                { "news_v2", (s, a, raw) => s.Send("news_v2", News()) },
+                { "get_fb_notify_invite", (s, a, raw) => s.Send("get_fb_notify_invite", new JsonObject { ["canInvite"] = 0, ["maxInvite"] = 0, ["gmoney"] = 0, ["show"] = 0 }.ToJsonString()) },
+                { "user_setting", (s, a, raw) => Keep(s, "setting", a) },
+                { "update_location", (s, a, raw) => Keep(s, "location", a) },
+                { "set_guide", (s, a, raw) => mServer.Players.Change(s.Player, p => p["user"]["guide"][Str(a, "step")] = 1) },
+                { "random_name", RandomName },
+                { "mission_list", (s, a, raw) => { var r = Ok(); r["mission_list"] = new JsonArray(s.Player["mission"].AsObject().Select(m => m.Value.DeepClone()).ToArray()); s.Send("mission_list", r.ToJsonString()); } },
+                { "player_data", PlayerData },
+                { "buy_stamina_ask", BuyStaminaAsk },
+                { "buy_stamina", BuyStamina },
+                { "sell_item", SellItem },
+                { "equip_weapon", EquipWeapon },
+                { "change_skin", ChangeSkin },
                 { "do_guestID_info", (s, a, raw) => s.Send("do_guestID_info", new JsonArray(1, new JsonObject { ["google"] = "", ["fb"] = "" }).ToJsonString()) },
                 { "mall_buy", MallBuy },
                 { "get_mail_detail", MailDetail },
@@ -186,6 +198,152 @@ namespace GameServer
                 reply["name"] = name;
             }
             _s.Send("rename", reply.ToJsonString());
+        }
+
+        /// <summary>The news list of data/news.json (news and news_v2 share it).</summary>
+        private string News()
+        {
+            var r = Ok();
+            r["list"] = JsonNode.Parse(File.ReadAllText(Path.Combine(mServer.DataDir, "news.json")));
+            return r.ToJsonString();
+        }
+
+        /// <summary>Keeps what the client reports (settings, location) in the player's record; no reply.</summary>
+        private void Keep(Session _s, string _key, JsonNode _arg)
+        {
+            if (_arg != null) mServer.Players.Change(_s.Player, p => p[_key] = _arg.DeepClone());
+        }
+
+        private static readonly string[] NAME_PARTS = { "Swift", "Iron", "Silent", "Red", "Lucky", "Night", "Fox", "Hawk", "Wolf", "Bear", "Storm", "Blade" };
+
+        private void RandomName(Session _s, JsonNode _arg, string _raw)
+        {
+            var names = new JsonArray();
+            for (int i = 0; i < 3; i++)
+                names.Add(NAME_PARTS[Random.Shared.Next(6)] + NAME_PARTS[6 + Random.Shared.Next(6)] + Random.Shared.Next(100));
+            var r = Ok();
+            r["name"] = names;
+            _s.Send("random_name", r.ToJsonString());
+        }
+
+        /// <summary>player_data {"fuid"}: another player's card, from that player's record.</summary>
+        private void PlayerData(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject other = mServer.Players.ByFuid(Str(_arg, "fuid"));
+            if (other == null)
+            {
+                _s.Send("player_data", Fail("E0001").ToJsonString());
+                return;
+            }
+            JsonObject r = mServer.Players.Change(other, p =>
+            {
+                JsonNode user = p["user"];
+                var roles = new JsonArray();
+                foreach (var kv in p["roles"].AsObject())
+                {
+                    JsonNode gun = p["backpack"][Str(kv.Value, "gun")];
+                    string skin = kv.Value["skin"].AsObject().Where(k => (int)k.Value == 1).Select(k => k.Key).FirstOrDefault() ?? "";
+                    roles.Add(new JsonObject { ["role"] = kv.Key, ["id"] = Str(kv.Value, "role_id"), ["level"] = Int(kv.Value, "level"), ["exp"] = Int(kv.Value, "exp"),
+                        ["arm"] = Int(kv.Value, "arm"), ["skin"] = skin, ["weapon_id"] = Str(gun, "item_id"), ["weapon_level"] = Int(gun == null ? null : gun["item_extra"], "level", 1) });
+                }
+                var o = Ok();
+                foreach (string k in new[] { "fuid", "name", "level", "exp", "mugshot", "record" }) o[k] = user[k] == null ? null : user[k].DeepClone();
+                o["rank"] = p["rank"].DeepClone();
+                o["roles"] = roles;
+                return o;
+            });
+            _s.Send("player_data", r.ToJsonString());
+        }
+
+        /// <summary>Stamina costs 10 diamonds more each time it is bought on the same day; it refills to the maximum.</summary>
+        private static int StaminaCost(JsonObject _player)
+        {
+            JsonNode buys = _player["stamina_buys"];
+            return buys != null && Str(buys, "day") == DateTime.UtcNow.ToString("yyyyMMdd") ? 10 * (Int(buys, "count") + 1) : 10;
+        }
+
+        private void BuyStaminaAsk(Session _s, JsonNode _arg, string _raw)
+        {
+            var r = Ok();
+            r["cost"] = mServer.Players.Change(_s.Player, p => StaminaCost(p));
+            r["recover"] = (int)_s.Player["user"]["stamina"][2];
+            _s.Send("buy_stamina_ask", r.ToJsonString());
+        }
+
+        private void BuyStamina(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                int cost = StaminaCost(p);
+                if (!Pay(p, 0, cost)) return Fail("E0014");
+                JsonArray stamina = (JsonArray)p["user"]["stamina"];
+                stamina[0] = (int)stamina[0] + (int)stamina[2];
+                p["stamina_buys"] = new JsonObject { ["day"] = DateTime.UtcNow.ToString("yyyyMMdd"), ["count"] = cost / 10 };
+                var r = Ok();
+                r["stamina"] = stamina.DeepClone();
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("buy_stamina", reply.ToJsonString());
+        }
+
+        /// <summary>sell_item {"id": backpack key, "item_num"}: the item's buy-back price in gold; an equipped gun stays.</summary>
+        private void SellItem(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            int count = Int(_arg, "item_num", 1);
+            if (mItems == null) mItems = Table("item");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode item = p["backpack"][key];
+                bool equipped = p["roles"].AsObject().Any(r => Str(r.Value, "gun") == key);
+                if (item == null || count < 1 || Int(item, "item_num") < count || equipped) return Fail("E0001");
+                JsonObject row;
+                mItems.TryGetValue(Str(item, "item_id"), out row);
+                p["user"]["money"][1] = (int)p["user"]["money"][1] + Int(row, "回收價格") * count;
+                item["item_num"] = Int(item, "item_num") - count;
+                var r = Ok();
+                r["backpack"] = new JsonObject { [key] = item.DeepClone() };
+                if (Int(item, "item_num") == 0) p["backpack"].AsObject().Remove(key);
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("sell_item", reply.ToJsonString());
+        }
+
+        /// <summary>equip_weapon {"role", "id": backpack key}: the role's gun changes.</summary>
+        private void EquipWeapon(Session _s, JsonNode _arg, string _raw)
+        {
+            string role = Str(_arg, "role"), key = Str(_arg, "id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode r = p["roles"][role], gun = p["backpack"][key];
+                if (r == null || gun == null || (int)gun["item_type"][0] != 11) return Fail("E0001");
+                var o = Ok();
+                o["unequip"] = Str(r, "gun");
+                o["equiped"] = key;
+                o["role"] = role;
+                r["gun"] = key;
+                return o;
+            });
+            _s.Send("equip_weapon", reply.ToJsonString());
+        }
+
+        /// <summary>change_skin {"role", "skin"}: only a skin the role has.</summary>
+        private void ChangeSkin(Session _s, JsonNode _arg, string _raw)
+        {
+            string role = Str(_arg, "role"), skin = Str(_arg, "skin");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject skins = p["roles"][role] == null ? null : p["roles"][role]["skin"] as JsonObject;
+                if (skins == null || skins[skin] == null) return Fail("E0001");
+                foreach (string k in skins.Select(kv => kv.Key).ToList()) skins[k] = k == skin ? 1 : 0;
+                var o = Ok();
+                o["role"] = role;
+                o["id"] = skin;
+                return o;
+            });
+            _s.Send("change_skin", reply.ToJsonString());
         }
 
         // ---- backpack and money ----

@@ -213,6 +213,11 @@ namespace GameServer
                     if (File.Exists(file)) return File.ReadAllBytes(file);
                 }
             }
+            // art (models, pictures, sounds) is not shipped: such a bundle is empty and the engine stand-in gives
+            // placeholders for what is asked of it; data, language text and the "_ref" lists must exist
+            bool isData = ("/" + _rest).Contains("/data/") || ("/" + _rest).Contains("/lang/") || _rest.EndsWith("_ref.gs");
+            if (!isData && !_rest.Contains(".."))
+                return Encoding.UTF8.GetBytes("{}");
             Server.Log("no bundle " + _rest);
             _status = 404;
             return new byte[0];

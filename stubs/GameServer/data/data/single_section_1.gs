@@ -1,1 +1,3 @@
-{"single_section_1":{"Content":[{"Id":"1","是否開放":true}]}}
+{"single_section_1": {"Content": [
+{"Id": "1", "是否開放": true}
+]}}

@@ -1,1 +1,3 @@
-{"star":{"Content":[{"Id":"20001","Info":[{"Level":1,"Gold":1000,"RequireMaterials":[]}]}]}}
+{"star": {"Content": [
+{"Id": "20001", "Info": [{"Level": 1, "Gold": 1000, "RequireMaterials": []}]}
+]}}
