@@ -56,7 +56,15 @@ namespace GameServer
                 { "ios_bill_pre", Unpaid },
                 { "team_create", TeamCreate },
                 { "team_start", TeamStart },
-                { "loading_complete", (s, a, raw) => s.Send("scene_transition", Ok().ToJsonString()) },
+                { "team_leave", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("team_leave", Ok().ToJsonString()); } },
+                { "player_set", (s, a, raw) => { if (s.Room != null) { s.Room.Set(s, a); SendTeamInfo(s.Room); } } },
+                { "ready_start", ReadyStart },
+                { "start_loading", StartLoading },
+                { "loading_progress", (s, a, raw) => { if (s.Room != null) s.Room.Others(s, "loading_progress", new JsonObject { [s.Room.RidOf(s).ToString()] = Int(a, "progress") }); } },
+                { "loading_complete", (s, a, raw) => AllThen(s, "loaded", m => m.Send("scene_transition", Ok().ToJsonString())) },
+                { "scene_transition", (s, a, raw) => { } },
+                { "player_info", PlayerInfo },
+                { "backToLobby", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("backToLobby", Ok().ToJsonString()); } },
                 { "game_finish", GameFinish },
             };
         }
@@ -500,8 +508,9 @@ namespace GameServer
                 _s.Send("team_create", Fail("E0001").ToJsonString());
                 return;
             }
-            Room room = new Room(Int(_arg, "mode"), Str(_arg, "map"), role, Int(_arg, "chapter"), Int(_arg, "section"));
+            Room room = new Room(Int(_arg, "mode"), Str(_arg, "map", "mp_1002"), role, Int(_arg, "chapter"), Int(_arg, "section"));
             room.Join(_s);
+            room.Set(_s, _arg);
             JsonObject reply = Ok();
             reply["mode"] = room.Mode;
             reply["weapon_id"] = Str(_arg, "weapon");
@@ -513,6 +522,119 @@ namespace GameServer
             reply["region"] = Int(_arg, "region", 1);
             reply["teamNO"] = Int(_arg, "teamNO");
             _s.Send("team_create", reply.ToJsonString());
+            if (room.Mode != 4 && room.Mode != 7) SendTeamInfo(room);
+        }
+
+        /// <summary>team_info: the members with their roles and ready marks, all in the first team.</summary>
+        private void SendTeamInfo(Room _room)
+        {
+            var members = new JsonArray();
+            var fuids = new JsonArray();
+            foreach (Session m in _room.All())
+            {
+                members.Add(new JsonObject { ["fuid"] = Str(m.Player["user"], "fuid"), ["name"] = Str(m.Player["user"], "name"), ["role"] = _room.Pick(m, "role"),
+                    ["skin"] = _room.Pick(m, "skin"), ["ready"] = _room.Pick(m, "ready") == "1" ? 1 : 0 });
+                fuids.Add(Str(m.Player["user"], "fuid"));
+            }
+            var info = Ok();
+            info["members"] = members;
+            info["map"] = _room.Map;
+            info["team"] = new JsonArray(fuids);
+            _room.Others(null, "team_info", info);
+        }
+
+        /// <summary>ready_start {weapon, role, skin}: the member is ready with a role it has.</summary>
+        private void ReadyStart(Session _s, JsonNode _arg, string _raw)
+        {
+            string role = Str(_arg, "role");
+            JsonNode gun = _s.Player["backpack"][Str(_arg, "weapon")];
+            if (_s.Room == null || _s.Player["roles"][role] == null)
+            {
+                _s.Send("ready_start", Fail("E0001").ToJsonString());
+                return;
+            }
+            _s.Room.Set(_s, _arg);
+            _s.Room.Set(_s, new JsonObject { ["ready"] = "1" });
+            var r = Ok();
+            r["weapon"] = Str(_arg, "weapon");
+            r["role"] = role;
+            r["skin"] = Str(_arg, "skin");
+            r["weapon_id"] = Str(gun, "item_id");
+            r["name"] = Str(_s.Player["user"], "name");
+            _s.Room.Others(null, "ready_start", r);
+            SendTeamInfo(_s.Room);
+        }
+
+        /// <summary>Marks this member; once every member of the room has the mark, runs the action for each.</summary>
+        private static void AllThen(Session _s, string _mark, Action<Session> _then)
+        {
+            Room room = _s.Room;
+            if (room == null) return;
+            room.Set(_s, new JsonObject { [_mark] = "1" });
+            if (room.All().All(m => room.Pick(m, _mark) == "1"))
+                foreach (Session m in room.All()) _then(m);
+        }
+
+        /// <summary>A member's battle card: role, skin, weapon and the role's table values.</summary>
+        private JsonObject Fighter(Room _room, Session _m)
+        {
+            JsonObject c = Table("character").Values.FirstOrDefault(r => Str(r, "名稱") == _room.Pick(_m, "role"));
+            JsonNode user = _m.Player["user"], role = _m.Player["roles"][_room.Pick(_m, "role")], gun = _m.Player["backpack"][Str(role, "gun")];
+            return new JsonObject
+            {
+                ["rid"] = _room.RidOf(_m), ["name"] = Str(user, "name"), ["level"] = Int(role, "level", 1), ["arm"] = Int(role, "arm"),
+                ["role"] = _room.Pick(_m, "role"), ["skin"] = _room.Pick(_m, "skin"), ["picUrl"] = Str(user["mugshot"], "url"),
+                ["hp"] = Int(c, "HP值"), ["maxHP"] = Int(c, "HP值"), ["sp"] = Int(c, "SP值"), ["maxSP"] = Int(c, "SP值"), ["gp"] = Int(c, "GP值"), ["maxGP"] = Int(c, "GP值上限"),
+                ["weapon"] = new JsonObject { ["itemID"] = Str(gun, "item_id"), ["firePower"] = 0, ["extra"] = new JsonObject { ["level"] = Int(gun == null ? null : gun["item_extra"], "level", 1) } },
+                ["skill"] = new JsonArray(),
+            };
+        }
+
+        private JsonObject Battle(Room _room)
+        {
+            var players = new JsonObject();
+            var rids = new JsonArray();
+            foreach (Session m in _room.All())
+            {
+                players[_room.RidOf(m).ToString()] = Fighter(_room, m);
+                rids.Add(_room.RidOf(m));
+            }
+            return new JsonObject { ["players"] = players, ["team"] = new JsonArray(rids) };
+        }
+
+        /// <summary>start_loading: the battle's map, time and players (the answer to OLEH).</summary>
+        private void StartLoading(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null) return;
+            JsonObject r = Battle(room);
+            r["gameTime"] = Room.GAME_SECONDS;
+            r["map"] = room.Map;
+            r["mode"] = room.Mode;
+            r["gid"] = room.Id;
+            _s.Send("start_loading", r.ToJsonString());
+        }
+
+        /// <summary>player_info: the fighters and a countdown, then game_begin when every member has asked, and game_over when the time is up.</summary>
+        private void PlayerInfo(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null) return;
+            JsonObject r = Battle(room);
+            r["ccs"] = 0;
+            r["poke"] = 0;
+            r["muteVoiceChat"] = 0;
+            r["target"] = 0;
+            r["rq"] = string.Empty;
+            r["countdown"] = 3;
+            r["friend"] = new JsonObject();
+            _s.Send("player_info", r.ToJsonString());
+            AllThen(_s, "info", m => System.Threading.Tasks.Task.Delay(3000).ContinueWith(t =>
+            {
+                m.Send("game_begin", new JsonObject { ["result"] = 1, ["mode"] = room.Mode, ["reconnected"] = 0, ["multi_play_times"] = 1,
+                    ["winningScore"] = 10, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
+                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) m.Send("game_over", Ok().ToJsonString()); });
+            }));
         }
 
         /// <summary>team_start: a single-player stage costs its energy and starts at once (match_start).</summary>
@@ -541,7 +663,12 @@ namespace GameServer
             match["region"] = 1;
             match["item"] = new JsonArray();
             if (room.Mode == 4) match["stamina"] = _s.Player["user"]["stamina"].DeepClone();
-            _s.Send("match_start", match.ToJsonString());
+            match["multi_play_times"] = 1;
+            foreach (Session m in room.All())
+            {
+                m.Send("match_start", match.ToJsonString());
+                if (room.Mode != 4 && room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = room.RidOf(m) }.ToJsonString());
+            }
         }
 
         private JsonObject Stage(Room _room)
@@ -646,8 +773,55 @@ namespace GameServer
 
         public void Leave(Session _s)
         {
-            lock (Members) Members.Remove(_s);
+            lock (Members)
+            {
+                Members.Remove(_s);
+                mPicks.Remove(_s);
+            }
             if (_s.Room == this) _s.Room = null;
+        }
+
+        public const int GAME_SECONDS = 300;
+        // each member's choices and marks (role, skin, weapon, ready, loaded, info)
+        private readonly Dictionary<Session, Dictionary<string, string>> mPicks = new Dictionary<Session, Dictionary<string, string>>();
+
+        public Session[] All()
+        {
+            lock (Members) return Members.ToArray();
+        }
+
+        /// <summary>A member's number in the battle, from 1.</summary>
+        public int RidOf(Session _s)
+        {
+            lock (Members) return Members.IndexOf(_s) + 1;
+        }
+
+        public void Set(Session _s, JsonNode _values)
+        {
+            if (!(_values is JsonObject)) return;
+            lock (Members)
+            {
+                if (!mPicks.ContainsKey(_s)) mPicks[_s] = new Dictionary<string, string>();
+                foreach (var kv in _values.AsObject())
+                    if (kv.Value is JsonValue) mPicks[_s][kv.Key] = kv.Value.ToString();
+            }
+        }
+
+        public string Pick(Session _s, string _key)
+        {
+            lock (Members)
+            {
+                Dictionary<string, string> picks;
+                string v;
+                return mPicks.TryGetValue(_s, out picks) && picks.TryGetValue(_key, out v) ? v : string.Empty;
+            }
+        }
+
+        /// <summary>Sends a line to every member but one (null: to all).</summary>
+        public void Others(Session _but, string _name, JsonObject _payload)
+        {
+            foreach (Session m in All())
+                if (m != _but) m.Send(_name, _payload.ToJsonString());
         }
 
         public void Relay(Session _from, byte[] _frame)
