@@ -38,6 +38,20 @@ namespace GameServer
                 { "random_name", RandomName },
                 { "mission_list", (s, a, raw) => { var r = Ok(); r["mission_list"] = new JsonArray(s.Player["mission"].AsObject().Select(m => m.Value.DeepClone()).ToArray()); s.Send("mission_list", r.ToJsonString()); } },
                 { "player_data", PlayerData },
+                { "ch_public", (s, a, raw) => Chat(s, a, 1) },
+                { "ch_private", (s, a, raw) => Chat(s, a, 2) },
+                { "ch_team", (s, a, raw) => Chat(s, a, 3) },
+                { "send_mail", SendMail },
+                { "wallet", (s, a, raw) => { var r = Ok(); r["money"] = s.Player["user"]["money"].DeepClone(); s.Send("wallet", r.ToJsonString()); } },
+                { "buy_gamoney_ask", (s, a, raw) => s.Send("buy_gamoney_ask", new JsonObject { ["result"] = 1, ["get_gamoney"] = GOLD_FOR_DIAMONDS, ["diamond_cost"] = DIAMONDS_FOR_GOLD }.ToJsonString()) },
+                { "buy_gamoney", BuyGold },
+                { "play_gasha", PlayGacha },
+                { "trigger_weapon_lock", WeaponLock },
+                { "client_log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
+                { "log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
+                { "appGoBackground", (s, a, raw) => { } },
+                { "appGoForeground", (s, a, raw) => { } },
+                { "evaluation_done", (s, a, raw) => { } },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
                 { "sell_item", SellItem },
@@ -304,7 +318,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode item = p["backpack"][key];
-                bool equipped = p["roles"].AsObject().Any(r => Str(r.Value, "gun") == key);
+                bool equipped = p["roles"].AsObject().Any(r => Str(r.Value, "gun") == key) || Int(item == null ? null : item["item_extra"], "lock") == 1;
                 if (item == null || count < 1 || Int(item, "item_num") < count || equipped) return Fail("E0001");
                 JsonObject row;
                 mItems.TryGetValue(Str(item, "item_id"), out row);
@@ -352,6 +366,118 @@ namespace GameServer
                 return o;
             });
             _s.Send("change_skin", reply.ToJsonString());
+        }
+
+        /// <summary>Chat: 1 public (everyone online), 2 private (one player by name), 3 team (the room).</summary>
+        private void Chat(Session _s, JsonNode _arg, int _channel)
+        {
+            string name = _channel == 1 ? "ch_public" : _channel == 2 ? "ch_private" : "ch_team";
+            string msg = Str(_arg, "msg"), to = Str(_arg, "to"), talker = Str(_s.Player["user"], "name");
+            Session[] targets = _channel == 1 ? mServer.Online() : _channel == 3 ? (_s.Room == null ? new Session[0] : _s.Room.All())
+                : mServer.Online().Where(o => o.Player != null && Str(o.Player["user"], "name") == to).ToArray();
+            if (msg.Trim().Length == 0 || (_channel == 2 && targets.Length == 0))
+            {
+                _s.Send(name, Fail("E0001").ToJsonString());
+                return;
+            }
+            var line = new JsonObject { ["talker"] = talker, ["to"] = to, ["msg"] = msg, ["chan"] = _channel };
+            foreach (Session o in targets)
+                if (o != _s) o.Send("ch_talk", line.ToJsonString());
+            var r = Ok();
+            r["talker"] = talker;
+            r["to"] = to;
+            r["msg"] = msg;
+            _s.Send(name, r.ToJsonString());
+        }
+
+        /// <summary>send_mail {subject, content, to_fuid}: the mail lands in the other player's record.</summary>
+        private void SendMail(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject to = mServer.Players.ByFuid(Str(_arg, "to_fuid"));
+            if (to == null || Str(_arg, "subject").Trim().Length == 0)
+            {
+                _s.Send("send_mail", Fail("E0001").ToJsonString());
+                return;
+            }
+            string sender = Str(_s.Player["user"], "name");
+            mServer.Players.Change(to, p =>
+            {
+                JsonObject mails = (JsonObject)p["mail"];
+                int id = mails.Select(kv => int.TryParse(kv.Key, out int n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+                mails[id.ToString()] = new JsonObject { ["subject"] = Str(_arg, "subject"), ["sender"] = sender, ["content"] = Str(_arg, "content"),
+                    ["ctime"] = Now(), ["rtime"] = 0, ["item"] = new JsonArray() };
+                return id;
+            });
+            _s.Send("send_mail", Ok().ToJsonString());
+        }
+
+        private const int DIAMONDS_FOR_GOLD = 10, GOLD_FOR_DIAMONDS = 1000;
+
+        private void BuyGold(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (!Pay(p, 0, DIAMONDS_FOR_GOLD)) return Fail("E0014");
+                p["user"]["money"][1] = (int)p["user"]["money"][1] + GOLD_FOR_DIAMONDS;
+                var r = Ok();
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("buy_gamoney", reply.ToJsonString());
+        }
+
+        /// <summary>
+        /// play_gasha {times, money_type, slot, free}: the machine group's free slot (once per its cooldown), else its
+        /// first slot for one draw and its second for ten, at the slot's cost; each draw is an item of the item table.
+        /// </summary>
+        private void PlayGacha(Session _s, JsonNode _arg, string _raw)
+        {
+            string group = Str(_arg, "slot");
+            bool free = Int(_arg, "free") == 1;
+            int times = Int(_arg, "times", 1);
+            var slots = Table("capsule_type").Values.Where(r => Str(r, "MachineGroup") == group).ToList();
+            JsonObject slot = free ? slots.FirstOrDefault(r => Int(r, "FreeDraw") > 0) : slots.Where(r => Int(r, "FreeDraw") == 0).ElementAtOrDefault(times == 10 ? 1 : 0);
+            if (mItems == null) mItems = Table("item");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (slot == null || (times != 1 && times != 10)) return Fail("E0001");
+                JsonObject cds = (JsonObject)(p["gacha_free"] = p["gacha_free"] ?? new JsonObject());
+                if (free && Now() < Int(cds, group) + Int(slot, "FreeDrawCD")) return Fail("E0001");
+                if (!free && !Pay(p, Str(slot, "Currency") == "鑽石" ? 0 : 1, Int(slot, "Cost"))) return Fail("E0014");
+                if (free) cds[group] = Now();
+                var ids = new JsonArray();
+                var changed = new JsonObject();
+                string[] pool = mItems.Keys.ToArray();
+                for (int i = 0; i < times; i++)
+                {
+                    string id = pool[Random.Shared.Next(pool.Length)];
+                    AddItem(p, id, 1, 0, changed);
+                    ids.Add(id);
+                }
+                var r = Ok();
+                r["items"] = ids;
+                r["backpack"] = changed;
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("play_gasha", reply.ToJsonString());
+        }
+
+        /// <summary>trigger_weapon_lock {"id": backpack key}: a locked gun cannot be sold.</summary>
+        private void WeaponLock(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode gun = p["backpack"][key];
+                if (gun == null || (int)gun["item_type"][0] != 11) return Fail("E0001");
+                JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
+                extra["lock"] = Int(extra, "lock") == 1 ? 0 : 1;
+                var r = Ok();
+                r["backpack"] = new JsonObject { [key] = gun.DeepClone() };
+                return r;
+            });
+            _s.Send("trigger_weapon_lock", reply.ToJsonString());
         }
 
         // ---- backpack and money ----

@@ -50,6 +50,11 @@ namespace GameServer
             mTcp = null;
         }
 
+        internal Session[] Online()
+        {
+            return mTcp == null ? new Session[0] : mTcp.Online();
+        }
+
         internal void RelayBinary(Session _from, byte[] _frame)
         {
             if (_from.Room != null) _from.Room.Relay(_from, _frame);

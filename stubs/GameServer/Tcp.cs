@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -53,6 +54,12 @@ namespace GameServer
                 client.NoDelay = true;
                 _ = Task.Run(() => Read(client));
             }
+        }
+
+        /// <summary>The logged-in players whose connection is up.</summary>
+        public Session[] Online()
+        {
+            lock (mByKey) return mByKey.Values.Where(s => s.Connected).ToArray();
         }
 
         /// <summary>Gives the session a reconnect key and tells the client (after login).</summary>
@@ -157,6 +164,8 @@ namespace GameServer
             Tcp = _tcp;
             mClient = _client;
         }
+
+        public bool Connected { get { lock (this) return mClient != null; } }
 
         public void Send(string _line)
         {
