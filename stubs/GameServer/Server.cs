@@ -1,10 +1,11 @@
 // Stand-in for the game's servers (not available): the version gate, config, server list, asset bundles, device
 // registration and log uploads over HTTP (Http.cs), and the game connection over TCP (Tcp.cs, Commands.cs), all on
 // 127.0.0.1. Settings (command line, else environment): --http-port / IXVIREX_HTTP_PORT (8500), --tcp-port /
-// IXVIREX_TCP_PORT (8501), 0 = a free port; --version-code / IXVIREX_VERSION_CODE (1 = play; 0 error, 2 update required,
-// 3 update suggested, 4 notice); --refuse-login / IXVIREX_REFUSE_LOGIN (1 = every login is refused; an account or
-// device id "refused" always is); --state / IXVIREX_STATE (a JSON file keeping the players between runs);
-// --data / IXVIREX_DATA (the bundle folder, default data/ beside the program).
+// IXVIREX_TCP_PORT (8501); 0 = a free port, a TCP port of -1 = the game socket is down while the web side is up;
+// --version-code / IXVIREX_VERSION_CODE (1 = play; 0 error, 2 update required, 3 update suggested, 4 notice);
+// --refuse-login / IXVIREX_REFUSE_LOGIN (1 = every login is refused; an account or device id "refused" always is);
+// --state / IXVIREX_STATE (a JSON file keeping the players between runs); --data / IXVIREX_DATA (the bundle folder,
+// default data/ beside the program).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,11 +36,22 @@ namespace GameServer
 
         public void Start(int _httpPort, int _tcpPort)
         {
-            mTcp = new Tcp(this, _tcpPort);
-            TcpPort = mTcp.Port;
+            if (_tcpPort >= 0)
+            {
+                mTcp = new Tcp(this, _tcpPort);
+                TcpPort = mTcp.Port;
+            }
+            else
+            {
+                // the game socket is down (the web side stays up): the server list names a port nothing listens on
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                TcpPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             mHttp = new Http(this, _httpPort);
             HttpPort = mHttp.Port;
-            Log("listening: http " + BaseUrl + ", tcp 127.0.0.1:" + TcpPort);
+            Log("listening: http " + BaseUrl + (mTcp == null ? ", game socket down" : ", tcp 127.0.0.1:" + TcpPort));
         }
 
         public void Stop()
