@@ -158,7 +158,7 @@ namespace GameServer
                 return;
             }
             _s.Account = account;
-            _s.Player = mServer.Players.Find(account, File.ReadAllText(Path.Combine(mServer.DataDir, "new_player.json")));
+            _s.Player = mServer.Players.Find(account, NewPlayer());
             var reply = Ok();
             reply["account"] = account;
             reply["session_key"] = mServer.Players.NewSession(account);
@@ -166,6 +166,14 @@ namespace GameServer
             _s.Send("login", reply.ToJsonString());
             _s.Tcp.SetReconnectKey(_s);
             Server.Log("login " + account + " as " + _s.Player["user"]["name"]);
+        }
+
+        /// <summary>A new player's record (data/new_player.json), starting at the tutorial step the server setting names.</summary>
+        private string NewPlayer()
+        {
+            JsonNode player = JsonNode.Parse(File.ReadAllText(Path.Combine(mServer.DataDir, "new_player.json")));
+            if (mServer.NewPlayerTutorial >= 0) player["user"]["tutorial"] = mServer.NewPlayerTutorial;
+            return player.ToJsonString();
         }
 
         private void InitialData(Session _s)
@@ -180,7 +188,7 @@ namespace GameServer
         private void DeleteUser(Session _s, JsonNode _arg, string _raw)
         {
             mServer.Players.Delete(_s.Account);
-            _s.Player = mServer.Players.Find(_s.Account, File.ReadAllText(Path.Combine(mServer.DataDir, "new_player.json")));
+            _s.Player = mServer.Players.Find(_s.Account, NewPlayer());
             InitialData(_s);
         }
 
@@ -198,27 +206,23 @@ namespace GameServer
             _s.Send("set_tutorial", reply.ToJsonString());
         }
 
+        /// <summary>rename {"name"}: the first name is free (it is chosen in the tutorial), a later one takes a rename ticket.</summary>
         private void Rename(Session _s, JsonNode _arg, string _raw)
         {
             string name = Str(_arg, "name").Trim();
-            JsonObject reply;
-            if (name.Length == 0 || name.Length > 12)
-                reply = Fail("E0047");
-            else if (mServer.Players.Change(_s.Player, p => p["user"]["name"].ToString() != name && (int)p["user"]["money"][2] < 1 && !p["user"]["name"].ToString().StartsWith("Guest")))
-                reply = Fail("E0146");
-            else
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
-                reply = Ok();
-                mServer.Players.Change(_s.Player, p =>
-                {
-                    JsonObject user = (JsonObject)p["user"];
-                    if (!user["name"].ToString().StartsWith("Guest")) user["money"][2] = (int)user["money"][2] - 1;
-                    user["name"] = name;
-                    reply["money"] = user["money"].DeepClone();
-                    return 0;
-                });
-                reply["name"] = name;
-            }
+                JsonObject user = (JsonObject)p["user"];
+                bool first = Str(user, "name").Length == 0;
+                if (name.Length == 0 || name.Length > 12) return Fail("E0047");
+                if (!first && (int)user["money"][2] < 1) return Fail("E0146");
+                if (!first) user["money"][2] = (int)user["money"][2] - 1;
+                user["name"] = name;
+                var r = Ok();
+                r["name"] = name;
+                r["money"] = user["money"].DeepClone();
+                return r;
+            });
             _s.Send("rename", reply.ToJsonString());
         }
 

@@ -33,7 +33,6 @@ namespace GameServer
                     string userId = (10000 + mAll.Count + 1).ToString();
                     user["userid"] = userId;
                     user["fuid"] = userId;
-                    if ((string)user["name"] == string.Empty) user["name"] = "Guest" + userId;
                     mAll[_account] = player;
                     Save();
                 }

@@ -4,8 +4,9 @@
 // IXVIREX_TCP_PORT (8501); 0 = a free port, a TCP port of -1 = the game socket is down while the web side is up;
 // --version-code / IXVIREX_VERSION_CODE (1 = play; 0 error, 2 update required, 3 update suggested, 4 notice);
 // --refuse-login / IXVIREX_REFUSE_LOGIN (1 = every login is refused; an account or device id "refused" always is);
-// --state / IXVIREX_STATE (a JSON file keeping the players between runs); --data / IXVIREX_DATA (the bundle folder,
-// default data/ beside the program).
+// --tutorial / IXVIREX_TUTORIAL (the tutorial step new players start at: 0 = the tutorial, default 4 from
+// data/new_player.json = done); --state / IXVIREX_STATE (a JSON file keeping the players between runs); --data /
+// IXVIREX_DATA (the bundle folder, default data/ beside the program).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,7 @@ namespace GameServer
         public int TcpPort { get; private set; }
         public int VersionCode = 1;
         public bool RefuseLogin;
+        public int NewPlayerTutorial = -1;
         public string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
         public readonly Players Players;
         /// <summary>The last log uploads (FailureHandle, LogSender) and device registrations, newest last.</summary>
@@ -98,6 +100,7 @@ namespace GameServer
             Server server = new Server(arg("--state", "IXVIREX_STATE", null));
             server.VersionCode = int.Parse(arg("--version-code", "IXVIREX_VERSION_CODE", "1"));
             server.RefuseLogin = arg("--refuse-login", "IXVIREX_REFUSE_LOGIN", "0") == "1";
+            server.NewPlayerTutorial = int.Parse(arg("--tutorial", "IXVIREX_TUTORIAL", "-1"));
             server.DataDir = arg("--data", "IXVIREX_DATA", server.DataDir);
             server.Start(int.Parse(arg("--http-port", "IXVIREX_HTTP_PORT", "8500")), int.Parse(arg("--tcp-port", "IXVIREX_TCP_PORT", "8501")));
             Console.WriteLine("IXVIREX_SERVER=" + server.BaseUrl);
