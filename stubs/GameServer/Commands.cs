@@ -80,6 +80,7 @@ namespace GameServer
                 { "player_info", PlayerInfo },
                 { "backToLobby", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("backToLobby", Ok().ToJsonString()); } },
                 { "game_finish", GameFinish },
+                { "game_sweep", GameSweep },
             };
         }
 
@@ -849,18 +850,9 @@ namespace GameServer
                 JsonArray drops = new JsonArray();
                 if (win)
                 {
-                    JsonObject user = (JsonObject)p["user"];
-                    user["money"][1] = (int)user["money"][1] + Int(stage, "獎勵戰幣");
-                    user["exp"] = (int)user["exp"] + Int(stage, "獎勵經驗");
+                    drops = PayStage(p, stage, new JsonObject());
                     r["gamoney"] = Int(stage, "獎勵戰幣");
                     r["exp"] = Int(stage, "獎勵經驗");
-                    for (int i = 1; i <= 4; i++)
-                    {
-                        string item = Str(stage, "隨機掉落" + i);
-                        if (item.Length == 0 || Random.Shared.Next(2) == 0) continue;
-                        AddItem(p, item, Int(stage, "隨機掉落" + i + "數量", 1), 0);
-                        drops.Add(new JsonObject { ["item_id"] = item, ["item_num"] = Int(stage, "隨機掉落" + i + "數量", 1), ["left_time"] = "0" });
-                    }
                 }
                 r["drop"] = drops;
                 string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
@@ -873,6 +865,68 @@ namespace GameServer
             });
             room.Leave(_s);
             _s.Send("game_finish", reply.ToJsonString());
+        }
+
+        /// <summary>Stage rewards: gold, experience and each listed drop with an even chance, into the record.</summary>
+        private JsonArray PayStage(JsonObject _player, JsonObject _stage, JsonObject _changed)
+        {
+            JsonObject user = (JsonObject)_player["user"];
+            user["money"][1] = (int)user["money"][1] + Int(_stage, "獎勵戰幣");
+            user["exp"] = (int)user["exp"] + Int(_stage, "獎勵經驗");
+            // the account level is the highest rank whose experience is reached; it sets the stamina cap
+            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
+            if (rank != null && int.Parse(Str(rank, "Id")) > (int)user["level"])
+            {
+                user["level"] = int.Parse(Str(rank, "Id"));
+                user["stamina"][2] = Int(rank, "行動體力");
+            }
+            var drops = new JsonArray();
+            for (int i = 1; i <= 4; i++)
+            {
+                string item = Str(_stage, "隨機掉落" + i);
+                if (item.Length == 0 || Random.Shared.Next(2) == 0) continue;
+                AddItem(_player, item, Int(_stage, "隨機掉落" + i + "數量", 1), 0, _changed);
+                drops.Add(new JsonObject { ["item_id"] = item, ["item_num"] = Int(_stage, "隨機掉落" + i + "數量", 1), ["left_time"] = "0" });
+            }
+            return drops;
+        }
+
+        /// <summary>
+        /// game_sweep {mode, role, chapter, section}: a stage cleared with every medal is passed at once for its energy
+        /// and sweep tickets (item 80005), paying as a won game.
+        /// </summary>
+        private void GameSweep(Session _s, JsonNode _arg, string _raw)
+        {
+            var room = new Room(4, string.Empty, Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
+            JsonObject stage = Stage(room);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (stage == null) return Fail("E0001");
+                string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
+                JsonNode record = p["stage"][owner] == null || p["stage"][owner][chapter] == null ? null : p["stage"][owner][chapter][section];
+                int tickets = Int(stage, "消耗掃蕩券");
+                var backpack = p["backpack"].AsObject();
+                string ticketKey = backpack.Where(kv => Str(kv.Value, "item_id") == "80005").Select(kv => kv.Key).FirstOrDefault();
+                if (Int(record, "medal") != 7) return Fail("E0001");
+                if (ticketKey == null || Int(backpack[ticketKey], "item_num") < tickets) return Fail("E0001");
+                if (!UseStamina(p, Int(stage, "消耗能量"))) return Fail("E0014");
+                var changed = new JsonObject();
+                backpack[ticketKey]["item_num"] = Int(backpack[ticketKey], "item_num") - tickets;
+                changed[ticketKey] = backpack[ticketKey].DeepClone();
+                if (Int(backpack[ticketKey], "item_num") == 0) backpack.Remove(ticketKey);
+                var r = Ok();
+                r["drop"] = PayStage(p, stage, changed);
+                record["times"] = Int(record, "times") + 1;
+                JsonObject user = (JsonObject)p["user"];
+                r["user"] = new JsonObject { ["money"] = user["money"].DeepClone(), ["exp"] = user["exp"].DeepClone(), ["stamina"] = user["stamina"].DeepClone() };
+                r["backpack"] = changed;
+                r["stage"] = new JsonObject { [owner] = new JsonObject { [chapter] = new JsonObject { [section] = record.DeepClone() } } };
+                r["roles"] = new JsonObject();
+                r["exp"] = Int(stage, "獎勵經驗");
+                r["gamoney"] = Int(stage, "獎勵戰幣");
+                return r;
+            });
+            _s.Send("game_sweep", reply.ToJsonString());
         }
     }
 
