@@ -1,60 +1,41 @@
-{
- "lang_en_us": {
-  "languageCode": "en_us",
-  "info": "stand-in server text",
-  "data": [
-   {
-    "key": "小提示/001",
-    "value": "Daily missions give rewards."
-   },
-   {
-    "key": "小提示/002",
-    "value": "Upgrading a weapon raises its fire power."
-   },
-   {
-    "key": "小提示/003",
-    "value": "Sweep tickets clear a finished stage at once."
-   },
-   {
-    "key": "err/C0004",
-    "value": "Cannot connect to the server."
-   },
-   {
-    "key": "err/C0005",
-    "value": "Login failed."
-   },
-   {
-    "key": "err/C0006",
-    "value": "Could not load the player data."
-   },
-   {
-    "key": "err/E0001",
-    "value": "The request failed."
-   },
-   {
-    "key": "err/E0014",
-    "value": "Not enough money."
-   },
-   {
-    "key": "err/E0047",
-    "value": "That name is not allowed."
-   },
-   {
-    "key": "err/E0146",
-    "value": "No rename ticket left."
-   },
-   {
-    "key": "獲星條件/clear",
-    "value": "Clear the stage"
-   },
-   {
-    "key": "獲星條件/death",
-    "value": "Die at most {0} times"
-   },
-   {
-    "key": "獲星條件/hp",
-    "value": "Keep at least {0}% health"
-   }
-  ]
- }
-}
+{"lang_en_us": {"languageCode": "en_us", "info": "stand-in server text", "data": [
+{"key": "小提示/001", "value": "Daily missions give rewards."},
+{"key": "小提示/002", "value": "Upgrading a weapon raises its fire power."},
+{"key": "小提示/003", "value": "Sweep tickets clear a finished stage at once."},
+{"key": "道具名稱/20001", "value": "Assault rifle"},
+{"key": "道具名稱/80005", "value": "Sweep ticket"},
+{"key": "道具名稱/80006", "value": "Quick respawn"},
+{"key": "道具TIP/20001", "value": "A standard assault rifle."},
+{"key": "道具TIP/80005", "value": "Clears a three-star stage at once."},
+{"key": "道具TIP/80006", "value": "Respawn at once in battle."},
+{"key": "角色名稱/ace", "value": "Ace"},
+{"key": "誰的關卡/ace", "value": "Ace"},
+{"key": "小節名稱/ace/1_1", "value": "Stage 1"},
+{"key": "任務名稱/1", "value": "Finish a battle"},
+{"key": "獲星條件/clear", "value": "Clear the stage"},
+{"key": "獲星條件/death", "value": "Die at most {0} times"},
+{"key": "獲星條件/hp", "value": "Keep at least {0}% health"},
+{"key": "介面文字/確認", "value": "OK"},
+{"key": "介面文字/挑戰次數", "value": "Tries "},
+{"key": "錯誤代碼/標題/C0004", "value": "Connection failed"},
+{"key": "錯誤代碼/C0004", "value": "Cannot connect to the server."},
+{"key": "err/C0004", "value": "Cannot connect to the server."},
+{"key": "錯誤代碼/標題/C0005", "value": "Login failed"},
+{"key": "錯誤代碼/C0005", "value": "Login failed."},
+{"key": "err/C0005", "value": "Login failed."},
+{"key": "錯誤代碼/標題/C0006", "value": "Loading failed"},
+{"key": "錯誤代碼/C0006", "value": "Could not load the player data."},
+{"key": "err/C0006", "value": "Could not load the player data."},
+{"key": "錯誤代碼/標題/E0001", "value": "Error"},
+{"key": "錯誤代碼/E0001", "value": "The request failed."},
+{"key": "err/E0001", "value": "The request failed."},
+{"key": "錯誤代碼/標題/E0014", "value": "Not enough money"},
+{"key": "錯誤代碼/E0014", "value": "Not enough money."},
+{"key": "err/E0014", "value": "Not enough money."},
+{"key": "錯誤代碼/標題/E0047", "value": "Name"},
+{"key": "錯誤代碼/E0047", "value": "That name is not allowed."},
+{"key": "err/E0047", "value": "That name is not allowed."},
+{"key": "錯誤代碼/標題/E0146", "value": "Rename"},
+{"key": "錯誤代碼/E0146", "value": "No rename ticket left."},
+{"key": "err/E0146", "value": "No rename ticket left."}
+]}}
