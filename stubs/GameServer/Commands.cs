@@ -52,6 +52,15 @@ namespace GameServer
                 { "appGoBackground", (s, a, raw) => { } },
                 { "appGoForeground", (s, a, raw) => { } },
                 { "evaluation_done", (s, a, raw) => { } },
+                { "get_friend_list", (s, a, raw) => Friends(s, "get_friend_list", null) },
+                { "recommend_friend", Recommend },
+                { "invite_friend", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
+                { "invite_friend_by_name", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByName(Str(a, "fname")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
+                { "accept_friend", (s, a, raw) => Friends(s, "accept_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : -9) },
+                { "reject_friend", (s, a, raw) => Friends(s, "reject_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? -1 : -9) },
+                { "del_friend", (s, a, raw) => Friends(s, "del_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 2 ? -1 : -9) },
+                { "accept_all_friend", (s, a, raw) => AllInvites(s, "accept_all_friend", 2) },
+                { "reject_all_friend", (s, a, raw) => AllInvites(s, "reject_all_friend", -1) },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
                 { "sell_item", SellItem },
@@ -182,6 +191,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p => (JsonObject)p.DeepClone());
             reply["result"] = 1;
             reply["server_time"] = Now();
+            reply["friend"] = mServer.Players.Change(_s.Player, p => FriendList(p));
             _s.Send("get_player_initial_data", reply.ToJsonString());
         }
 
@@ -280,6 +290,99 @@ namespace GameServer
                 return o;
             });
             _s.Send("player_data", r.ToJsonString());
+        }
+
+        // ---- friends: each record keeps "relations" {fuid: 0 invited by them, 1 invited by me, 2 friends} ----
+
+        private static int Relation(JsonObject _player, string _fuid)
+        {
+            JsonNode rel = _player["relations"] == null ? null : _player["relations"][_fuid];
+            return rel == null ? -1 : (int)rel;
+        }
+
+        /// <summary>Sets the relation both ways (the other side sees an invitation from the inviter); -1 removes it.</summary>
+        private void Relate(JsonObject _me, JsonObject _other, int _mine)
+        {
+            string myFuid = Str(_me["user"], "fuid"), otherFuid = Str(_other["user"], "fuid");
+            int theirs = _mine == 1 ? 0 : _mine;
+            foreach (var (p, fuid, rel) in new[] { (_me, otherFuid, _mine), (_other, myFuid, theirs) })
+            {
+                JsonObject rels = (JsonObject)(p["relations"] = p["relations"] ?? new JsonObject());
+                if (rel < 0) rels.Remove(fuid);
+                else rels[fuid] = rel;
+            }
+        }
+
+        /// <summary>The friend list of a record, as get_player_initial_data's "friend" and the friend replies carry it.</summary>
+        private JsonArray FriendList(JsonObject _player)
+        {
+            var list = new JsonArray();
+            JsonObject rels = _player["relations"] as JsonObject;
+            if (rels == null) return list;
+            foreach (var kv in rels)
+            {
+                JsonObject other = mServer.Players.ByFuid(kv.Key);
+                if (other != null) list.Add(FriendCard(other, (int)kv.Value));
+            }
+            return list;
+        }
+
+        private JsonObject FriendCard(JsonObject _other, int _relation)
+        {
+            JsonNode user = _other["user"];
+            string fuid = Str(user, "fuid");
+            return new JsonObject
+            {
+                ["fuid"] = fuid, ["name"] = Str(user, "name"), ["level"] = Int(user, "level", 1), ["arm"] = 0,
+                ["role"] = _other["roles"].AsObject().Select(r => r.Key).FirstOrDefault() ?? "", ["distance"] = 0,
+                ["online"] = mServer.Online().Any(o => o.Player != null && Str(o.Player["user"], "fuid") == fuid) ? 1 : 0,
+                ["relationship"] = _relation, ["last_login_time"] = 0,
+            };
+        }
+
+        /// <summary>A friend command on another player: the rule maps (me, them, my relation) to my new relation, -9 = not allowed.</summary>
+        private void Friends(Session _s, string _name, JsonObject _other, Func<JsonObject, JsonObject, int, int> _rule = null)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (_rule != null)
+                {
+                    if (_other == null || _other == p) return Fail("E0001");
+                    int mine = _rule(p, _other, Relation(p, Str(_other["user"], "fuid")));
+                    if (mine == -9) return Fail("E0001");
+                    Relate(p, _other, mine);
+                }
+                var r = Ok();
+                r["friend"] = FriendList(p);
+                return r;
+            });
+            _s.Send(_name, reply.ToJsonString());
+        }
+
+        private void AllInvites(Session _s, string _name, int _to)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject rels = p["relations"] as JsonObject;
+                foreach (string fuid in rels == null ? new List<string>() : rels.Where(kv => (int)kv.Value == 0).Select(kv => kv.Key).ToList())
+                {
+                    JsonObject other = mServer.Players.ByFuid(fuid);
+                    if (other != null) Relate(p, other, _to);
+                }
+                var r = Ok();
+                r["friend"] = FriendList(p);
+                return r;
+            });
+            _s.Send(_name, reply.ToJsonString());
+        }
+
+        /// <summary>recommend_friend: other players this one has no relation with, online ones first.</summary>
+        private void Recommend(Session _s, JsonNode _arg, string _raw)
+        {
+            var r = Ok();
+            r["friend"] = new JsonArray(mServer.Players.All().Where(o => o != _s.Player && Relation(_s.Player, Str(o["user"], "fuid")) < 0 && Str(o["user"], "name").Length > 0)
+                .Select(o => FriendCard(o, -1)).OrderByDescending(c => (int)c["online"]).Take(10).Cast<JsonNode>().ToArray());
+            _s.Send("recommend_friend", r.ToJsonString());
         }
 
         /// <summary>Stamina costs 10 diamonds more each time it is bought on the same day; it refills to the maximum.</summary>

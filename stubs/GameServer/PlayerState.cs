@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -57,6 +58,21 @@ namespace GameServer
                     if ((string)kv.Value["user"]["fuid"] == _fuid) return (JsonObject)kv.Value;
                 return null;
             }
+        }
+
+        public JsonObject ByName(string _name)
+        {
+            lock (mAll)
+            {
+                foreach (var kv in mAll)
+                    if ((string)kv.Value["user"]["name"] == _name && _name.Length > 0) return (JsonObject)kv.Value;
+                return null;
+            }
+        }
+
+        public JsonObject[] All()
+        {
+            lock (mAll) return mAll.Select(kv => (JsonObject)kv.Value).ToArray();
         }
 
         public string NewSession(string _account)
