@@ -47,10 +47,11 @@ namespace Ixvirex.Tests.PartB
         {
             var row = new Data_Item
             {
-                Id = _id, 物品類型 = "雙槍", 攻擊力 = 40f, 爆擊 = 10f, 爆擊傷害倍率 = 1.5f, 射速 = 500f, 裝填速度 = 2000f,
+                Id = _id, 物品類型 = "雙槍", 攻擊力 = 40f, 爆擊 = 0.1f, 爆擊傷害倍率 = 1.5f, 射速 = 500f, 裝填速度 = 2000f,
                 預熱時間 = 100f, 彈匣容量 = 30, 射程 = 20f, 傷害衰減距離 = 10f, 同時擊發彈數 = 1, 武器操作模組 = (int)WeaponControlType.ButtonFire,
-                彈道 = "1,2,3,4;5,6,7,8;9,10,11,12",
+                彈道 = "B1",
             };
+            Data.Ballistic["B1"] = new Data_Ballistic { Id = "B1", R1需求發數 = 1, R3需求發數 = 6, R3水平最大角 = 9, R3水平最小角 = -9, R3垂直最大角 = 4, R3垂直最小角 = 1, 冷卻時間 = 500 };
             Data.Item[_id] = row;
             return row;
         }
@@ -72,7 +73,9 @@ namespace Ixvirex.Tests.PartB
             Assert.Equal(0.4f, data.FireCD, 3);
             Assert.Equal(2f, data.ReloadTime, 3);
             Assert.Equal(32, data.BulletCount);
-            Assert.Equal(new float[] { 9, 10, 11, 12 }, data.TrajectoryR3);
+            Assert.Equal(new float[] { 9, -9, 4, 1 }, data.TrajectoryR3);
+            Assert.Equal(6, data.R3Threshold);
+            Assert.Equal(0.5f, data.TrajectoryReduceTime, 3);
             Assert.Equal(32, ((IGun)weapon).RemainBullet);
             Assert.Null(AttackManager.CreateWeapon(new WeaponExtra { ItemID = "none" }));
         }

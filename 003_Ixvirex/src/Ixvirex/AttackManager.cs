@@ -476,7 +476,7 @@ namespace Ixvirex
 
         /// <summary>
         /// Sorts what a collider belongs to into the hit collection: a player or monster (once
-        /// each; a head hit is a headshot, otherwise the weapon's critical rate in percent decides),
+        /// each; a head hit is a headshot, otherwise the weapon's critical chance decides),
         /// a zone or base point, or a skill item.
         /// </summary>
         public void CollectHitTarget(int _shooter, Collider _col, Vector3 _point, string _id, ref csHitCollection _hits)
@@ -493,7 +493,7 @@ namespace Ixvirex
                 IWeapon weapon = GetPlayerWeapon(_shooter, 0);
                 if (CharacterStatus.Instance.Table.TryGetValue(rid, out status) && status.TargetHead() == _col.transform)
                     result.DamageType = emHitType.HeadShot;
-                else if (weapon != null && UnityEngine.Random.value * 100f < weapon.WData.CriticalRate)
+                else if (weapon != null && UnityEngine.Random.value < weapon.WData.CriticalRate)
                     result.DamageType = emHitType.Critical;
                 list.Add(result);
                 return;

@@ -99,11 +99,24 @@ namespace Ixvirex
             BaseRange = _item.Distance;
             DamageDecreasingRange = _item.DamageDecreaseDistance;
             LockDecreasingRange = _item.LockDecreaseDistance;
-            // 彈道 holds the three spreads, ";" between poses and "," between values.
-            string[] tracks = (_item.Track ?? string.Empty).Split(';');
-            TrajectoryR1 = ParseTrack(tracks, 0);
-            TrajectoryR2 = ParseTrack(tracks, 1);
-            TrajectoryR3 = ParseTrack(tracks, 2);
+            // 彈道 names the ballistic row: the spread (horizontal max/min, vertical max/min) of
+            // each of the three stages, the shots each stage needs, and its cooldown.
+            Data_Ballistic b;
+            if (Data.Ballistic != null && Data.Ballistic.TryGet(_item.Track, out b))
+            {
+                TrajectoryR1 = new float[] { b.R1水平最大角, b.R1水平最小角, b.R1垂直最大角, b.R1垂直最小角 };
+                TrajectoryR2 = new float[] { b.R2水平最大角, b.R2水平最小角, b.R2垂直最大角, b.R2垂直最小角 };
+                TrajectoryR3 = new float[] { b.R3水平最大角, b.R3水平最小角, b.R3垂直最大角, b.R3垂直最小角 };
+                R2Threshold = b.R2需求發數;
+                R3Threshold = b.R3需求發數;
+                TrajectoryReduceTime = b.冷卻時間 * 0.001f;
+            }
+            else
+            {
+                TrajectoryR1 = new float[4];
+                TrajectoryR2 = new float[4];
+                TrajectoryR3 = new float[4];
+            }
 
             RecoilMax = _item.RecoilAngleMax;
             RecoilSpeed = _item.RecoilIncreateSpeed;
@@ -132,17 +145,6 @@ namespace Ixvirex
             HoldSoundName = string.Empty;
             HoldFireSoundName = string.Empty;
             ReloadSoundName = _item.ReloadSound;
-        }
-
-        private static float[] ParseTrack(string[] _tracks, int _index)
-        {
-            float[] values = new float[4];
-            if (_index >= _tracks.Length)
-                return values;
-            string[] parts = _tracks[_index].Split(',');
-            for (int i = 0; i < values.Length && i < parts.Length; i++)
-                float.TryParse(parts[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out values[i]);
-            return values;
         }
     }
 }
