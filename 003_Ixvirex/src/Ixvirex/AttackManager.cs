@@ -567,7 +567,7 @@ namespace Ixvirex
                 float amount = hit.DamageType == emHitType.Normal ? _hits.PlayerDamage : _hits.PlayerCriticlDamage;
                 amount *= Mathf.Max(0f, 2f - status.GetDefenceAdjusting(hit.RID));
                 if (amount < 0f)
-                    status.DamagePlayer(hit.RID, _shooter, amount, hit.DamageType);
+                    DrainBlood(_shooter, hit.RID, _id, status.DamagePlayer(hit.RID, _shooter, amount, hit.DamageType), true);
                 ApplySkillForce(hit.RID, _id, _hitPos);
                 if (Event_SomebodyHit != null) Event_SomebodyHit(_shooter, hit.RID, _id, hit.DamageType);
             }
@@ -613,9 +613,23 @@ namespace Ixvirex
             }
             else if (Event_SomebodyHit != null)
                 Event_SomebodyHit(_shooter, _target, _itemID, _hitType);
-            if (_hpPatch > 0f && Event_SomebodyDrainBlood != null)
-                Event_SomebodyDrainBlood(_shooter, _target, _itemID);
+            DrainBlood(_shooter, _target, _itemID, _hpPatch, false);
             return true;
+        }
+
+        /// <summary>
+        /// A skill with a lifesteal bonus (攻擊吸血加成) that hurt someone drains blood: where this
+        /// client works out damage the shooter heals by that share of it (the server sends its own
+        /// heal otherwise).
+        /// </summary>
+        private void DrainBlood(int _shooter, int _victim, string _skillID, float _damage, bool _heal)
+        {
+            Data_CharacterSkill skill;
+            if (_damage >= 0f || Data.CharacterSkill == null || !Data.CharacterSkill.TryGet(_skillID, out skill) || skill.攻擊吸血加成 <= 0f)
+                return;
+            if (_heal)
+                CharacterStatus.Instance.HealPlayer(_shooter, _shooter, -_damage * skill.攻擊吸血加成);
+            if (Event_SomebodyDrainBlood != null) Event_SomebodyDrainBlood(_shooter, _victim, _skillID);
         }
 
         /// <summary>
