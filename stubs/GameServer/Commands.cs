@@ -79,6 +79,12 @@ namespace GameServer
                 { "ios_bill_pre", Unpaid },
                 { "team_create", TeamCreate },
                 { "team_start", TeamStart },
+                { "member_invite", (s, a, raw) => MemberInvite(s, "member_invite", o => Str(o.Player["user"], "fuid") == Str(a, "fuid")) },
+                { "member_invite_by_name", (s, a, raw) => MemberInvite(s, "member_invite_by_name", o => Str(o.Player["user"], "name") == Str(a, "name")) },
+                { "team_join", (s, a, raw) => TeamJoin(s, a, "team_join") },
+                { "join_team_by_invite_code", (s, a, raw) => TeamJoin(s, a, "join_team_by_invite_code") },
+                { "waiting_cancel", (s, a, raw) => CancelWait(s, "waiting_cancel") },
+                { "match_cancel", (s, a, raw) => CancelWait(s, "match_cancel") },
                 { "team_leave", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("team_leave", Ok().ToJsonString()); } },
                 { "player_set", (s, a, raw) => { if (s.Room != null) { s.Room.Set(s, a); SendTeamInfo(s.Room); } } },
                 { "ready_start", ReadyStart },
@@ -827,13 +833,13 @@ namespace GameServer
         private JsonObject Battle(Room _room)
         {
             var players = new JsonObject();
-            var rids = new JsonArray();
+            var teams = new JsonArray(new JsonArray(), new JsonArray());
             foreach (Session m in _room.All())
             {
                 players[_room.RidOf(m).ToString()] = Fighter(_room, m);
-                rids.Add(_room.RidOf(m));
+                teams[_room.Pick(m, "team") == "1" ? 1 : 0].AsArray().Add(_room.RidOf(m));
             }
-            return new JsonObject { ["players"] = players, ["team"] = new JsonArray(rids) };
+            return new JsonObject { ["players"] = players, ["team"] = teams };
         }
 
         /// <summary>start_loading: the battle's map, time and players (the answer to OLEH).</summary>
@@ -891,24 +897,100 @@ namespace GameServer
             reply["region"] = 1;
             reply["mode"] = room.Mode;
             reply["team_id"] = room.Id;
-            _s.Send("team_start", reply.ToJsonString());
+            room.Others(null, "team_start", reply);
+            if (room.Mode == 4 || room.Mode == 7)
+            {
+                Match(room);
+                return;
+            }
+            // PvP: an opponent room of the same mode that waits joins as the second team; else this room waits for one
+            Room other = Room.TakeWaiting(room);
+            if (other != null)
+            {
+                foreach (Session m in other.All())
+                {
+                    other.Leave(m);
+                    room.Join(m);
+                    room.Set(m, new JsonObject { ["team"] = "1" });
+                }
+                Match(room);
+                return;
+            }
+            foreach (Session m in room.All()) m.Send("waiting_start", new JsonObject { ["result"] = 1, ["countdown"] = Room.WAIT_SECONDS }.ToJsonString());
+            System.Threading.Tasks.Task.Delay(Room.WAIT_SECONDS * 1000).ContinueWith(t => { if (Room.StopWaiting(room)) Match(room); });
+        }
+
+        /// <summary>match_start for every member; a battle with other players also gets each one's rid (OLEH).</summary>
+        private static void Match(Room _room)
+        {
             JsonObject match = Ok();
-            match["mode"] = room.Mode;
+            match["mode"] = _room.Mode;
             match["region"] = 1;
             match["item"] = new JsonArray();
-            if (room.Mode == 4) match["stamina"] = _s.Player["user"]["stamina"].DeepClone();
             match["multi_play_times"] = 1;
-            foreach (Session m in room.All())
+            foreach (Session m in _room.All())
             {
+                if (_room.Mode == 4) match["stamina"] = m.Player["user"]["stamina"].DeepClone();
                 m.Send("match_start", match.ToJsonString());
-                if (room.Mode != 4 && room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = room.RidOf(m) }.ToJsonString());
+                if (_room.Mode != 4 && _room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = _room.RidOf(m) }.ToJsonString());
             }
+        }
+
+        /// <summary>waiting_cancel / match_cancel: the room stops waiting for an opponent.</summary>
+        private static void CancelWait(Session _s, string _name)
+        {
+            bool stopped = _s.Room != null && Room.StopWaiting(_s.Room);
+            foreach (Session m in _s.Room == null ? new[] { _s } : _s.Room.All()) m.Send(_name, (stopped ? Ok() : Fail("E0001")).ToJsonString());
+        }
+
+        /// <summary>member_invite {fuid} / member_invite_by_name {name}: an online player is asked to join this room.</summary>
+        private void MemberInvite(Session _s, string _name, Func<Session, bool> _who)
+        {
+            Session target = mServer.Online().FirstOrDefault(o => o.Player != null && o != _s && _who(o));
+            if (_s.Room == null || target == null)
+            {
+                _s.Send(_name, Fail("E0001").ToJsonString());
+                return;
+            }
+            target.Send("team_invite", new JsonObject { ["result"] = 1, ["mode"] = _s.Room.Mode, ["team_id"] = _s.Room.Id, ["region"] = 1,
+                ["name"] = Str(_s.Player["user"], "name") }.ToJsonString());
+            _s.Send(_name, Ok().ToJsonString());
+        }
+
+        /// <summary>team_join {team_id, weapon, role, skin} (join_team_by_invite_code {code, ...}: the code is the room id).</summary>
+        private void TeamJoin(Session _s, JsonNode _arg, string _name)
+        {
+            Room room = Room.Find(Str(_arg, _name == "team_join" ? "team_id" : "code"));
+            string role = Str(_arg, "role");
+            if (room == null || room.Mode == 4 || room.Mode == 7 || _s.Player["roles"][role] == null || room.All().Length >= 4)
+            {
+                _s.Send(_name, Fail("E0001").ToJsonString());
+                return;
+            }
+            if (_s.Room != null) _s.Room.Leave(_s);
+            room.Join(_s);
+            room.Set(_s, _arg);
+            var r = Ok();
+            r["mode"] = room.Mode;
+            r["team_id"] = room.Id;
+            r["weapon_id"] = Str(_s.Player["backpack"][Str(_arg, "weapon")], "item_id");
+            r["role"] = role;
+            r["skin"] = Str(_arg, "skin");
+            r["party_size"] = 4;
+            r["region"] = 1;
+            _s.Send(_name, r.ToJsonString());
+            SendTeamInfo(room);
         }
 
         private JsonObject Stage(Room _room)
         {
-            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _room.Chapter && Int(r, "關卡節") == _room.Section);
-            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _room.Role) ?? rows.FirstOrDefault();
+            return Stage(_room.Role, _room.Chapter, _room.Section);
+        }
+
+        private JsonObject Stage(string _role, int _chapter, int _section)
+        {
+            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _chapter && Int(r, "關卡節") == _section);
+            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _role) ?? rows.FirstOrDefault();
         }
 
         private static bool UseStamina(JsonObject _player, int _cost)
@@ -1000,12 +1082,11 @@ namespace GameServer
         /// </summary>
         private void GameSweep(Session _s, JsonNode _arg, string _raw)
         {
-            var room = new Room(4, string.Empty, Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
-            JsonObject stage = Stage(room);
+            JsonObject stage = Stage(Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 if (stage == null) return Fail("E0001");
-                string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
+                string owner = Str(stage, "誰的關卡"), chapter = Str(_arg, "chapter"), section = Str(_arg, "section");
                 JsonNode record = p["stage"][owner] == null || p["stage"][owner][chapter] == null ? null : p["stage"][owner][chapter][section];
                 int tickets = Int(stage, "消耗掃蕩券");
                 var backpack = p["backpack"].AsObject();
@@ -1042,6 +1123,33 @@ namespace GameServer
         public readonly string Map, Role;
         public readonly List<Session> Members = new List<Session>();
 
+        public const int WAIT_SECONDS = 10;
+        private static readonly Dictionary<string, Room> sRooms = new Dictionary<string, Room>();
+        private static readonly List<Room> sWaiting = new List<Room>();
+
+        public static Room Find(string _id)
+        {
+            Room r;
+            lock (sRooms) return sRooms.TryGetValue(_id ?? string.Empty, out r) ? r : null;
+        }
+
+        /// <summary>Takes a waiting room of the same mode as the opponent, or puts this one on the waiting list (null).</summary>
+        public static Room TakeWaiting(Room _room)
+        {
+            lock (sRooms)
+            {
+                Room other = sWaiting.FirstOrDefault(w => w != _room && w.Mode == _room.Mode);
+                if (other != null) sWaiting.Remove(other);
+                else if (!sWaiting.Contains(_room)) sWaiting.Add(_room);
+                return other;
+            }
+        }
+
+        public static bool StopWaiting(Room _room)
+        {
+            lock (sRooms) return sWaiting.Remove(_room);
+        }
+
         public Room(int _mode, string _map, string _role, int _chapter, int _section)
         {
             Role = _role;
@@ -1050,6 +1158,7 @@ namespace GameServer
             Map = _map;
             Chapter = _chapter;
             Section = _section;
+            lock (sRooms) sRooms[Id] = this;
         }
 
         public void Join(Session _s)
@@ -1064,6 +1173,12 @@ namespace GameServer
             {
                 Members.Remove(_s);
                 mPicks.Remove(_s);
+                if (Members.Count == 0)
+                    lock (sRooms)
+                    {
+                        sRooms.Remove(Id);
+                        sWaiting.Remove(this);
+                    }
             }
             if (_s.Room == this) _s.Room = null;
         }
