@@ -873,7 +873,7 @@ namespace GameServer
             {
                 m.Send("game_begin", new JsonObject { ["result"] = 1, ["mode"] = room.Mode, ["reconnected"] = 0, ["multi_play_times"] = 1,
                     ["winningScore"] = 10, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
-                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) m.Send("game_over", Ok().ToJsonString()); });
+                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) Final(room, m); });
             }));
         }
 
@@ -1052,19 +1052,49 @@ namespace GameServer
             _s.Send("game_finish", reply.ToJsonString());
         }
 
+        private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10;
+
+        /// <summary>
+        /// game_over, then final: the server counts no kills, so every team ends even; each member is paid for taking
+        /// part (gold and experience into the record).
+        /// </summary>
+        private void Final(Room _room, Session _m)
+        {
+            _m.Send("game_over", Ok().ToJsonString());
+            var personal = new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
+            mServer.Players.Change(_m.Player, p =>
+            {
+                JsonObject user = (JsonObject)p["user"];
+                user["money"][1] = (int)user["money"][1] + TAKE_PART_GOLD;
+                AddExp(user, TAKE_PART_EXP);
+                return 0;
+            });
+            _m.Send("final", new JsonObject
+            {
+                ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
+                ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 0, ["result"] = 0 }, new JsonObject { ["team"] = 1, ["result"] = 0 }),
+                ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = 0, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
+            }.ToJsonString());
+        }
+
+        /// <summary>Adds experience; the account level is the highest rank whose experience is reached, and sets the stamina cap.</summary>
+        private void AddExp(JsonObject _user, int _exp)
+        {
+            _user["exp"] = (int)_user["exp"] + _exp;
+            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)_user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
+            if (rank != null && int.Parse(Str(rank, "Id")) > (int)_user["level"])
+            {
+                _user["level"] = int.Parse(Str(rank, "Id"));
+                _user["stamina"][2] = Int(rank, "行動體力");
+            }
+        }
+
         /// <summary>Stage rewards: gold, experience and each listed drop with an even chance, into the record.</summary>
         private JsonArray PayStage(JsonObject _player, JsonObject _stage, JsonObject _changed)
         {
             JsonObject user = (JsonObject)_player["user"];
             user["money"][1] = (int)user["money"][1] + Int(_stage, "獎勵戰幣");
-            user["exp"] = (int)user["exp"] + Int(_stage, "獎勵經驗");
-            // the account level is the highest rank whose experience is reached; it sets the stamina cap
-            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
-            if (rank != null && int.Parse(Str(rank, "Id")) > (int)user["level"])
-            {
-                user["level"] = int.Parse(Str(rank, "Id"));
-                user["stamina"][2] = Int(rank, "行動體力");
-            }
+            AddExp(user, Int(_stage, "獎勵經驗"));
             var drops = new JsonArray();
             for (int i = 1; i <= 4; i++)
             {
