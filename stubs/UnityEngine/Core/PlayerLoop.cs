@@ -93,7 +93,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
         public static void Frame(float deltaTime)
         {
-            float dt = Mathf.Min(deltaTime, Time.maximumDeltaTime);
+            float dt = Mathf.Max(0f, deltaTime);
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.unscaledTime += dt;
@@ -109,7 +109,11 @@ namespace UnityEngine
             Broadcast("Update");
             RunInvokes();
             foreach (Tuple<Func<bool>, Action, int> w in s_Waits.ToArray())
-                if (w.Item3 < Time.frameCount && w.Item1()) { s_Waits.Remove(w); w.Item2(); }
+                if (w.Item3 < Time.frameCount && w.Item1())
+                {
+                    s_Waits.Remove(w);
+                    try { w.Item2(); } catch (Exception e) { Debug.LogException(e); }
+                }
             StepCoroutines(Phase.Update);
             if (Updated != null)
                 try { Updated(); } catch (Exception e) { Debug.LogException(e); }
