@@ -79,6 +79,12 @@ namespace GameServer
                 { "ios_bill_pre", Unpaid },
                 { "team_create", TeamCreate },
                 { "team_start", TeamStart },
+                { "member_invite", (s, a, raw) => MemberInvite(s, "member_invite", o => Str(o.Player["user"], "fuid") == Str(a, "fuid")) },
+                { "member_invite_by_name", (s, a, raw) => MemberInvite(s, "member_invite_by_name", o => Str(o.Player["user"], "name") == Str(a, "name")) },
+                { "team_join", (s, a, raw) => TeamJoin(s, a, "team_join") },
+                { "join_team_by_invite_code", (s, a, raw) => TeamJoin(s, a, "join_team_by_invite_code") },
+                { "waiting_cancel", (s, a, raw) => CancelWait(s, "waiting_cancel") },
+                { "match_cancel", (s, a, raw) => CancelWait(s, "match_cancel") },
                 { "team_leave", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("team_leave", Ok().ToJsonString()); } },
                 { "player_set", (s, a, raw) => { if (s.Room != null) { s.Room.Set(s, a); SendTeamInfo(s.Room); } } },
                 { "ready_start", ReadyStart },
@@ -827,13 +833,13 @@ namespace GameServer
         private JsonObject Battle(Room _room)
         {
             var players = new JsonObject();
-            var rids = new JsonArray();
+            var teams = new JsonArray(new JsonArray(), new JsonArray());
             foreach (Session m in _room.All())
             {
                 players[_room.RidOf(m).ToString()] = Fighter(_room, m);
-                rids.Add(_room.RidOf(m));
+                teams[_room.Pick(m, "team") == "1" ? 1 : 0].AsArray().Add(_room.RidOf(m));
             }
-            return new JsonObject { ["players"] = players, ["team"] = new JsonArray(rids) };
+            return new JsonObject { ["players"] = players, ["team"] = teams };
         }
 
         /// <summary>start_loading: the battle's map, time and players (the answer to OLEH).</summary>
@@ -867,7 +873,7 @@ namespace GameServer
             {
                 m.Send("game_begin", new JsonObject { ["result"] = 1, ["mode"] = room.Mode, ["reconnected"] = 0, ["multi_play_times"] = 1,
                     ["winningScore"] = 10, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
-                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) m.Send("game_over", Ok().ToJsonString()); });
+                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) Final(room, m); });
             }));
         }
 
@@ -891,24 +897,100 @@ namespace GameServer
             reply["region"] = 1;
             reply["mode"] = room.Mode;
             reply["team_id"] = room.Id;
-            _s.Send("team_start", reply.ToJsonString());
+            room.Others(null, "team_start", reply);
+            if (room.Mode == 4 || room.Mode == 7)
+            {
+                Match(room);
+                return;
+            }
+            // PvP: an opponent room of the same mode that waits joins as the second team; else this room waits for one
+            Room other = Room.TakeWaiting(room);
+            if (other != null)
+            {
+                foreach (Session m in other.All())
+                {
+                    other.Leave(m);
+                    room.Join(m);
+                    room.Set(m, new JsonObject { ["team"] = "1" });
+                }
+                Match(room);
+                return;
+            }
+            foreach (Session m in room.All()) m.Send("waiting_start", new JsonObject { ["result"] = 1, ["countdown"] = Room.WAIT_SECONDS }.ToJsonString());
+            System.Threading.Tasks.Task.Delay(Room.WAIT_SECONDS * 1000).ContinueWith(t => { if (Room.StopWaiting(room)) Match(room); });
+        }
+
+        /// <summary>match_start for every member; a battle with other players also gets each one's rid (OLEH).</summary>
+        private static void Match(Room _room)
+        {
             JsonObject match = Ok();
-            match["mode"] = room.Mode;
+            match["mode"] = _room.Mode;
             match["region"] = 1;
             match["item"] = new JsonArray();
-            if (room.Mode == 4) match["stamina"] = _s.Player["user"]["stamina"].DeepClone();
             match["multi_play_times"] = 1;
-            foreach (Session m in room.All())
+            foreach (Session m in _room.All())
             {
+                if (_room.Mode == 4) match["stamina"] = m.Player["user"]["stamina"].DeepClone();
                 m.Send("match_start", match.ToJsonString());
-                if (room.Mode != 4 && room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = room.RidOf(m) }.ToJsonString());
+                if (_room.Mode != 4 && _room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = _room.RidOf(m) }.ToJsonString());
             }
+        }
+
+        /// <summary>waiting_cancel / match_cancel: the room stops waiting for an opponent.</summary>
+        private static void CancelWait(Session _s, string _name)
+        {
+            bool stopped = _s.Room != null && Room.StopWaiting(_s.Room);
+            foreach (Session m in _s.Room == null ? new[] { _s } : _s.Room.All()) m.Send(_name, (stopped ? Ok() : Fail("E0001")).ToJsonString());
+        }
+
+        /// <summary>member_invite {fuid} / member_invite_by_name {name}: an online player is asked to join this room.</summary>
+        private void MemberInvite(Session _s, string _name, Func<Session, bool> _who)
+        {
+            Session target = mServer.Online().FirstOrDefault(o => o.Player != null && o != _s && _who(o));
+            if (_s.Room == null || target == null)
+            {
+                _s.Send(_name, Fail("E0001").ToJsonString());
+                return;
+            }
+            target.Send("team_invite", new JsonObject { ["result"] = 1, ["mode"] = _s.Room.Mode, ["team_id"] = _s.Room.Id, ["region"] = 1,
+                ["name"] = Str(_s.Player["user"], "name") }.ToJsonString());
+            _s.Send(_name, Ok().ToJsonString());
+        }
+
+        /// <summary>team_join {team_id, weapon, role, skin} (join_team_by_invite_code {code, ...}: the code is the room id).</summary>
+        private void TeamJoin(Session _s, JsonNode _arg, string _name)
+        {
+            Room room = Room.Find(Str(_arg, _name == "team_join" ? "team_id" : "code"));
+            string role = Str(_arg, "role");
+            if (room == null || room.Mode == 4 || room.Mode == 7 || _s.Player["roles"][role] == null || room.All().Length >= 4)
+            {
+                _s.Send(_name, Fail("E0001").ToJsonString());
+                return;
+            }
+            if (_s.Room != null) _s.Room.Leave(_s);
+            room.Join(_s);
+            room.Set(_s, _arg);
+            var r = Ok();
+            r["mode"] = room.Mode;
+            r["team_id"] = room.Id;
+            r["weapon_id"] = Str(_s.Player["backpack"][Str(_arg, "weapon")], "item_id");
+            r["role"] = role;
+            r["skin"] = Str(_arg, "skin");
+            r["party_size"] = 4;
+            r["region"] = 1;
+            _s.Send(_name, r.ToJsonString());
+            SendTeamInfo(room);
         }
 
         private JsonObject Stage(Room _room)
         {
-            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _room.Chapter && Int(r, "關卡節") == _room.Section);
-            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _room.Role) ?? rows.FirstOrDefault();
+            return Stage(_room.Role, _room.Chapter, _room.Section);
+        }
+
+        private JsonObject Stage(string _role, int _chapter, int _section)
+        {
+            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _chapter && Int(r, "關卡節") == _section);
+            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _role) ?? rows.FirstOrDefault();
         }
 
         private static bool UseStamina(JsonObject _player, int _cost)
@@ -970,19 +1052,49 @@ namespace GameServer
             _s.Send("game_finish", reply.ToJsonString());
         }
 
+        private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10;
+
+        /// <summary>
+        /// game_over, then final: the server counts no kills, so every team ends even; each member is paid for taking
+        /// part (gold and experience into the record).
+        /// </summary>
+        private void Final(Room _room, Session _m)
+        {
+            _m.Send("game_over", Ok().ToJsonString());
+            var personal = new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
+            mServer.Players.Change(_m.Player, p =>
+            {
+                JsonObject user = (JsonObject)p["user"];
+                user["money"][1] = (int)user["money"][1] + TAKE_PART_GOLD;
+                AddExp(user, TAKE_PART_EXP);
+                return 0;
+            });
+            _m.Send("final", new JsonObject
+            {
+                ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
+                ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 0, ["result"] = 0 }, new JsonObject { ["team"] = 1, ["result"] = 0 }),
+                ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = 0, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
+            }.ToJsonString());
+        }
+
+        /// <summary>Adds experience; the account level is the highest rank whose experience is reached, and sets the stamina cap.</summary>
+        private void AddExp(JsonObject _user, int _exp)
+        {
+            _user["exp"] = (int)_user["exp"] + _exp;
+            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)_user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
+            if (rank != null && int.Parse(Str(rank, "Id")) > (int)_user["level"])
+            {
+                _user["level"] = int.Parse(Str(rank, "Id"));
+                _user["stamina"][2] = Int(rank, "行動體力");
+            }
+        }
+
         /// <summary>Stage rewards: gold, experience and each listed drop with an even chance, into the record.</summary>
         private JsonArray PayStage(JsonObject _player, JsonObject _stage, JsonObject _changed)
         {
             JsonObject user = (JsonObject)_player["user"];
             user["money"][1] = (int)user["money"][1] + Int(_stage, "獎勵戰幣");
-            user["exp"] = (int)user["exp"] + Int(_stage, "獎勵經驗");
-            // the account level is the highest rank whose experience is reached; it sets the stamina cap
-            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
-            if (rank != null && int.Parse(Str(rank, "Id")) > (int)user["level"])
-            {
-                user["level"] = int.Parse(Str(rank, "Id"));
-                user["stamina"][2] = Int(rank, "行動體力");
-            }
+            AddExp(user, Int(_stage, "獎勵經驗"));
             var drops = new JsonArray();
             for (int i = 1; i <= 4; i++)
             {
@@ -1000,12 +1112,11 @@ namespace GameServer
         /// </summary>
         private void GameSweep(Session _s, JsonNode _arg, string _raw)
         {
-            var room = new Room(4, string.Empty, Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
-            JsonObject stage = Stage(room);
+            JsonObject stage = Stage(Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 if (stage == null) return Fail("E0001");
-                string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
+                string owner = Str(stage, "誰的關卡"), chapter = Str(_arg, "chapter"), section = Str(_arg, "section");
                 JsonNode record = p["stage"][owner] == null || p["stage"][owner][chapter] == null ? null : p["stage"][owner][chapter][section];
                 int tickets = Int(stage, "消耗掃蕩券");
                 var backpack = p["backpack"].AsObject();
@@ -1042,6 +1153,33 @@ namespace GameServer
         public readonly string Map, Role;
         public readonly List<Session> Members = new List<Session>();
 
+        public const int WAIT_SECONDS = 10;
+        private static readonly Dictionary<string, Room> sRooms = new Dictionary<string, Room>();
+        private static readonly List<Room> sWaiting = new List<Room>();
+
+        public static Room Find(string _id)
+        {
+            Room r;
+            lock (sRooms) return sRooms.TryGetValue(_id ?? string.Empty, out r) ? r : null;
+        }
+
+        /// <summary>Takes a waiting room of the same mode as the opponent, or puts this one on the waiting list (null).</summary>
+        public static Room TakeWaiting(Room _room)
+        {
+            lock (sRooms)
+            {
+                Room other = sWaiting.FirstOrDefault(w => w != _room && w.Mode == _room.Mode);
+                if (other != null) sWaiting.Remove(other);
+                else if (!sWaiting.Contains(_room)) sWaiting.Add(_room);
+                return other;
+            }
+        }
+
+        public static bool StopWaiting(Room _room)
+        {
+            lock (sRooms) return sWaiting.Remove(_room);
+        }
+
         public Room(int _mode, string _map, string _role, int _chapter, int _section)
         {
             Role = _role;
@@ -1050,6 +1188,7 @@ namespace GameServer
             Map = _map;
             Chapter = _chapter;
             Section = _section;
+            lock (sRooms) sRooms[Id] = this;
         }
 
         public void Join(Session _s)
@@ -1064,6 +1203,12 @@ namespace GameServer
             {
                 Members.Remove(_s);
                 mPicks.Remove(_s);
+                if (Members.Count == 0)
+                    lock (sRooms)
+                    {
+                        sRooms.Remove(Id);
+                        sWaiting.Remove(this);
+                    }
             }
             if (_s.Room == this) _s.Room = null;
         }
