@@ -1,0 +1,65 @@
+// The start: the engine's part and no more. Runs the game's [RuntimeInitializeOnLoadMethod] methods, fills the scene
+// table with the root objects of each scene the code loads, loads "Launcher" and drives frames in real time.
+// Usage: host [--frames N] [--seconds S]   (no limit: until stopped or Application.Quit)
+using System;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Threading;
+using Ixvirex;
+using Ixvirex.Tutorials;
+using UnityEngine;
+
+public static class Host
+{
+    public const float FrameTime = 1f / 30f;
+    /// <summary>The map scenes the code and the stand-in server's data name.</summary>
+    public static readonly string[] Maps = { "mp_1002", "mp_2001" };
+
+    /// <summary>Runs the start-up methods and fills the scene table.</summary>
+    public static void Setup()
+    {
+        PlayerLoopDriver.RunInitializeOnLoadMethods(typeof(ManifestScriptable).Assembly, typeof(Ixvirex.Networking.NetworkManager).Assembly, typeof(ClientData).Assembly);
+        SceneTable.Register("Launcher", () => { Scene("Launcher", typeof(Launcher)); Scene("Jingle", typeof(Jingle)); });
+        SceneTable.Register("VersionVerify", () => PlaceholderFill.FillArray(Scene("VersionVerify", typeof(VersionVerify)).GetComponent<VersionVerify>(), "m_Buttons", 1));
+        SceneTable.Register("DataUpdate", () => Scene("DataUpdate", typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)));
+        SceneTable.Register("Switching", () => { });
+        SceneTable.Register("Lobby2", () => Scene("Lobby", typeof(Lobby)));
+        SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
+        SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
+        foreach (string map in Maps)
+            SceneTable.Register(map, () => { Scene("GameLogic", typeof(GameLogic)); Scene("WorldRoot", typeof(WorldRoot)); });
+    }
+
+    /// <summary>A scene root and a camera, as every scene has.</summary>
+    private static GameObject Scene(string root, params Type[] components)
+    {
+        Debug.Log("[host] scene " + Application.loadedLevelName + ": " + root);
+        if (Camera.main == null) SceneTable.Spawn("Main Camera", typeof(Camera)).tag = "MainCamera";
+        return SceneTable.Spawn(root, components);
+    }
+
+    /// <summary>Loads "Launcher" and runs frames of FrameTime in real time until the limits (0: none) or a quit.</summary>
+    public static void Run(int frames, double seconds)
+    {
+        Application.LoadLevel("Launcher");
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int n = 0; (frames <= 0 || n < frames) && (seconds <= 0 || clock.Elapsed.TotalSeconds < seconds) && !PlayerLoopDriver.QuitRequested; n++)
+        {
+            PlayerLoopDriver.Frame(FrameTime);
+            int wait = (int)((n + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+            if (wait > 0) Thread.Sleep(wait);
+        }
+    }
+
+    public static void Main(string[] args)
+    {
+        int frames = 0;
+        double seconds = 0;
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
+            else if (args[i] == "--seconds") seconds = double.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+        }
+        Setup();
+        Run(frames, seconds);
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests.Start
+{
+    [CollectionDefinition("Start", DisableParallelization = true)]
+    public class StartCollection { }
+
+    [Collection("Start")]
+    public class StartTests
+    {
+        /// <summary>A loopback server that reads each request line and closes without an answer.</summary>
+        static List<string> Silent(TcpListener listener)
+        {
+            var lines = new List<string>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (TcpClient c = listener.AcceptTcpClient())
+                        {
+                            byte[] buf = new byte[4096];
+                            int n = c.GetStream().Read(buf, 0, buf.Length);
+                            lock (lines) lines.Add(Encoding.ASCII.GetString(buf, 0, n).Split('\r')[0]);
+                        }
+                }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
+            return lines;
+        }
+
+        [Fact]
+        public void LauncherAndJingleLeadToVersionVerifyWhichShowsItsFailureWithNoAnswer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            List<string> requests = Silent(listener);
+            Environment.SetEnvironmentVariable("IXVIREX_SERVER", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                PlayerLoopDriver.Reset();
+                Host.Setup();
+                Host.Run(240, 30);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                listener.Stop();
+            }
+
+            Assert.Empty(errors);
+            Assert.Equal("VersionVerify", Application.loadedLevelName);
+            lock (requests) Assert.Contains(requests, r => r.StartsWith("POST /gunsrushm/version_verify.php"));
+            VersionVerify verify = UnityEngine.Object.FindObjectOfType<VersionVerify>();
+            Assert.True(verify.transform.Find("m_InfoRoot").gameObject.activeSelf);
+            Assert.Equal("Error 0", verify.transform.Find("Title").GetComponent<Text>().text);
+        }
+    }
+}
