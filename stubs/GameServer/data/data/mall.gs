@@ -1,0 +1,3 @@
+{"mall": {"Content": [
+{"Id": "1", "OnShop": true, "Category": "1", "SortOrder": "1", "ItemName": "sweep_ticket", "ItemID": "80005", "Tag": "", "LimitedIndex": "", "LimitedNum": "", "FreeCD": 0, "ValidDay1": "", "Count1": "1", "Gold1": "100", "Diamond1": "", "Discount1": "", "ValidDay2": "", "Count2": "10", "Gold2": "900", "Diamond2": "", "Discount2": "", "ValidDay3": "", "Count3": "", "Gold3": "", "Diamond3": "", "Discount3": "", "ValidDay4": "", "Count4": "", "Gold4": "", "Diamond4": "", "Discount4": "", "LimitOffPrice": "", "LimitOffPercent": "", "LimitOffStart": "", "LimitOffEnd": "", "LimitOnShopDate": "", "LimitOffShopDate": "", "Comment": "", "IsRecommended": 1}
+]}}
