@@ -20,7 +20,7 @@ public static class Host
         PlayerLoopDriver.RunInitializeOnLoadMethods(typeof(ManifestScriptable).Assembly, typeof(Ixvirex.Networking.NetworkManager).Assembly, typeof(ClientData).Assembly);
         SceneTable.Register("Launcher", () => { Scene("Launcher", typeof(Launcher)); Scene("Jingle", typeof(Jingle)); });
         SceneTable.Register("VersionVerify", () => PlaceholderFill.FillArray(Scene("VersionVerify", typeof(VersionVerify)).GetComponent<VersionVerify>(), "m_Buttons", 1));
-        SceneTable.Register("DataUpdate", () => Scene("DataUpdate", typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)));
+        SceneTable.Register("DataUpdate", () => PlaceholderFill.FillArray(Scene("DataUpdate", typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)).GetComponent<ServerSelect>(), "m_ServerLists", 5));
         SceneTable.Register("Switching", () => { });
         SceneTable.Register("Lobby2", () => Scene("Lobby", typeof(Lobby)));
         SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
