@@ -690,7 +690,7 @@ namespace GameServer
                 JsonArray items = mail == null ? null : mail["item"] as JsonArray;
                 if (items == null || items.Count == 0) return Fail("E0001");
                 JsonObject changed = new JsonObject();
-                foreach (JsonNode i in items) AddItem(p, Str(i, "id"), Int(i, "num", 1), Int(i, "livetime") / 86400, changed);
+                foreach (JsonNode i in items) AddItem(p, (string)i[0], (int)i[1], (int)i[2] / 86400, changed); // [id, num, livetime] as MailData.RewardInfo reads it
                 mail["item"] = new JsonArray();
                 if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
                 JsonObject r = Ok();

@@ -1,0 +1,45 @@
+using System.Linq;
+using Ixvirex.UI.Lobby.Store;
+using Ixvirex.UI.Lobby.Store.Purchase;
+using Xunit;
+
+namespace Ixvirex.Tests.Lobby
+{
+    /// <summary>Store, gacha, items, currency, weapons and skins through the stand-in server (issue 12).</summary>
+    public class StoreTests
+    {
+        public StoreTests()
+        {
+            LobbyWorld.Enter();
+        }
+
+        static ClientData Client { get { return LobbyWorld.Client; } }
+
+        static StoreItemViewModel StoreItem(MallItemData _item)
+        {
+            var model = new StoreItemViewModel();
+            model.LoadData(null, new StoreItemCellViewData
+            {
+                MallPK = _item.Id, Detail = _item.Detail, ID = _item.ItemId, Tag = _item.Tag,
+                Category = (StoreCategory)_item.Category, Sellinfos = _item.Sells.ToArray(),
+            });
+            return model;
+        }
+
+        [Fact]
+        public void MallBuyTakesTheGoldAndFillsTheBackpack()
+        {
+            MallItemData item = Client.MallItems.Values.SelectMany(l => l).First(m => m.ItemId == "80005");
+            int price = -1;
+            System.Action<int> onBought = p => price = p;
+            Client.Event_OnCoinMallBuySuccess += onBought;
+            StoreItem(item).Buy();
+            LobbyWorld.RunUntil(() => price >= 0);
+            Client.Event_OnCoinMallBuySuccess -= onBought;
+
+            Assert.Equal(100, price);
+            Assert.Equal(900, Client.UserData.Gold);
+            Assert.Contains(Client.Backpack.Values, i => i.Id == "80005" && i.Count == 1);
+        }
+    }
+}
