@@ -7,7 +7,7 @@ using Xunit;
 namespace Ixvirex.Tests.PartA
 {
     [Collection("NetworkManager")]
-    public class NetAndLoginTests
+    public class NetAndLoginTests : System.IDisposable
     {
         const string PlayerData = "{\"result\":1,\"server_time\":1700000000,"
             + "\"user\":{\"name\":\"Ace\",\"userid\":\"u1\",\"fuid\":\"f1\",\"level\":7,\"exp\":30,\"money\":[120,5000,0],\"stamina\":[10,60,20],\"tutorial\":TUT},"
@@ -18,6 +18,11 @@ namespace Ixvirex.Tests.PartA
         public NetAndLoginTests()
         {
             PartAWorld.Start();
+        }
+
+        public void Dispose()
+        {
+            PartAWorld.Leave();
         }
 
         static LoopbackGameServer LogIn(out LoginResult result, out string[] message, string reply)
@@ -138,8 +143,6 @@ namespace Ixvirex.Tests.PartA
         [Fact]
         public void FinishedTutorialGoesToTheLobbyElseToTheTutorialLobby()
         {
-            foreach (string scene in new[] { "Switching", "Lobby2", "LobbyTutorial" })
-                SceneTable.Register(scene, () => { });
             LoginResult result;
             string[] msg;
             using (var server = LogIn(out result, out msg, "{\"result\":1,\"account\":\"guest-7\",\"session_key\":\"sk-4\"}"))

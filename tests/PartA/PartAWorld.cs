@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -18,29 +19,76 @@ namespace Ixvirex.Tests.PartA
         static readonly object sLock = new object();
         static HttpListener sListener;
         public static readonly Dictionary<string, string> Files = new Dictionary<string, string>();
+        const string BundleRoot = "/b/an/v1/";
+        static readonly string DataDir = FindDataDir();
+
+        static string FindDataDir()
+        {
+            for (var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string data = System.IO.Path.Combine(dir.FullName, "stubs", "GameServer", "data");
+                if (System.IO.Directory.Exists(data)) return data;
+            }
+            return string.Empty;
+        }
+
+        // What the rest of the run set up (other tests' server, bundles, config, language), put back by Leave.
+        static string sSavedServer;
+        static string[] sSavedFolders;
+        static Param.DataClass sSavedParam;
+        static string sSavedLanguage;
 
         public static void Start()
         {
             lock (sLock)
             {
-                if (sListener != null) return;
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                sListener = new HttpListener();
-                sListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                sListener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-                Environment.SetEnvironmentVariable("IXVIREX_SERVER", "http://127.0.0.1:" + port);
-                Undead.Init();
+                if (sListener == null)
+                {
+                    var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                    sListener = new HttpListener();
+                    sListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                    sListener.Start();
+                    new Thread(Serve) { IsBackground = true }.Start();
+                }
+                sSavedServer = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
+                sSavedParam = Param.Data;
+                sSavedLanguage = Localization.CurrentLanguage;
+                try
+                {
+                    sSavedFolders = new string[AssetMan.FolderCount];
+                    for (int i = 0; i < sSavedFolders.Length; i++) sSavedFolders[i] = AssetMan.GetFolder(i);
+                }
+                catch (NullReferenceException)
+                {
+                    sSavedFolders = null; // no asset folders set up yet
+                }
+                Environment.SetEnvironmentVariable("IXVIREX_SERVER", sListener.Prefixes.First().TrimEnd('/'));
+                if (Undead.Instance == null) Undead.Init();
                 AssetMan.Init();
                 AssetMan.SetFolder(new[] { "http://bundle.example/b" }, false, "an", "v1", false);
                 ClientData.Instance.GetHashCode();
-                // The login flow has the language loaded before it talks to the server.
-                Serve("/b/an/v1/lang/lang_zh_tw.gs", "{\"lang_zh_tw\":{\"languageCode\":\"zh_tw\",\"data\":[]}}");
-                Localization.Set("zh_tw");
-                RunUntil(() => Localization.CurrentLanguage != null);
+                if (Localization.CurrentLanguage == null)
+                {
+                    // The login flow has the language loaded before it talks to the server.
+                    Localization.Set("zh_tw");
+                    RunUntil(() => Localization.CurrentLanguage != null);
+                }
+            }
+        }
+
+        /// <summary>Puts back what Start changed for the rest of the run.</summary>
+        public static void Leave()
+        {
+            Environment.SetEnvironmentVariable("IXVIREX_SERVER", sSavedServer);
+            Param.Data = sSavedParam;
+            if (sSavedFolders != null && sSavedFolders.Length > 0) AssetMan.SetFolder(sSavedFolders, false, string.Empty, string.Empty, false);
+            if (sSavedLanguage != null && sSavedLanguage != Localization.CurrentLanguage)
+            {
+                Localization.Set(sSavedLanguage);
+                RunUntil(() => Localization.CurrentLanguage == sSavedLanguage);
             }
         }
 
@@ -50,7 +98,11 @@ namespace Ixvirex.Tests.PartA
             {
                 var ctx = sListener.GetContext();
                 string body;
-                lock (Files) Files.TryGetValue(ctx.Request.Url.AbsolutePath, out body);
+                string path = ctx.Request.Url.AbsolutePath;
+                lock (Files) Files.TryGetValue(path, out body);
+                // Bundles are the stand-in server's data files: the same tables and texts whichever test loads them first.
+                string file = path.StartsWith(BundleRoot) ? System.IO.Path.Combine(DataDir, path.Substring(BundleRoot.Length).ToLowerInvariant()) : null;
+                if (body == null && file != null && System.IO.File.Exists(file)) body = System.IO.File.ReadAllText(file);
                 ctx.Response.StatusCode = body == null ? 404 : 200;
                 byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found");
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -6,20 +6,16 @@ using Xunit;
 namespace Ixvirex.Tests.PartA
 {
     [Collection("NetworkManager")]
-    public class StartAndDataTests
+    public class StartAndDataTests : System.IDisposable
     {
-        static readonly string[] Tables =
-        {
-            "account_rank", "attendance", "ballistic", "character_skill", "character_rank", "item", "luckybag", "mall",
-            "material", "mission", "single_section_1", "single_section_2", "weapon_level", "buff", "character",
-            "character_ai", "monster", "monster_skill", "drop_item", "pay_ui", "capsule_type", "star",
-            "character_skill_tree", "character_skin", "iap", "rank_reward", "Direct_Purchase",
-        };
-
         public StartAndDataTests()
         {
             PartAWorld.Start();
-            AssetMan.SetFolder(new[] { "http://bundle.example/b" }, false, "an", "v1", false);
+        }
+
+        public void Dispose()
+        {
+            PartAWorld.Leave();
         }
 
         [Fact]
@@ -75,36 +71,25 @@ namespace Ixvirex.Tests.PartA
         [Fact]
         public void TablesLoadFromTheirBundles()
         {
-            foreach (string table in Tables)
-            {
-                string row = table == "item" ? "{\"Id\":\"1001\",\"名稱\":\"Pistol\",\"品級\":3,\"道具類別\":11}"
-                    : table == "single_section_2" ? "{\"Id\":\"1\",\"誰的關卡\":\"ace\",\"關卡章\":1,\"關卡節\":1,\"限制使用技能RawData\":\"3,x,7\"}"
-                    : "{\"Id\":\"1\"}";
-                string bundle = "{\"" + table + "\":{\"Content\":[" + row + "]}}";
-                PartAWorld.Serve("/b/an/v1/data/" + table + ".gs", bundle);
-                PartAWorld.Serve("/b/an/v1/data/" + table.ToLowerInvariant() + ".gs", bundle);
-            }
             Data.Load();
             PartAWorld.RunUntil(() => Data.HasFailures || Data.DirectPurchase.rawData.Count > 0, 30000);
 
             Assert.False(Data.HasFailures);
-            Assert.Equal("Pistol", Data.Item["1001"].名稱);
-            Assert.Equal(3, Data.Item["1001"].品級);
-            Assert.True(Data.Gacha.rawData.ContainsKey("1"));
-            Assert.Equal(new List<int> { 3, 7 }, Data.Single_section_2["1"].限制使用技能);
+            Assert.Equal("ar_01", Data.Item["20001"].名稱);
+            Assert.Equal(1, Data.Item["20001"].品級);
+            Assert.Empty(Data.Single_section_2["1001"].限制使用技能);
+            Assert.NotEmpty(Data.Gacha.rawData);
         }
 
         [Fact]
         public void LocalizationAnswersKeysAndFallsBack()
         {
-            PartAWorld.Serve("/b/an/v1/lang/lang_en_us.gs",
-                "{\"lang_en_us\":{\"languageCode\":\"en_us\",\"data\":[{\"key\":\"介面文字/訊息\",\"value\":\"Message\"},{\"key\":\"小提示/{0}\",\"value\":\"x\"},{\"key\":\"小提示/3\",\"value\":\"Tip three\"}]}}");
             Localization.Set("en_us");
             PartAWorld.RunUntil(() => Localization.CurrentLanguage == "en_us");
 
             Assert.False(Localization.HasFailures);
-            Assert.Equal("Message", Localization.Get("介面文字/訊息"));
-            Assert.Equal("Tip three", Localization.GetFormat("小提示/{0}", 3));
+            Assert.Equal("Daily missions give rewards.", Localization.Get("小提示/001"));
+            Assert.Equal("Upgrading a weapon raises its fire power.", Localization.GetFormat("小提示/{0:000}", 2));
             Assert.Equal("fallback", Localization.Get("介面文字/沒有", "fallback"));
         }
     }
