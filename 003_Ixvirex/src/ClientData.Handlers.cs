@@ -171,4 +171,64 @@ public partial class ClientData
         }
         if (Socket_PlayerDetailData != null) Socket_PlayerDetailData(data);
     }
+
+    /// <summary>
+    /// get_mission_reward {"result":1,"mission_list":[missions],"reward":[[item id, count, live time], ..],
+    /// "backpack":..,"money":..}: the rewards are shown, the missions updated.
+    /// </summary>
+    private void com_get_mission_reward(string _value)
+    {
+        var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
+        if (!ApplyLobbyReply(json))
+        {
+            if (Socket_GetRewardFailed != null) Socket_GetRewardFailed();
+            return;
+        }
+        mMissionRewardList = new List<IRewardItem>();
+        foreach (object o in json.GetListValue("reward", new List<object>()))
+        {
+            var reward = o as List<object>;
+            if (reward != null) mMissionRewardList.Add(new MailData.RewardInfo(reward));
+        }
+        RefreshMissionList(json.GetListValue("mission_list"));
+        if (Event_ShowMissionRewards != null && mMissionRewardList.Count > 0) Event_ShowMissionRewards(mMissionRewardList);
+    }
+
+    /// <summary>vip_card {"result":1,"card","product_id","until_time"}: the monthly card now held.</summary>
+    private void com_vip_card(string _value)
+    {
+        SVipCard data = JsonTools.FromJson<SVipCard>(_value);
+        if (data.IsSucceed)
+        {
+            mUserData.vipcard.card = data.card;
+            mUserData.vipcard.product_id = data.product_id;
+            mUserData.vipcard.until_time = data.until_time;
+        }
+        Socket_VipCard(data);
+    }
+
+    /// <summary>reset_mugshot {"result":1,"mugshot":{"customized":0,"url":""}}.</summary>
+    private void com_reset_mugshot(string _value)
+    {
+        var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
+        bool ok = ApplyLobbyReply(json);
+        if (ok)
+        {
+            mUserData.UpdateMugshot(json.GetDictionaryValue("mugshot", new Dictionary<string, object>()));
+        }
+        if (Socket_ResetMugshot != null) Socket_ResetMugshot(ok);
+    }
+
+    /// <summary>update_app_reward {"result":1,..} or {"result":0,"err":code}: the page reads the code (E0280: already taken).</summary>
+    private void com_update_app_reward(string _value)
+    {
+        var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
+        string err = json == null ? "invaild data" : json.GetStringValue("err", string.Empty);
+        if (json != null && json.GetIntValue("result") == 1)
+        {
+            if (json.ContainsKey("backpack")) UpdateBackpack(json.GetDictionaryValue("backpack"));
+            if (json.ContainsKey("money")) mUserData.UpdateMoney(json.GetListValue("money"));
+        }
+        if (Socket_UpdateAppReward != null) Socket_UpdateAppReward(err);
+    }
 }
