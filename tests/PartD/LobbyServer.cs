@@ -30,13 +30,17 @@ namespace Ixvirex.Tests.PartD
             // the lobby runs with a language table loaded; an empty one answers each key with itself
             FieldInfo language = typeof(Localization).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static);
             if (language.GetValue(null) == null) language.SetValue(null, new Localization());
+            // a link left open by another test is closed first, so the client dials this server
+            NetworkManager.Instance.Disconnect();
             NetworkManager.Instance.Connect(Encoding.UTF8.GetBytes("[\"127.0.0.1\"," + port + "," + port + ",\"k\",1,0,\"tw\"]"));
-            mClient = mListener.AcceptTcpClient();
+            var accept = mListener.AcceptTcpClientAsync();
+            if (!accept.Wait(5000)) throw new TimeoutException("the client did not connect");
+            mClient = accept.Result;
             mStream = mClient.GetStream();
             mStream.ReadTimeout = 5000;
             Frames(() => NetworkManager.Instance.ConnectionStatus == ConnectionState.Connected);
-            // the server's login reply is what puts the client in the logged-in state
-            Send("login {\"result\":1,\"account\":\"tester\",\"session_key\":\"s1\"}");
+            // the login reply logs the client in; it names the account the client already holds
+            Send("login {\"result\":1,\"account\":\"" + data.Account + "\",\"session_key\":\"" + data.SessionKey + "\"}");
             Frames(() => data.CurrentLoginState == LoginResult.Done);
         }
 
