@@ -690,7 +690,8 @@ namespace GameServer
                 JsonArray items = mail == null ? null : mail["item"] as JsonArray;
                 if (items == null || items.Count == 0) return Fail("E0001");
                 JsonObject changed = new JsonObject();
-                foreach (JsonNode i in items) AddItem(p, Str(i, "id"), Int(i, "num", 1), Int(i, "livetime") / 86400, changed);
+                // each attachment is [item id, count, live time in seconds]
+                foreach (JsonNode i in items) AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400, changed);
                 mail["item"] = new JsonArray();
                 if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
                 JsonObject r = Ok();
