@@ -139,8 +139,11 @@ namespace GameServer
             }
             else if (_path.EndsWith("/.cgi27") || _path.EndsWith("/.cgi280"))
             {
-                mServer.Record(string.Format("log upload {0} act={1}: {2}", _path.Substring(_path.LastIndexOf('/') + 1), Get(_param, "act"),
-                    _param.ContainsKey("extra") ? Get(_param, "extra") : Encoding.UTF8.GetString(_body)));
+                // FailureHandle sends extra={"log": base64(gzip(text))}, LogSender data=base64(gzip(text))
+                string packed = _param.ContainsKey("extra") ? (string)JsonNode.Parse(Get(_param, "extra"))["log"] : Get(_param, "data");
+                string log = Unpack(packed);
+                mServer.Record(string.Format("log upload {0} act={1} ({2} chars): {3}", _path.Substring(_path.LastIndexOf('/') + 1), Get(_param, "act"),
+                    log.Length, log.Replace('\n', '|')));
                 text = "1";
             }
             else if (_path.EndsWith("/upload.ace.php"))
@@ -159,6 +162,17 @@ namespace GameServer
                 return new byte[0];
             }
             return Encoding.UTF8.GetBytes(text);
+        }
+
+        private static string Unpack(string _base64)
+        {
+            try
+            {
+                using (var gzip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(_base64 ?? "")), System.IO.Compression.CompressionMode.Decompress))
+                using (var reader = new StreamReader(gzip, Encoding.UTF8))
+                    return reader.ReadToEnd();
+            }
+            catch (Exception) { return _base64 ?? string.Empty; }
         }
 
         private static string Get(Dictionary<string, string> _param, string _key)
