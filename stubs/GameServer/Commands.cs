@@ -61,6 +61,8 @@ namespace GameServer
                 { "del_friend", (s, a, raw) => Friends(s, "del_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 2 ? -1 : -9) },
                 { "accept_all_friend", (s, a, raw) => AllInvites(s, "accept_all_friend", 2) },
                 { "reject_all_friend", (s, a, raw) => AllInvites(s, "reject_all_friend", -1) },
+                { "enhance", Enhance },
+                { "upgrade_skill", UpgradeSkill },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
                 { "sell_item", SellItem },
@@ -389,6 +391,91 @@ namespace GameServer
             r["friend"] = new JsonArray(mServer.Players.All().Where(o => o != _s.Player && Relation(_s.Player, Str(o["user"], "fuid")) < 0 && Str(o["user"], "name").Length > 0)
                 .Select(o => FriendCard(o, -1)).OrderByDescending(c => (int)c["online"]).Take(10).Cast<JsonNode>().ToArray());
             _s.Send("recommend_friend", r.ToJsonString());
+        }
+
+        /// <summary>
+        /// enhance {"id": gun's backpack key, "ability": {material key: count}}: each weapon material gives its
+        /// experience (the item's first constant) for the gun's upgrade price in gold apiece; the level follows the
+        /// weapon_level table up to the gun's cap.
+        /// </summary>
+        private void Enhance(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            if (mItems == null) mItems = Table("item");
+            JsonObject levels = Table("weapon_level").Values.FirstOrDefault();
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject backpack = (JsonObject)p["backpack"];
+                JsonNode gun = backpack[key];
+                JsonObject use = _arg == null ? null : _arg["ability"] as JsonObject;
+                JsonObject gunRow;
+                if (gun == null || (int)gun["item_type"][0] != 11 || use == null || use.Count == 0 || !mItems.TryGetValue(Str(gun, "item_id"), out gunRow)) return Fail("E0001");
+                int exp = 0, count = 0;
+                foreach (var kv in use)
+                {
+                    JsonNode part = backpack[kv.Key];
+                    JsonObject row;
+                    int n = (int)kv.Value;
+                    if (part == null || n < 1 || Int(part, "item_num") < n || !mItems.TryGetValue(Str(part, "item_id"), out row) || Int(row, "道具類別") != 2) return Fail("E0001");
+                    exp += Int(row, "道具常數1") * n;
+                    count += n;
+                }
+                if (!Pay(p, 1, Int(gunRow, "升級價格") * count)) return Fail("E0014");
+                var changed = new JsonObject();
+                foreach (var kv in use)
+                {
+                    backpack[kv.Key]["item_num"] = Int(backpack[kv.Key], "item_num") - (int)kv.Value;
+                    changed[kv.Key] = backpack[kv.Key].DeepClone();
+                    if (Int(backpack[kv.Key], "item_num") == 0) backpack.Remove(kv.Key);
+                }
+                JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
+                extra["exp"] = Int(extra, "exp") + exp;
+                int level = Int(extra, "level", 1);
+                foreach (JsonNode l in levels == null ? new JsonArray() : levels["Levels"].AsArray())
+                    if (Int(l, "exp") <= (int)extra["exp"] && Int(l, "level") > level) level = Math.Min(Int(l, "level"), Math.Max(Int(gunRow, "等級上限"), 1));
+                extra["level"] = level;
+                changed[key] = gun.DeepClone();
+                var r = Ok();
+                r["backpack"] = changed;
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("enhance", reply.ToJsonString());
+        }
+
+        /// <summary>
+        /// upgrade_skill {role, skill_id, money_type}: the next skill of an order in the role's skill tree, for its gold
+        /// (or, with money_type 0, diamond) price, once the role's level allows; it replaces the order's lower skill.
+        /// </summary>
+        private void UpgradeSkill(Session _s, JsonNode _arg, string _raw)
+        {
+            string roleName = Str(_arg, "role"), pk = Str(_arg, "skill_id");
+            JsonObject tree;
+            Table("character_skill_tree").TryGetValue(roleName, out tree);
+            JsonArray orders = tree == null ? new JsonArray() : tree["orders"].AsArray();
+            JsonNode skill = orders.SelectMany(o => o["skills"].AsArray()).FirstOrDefault(k => Str(k, "pk") == pk);
+            JsonArray order = skill == null ? null : orders.Select(o => o["skills"].AsArray()).First(o => o.Contains(skill));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode role = p["roles"][roleName];
+                if (role == null || skill == null || Int(skill, "enabled") != 1 || Int(role, "level", 1) < Int(skill, "require_level")) return Fail("E0001");
+                JsonArray learnt = role["skill"] as JsonArray ?? new JsonArray();
+                var sameOrder = order.Select(k => Str(k, "pk")).ToList();
+                int had = learnt.Where(k => sameOrder.Contains(Str(k, "skill_id"))).Select(k => Int(order.First(o => Str(o, "pk") == Str(k, "skill_id")), "level")).DefaultIfEmpty(0).Max();
+                if (Int(skill, "level") != had + 1) return Fail("E0001");
+                bool diamond = Str(_arg, "money_type") == "0";
+                if (!Pay(p, diamond ? 0 : 1, Int(skill, diamond ? "require_diamond" : "require_gold"))) return Fail("E0014");
+                var skills = new JsonArray(learnt.Where(k => !sameOrder.Contains(Str(k, "skill_id"))).Select(k => k.DeepClone()).ToArray());
+                skills.Add(new JsonObject { ["skill_id"] = pk });
+                role["skill"] = skills;
+                JsonNode next = order.FirstOrDefault(k => Int(k, "level") == Int(skill, "level") + 1);
+                role["next_skill"] = next == null ? "" : Str(next, "pk");
+                var r = Ok();
+                r["money"] = p["user"]["money"].DeepClone();
+                r["roles"] = new JsonObject { [roleName] = new JsonObject { ["skill"] = skills.DeepClone(), ["next_skill"] = Str(role, "next_skill") } };
+                return r;
+            });
+            _s.Send("upgrade_skill", reply.ToJsonString());
         }
 
         /// <summary>Stamina costs 10 diamonds more each time it is bought on the same day; it refills to the maximum.</summary>

@@ -3,6 +3,8 @@
 {"key": "小提示/002", "value": "Upgrading a weapon raises its fire power."},
 {"key": "小提示/003", "value": "Sweep tickets clear a finished stage at once."},
 {"key": "道具名稱/20001", "value": "Assault rifle"},
+{"key": "道具名稱/70001", "value": "Weapon part"},
+{"key": "道具TIP/70001", "value": "Material for weapon upgrades."},
 {"key": "道具名稱/80005", "value": "Sweep ticket"},
 {"key": "道具名稱/80006", "value": "Quick respawn"},
 {"key": "道具TIP/20001", "value": "A standard assault rifle."},
