@@ -49,6 +49,15 @@ namespace GameServer
                 { "trigger_weapon_lock", WeaponLock },
                 { "client_log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
                 { "log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
+                { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind") },
+                { "do_guestID_unbind", (s, a, raw) => NotSignedIn(s, "do_guestID_unbind") },
+                { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch") },
+                { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
+                { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
+                { "iapp_bill_consume", Unpaid },
+                { "ios_bill_done64", Unpaid },
+                { "hinetPing", (s, a, raw) => { } },
+                { "proxyPing", (s, a, raw) => { } },
                 { "appGoBackground", (s, a, raw) => { } },
                 { "appGoForeground", (s, a, raw) => { } },
                 { "evaluation_done", (s, a, raw) => { } },
@@ -816,6 +825,12 @@ namespace GameServer
                 return r;
             });
             _s.Send("daily_check_in", reply.ToJsonString());
+        }
+
+        /// <summary>Binding the guest account to Facebook or Google: the sign-in stand-ins are never signed in.</summary>
+        private static void NotSignedIn(Session _s, string _name)
+        {
+            _s.Send(_name, new JsonArray(0, "E0001").ToJsonString());
         }
 
         private void Unpaid(Session _s, JsonNode _arg, string _raw)
