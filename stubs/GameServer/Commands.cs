@@ -49,9 +49,9 @@ namespace GameServer
                 { "trigger_weapon_lock", WeaponLock },
                 { "client_log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
                 { "log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
-                { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind") },
-                { "do_guestID_unbind", (s, a, raw) => NotSignedIn(s, "do_guestID_unbind") },
-                { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch") },
+                { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind", a, 4) },
+                { "do_guestID_unbind", (s, a, raw) => NotSignedIn(s, "do_guestID_unbind", a, 3) },
+                { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch", a, 4) },
                 { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
                 { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
                 { "iapp_bill_consume", Unpaid },
@@ -827,10 +827,17 @@ namespace GameServer
             _s.Send("daily_check_in", reply.ToJsonString());
         }
 
-        /// <summary>Binding the guest account to Facebook or Google: the sign-in stand-ins are never signed in.</summary>
-        private static void NotSignedIn(Session _s, string _name)
+        /// <summary>
+        /// Binding the guest account to Facebook or Google: the sign-in stand-ins are never signed in. The reply is
+        /// [0, platform, ..., message], the message last (index 2 or 3, as the client reads it).
+        /// </summary>
+        private static void NotSignedIn(Session _s, string _name, JsonNode _arg, int _length)
         {
-            _s.Send(_name, new JsonArray(0, "E0001").ToJsonString());
+            string platform = _arg is JsonArray && _arg.AsArray().Count > 0 ? _arg[0].ToString() : string.Empty;
+            var reply = new JsonArray(0, platform);
+            while (reply.Count < _length - 1) reply.Add(string.Empty);
+            reply.Add("not signed in");
+            _s.Send(_name, reply.ToJsonString());
         }
 
         private void Unpaid(Session _s, JsonNode _arg, string _raw)
