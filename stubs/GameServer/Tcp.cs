@@ -67,6 +67,13 @@ namespace GameServer
         {
             lock (mByKey)
             {
+                // a new login of the same account ends its older sessions
+                foreach (var old in mByKey.Where(kv => kv.Value != _session && kv.Value.Account == _session.Account).ToList())
+                {
+                    mByKey.Remove(old.Key);
+                    if (old.Value.Room != null) old.Value.Room.Leave(old.Value);
+                    old.Value.Close();
+                }
                 _session.RcKey = Guid.NewGuid().ToString("N");
                 mByKey[_session.RcKey] = _session;
             }
@@ -156,8 +163,9 @@ namespace GameServer
         public System.Text.Json.Nodes.JsonObject Player;
         private TcpClient mClient;
         private DateTime mDroppedAt = DateTime.MaxValue;
-        // reply lines the client counts for "!RCi" (those not starting with '!' or '_')
+        // reply lines the client counts for "!RCi" (those not starting with '!' or '_'), the last ones of them
         private readonly List<string> mCounted = new List<string>();
+        private int mCountedBefore;
 
         public Session(Tcp _tcp, TcpClient _client)
         {
@@ -172,6 +180,11 @@ namespace GameServer
             lock (this)
             {
                 if (_line[0] != '!' && _line[0] != '_') mCounted.Add(_line);
+                if (mCounted.Count > 1000)
+                {
+                    mCounted.RemoveRange(0, 500);
+                    mCountedBefore += 500;
+                }
                 Write(Encoding.UTF8.GetBytes(_line + "\n"));
             }
         }
@@ -195,11 +208,12 @@ namespace GameServer
             lock (this)
             {
                 if ((DateTime.UtcNow - mDroppedAt).TotalSeconds > Tcp.RECONNECT_SECONDS && mClient == null) return false;
+                if (_received < mCountedBefore) return false;
                 if (mClient != null) mClient.Close();
                 mClient = _client;
                 mDroppedAt = DateTime.MaxValue;
                 Write(Encoding.UTF8.GetBytes("!RCOK\n"));
-                for (int i = Math.Max(_received, 0); i < mCounted.Count; i++)
+                for (int i = _received - mCountedBefore; i < mCounted.Count; i++)
                     Write(Encoding.UTF8.GetBytes(mCounted[i] + "\n"));
                 return true;
             }
