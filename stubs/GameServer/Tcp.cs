@@ -68,9 +68,10 @@ namespace GameServer
             lock (mByKey)
             {
                 // a new login of the same account ends its older sessions
-                foreach (var old in mByKey.Where(kv => kv.Value != _session && kv.Value.Account == _session.Account).ToList())
+                foreach (var old in mByKey.Where(kv => kv.Value == _session || kv.Value.Account == _session.Account).ToList())
                 {
                     mByKey.Remove(old.Key);
+                    if (old.Value == _session) continue;
                     if (old.Value.Room != null) old.Value.Room.Leave(old.Value);
                     old.Value.Close();
                 }
