@@ -108,6 +108,7 @@ namespace GameServer
                 { "game_finish", GameFinish },
                 { "game_sweep", GameSweep },
             };
+            AddGuildHandlers();
         }
 
         public void Handle(Session _session, string _name, string _arg)

@@ -1,6 +1,6 @@
 // Stand-in for the game server's player records (not available): one JSON object per account, in memory, started
-// from data/new_player.json and kept in an optional JSON file so a second start finds the same player. The keys are
-// those of get_player_initial_data: user, roles, backpack, mall, mail, attendance, ... (see ClientData.5.cs).
+// from data/new_player.json and kept (with the guilds) in an optional JSON file so a second start finds the same
+// player. The keys are those of get_player_initial_data: user, roles, backpack, mall, mail, ... (see ClientData.5.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +15,15 @@ namespace GameServer
         private readonly JsonObject mAll;
         private readonly Dictionary<string, string> mSessions = new Dictionary<string, string>();
 
+        /// <summary>The guilds by id (kept in the same file); change them under Change.</summary>
+        public readonly JsonObject Guilds;
+
         public Players(string _file)
         {
             mFile = _file;
-            mAll = _file != null && File.Exists(_file) ? (JsonObject)JsonNode.Parse(File.ReadAllText(_file)) : new JsonObject();
+            JsonObject saved = _file != null && File.Exists(_file) ? (JsonObject)JsonNode.Parse(File.ReadAllText(_file)) : new JsonObject();
+            mAll = saved["players"] as JsonObject ?? new JsonObject();
+            Guilds = saved["guilds"] as JsonObject ?? new JsonObject();
         }
 
         /// <summary>The account of a device (or a known account name), made from the new-player record the first time.</summary>
@@ -102,7 +107,7 @@ namespace GameServer
         public void Save()
         {
             if (mFile == null) return;
-            lock (mAll) File.WriteAllText(mFile, mAll.ToJsonString());
+            lock (mAll) File.WriteAllText(mFile, new JsonObject { ["players"] = mAll.DeepClone(), ["guilds"] = Guilds.DeepClone() }.ToJsonString());
         }
 
         /// <summary>Runs a change on a player under the lock and keeps it.</summary>
