@@ -71,6 +71,9 @@ namespace GameServer
                 { "accept_all_friend", (s, a, raw) => AllInvites(s, "accept_all_friend", 2) },
                 { "reject_all_friend", (s, a, raw) => AllInvites(s, "reject_all_friend", -1) },
                 { "enhance", Enhance },
+                { "reinforce", Reinforce },
+                { "weapon_exchange", WeaponExchange },
+                { "serial_code_to_reward", SerialCode },
                 { "upgrade_skill", UpgradeSkill },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
@@ -405,8 +408,8 @@ namespace GameServer
 
         /// <summary>
         /// enhance {"id": gun's backpack key, "ability": {material key: count}}: each weapon material gives its
-        /// experience (the item's first constant) for the gun's upgrade price in gold apiece; the level follows the
-        /// weapon_level table up to the gun's cap.
+        /// experience (the item's second constant) for the gun's upgrade price in gold apiece; levels follow the
+        /// weapon_level table up to the cap.
         /// </summary>
         private void Enhance(Session _s, JsonNode _arg, string _raw)
         {
@@ -427,7 +430,7 @@ namespace GameServer
                     JsonObject row;
                     int n = (int)kv.Value;
                     if (part == null || n < 1 || Int(part, "item_num") < n || !mItems.TryGetValue(Str(part, "item_id"), out row) || Int(row, "道具類別") != 2) return Fail("E0001");
-                    exp += Int(row, "道具常數1") * n;
+                    exp += Int(row, "道具常數2") * n;
                     count += n;
                 }
                 if (!Pay(p, 1, Int(gunRow, "升級價格") * count)) return Fail("E0014");
@@ -438,12 +441,21 @@ namespace GameServer
                     changed[kv.Key] = backpack[kv.Key].DeepClone();
                     if (Int(backpack[kv.Key], "item_num") == 0) backpack.Remove(kv.Key);
                 }
+                // as the upgrade page counts it: Levels[n].exp is what level n takes, the gun keeps the rest of its
+                // experience, and the cap is the rank's (star table) and the gun's
                 JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
-                extra["exp"] = Int(extra, "exp") + exp;
-                int level = Int(extra, "level", 1);
-                foreach (JsonNode l in levels == null ? new JsonArray() : levels["Levels"].AsArray())
-                    if (Int(l, "exp") <= (int)extra["exp"] && Int(l, "level") > level) level = Math.Min(Int(l, "level"), Math.Max(Int(gunRow, "等級上限"), 1));
+                JsonArray steps = levels == null ? new JsonArray() : levels["Levels"].AsArray();
+                int level = Int(extra, "level", 1), left = Int(extra, "exp") + exp, cap = Math.Max(Int(gunRow, "等級上限"), 1);
+                JsonObject star;
+                if (Table("star").TryGetValue(Str(gun, "item_id"), out star))
+                    cap = Math.Min(cap, star["Info"].AsArray().Select(i => Int(i, "Level")).Where(l => l >= level).DefaultIfEmpty(cap).Min());
+                while (level + 1 < steps.Count && level < cap && left >= Int(steps[level + 1], "exp"))
+                {
+                    left -= Int(steps[level + 1], "exp");
+                    level++;
+                }
                 extra["level"] = level;
+                extra["exp"] = left;
                 changed[key] = gun.DeepClone();
                 var r = Ok();
                 r["backpack"] = changed;
@@ -451,6 +463,95 @@ namespace GameServer
                 return r;
             });
             _s.Send("enhance", reply.ToJsonString());
+        }
+
+        /// <summary>Takes a count of an item from the backpack into the changed entries; false when there are not enough.</summary>
+        private static bool TakeItem(JsonObject _player, string _itemId, int _count, JsonObject _changed)
+        {
+            JsonObject backpack = (JsonObject)_player["backpack"];
+            string key = backpack.Where(kv => Str(kv.Value, "item_id") == _itemId && Int(kv.Value, "item_num") >= _count).Select(kv => kv.Key).FirstOrDefault();
+            if (key == null) return false;
+            backpack[key]["item_num"] = Int(backpack[key], "item_num") - _count;
+            _changed[key] = backpack[key].DeepClone();
+            if (Int(backpack[key], "item_num") == 0) backpack.Remove(key);
+            return true;
+        }
+
+        /// <summary>
+        /// reinforce {"id": gun's backpack key}: a rank up for the gold and materials of the star table's entry for the
+        /// gun's level (the smallest entry level that reaches it, as the upgrade page reads it).
+        /// </summary>
+        private void Reinforce(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode gun = p["backpack"][key];
+                JsonObject star;
+                if (gun == null || (int)gun["item_type"][0] != 11 || !Table("star").TryGetValue(Str(gun, "item_id"), out star)) return Fail("E0001");
+                JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
+                int level = Int(extra, "level", 1);
+                JsonNode info = star["Info"].AsArray().Where(i => Int(i, "Level") >= level).OrderBy(i => Int(i, "Level")).FirstOrDefault();
+                if (info == null) return Fail("E0001");
+                JsonObject before = (JsonObject)p.DeepClone(), changed = new JsonObject();
+                bool ok = Pay(p, 1, Int(info, "Gold"));
+                foreach (JsonNode m in info["RequireMaterials"].AsArray())
+                    ok = ok && TakeItem(p, Str(m, "Id"), Int(m, "Require"), changed);
+                if (!ok)
+                {
+                    foreach (var kv in before) p[kv.Key] = kv.Value.DeepClone();
+                    return Fail("E0014");
+                }
+                gun = p["backpack"][key];
+                gun["item_extra"]["reinforce"] = Int(gun["item_extra"], "reinforce") + 1;
+                changed[key] = gun.DeepClone();
+                var r = Ok();
+                r["backpack"] = changed;
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("reinforce", reply.ToJsonString());
+        }
+
+        /// <summary>weapon_exchange {"item_id": weapon}: a weapon open to exchange, for the count of its pieces the item table names.</summary>
+        private void WeaponExchange(Session _s, JsonNode _arg, string _raw)
+        {
+            if (mItems == null) mItems = Table("item");
+            JsonObject row;
+            mItems.TryGetValue(Str(_arg, "item_id"), out row);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                var changed = new JsonObject();
+                if (row == null || Int(row, "是否開放兌換") != 1 || !TakeItem(p, Str(row, "兌換道具編號"), Int(row, "所需數量"), changed)) return Fail("E0001");
+                var r = Ok();
+                r["backpack"] = AddItem(p, Str(row, "Id"), 1, 0, changed);
+                return r;
+            });
+            _s.Send("weapon_exchange", reply.ToJsonString());
+        }
+
+        /// <summary>serial_code_to_reward {"serial_code"}: a code of data/serial_codes.json gives its items, once for each player.</summary>
+        private void SerialCode(Session _s, JsonNode _arg, string _raw)
+        {
+            string code = Str(_arg, "serial_code").Trim().ToUpperInvariant();
+            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(mServer.DataDir, "serial_codes.json")));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonArray used = (JsonArray)(p["codes_used"] = p["codes_used"] ?? new JsonArray());
+                JsonArray items = codes[code] as JsonArray;
+                if (items == null || used.Any(u => u.ToString() == code)) return Fail("E0001");
+                used.Add(code);
+                var given = new JsonArray();
+                foreach (JsonNode i in items)
+                {
+                    AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400);
+                    given.Add(new JsonObject { ["item_id"] = i[0].ToString(), ["item_num"] = (int)i[1], ["left_time"] = (int)i[2] });
+                }
+                var r = Ok();
+                r["item"] = given;
+                return r;
+            });
+            _s.Send("serial_code_to_reward", reply.ToJsonString());
         }
 
         /// <summary>
@@ -722,10 +823,17 @@ namespace GameServer
             return _changed;
         }
 
-        private static int ItemSubType(JsonObject _row)
+        /// <summary>
+        /// The second item_type value the backpack classes read: a gun's weapon kind, the experience of a weapon material
+        /// or role experience item (the item's second constant), else the item's first constant (effect, lucky bag, skin).
+        /// </summary>
+        private static JsonNode ItemSubType(JsonObject _row)
         {
             string[] weapons = { "步槍", "狙擊槍", "雙槍", "獵弓", "雙刀", "撲克牌", "火焰槍", "重機槍", "粒子槍", "巨型砲", "連狙槍", "拳套", "霰彈槍", "連弩", "飛行器" };
-            return Array.IndexOf(weapons, Str(_row, "物品類型")) + 1;
+            int category = Int(_row, "道具類別");
+            if (category == 11) return Array.IndexOf(weapons, Str(_row, "物品類型")) + 1;
+            if (category == 1 || category == 2) return Int(_row, "道具常數2");
+            return Str(_row, "道具常數1");
         }
 
         /// <summary>Takes money (0 diamond, 1 gold); false when there is not enough.</summary>
