@@ -209,11 +209,44 @@ namespace GameServer
 
         private void InitialData(Session _s)
         {
-            JsonObject reply = mServer.Players.Change(_s.Player, p => (JsonObject)p.DeepClone());
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                Regain(p);
+                return (JsonObject)p.DeepClone();
+            });
             reply["result"] = 1;
             reply["server_time"] = Now();
             reply["friend"] = mServer.Players.Change(_s.Player, p => FriendList(p));
             _s.Send("get_player_initial_data", reply.ToJsonString());
+        }
+
+        private const int STAMINA_SECONDS = 360;
+
+        /// <summary>
+        /// What time gives back: a point of stamina every STAMINA_SECONDS up to the cap (stamina is [now, seconds to the
+        /// next point, cap]), and a new day's attendance reward once the last one was taken on an earlier day.
+        /// </summary>
+        private static void Regain(JsonObject _player)
+        {
+            JsonArray stamina = (JsonArray)_player["user"]["stamina"];
+            long now = Now(), since = _player["stamina_at"] == null ? now : (long)_player["stamina_at"];
+            int points = (int)((now - since) / STAMINA_SECONDS);
+            if ((int)stamina[0] >= (int)stamina[2]) since = now;
+            else
+            {
+                stamina[0] = Math.Min((int)stamina[2], (int)stamina[0] + points);
+                since += points * STAMINA_SECONDS;
+            }
+            _player["stamina_at"] = since;
+            stamina[1] = (int)stamina[0] >= (int)stamina[2] ? 0 : (int)(STAMINA_SECONDS - (now - since));
+            JsonNode att = _player["attendance"];
+            string today = DateTime.UtcNow.ToString("yyyyMMdd");
+            if (Int(att, "got") == 1 && Str(att, "day") != today)
+            {
+                int days = att["days"].AsObject().Count;
+                att["index"] = days == 0 ? 0 : (Int(att, "index") + 1) % days;
+                att["got"] = 0;
+            }
         }
 
         /// <summary>delete_user: the record starts over; the login flow then gets the new player's data.</summary>
@@ -927,6 +960,7 @@ namespace GameServer
                 JsonArray reward = att["days"][day.ToString()] as JsonArray;
                 if (reward == null) return Fail("E0001");
                 att["got"] = 1;
+                att["day"] = DateTime.UtcNow.ToString("yyyyMMdd");
                 JsonObject r = Ok();
                 r["day"] = day;
                 r["backpack"] = AddItem(p, reward[0].ToString(), (int)reward[1], 0);

@@ -267,11 +267,13 @@ namespace GameServer
             return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _role) ?? rows.FirstOrDefault();
         }
 
-        private static bool UseStamina(JsonObject _player, int _cost)
+        private bool UseStamina(JsonObject _player, int _cost)
         {
+            Regain(_player);
             JsonArray stamina = (JsonArray)_player["user"]["stamina"];
             if ((int)stamina[0] < _cost) return false;
             stamina[0] = (int)stamina[0] - _cost;
+            Regain(_player);
             return true;
         }
 
