@@ -45,6 +45,7 @@ namespace Ixvirex
         private IWeapon mWeapon;
         private bool mPoseRequested;
         private bool mWasReloading;
+        private WeaponControlType mOperateType = WeaponControlType.None;
 
         public IWeapon Weapon { get { return mWeapon; } }
         public WeaponControlBase WeaponControl { get; private set; }
@@ -52,7 +53,7 @@ namespace Ixvirex
         public GunType CurrentGunType { get { IGun gun = mWeapon as IGun; return gun != null ? gun.GunType : GunType.None; } }
         public bool IsUseSniper
         {
-            get { return WeaponControl != null && (WeaponControl.ControlType == WeaponControlType.ScopeFire || WeaponControl.ControlType == WeaponControlType.ScopeCanFire); }
+            get { return mOperateType == WeaponControlType.ScopeFire || mOperateType == WeaponControlType.ScopeCanFire; }
         }
         public bool IsSniperScopeOn { get; private set; }
         public bool IsPressFireButton { get; private set; }
@@ -65,7 +66,7 @@ namespace Ixvirex
         public Vector3 PlayerFirePoint { get { return CharacterStatus.Instance.GetLocalPlayerShootPoint(); } }
 
         #region weapons
-        /// <summary>The weapon in a player's slot; a player's weapons are made from the room's role info the first time they are asked for.</summary>
+        /// <summary>The weapon in a player's slot; a player's weapons are made from the room's role info the first time it is there to read.</summary>
         public IWeapon GetPlayerWeapon(int _rid, int _index = 0)
         {
             List<IWeapon> weapons;
@@ -83,7 +84,8 @@ namespace Ixvirex
                             weapons.Add(w);
                     }
                 }
-                mPlayerWeapons[_rid] = weapons;
+                if (weapons.Count > 0)
+                    mPlayerWeapons[_rid] = weapons;
             }
             return _index >= 0 && _index < weapons.Count ? weapons[_index] : null;
         }
@@ -127,7 +129,8 @@ namespace Ixvirex
             if (mWeapon != null)
                 mWeapon.Deactivate();
             mWeapon = _weapon;
-            WeaponControl = CreateControl(_weapon);
+            mOperateType = GetOperateType(_weapon);
+            WeaponControl = CreateControl(mOperateType);
             AttackState = AttackStatus.Idle;
             mPoseRequested = false;
             if (mWeapon != null)
@@ -136,14 +139,19 @@ namespace Ixvirex
                 Event_WeaponChanged(mWeapon);
         }
 
-        /// <summary>The item's 武器操作模組 says how the weapon is operated.</summary>
-        private static WeaponControlBase CreateControl(IWeapon _weapon)
+        /// <summary>The item's 武器操作模組 says how the weapon is operated (scoped weapons aim through the sniper scope).</summary>
+        private static WeaponControlType GetOperateType(IWeapon _weapon)
         {
             Data_Item item;
-            WeaponControlType type = WeaponControlType.ButtonFire;
             if (_weapon != null && Data.Item != null && Data.Item.TryGet(_weapon.WData.ID, out item) && item != null)
-                type = (WeaponControlType)item.IWeapon.OperateModule;
-            switch (type)
+                return (WeaponControlType)item.IWeapon.OperateModule;
+            return WeaponControlType.ButtonFire;
+        }
+
+        /// <summary>Operations without a control of their own are fired by the button.</summary>
+        private static WeaponControlBase CreateControl(WeaponControlType _type)
+        {
+            switch (_type)
             {
                 case WeaponControlType.None: return new WeaponControl_None();
                 case WeaponControlType.HoldSkill: return new WeaponControl_LinkSkill();
@@ -468,7 +476,7 @@ namespace Ixvirex
 
         /// <summary>
         /// Sorts what a collider belongs to into the hit collection: a player or monster (once
-        /// each; a head hit is a headshot, otherwise the weapon's critical rate in percent decides),
+        /// each; a head hit is a headshot, otherwise the weapon's critical chance decides),
         /// a zone or base point, or a skill item.
         /// </summary>
         public void CollectHitTarget(int _shooter, Collider _col, Vector3 _point, string _id, ref csHitCollection _hits)
@@ -485,7 +493,7 @@ namespace Ixvirex
                 IWeapon weapon = GetPlayerWeapon(_shooter, 0);
                 if (CharacterStatus.Instance.Table.TryGetValue(rid, out status) && status.TargetHead() == _col.transform)
                     result.DamageType = emHitType.HeadShot;
-                else if (weapon != null && UnityEngine.Random.value * 100f < weapon.WData.CriticalRate)
+                else if (weapon != null && UnityEngine.Random.value < weapon.WData.CriticalRate)
                     result.DamageType = emHitType.Critical;
                 list.Add(result);
                 return;
@@ -559,7 +567,8 @@ namespace Ixvirex
                 float amount = hit.DamageType == emHitType.Normal ? _hits.PlayerDamage : _hits.PlayerCriticlDamage;
                 amount *= Mathf.Max(0f, 2f - status.GetDefenceAdjusting(hit.RID));
                 if (amount < 0f)
-                    status.DamagePlayer(hit.RID, _shooter, amount, hit.DamageType);
+                    DrainBlood(_shooter, hit.RID, _id, status.DamagePlayer(hit.RID, _shooter, amount, hit.DamageType), true);
+                ApplySkillForce(hit.RID, _id, _hitPos);
                 if (Event_SomebodyHit != null) Event_SomebodyHit(_shooter, hit.RID, _id, hit.DamageType);
             }
             foreach (var hit in _hits.Monsters)
@@ -595,6 +604,7 @@ namespace Ixvirex
                 return false;
             CharacterStatus.Instance.SetPlayerHP(_target, _hpLeft);
             _trans = status.TargetBody();
+            ApplySkillForce(_target, _itemID, _hitPos);
             if (_showEffect && _hpPatch < 0f)
                 ShowHitBloodEffect(HIT_BLOOD_EFFECT, _hitPos, _fireDir, _itemID);
             if (GameLogic.IsMonster(_target))
@@ -603,9 +613,48 @@ namespace Ixvirex
             }
             else if (Event_SomebodyHit != null)
                 Event_SomebodyHit(_shooter, _target, _itemID, _hitType);
-            if (_hpPatch > 0f && Event_SomebodyDrainBlood != null)
-                Event_SomebodyDrainBlood(_shooter, _target, _itemID);
+            DrainBlood(_shooter, _target, _itemID, _hpPatch, false);
             return true;
+        }
+
+        /// <summary>
+        /// A skill with a lifesteal bonus (攻擊吸血加成) that hurt someone drains blood: where this
+        /// client works out damage the shooter heals by that share of it (the server sends its own
+        /// heal otherwise).
+        /// </summary>
+        private void DrainBlood(int _shooter, int _victim, string _skillID, float _damage, bool _heal)
+        {
+            Data_CharacterSkill skill;
+            if (_damage >= 0f || Data.CharacterSkill == null || !Data.CharacterSkill.TryGet(_skillID, out skill) || skill.攻擊吸血加成 <= 0f)
+                return;
+            if (_heal)
+                CharacterStatus.Instance.HealPlayer(_shooter, _shooter, -_damage * skill.攻擊吸血加成);
+            if (Event_SomebodyDrainBlood != null) Event_SomebodyDrainBlood(_shooter, _victim, _skillID);
+        }
+
+        /// <summary>
+        /// A skill hit that gives force (擊中給力) knocks the unit away from where it hit; a black
+        /// hole instead pulls it there over the skill's flight time (技能作用飛行時間, ms).
+        /// </summary>
+        private void ApplySkillForce(int _target, string _skillID, Vector3 _hitPos)
+        {
+            Data_CharacterSkill skill;
+            CharacterStatus.PlayerStatus status;
+            if (Data.CharacterSkill == null || !Data.CharacterSkill.TryGet(_skillID, out skill) || skill.擊中給力 <= 0f ||
+                !CharacterStatus.Instance.Table.TryGetValue(_target, out status) || status.TargetBody() == null)
+                return;
+            SkillType type = (SkillType)skill.技能群組;
+            if (type == SkillType.BlackHole)
+            {
+                float duration = skill.技能作用飛行時間 * 0.001f;
+                CharacterStatus.Instance.PullPlayerToDestination(_target, _hitPos, duration);
+                if (Event_PullPlayer != null) Event_PullPlayer(_target, type, _hitPos, duration);
+                return;
+            }
+            Vector3 dir = status.TargetBody().position - _hitPos;
+            CharacterStatus.Instance.AddForceToPlayer(_target, dir, skill.擊中給力, false);
+            if (Event_AddForceToPlayer != null) Event_AddForceToPlayer(_target, type, dir, skill.擊中給力);
+            if (Event_PlayerKnockBack != null) Event_PlayerKnockBack(_target, dir, skill.擊中給力);
         }
 
         public bool DealWithZoneHit(int _shooter, int _target, float _hpPatch, float _hpLeft, emHitType _hitType, ref Transform _trans, bool _showEffect)
