@@ -26,7 +26,7 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isFocused { get { return true; } }
-        public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0";
+        public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0";
         public static string unityVersion { get { return "5.6.0f3"; } }
         public static string bundleIdentifier { get { return identifier; } }
         public static string identifier { get; set; } = "com.example.game";
