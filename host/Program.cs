@@ -37,12 +37,12 @@ public static class Host
         return SceneTable.Spawn(root, components);
     }
 
-    /// <summary>Loads "Launcher" and runs frames of FrameTime in real time until the limits (0: none) or a quit.</summary>
-    public static void Run(int frames, double seconds)
+    /// <summary>Loads "Launcher" and runs frames of FrameTime in real time until the limits (0: none), a quit or done().</summary>
+    public static void Run(int frames, double seconds, Func<bool> done = null)
     {
         Application.LoadLevel("Launcher");
         Stopwatch clock = Stopwatch.StartNew();
-        for (int n = 0; (frames <= 0 || n < frames) && (seconds <= 0 || clock.Elapsed.TotalSeconds < seconds) && !PlayerLoopDriver.QuitRequested; n++)
+        for (int n = 0; (frames <= 0 || n < frames) && (seconds <= 0 || clock.Elapsed.TotalSeconds < seconds) && !PlayerLoopDriver.QuitRequested && (done == null || !done()); n++)
         {
             PlayerLoopDriver.Frame(FrameTime);
             int wait = (int)((n + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
