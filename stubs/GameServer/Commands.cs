@@ -10,7 +10,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    internal sealed class Commands
+    internal sealed partial class Commands
     {
         private readonly Server mServer;
         private readonly Dictionary<string, Action<Session, JsonNode, string>> mHandlers;
@@ -55,7 +55,7 @@ namespace GameServer
                 { "get_friend_list", (s, a, raw) => Friends(s, "get_friend_list", null) },
                 { "recommend_friend", Recommend },
                 { "invite_friend", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
-                { "invite_friend_by_name", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByName(Str(a, "fname")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
+                { "invite_friend_by_name", (s, a, raw) => Friends(s, "invite_friend_by_name", mServer.Players.ByName(Str(a, "fname")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
                 { "accept_friend", (s, a, raw) => Friends(s, "accept_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : -9) },
                 { "reject_friend", (s, a, raw) => Friends(s, "reject_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? -1 : -9) },
                 { "del_friend", (s, a, raw) => Friends(s, "del_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 2 ? -1 : -9) },
@@ -97,6 +97,7 @@ namespace GameServer
                 { "game_finish", GameFinish },
                 { "game_sweep", GameSweep },
             };
+            AddLobbyJobs();
         }
 
         public void Handle(Session _session, string _name, string _arg)

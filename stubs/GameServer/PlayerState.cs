@@ -31,7 +31,7 @@ namespace GameServer
                 {
                     player = (JsonObject)JsonNode.Parse(_template);
                     JsonObject user = (JsonObject)player["user"];
-                    string userId = (10000 + mAll.Count + 1).ToString();
+                    string userId = (mAll.Select(kv => int.TryParse((string)kv.Value["user"]["userid"], out int n) ? n : 10000).DefaultIfEmpty(10000).Max() + 1).ToString(); // not reused after a delete
                     user["userid"] = userId;
                     user["fuid"] = userId;
                     mAll[_account] = player;

@@ -32,10 +32,11 @@ namespace Ixvirex.Tests.Lobby
                 Environment.SetEnvironmentVariable("IXVIREX_SERVER", sServer.BaseUrl);
                 Undead.Init();
                 AssetMan.Init();
-                HintPanel.Init();
                 bool loaded = false;
                 Undead.StartCo(Load_co(() => loaded = true));
                 RunUntil(() => loaded, 30000);
+                // the pop-up the lobby's errors show (its prefab is not here: a placeholder-filled one)
+                UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
             }
             if (Client.CurrentLoginState == LoginResult.Unknown || NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
             {
@@ -62,6 +63,20 @@ namespace Ixvirex.Tests.Lobby
             yield return Localization.Set(PlayerPrefsManager.Localization.Value);
             yield return Data.Load();
             _done();
+        }
+
+        /// <summary>This player's record on the server.</summary>
+        public static System.Text.Json.Nodes.JsonObject Me
+        {
+            get { return sServer.Players.ByFuid(Client.UserData.fuid); }
+        }
+
+        /// <summary>The message HintPanel shows now.</summary>
+        public static string HintText()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object texts = typeof(HintPanel).GetField("m_Texts", flags).GetValue(HintPanel.Instance);
+            return ((UnityEngine.UI.Text)texts.GetType().GetField("內文").GetValue(texts)).text;
         }
 
         /// <summary>Another player's record on the server, named.</summary>

@@ -41,5 +41,22 @@ namespace Ixvirex.Tests.Lobby
             Assert.Equal(900, Client.UserData.Gold);
             Assert.Contains(Client.Backpack.Values, i => i.Id == "80005" && i.Count == 1);
         }
+
+        [Fact]
+        public void PurchaseWithTooLittleMoneyShowsTheServersError()
+        {
+            // the gold was spent elsewhere: the client still shows 1000, the server has 50
+            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["money"][1] = 50);
+            MallItemData item = Client.MallItems.Values.SelectMany(l => l).First(m => m.ItemId == "80005");
+            bool failed = false;
+            System.Action onFailed = () => failed = true;
+            Client.Event_OnMallBuyFailed += onFailed;
+            StoreItem(item).Buy();
+            LobbyWorld.RunUntil(() => failed);
+            Client.Event_OnMallBuyFailed -= onFailed;
+
+            Assert.Equal(1000, Client.UserData.Gold);
+            Assert.Equal("貨幣不足。", LobbyWorld.HintText());
+        }
     }
 }
