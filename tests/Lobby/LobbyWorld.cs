@@ -35,6 +35,20 @@ namespace Ixvirex.Tests.Lobby
                 bool loaded = false;
                 Undead.StartCo(Load_co(() => loaded = true));
                 RunUntil(() => loaded, 30000);
+            }
+            if (UnityEngine.Object.FindObjectOfType<ClientData.Socket>() == null)
+            {
+                // another test reset the engine's world: the lobby's long-lived objects come back
+                var socket = new GameObject(">Socket<", typeof(ClientData.Socket));
+                UnityEngine.Object.DontDestroyOnLoad(socket);
+                typeof(ClientData).GetField("mSocket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(Client, socket.GetComponent<ClientData.Socket>());
+                Undead.Init();
+                AssetMan.Init();
+            }
+            NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
+            if (HintPanel.Instance == null)
+            {
                 // the pop-up the lobby's errors show (its prefab is not here: a placeholder-filled one)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
             }
@@ -55,6 +69,13 @@ namespace Ixvirex.Tests.Lobby
             NetworkManager.Instance.WriteSocket("delete_user");
             RunUntil(() => data != 0);
             Client.Socket_GetPlayerInitialData -= onData;
+        }
+
+        /// <summary>Leaves the lobby: the connection is closed, as the other tests expect to find it.</summary>
+        public static void Leave()
+        {
+            NetworkManager.Instance.Disconnect();
+            RunUntil(() => NetworkManager.Instance.ConnectionStatus == ConnectionState.Disconnected);
         }
 
         static IEnumerator Load_co(Action _done)

@@ -5,11 +5,16 @@ using Xunit;
 namespace Ixvirex.Tests.Lobby
 {
     /// <summary>Missions, attendance and the app-update reward through the stand-in server (issue 14).</summary>
-    public class MissionTests
+    public class MissionTests : System.IDisposable
     {
         public MissionTests()
         {
             LobbyWorld.Enter();
+        }
+
+        public void Dispose()
+        {
+            LobbyWorld.Leave();
         }
 
         static ClientData Client { get { return LobbyWorld.Client; } }

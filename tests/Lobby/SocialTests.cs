@@ -5,11 +5,16 @@ using Xunit;
 namespace Ixvirex.Tests.Lobby
 {
     /// <summary>Friends, leaderboard and profile through the stand-in server (issue 13).</summary>
-    public class SocialTests
+    public class SocialTests : System.IDisposable
     {
         public SocialTests()
         {
             LobbyWorld.Enter();
+        }
+
+        public void Dispose()
+        {
+            LobbyWorld.Leave();
         }
 
         static ClientData Client { get { return LobbyWorld.Client; } }

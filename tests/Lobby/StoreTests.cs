@@ -6,11 +6,16 @@ using Xunit;
 namespace Ixvirex.Tests.Lobby
 {
     /// <summary>Store, gacha, items, currency, weapons and skins through the stand-in server (issue 12).</summary>
-    public class StoreTests
+    public class StoreTests : System.IDisposable
     {
         public StoreTests()
         {
             LobbyWorld.Enter();
+        }
+
+        public void Dispose()
+        {
+            LobbyWorld.Leave();
         }
 
         static ClientData Client { get { return LobbyWorld.Client; } }
