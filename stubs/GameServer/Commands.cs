@@ -10,7 +10,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    internal sealed class Commands
+    internal sealed partial class Commands
     {
         private readonly Server mServer;
         private readonly Dictionary<string, Action<Session, JsonNode, string>> mHandlers;
@@ -49,18 +49,32 @@ namespace GameServer
                 { "trigger_weapon_lock", WeaponLock },
                 { "client_log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
                 { "log", (s, a, raw) => mServer.Record("client log " + s.Account + ": " + raw) },
+                { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind", a, 4) },
+                { "do_guestID_unbind", (s, a, raw) => NotSignedIn(s, "do_guestID_unbind", a, 3) },
+                { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch", a, 4) },
+                { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
+                { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
+                { "iapp_bill_consume", Unpaid },
+                { "ios_bill_done64", Unpaid },
+                { "hinetPing", (s, a, raw) => { } },
+                { "proxyPing", (s, a, raw) => { } },
                 { "appGoBackground", (s, a, raw) => { } },
                 { "appGoForeground", (s, a, raw) => { } },
                 { "evaluation_done", (s, a, raw) => { } },
                 { "get_friend_list", (s, a, raw) => Friends(s, "get_friend_list", null) },
                 { "recommend_friend", Recommend },
                 { "invite_friend", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
-                { "invite_friend_by_name", (s, a, raw) => Friends(s, "invite_friend", mServer.Players.ByName(Str(a, "fname")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
+                { "invite_friend_by_name", (s, a, raw) => Friends(s, "invite_friend_by_name", mServer.Players.ByName(Str(a, "fname")), (me, other, rel) => rel == 0 ? 2 : rel < 0 ? 1 : -9) },
                 { "accept_friend", (s, a, raw) => Friends(s, "accept_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? 2 : -9) },
                 { "reject_friend", (s, a, raw) => Friends(s, "reject_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 0 ? -1 : -9) },
                 { "del_friend", (s, a, raw) => Friends(s, "del_friend", mServer.Players.ByFuid(Str(a, "fuid")), (me, other, rel) => rel == 2 ? -1 : -9) },
                 { "accept_all_friend", (s, a, raw) => AllInvites(s, "accept_all_friend", 2) },
                 { "reject_all_friend", (s, a, raw) => AllInvites(s, "reject_all_friend", -1) },
+                { "enhance", Enhance },
+                { "reinforce", Reinforce },
+                { "weapon_exchange", WeaponExchange },
+                { "serial_code_to_reward", SerialCode },
+                { "upgrade_skill", UpgradeSkill },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
                 { "sell_item", SellItem },
@@ -97,6 +111,8 @@ namespace GameServer
                 { "game_finish", GameFinish },
                 { "game_sweep", GameSweep },
             };
+            AddGuildHandlers();
+            AddLobbyJobs();
         }
 
         public void Handle(Session _session, string _name, string _arg)
@@ -194,11 +210,44 @@ namespace GameServer
 
         private void InitialData(Session _s)
         {
-            JsonObject reply = mServer.Players.Change(_s.Player, p => (JsonObject)p.DeepClone());
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                Regain(p);
+                return (JsonObject)p.DeepClone();
+            });
             reply["result"] = 1;
             reply["server_time"] = Now();
             reply["friend"] = mServer.Players.Change(_s.Player, p => FriendList(p));
             _s.Send("get_player_initial_data", reply.ToJsonString());
+        }
+
+        private const int STAMINA_SECONDS = 360;
+
+        /// <summary>
+        /// What time gives back: a point of stamina every STAMINA_SECONDS up to the cap (stamina is [now, seconds to the
+        /// next point, cap]), and a new day's attendance reward once the last one was taken on an earlier day.
+        /// </summary>
+        private static void Regain(JsonObject _player)
+        {
+            JsonArray stamina = (JsonArray)_player["user"]["stamina"];
+            long now = Now(), since = _player["stamina_at"] == null ? now : (long)_player["stamina_at"];
+            int points = (int)((now - since) / STAMINA_SECONDS);
+            if ((int)stamina[0] >= (int)stamina[2]) since = now;
+            else
+            {
+                stamina[0] = Math.Min((int)stamina[2], (int)stamina[0] + points);
+                since += points * STAMINA_SECONDS;
+            }
+            _player["stamina_at"] = since;
+            stamina[1] = (int)stamina[0] >= (int)stamina[2] ? 0 : (int)(STAMINA_SECONDS - (now - since));
+            JsonNode att = _player["attendance"];
+            string today = DateTime.UtcNow.ToString("yyyyMMdd");
+            if (Int(att, "got") == 1 && Str(att, "day") != today)
+            {
+                int days = att["days"].AsObject().Count;
+                att["index"] = days == 0 ? 0 : (Int(att, "index") + 1) % days;
+                att["got"] = 0;
+            }
         }
 
         /// <summary>delete_user: the record starts over; the login flow then gets the new player's data.</summary>
@@ -389,6 +438,189 @@ namespace GameServer
             r["friend"] = new JsonArray(mServer.Players.All().Where(o => o != _s.Player && Relation(_s.Player, Str(o["user"], "fuid")) < 0 && Str(o["user"], "name").Length > 0)
                 .Select(o => FriendCard(o, -1)).OrderByDescending(c => (int)c["online"]).Take(10).Cast<JsonNode>().ToArray());
             _s.Send("recommend_friend", r.ToJsonString());
+        }
+
+        /// <summary>
+        /// enhance {"id": gun's backpack key, "ability": {material key: count}}: each weapon material gives its
+        /// experience (the item's second constant) for the gun's upgrade price in gold apiece; levels follow the
+        /// weapon_level table up to the cap.
+        /// </summary>
+        private void Enhance(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            if (mItems == null) mItems = Table("item");
+            JsonObject levels = Table("weapon_level").Values.FirstOrDefault();
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject backpack = (JsonObject)p["backpack"];
+                JsonNode gun = backpack[key];
+                JsonObject use = _arg == null ? null : _arg["ability"] as JsonObject;
+                JsonObject gunRow;
+                if (gun == null || (int)gun["item_type"][0] != 11 || use == null || use.Count == 0 || !mItems.TryGetValue(Str(gun, "item_id"), out gunRow)) return Fail("E0001");
+                int exp = 0, count = 0;
+                foreach (var kv in use)
+                {
+                    JsonNode part = backpack[kv.Key];
+                    JsonObject row;
+                    int n = (int)kv.Value;
+                    if (part == null || n < 1 || Int(part, "item_num") < n || !mItems.TryGetValue(Str(part, "item_id"), out row) || Int(row, "道具類別") != 2) return Fail("E0001");
+                    exp += Int(row, "道具常數2") * n;
+                    count += n;
+                }
+                if (!Pay(p, 1, Int(gunRow, "升級價格") * count)) return Fail("E0014");
+                var changed = new JsonObject();
+                foreach (var kv in use)
+                {
+                    backpack[kv.Key]["item_num"] = Int(backpack[kv.Key], "item_num") - (int)kv.Value;
+                    changed[kv.Key] = backpack[kv.Key].DeepClone();
+                    if (Int(backpack[kv.Key], "item_num") == 0) backpack.Remove(kv.Key);
+                }
+                // as the upgrade page counts it: Levels[n].exp is what level n takes, the gun keeps the rest of its
+                // experience, and the cap is the rank's (star table) and the gun's
+                JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
+                JsonArray steps = levels == null ? new JsonArray() : levels["Levels"].AsArray();
+                int level = Int(extra, "level", 1), left = Int(extra, "exp") + exp, cap = Math.Max(Int(gunRow, "等級上限"), 1);
+                JsonObject star;
+                if (Table("star").TryGetValue(Str(gun, "item_id"), out star))
+                    cap = Math.Min(cap, star["Info"].AsArray().Select(i => Int(i, "Level")).Where(l => l >= level).DefaultIfEmpty(cap).Min());
+                while (level + 1 < steps.Count && level < cap && left >= Int(steps[level + 1], "exp"))
+                {
+                    left -= Int(steps[level + 1], "exp");
+                    level++;
+                }
+                extra["level"] = level;
+                extra["exp"] = left;
+                changed[key] = gun.DeepClone();
+                var r = Ok();
+                r["backpack"] = changed;
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("enhance", reply.ToJsonString());
+        }
+
+        /// <summary>Takes a count of an item from the backpack into the changed entries; false when there are not enough.</summary>
+        private static bool TakeItem(JsonObject _player, string _itemId, int _count, JsonObject _changed)
+        {
+            JsonObject backpack = (JsonObject)_player["backpack"];
+            string key = backpack.Where(kv => Str(kv.Value, "item_id") == _itemId && Int(kv.Value, "item_num") >= _count).Select(kv => kv.Key).FirstOrDefault();
+            if (key == null) return false;
+            backpack[key]["item_num"] = Int(backpack[key], "item_num") - _count;
+            _changed[key] = backpack[key].DeepClone();
+            if (Int(backpack[key], "item_num") == 0) backpack.Remove(key);
+            return true;
+        }
+
+        /// <summary>
+        /// reinforce {"id": gun's backpack key}: a rank up for the gold and materials of the star table's entry for the
+        /// gun's level (the smallest entry level that reaches it, as the upgrade page reads it).
+        /// </summary>
+        private void Reinforce(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode gun = p["backpack"][key];
+                JsonObject star;
+                if (gun == null || (int)gun["item_type"][0] != 11 || !Table("star").TryGetValue(Str(gun, "item_id"), out star)) return Fail("E0001");
+                JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
+                int level = Int(extra, "level", 1);
+                JsonNode info = star["Info"].AsArray().Where(i => Int(i, "Level") >= level).OrderBy(i => Int(i, "Level")).FirstOrDefault();
+                if (info == null) return Fail("E0001");
+                JsonObject before = (JsonObject)p.DeepClone(), changed = new JsonObject();
+                bool ok = Pay(p, 1, Int(info, "Gold"));
+                foreach (JsonNode m in info["RequireMaterials"].AsArray())
+                    ok = ok && TakeItem(p, Str(m, "Id"), Int(m, "Require"), changed);
+                if (!ok)
+                {
+                    foreach (var kv in before) p[kv.Key] = kv.Value.DeepClone();
+                    return Fail("E0014");
+                }
+                gun = p["backpack"][key];
+                gun["item_extra"]["reinforce"] = Int(gun["item_extra"], "reinforce") + 1;
+                changed[key] = gun.DeepClone();
+                var r = Ok();
+                r["backpack"] = changed;
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("reinforce", reply.ToJsonString());
+        }
+
+        /// <summary>weapon_exchange {"item_id": weapon}: a weapon open to exchange, for the count of its pieces the item table names.</summary>
+        private void WeaponExchange(Session _s, JsonNode _arg, string _raw)
+        {
+            if (mItems == null) mItems = Table("item");
+            JsonObject row;
+            mItems.TryGetValue(Str(_arg, "item_id"), out row);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                var changed = new JsonObject();
+                if (row == null || Int(row, "是否開放兌換") != 1 || !TakeItem(p, Str(row, "兌換道具編號"), Int(row, "所需數量"), changed)) return Fail("E0001");
+                var r = Ok();
+                r["backpack"] = AddItem(p, Str(row, "Id"), 1, 0, changed);
+                return r;
+            });
+            _s.Send("weapon_exchange", reply.ToJsonString());
+        }
+
+        /// <summary>serial_code_to_reward {"serial_code"}: a code of data/serial_codes.json gives its items, once for each player.</summary>
+        private void SerialCode(Session _s, JsonNode _arg, string _raw)
+        {
+            string code = Str(_arg, "serial_code").Trim().ToUpperInvariant();
+            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(mServer.DataDir, "serial_codes.json")));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonArray used = (JsonArray)(p["codes_used"] = p["codes_used"] ?? new JsonArray());
+                JsonArray items = codes[code] as JsonArray;
+                if (items == null || used.Any(u => u.ToString() == code)) return Fail("E0001");
+                used.Add(code);
+                var given = new JsonArray();
+                foreach (JsonNode i in items)
+                {
+                    AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400);
+                    given.Add(new JsonObject { ["item_id"] = i[0].ToString(), ["item_num"] = (int)i[1], ["left_time"] = (int)i[2] });
+                }
+                var r = Ok();
+                r["item"] = given;
+                return r;
+            });
+            _s.Send("serial_code_to_reward", reply.ToJsonString());
+        }
+
+        /// <summary>
+        /// upgrade_skill {role, skill_id, money_type}: the next skill of an order in the role's skill tree, for its gold
+        /// (or, with money_type 0, diamond) price, once the role's level allows; it replaces the order's lower skill.
+        /// </summary>
+        private void UpgradeSkill(Session _s, JsonNode _arg, string _raw)
+        {
+            string roleName = Str(_arg, "role"), pk = Str(_arg, "skill_id");
+            JsonObject tree;
+            Table("character_skill_tree").TryGetValue(roleName, out tree);
+            JsonArray orders = tree == null ? new JsonArray() : tree["orders"].AsArray();
+            JsonNode skill = orders.SelectMany(o => o["skills"].AsArray()).FirstOrDefault(k => Str(k, "pk") == pk);
+            JsonArray order = skill == null ? null : orders.Select(o => o["skills"].AsArray()).First(o => o.Contains(skill));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode role = p["roles"][roleName];
+                if (role == null || skill == null || Int(skill, "enabled") != 1 || Int(role, "level", 1) < Int(skill, "require_level")) return Fail("E0001");
+                JsonArray learnt = role["skill"] as JsonArray ?? new JsonArray();
+                var sameOrder = order.Select(k => Str(k, "pk")).ToList();
+                int had = learnt.Where(k => sameOrder.Contains(Str(k, "skill_id"))).Select(k => Int(order.First(o => Str(o, "pk") == Str(k, "skill_id")), "level")).DefaultIfEmpty(0).Max();
+                if (Int(skill, "level") != had + 1) return Fail("E0001");
+                bool diamond = Str(_arg, "money_type") == "0";
+                if (!Pay(p, diamond ? 0 : 1, Int(skill, diamond ? "require_diamond" : "require_gold"))) return Fail("E0014");
+                var skills = new JsonArray(learnt.Where(k => !sameOrder.Contains(Str(k, "skill_id"))).Select(k => k.DeepClone()).ToArray());
+                skills.Add(new JsonObject { ["skill_id"] = pk });
+                role["skill"] = skills;
+                JsonNode next = order.FirstOrDefault(k => Int(k, "level") == Int(skill, "level") + 1);
+                role["next_skill"] = next == null ? "" : Str(next, "pk");
+                var r = Ok();
+                r["money"] = p["user"]["money"].DeepClone();
+                r["roles"] = new JsonObject { [roleName] = new JsonObject { ["skill"] = skills.DeepClone(), ["next_skill"] = Str(role, "next_skill") } };
+                return r;
+            });
+            _s.Send("upgrade_skill", reply.ToJsonString());
         }
 
         /// <summary>Stamina costs 10 diamonds more each time it is bought on the same day; it refills to the maximum.</summary>
@@ -625,10 +857,17 @@ namespace GameServer
             return _changed;
         }
 
-        private static int ItemSubType(JsonObject _row)
+        /// <summary>
+        /// The second item_type value the backpack classes read: a gun's weapon kind, the experience of a weapon material
+        /// or role experience item (the item's second constant), else the item's first constant (effect, lucky bag, skin).
+        /// </summary>
+        private static JsonNode ItemSubType(JsonObject _row)
         {
             string[] weapons = { "步槍", "狙擊槍", "雙槍", "獵弓", "雙刀", "撲克牌", "火焰槍", "重機槍", "粒子槍", "巨型砲", "連狙槍", "拳套", "霰彈槍", "連弩", "飛行器" };
-            return Array.IndexOf(weapons, Str(_row, "物品類型")) + 1;
+            int category = Int(_row, "道具類別");
+            if (category == 11) return Array.IndexOf(weapons, Str(_row, "物品類型")) + 1;
+            if (category == 1 || category == 2) return Int(_row, "道具常數2");
+            return Str(_row, "道具常數1");
         }
 
         /// <summary>Takes money (0 diamond, 1 gold); false when there is not enough.</summary>
@@ -690,7 +929,8 @@ namespace GameServer
                 JsonArray items = mail == null ? null : mail["item"] as JsonArray;
                 if (items == null || items.Count == 0) return Fail("E0001");
                 JsonObject changed = new JsonObject();
-                foreach (JsonNode i in items) AddItem(p, i[0].GetValue<string>(), i[1].GetValue<int>(), i[2].GetValue<int>() / 86400, changed); // [id, num, livetime] as MailData reads it
+                // each attachment is [item id, count, live time in seconds]
+                foreach (JsonNode i in items) AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400, changed);
                 mail["item"] = new JsonArray();
                 if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
                 JsonObject r = Ok();
@@ -721,6 +961,7 @@ namespace GameServer
                 JsonArray reward = att["days"][day.ToString()] as JsonArray;
                 if (reward == null) return Fail("E0001");
                 att["got"] = 1;
+                att["day"] = DateTime.UtcNow.ToString("yyyyMMdd");
                 JsonObject r = Ok();
                 r["day"] = day;
                 r["backpack"] = AddItem(p, reward[0].ToString(), (int)reward[1], 0);
@@ -730,537 +971,23 @@ namespace GameServer
             _s.Send("daily_check_in", reply.ToJsonString());
         }
 
+        /// <summary>
+        /// Binding the guest account to Facebook or Google: the sign-in stand-ins are never signed in. The reply is
+        /// [0, platform, ..., message], the message last (index 2 or 3, as the client reads it).
+        /// </summary>
+        private static void NotSignedIn(Session _s, string _name, JsonNode _arg, int _length)
+        {
+            string platform = _arg is JsonArray && _arg.AsArray().Count > 0 ? _arg[0].ToString() : string.Empty;
+            var reply = new JsonArray(0, platform);
+            while (reply.Count < _length - 1) reply.Add(string.Empty);
+            reply.Add("not signed in");
+            _s.Send(_name, reply.ToJsonString());
+        }
+
         private void Unpaid(Session _s, JsonNode _arg, string _raw)
         {
             Server.Log("payment refused (unpaid): " + _raw);
             _s.Send("begin_bill", new JsonArray(0, "unpaid").ToJsonString());
-        }
-
-        // ---- rooms ----
-
-        /// <summary>team_create {mode, weapon, role, skin, map, chapter, section, region, ...}: a room with this player.</summary>
-        private void TeamCreate(Session _s, JsonNode _arg, string _raw)
-        {
-            if (_s.Room != null) _s.Room.Leave(_s);
-            string role = Str(_arg, "role");
-            if (_s.Player["roles"][role] == null)
-            {
-                _s.Send("team_create", Fail("E0001").ToJsonString());
-                return;
-            }
-            Room room = new Room(Int(_arg, "mode"), Str(_arg, "map", "mp_1002"), role, Int(_arg, "chapter"), Int(_arg, "section"));
-            room.Join(_s);
-            room.Set(_s, _arg);
-            JsonObject reply = Ok();
-            reply["mode"] = room.Mode;
-            reply["weapon_id"] = Str(_arg, "weapon");
-            reply["team_id"] = room.Id;
-            reply["role"] = role;
-            reply["skin"] = Str(_arg, "skin");
-            reply["nteam"] = Int(_arg, "nteam", 1);
-            reply["team_size"] = Int(_arg, "team_size", 1);
-            reply["region"] = Int(_arg, "region", 1);
-            reply["teamNO"] = Int(_arg, "teamNO");
-            _s.Send("team_create", reply.ToJsonString());
-            if (room.Mode != 4 && room.Mode != 7) SendTeamInfo(room);
-        }
-
-        /// <summary>team_info: the members with their roles and ready marks, all in the first team.</summary>
-        private void SendTeamInfo(Room _room)
-        {
-            var members = new JsonArray();
-            var fuids = new JsonArray();
-            foreach (Session m in _room.All())
-            {
-                members.Add(new JsonObject { ["fuid"] = Str(m.Player["user"], "fuid"), ["name"] = Str(m.Player["user"], "name"), ["role"] = _room.Pick(m, "role"),
-                    ["skin"] = _room.Pick(m, "skin"), ["ready"] = _room.Pick(m, "ready") == "1" ? 1 : 0 });
-                fuids.Add(Str(m.Player["user"], "fuid"));
-            }
-            var info = Ok();
-            info["members"] = members;
-            info["map"] = _room.Map;
-            info["team"] = new JsonArray(fuids);
-            _room.Others(null, "team_info", info);
-        }
-
-        /// <summary>ready_start {weapon, role, skin}: the member is ready with a role it has.</summary>
-        private void ReadyStart(Session _s, JsonNode _arg, string _raw)
-        {
-            string role = Str(_arg, "role");
-            JsonNode gun = _s.Player["backpack"][Str(_arg, "weapon")];
-            if (_s.Room == null || _s.Player["roles"][role] == null)
-            {
-                _s.Send("ready_start", Fail("E0001").ToJsonString());
-                return;
-            }
-            _s.Room.Set(_s, _arg);
-            _s.Room.Set(_s, new JsonObject { ["ready"] = "1" });
-            var r = Ok();
-            r["weapon"] = Str(_arg, "weapon");
-            r["role"] = role;
-            r["skin"] = Str(_arg, "skin");
-            r["weapon_id"] = Str(gun, "item_id");
-            r["name"] = Str(_s.Player["user"], "name");
-            _s.Room.Others(null, "ready_start", r);
-            SendTeamInfo(_s.Room);
-        }
-
-        /// <summary>Marks this member; once every member of the room has the mark, runs the action for each.</summary>
-        private static void AllThen(Session _s, string _mark, Action<Session> _then)
-        {
-            Room room = _s.Room;
-            if (room == null) return;
-            room.Set(_s, new JsonObject { [_mark] = "1" });
-            if (room.All().All(m => room.Pick(m, _mark) == "1"))
-                foreach (Session m in room.All()) _then(m);
-        }
-
-        /// <summary>A member's battle card: role, skin, weapon and the role's table values.</summary>
-        private JsonObject Fighter(Room _room, Session _m)
-        {
-            JsonObject c = Table("character").Values.FirstOrDefault(r => Str(r, "名稱") == _room.Pick(_m, "role"));
-            JsonNode user = _m.Player["user"], role = _m.Player["roles"][_room.Pick(_m, "role")], gun = _m.Player["backpack"][Str(role, "gun")];
-            return new JsonObject
-            {
-                ["rid"] = _room.RidOf(_m), ["name"] = Str(user, "name"), ["level"] = Int(role, "level", 1), ["arm"] = Int(role, "arm"),
-                ["role"] = _room.Pick(_m, "role"), ["skin"] = _room.Pick(_m, "skin"), ["picUrl"] = Str(user["mugshot"], "url"),
-                ["hp"] = Int(c, "HP值"), ["maxHP"] = Int(c, "HP值"), ["sp"] = Int(c, "SP值"), ["maxSP"] = Int(c, "SP值"), ["gp"] = Int(c, "GP值"), ["maxGP"] = Int(c, "GP值上限"),
-                ["weapon"] = new JsonObject { ["itemID"] = Str(gun, "item_id"), ["firePower"] = 0, ["extra"] = new JsonObject { ["level"] = Int(gun == null ? null : gun["item_extra"], "level", 1) } },
-                ["skill"] = new JsonArray(),
-            };
-        }
-
-        private JsonObject Battle(Room _room)
-        {
-            var players = new JsonObject();
-            var teams = new JsonArray(new JsonArray(), new JsonArray());
-            foreach (Session m in _room.All())
-            {
-                players[_room.RidOf(m).ToString()] = Fighter(_room, m);
-                teams[_room.Pick(m, "team") == "1" ? 1 : 0].AsArray().Add(_room.RidOf(m));
-            }
-            return new JsonObject { ["players"] = players, ["team"] = teams };
-        }
-
-        /// <summary>start_loading: the battle's map, time and players (the answer to OLEH).</summary>
-        private void StartLoading(Session _s, JsonNode _arg, string _raw)
-        {
-            Room room = _s.Room;
-            if (room == null) return;
-            JsonObject r = Battle(room);
-            r["gameTime"] = Room.GAME_SECONDS;
-            r["map"] = room.Map;
-            r["mode"] = room.Mode;
-            r["gid"] = room.Id;
-            _s.Send("start_loading", r.ToJsonString());
-        }
-
-        /// <summary>player_info: the fighters and a countdown, then game_begin when every member has asked, and game_over when the time is up.</summary>
-        private void PlayerInfo(Session _s, JsonNode _arg, string _raw)
-        {
-            Room room = _s.Room;
-            if (room == null) return;
-            JsonObject r = Battle(room);
-            r["ccs"] = 0;
-            r["poke"] = 0;
-            r["muteVoiceChat"] = 0;
-            r["target"] = 0;
-            r["rq"] = string.Empty;
-            r["countdown"] = 3;
-            r["friend"] = new JsonObject();
-            _s.Send("player_info", r.ToJsonString());
-            AllThen(_s, "info", m => System.Threading.Tasks.Task.Delay(3000).ContinueWith(t =>
-            {
-                m.Send("game_begin", new JsonObject { ["result"] = 1, ["mode"] = room.Mode, ["reconnected"] = 0, ["multi_play_times"] = 1,
-                    ["winningScore"] = 10, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
-                System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) Final(room, m); });
-            }));
-        }
-
-        /// <summary>team_start: a single-player stage costs its energy and starts at once (match_start).</summary>
-        private void TeamStart(Session _s, JsonNode _arg, string _raw)
-        {
-            Room room = _s.Room;
-            if (room == null)
-            {
-                _s.Send("team_start", Fail("E0001").ToJsonString());
-                return;
-            }
-            JsonObject stage = room.Mode == 4 ? Stage(room) : null;
-            if (room.Mode == 4 && (stage == null || !mServer.Players.Change(_s.Player, p => UseStamina(p, Int(stage, "消耗能量")))))
-            {
-                _s.Send("team_start", Fail(stage == null ? "E0001" : "E0014").ToJsonString());
-                return;
-            }
-            JsonObject reply = Ok();
-            reply["map"] = stage != null ? Str(stage, "關卡地圖") : room.Map;
-            reply["region"] = 1;
-            reply["mode"] = room.Mode;
-            reply["team_id"] = room.Id;
-            room.Others(null, "team_start", reply);
-            if (room.Mode == 4 || room.Mode == 7)
-            {
-                Match(room);
-                return;
-            }
-            // PvP: an opponent room of the same mode that waits joins as the second team; else this room waits for one
-            Room other = Room.TakeWaiting(room);
-            if (other != null)
-            {
-                foreach (Session m in other.All())
-                {
-                    other.Leave(m);
-                    room.Join(m);
-                    room.Set(m, new JsonObject { ["team"] = "1" });
-                }
-                Match(room);
-                return;
-            }
-            foreach (Session m in room.All()) m.Send("waiting_start", new JsonObject { ["result"] = 1, ["countdown"] = Room.WAIT_SECONDS }.ToJsonString());
-            System.Threading.Tasks.Task.Delay(Room.WAIT_SECONDS * 1000).ContinueWith(t => { if (Room.StopWaiting(room)) Match(room); });
-        }
-
-        /// <summary>match_start for every member; a battle with other players also gets each one's rid (OLEH).</summary>
-        private static void Match(Room _room)
-        {
-            JsonObject match = Ok();
-            match["mode"] = _room.Mode;
-            match["region"] = 1;
-            match["item"] = new JsonArray();
-            match["multi_play_times"] = 1;
-            foreach (Session m in _room.All())
-            {
-                if (_room.Mode == 4) match["stamina"] = m.Player["user"]["stamina"].DeepClone();
-                m.Send("match_start", match.ToJsonString());
-                if (_room.Mode != 4 && _room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = _room.RidOf(m) }.ToJsonString());
-            }
-        }
-
-        /// <summary>waiting_cancel / match_cancel: the room stops waiting for an opponent.</summary>
-        private static void CancelWait(Session _s, string _name)
-        {
-            bool stopped = _s.Room != null && Room.StopWaiting(_s.Room);
-            foreach (Session m in _s.Room == null ? new[] { _s } : _s.Room.All()) m.Send(_name, (stopped ? Ok() : Fail("E0001")).ToJsonString());
-        }
-
-        /// <summary>member_invite {fuid} / member_invite_by_name {name}: an online player is asked to join this room.</summary>
-        private void MemberInvite(Session _s, string _name, Func<Session, bool> _who)
-        {
-            Session target = mServer.Online().FirstOrDefault(o => o.Player != null && o != _s && _who(o));
-            if (_s.Room == null || target == null)
-            {
-                _s.Send(_name, Fail("E0001").ToJsonString());
-                return;
-            }
-            target.Send("team_invite", new JsonObject { ["result"] = 1, ["mode"] = _s.Room.Mode, ["team_id"] = _s.Room.Id, ["region"] = 1,
-                ["name"] = Str(_s.Player["user"], "name") }.ToJsonString());
-            _s.Send(_name, Ok().ToJsonString());
-        }
-
-        /// <summary>team_join {team_id, weapon, role, skin} (join_team_by_invite_code {code, ...}: the code is the room id).</summary>
-        private void TeamJoin(Session _s, JsonNode _arg, string _name)
-        {
-            Room room = Room.Find(Str(_arg, _name == "team_join" ? "team_id" : "code"));
-            string role = Str(_arg, "role");
-            if (room == null || room.Mode == 4 || room.Mode == 7 || _s.Player["roles"][role] == null || room.All().Length >= 4)
-            {
-                _s.Send(_name, Fail("E0001").ToJsonString());
-                return;
-            }
-            if (_s.Room != null) _s.Room.Leave(_s);
-            room.Join(_s);
-            room.Set(_s, _arg);
-            var r = Ok();
-            r["mode"] = room.Mode;
-            r["team_id"] = room.Id;
-            r["weapon_id"] = Str(_s.Player["backpack"][Str(_arg, "weapon")], "item_id");
-            r["role"] = role;
-            r["skin"] = Str(_arg, "skin");
-            r["party_size"] = 4;
-            r["region"] = 1;
-            _s.Send(_name, r.ToJsonString());
-            SendTeamInfo(room);
-        }
-
-        private JsonObject Stage(Room _room)
-        {
-            return Stage(_room.Role, _room.Chapter, _room.Section);
-        }
-
-        private JsonObject Stage(string _role, int _chapter, int _section)
-        {
-            var rows = Table("single_section_2").Values.Where(r => Int(r, "關卡章") == _chapter && Int(r, "關卡節") == _section);
-            return rows.FirstOrDefault(r => Str(r, "誰的關卡") == _role) ?? rows.FirstOrDefault();
-        }
-
-        private static bool UseStamina(JsonObject _player, int _cost)
-        {
-            JsonArray stamina = (JsonArray)_player["user"]["stamina"];
-            if ((int)stamina[0] < _cost) return false;
-            stamina[0] = (int)stamina[0] - _cost;
-            return true;
-        }
-
-        /// <summary>
-        /// game_finish {mode, score:[mine, foe], gameStatus:{death_count, hp_keeping, ...}}: a won stage pays its gold,
-        /// experience and drops, and keeps its best medals (bit 1 per star condition met: clear, death, hp).
-        /// </summary>
-        private void GameFinish(Session _s, JsonNode _arg, string _raw)
-        {
-            Room room = _s.Room;
-            JsonObject stage = room == null ? null : Stage(room);
-            if (stage == null)
-            {
-                _s.Send("game_finish", Fail("E0001").ToJsonString());
-                return;
-            }
-            JsonNode score = _arg == null ? null : _arg["score"], status = _arg == null ? null : _arg["gameStatus"];
-            bool win = score is JsonArray && score.AsArray().Count > 1 && (int)score[0] > (int)score[1];
-            int medal = 0;
-            for (int i = 1; win && i <= 3; i++)
-            {
-                string condition = Str(stage, "星" + i + "條件"), value = Str(stage, "星" + i + "值");
-                int.TryParse(value, out int limit);
-                bool met = condition == "clear" || (condition == "death" && Int(status, "death_count") <= limit) || (condition == "hp" && Int(status, "hp_keeping") >= limit);
-                if (met) medal |= 1 << (i - 1);
-            }
-            JsonObject reply = mServer.Players.Change(_s.Player, p =>
-            {
-                JsonObject r = Ok();
-                r["role"] = room.Role;
-                r["chapter"] = room.Chapter;
-                r["section"] = room.Section;
-                r["victory"] = win ? 1 : 0;
-                r["medal"] = medal;
-                JsonArray drops = new JsonArray();
-                if (win)
-                {
-                    drops = PayStage(p, stage, new JsonObject());
-                    r["gamoney"] = Int(stage, "獎勵戰幣");
-                    r["exp"] = Int(stage, "獎勵經驗");
-                }
-                r["drop"] = drops;
-                string owner = Str(stage, "誰的關卡"), chapter = room.Chapter.ToString(), section = room.Section.ToString();
-                JsonObject stages = (JsonObject)p["stage"];
-                stages[owner] = stages[owner] ?? new JsonObject();
-                stages[owner][chapter] = stages[owner][chapter] ?? new JsonObject();
-                JsonNode old = stages[owner][chapter][section];
-                stages[owner][chapter][section] = new JsonObject { ["medal"] = Int(old, "medal") | medal, ["times"] = Int(old, "times") + 1 };
-                return r;
-            });
-            room.Leave(_s);
-            _s.Send("game_finish", reply.ToJsonString());
-        }
-
-        private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10;
-
-        /// <summary>
-        /// game_over, then final: the server counts no kills, so every team ends even; each member is paid for taking
-        /// part (gold and experience into the record).
-        /// </summary>
-        private void Final(Room _room, Session _m)
-        {
-            _m.Send("game_over", Ok().ToJsonString());
-            var personal = new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
-            mServer.Players.Change(_m.Player, p =>
-            {
-                JsonObject user = (JsonObject)p["user"];
-                user["money"][1] = (int)user["money"][1] + TAKE_PART_GOLD;
-                AddExp(user, TAKE_PART_EXP);
-                return 0;
-            });
-            _m.Send("final", new JsonObject
-            {
-                ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
-                ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 0, ["result"] = 0 }, new JsonObject { ["team"] = 1, ["result"] = 0 }),
-                ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = 0, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
-            }.ToJsonString());
-        }
-
-        /// <summary>Adds experience; the account level is the highest rank whose experience is reached, and sets the stamina cap.</summary>
-        private void AddExp(JsonObject _user, int _exp)
-        {
-            _user["exp"] = (int)_user["exp"] + _exp;
-            JsonObject rank = Table("account_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)_user["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
-            if (rank != null && int.Parse(Str(rank, "Id")) > (int)_user["level"])
-            {
-                _user["level"] = int.Parse(Str(rank, "Id"));
-                _user["stamina"][2] = Int(rank, "行動體力");
-            }
-        }
-
-        /// <summary>Stage rewards: gold, experience and each listed drop with an even chance, into the record.</summary>
-        private JsonArray PayStage(JsonObject _player, JsonObject _stage, JsonObject _changed)
-        {
-            JsonObject user = (JsonObject)_player["user"];
-            user["money"][1] = (int)user["money"][1] + Int(_stage, "獎勵戰幣");
-            AddExp(user, Int(_stage, "獎勵經驗"));
-            var drops = new JsonArray();
-            for (int i = 1; i <= 4; i++)
-            {
-                string item = Str(_stage, "隨機掉落" + i);
-                if (item.Length == 0 || Random.Shared.Next(2) == 0) continue;
-                AddItem(_player, item, Int(_stage, "隨機掉落" + i + "數量", 1), 0, _changed);
-                drops.Add(new JsonObject { ["item_id"] = item, ["item_num"] = Int(_stage, "隨機掉落" + i + "數量", 1), ["left_time"] = "0" });
-            }
-            return drops;
-        }
-
-        /// <summary>
-        /// game_sweep {mode, role, chapter, section}: a stage cleared with every medal is passed at once for its energy
-        /// and sweep tickets (item 80005), paying as a won game.
-        /// </summary>
-        private void GameSweep(Session _s, JsonNode _arg, string _raw)
-        {
-            JsonObject stage = Stage(Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
-            JsonObject reply = mServer.Players.Change(_s.Player, p =>
-            {
-                if (stage == null) return Fail("E0001");
-                string owner = Str(stage, "誰的關卡"), chapter = Str(_arg, "chapter"), section = Str(_arg, "section");
-                JsonNode record = p["stage"][owner] == null || p["stage"][owner][chapter] == null ? null : p["stage"][owner][chapter][section];
-                int tickets = Int(stage, "消耗掃蕩券");
-                var backpack = p["backpack"].AsObject();
-                string ticketKey = backpack.Where(kv => Str(kv.Value, "item_id") == "80005").Select(kv => kv.Key).FirstOrDefault();
-                if (Int(record, "medal") != 7) return Fail("E0001");
-                if (ticketKey == null || Int(backpack[ticketKey], "item_num") < tickets) return Fail("E0001");
-                if (!UseStamina(p, Int(stage, "消耗能量"))) return Fail("E0014");
-                var changed = new JsonObject();
-                backpack[ticketKey]["item_num"] = Int(backpack[ticketKey], "item_num") - tickets;
-                changed[ticketKey] = backpack[ticketKey].DeepClone();
-                if (Int(backpack[ticketKey], "item_num") == 0) backpack.Remove(ticketKey);
-                var r = Ok();
-                r["drop"] = PayStage(p, stage, changed);
-                record["times"] = Int(record, "times") + 1;
-                JsonObject user = (JsonObject)p["user"];
-                r["user"] = new JsonObject { ["money"] = user["money"].DeepClone(), ["exp"] = user["exp"].DeepClone(), ["stamina"] = user["stamina"].DeepClone() };
-                r["backpack"] = changed;
-                r["stage"] = new JsonObject { [owner] = new JsonObject { [chapter] = new JsonObject { [section] = record.DeepClone() } } };
-                r["roles"] = new JsonObject();
-                r["exp"] = Int(stage, "獎勵經驗");
-                r["gamoney"] = Int(stage, "獎勵戰幣");
-                return r;
-            });
-            _s.Send("game_sweep", reply.ToJsonString());
-        }
-    }
-
-    /// <summary>A team: its members get each other's battle frames.</summary>
-    internal sealed class Room
-    {
-        private static int sNextId = 1000;
-        public readonly string Id;
-        public readonly int Mode, Chapter, Section;
-        public readonly string Map, Role;
-        public readonly List<Session> Members = new List<Session>();
-
-        public const int WAIT_SECONDS = 10;
-        private static readonly Dictionary<string, Room> sRooms = new Dictionary<string, Room>();
-        private static readonly List<Room> sWaiting = new List<Room>();
-
-        public static Room Find(string _id)
-        {
-            Room r;
-            lock (sRooms) return sRooms.TryGetValue(_id ?? string.Empty, out r) ? r : null;
-        }
-
-        /// <summary>Takes a waiting room of the same mode as the opponent, or puts this one on the waiting list (null).</summary>
-        public static Room TakeWaiting(Room _room)
-        {
-            lock (sRooms)
-            {
-                Room other = sWaiting.FirstOrDefault(w => w != _room && w.Mode == _room.Mode);
-                if (other != null) sWaiting.Remove(other);
-                else if (!sWaiting.Contains(_room)) sWaiting.Add(_room);
-                return other;
-            }
-        }
-
-        public static bool StopWaiting(Room _room)
-        {
-            lock (sRooms) return sWaiting.Remove(_room);
-        }
-
-        public Room(int _mode, string _map, string _role, int _chapter, int _section)
-        {
-            Role = _role;
-            Id = System.Threading.Interlocked.Increment(ref sNextId).ToString();
-            Mode = _mode;
-            Map = _map;
-            Chapter = _chapter;
-            Section = _section;
-            lock (sRooms) sRooms[Id] = this;
-        }
-
-        public void Join(Session _s)
-        {
-            lock (Members) Members.Add(_s);
-            _s.Room = this;
-        }
-
-        public void Leave(Session _s)
-        {
-            lock (Members)
-            {
-                Members.Remove(_s);
-                mPicks.Remove(_s);
-                if (Members.Count == 0)
-                    lock (sRooms)
-                    {
-                        sRooms.Remove(Id);
-                        sWaiting.Remove(this);
-                    }
-            }
-            if (_s.Room == this) _s.Room = null;
-        }
-
-        public const int GAME_SECONDS = 300;
-        // each member's choices and marks (role, skin, weapon, ready, loaded, info)
-        private readonly Dictionary<Session, Dictionary<string, string>> mPicks = new Dictionary<Session, Dictionary<string, string>>();
-
-        public Session[] All()
-        {
-            lock (Members) return Members.ToArray();
-        }
-
-        /// <summary>A member's number in the battle, from 1.</summary>
-        public int RidOf(Session _s)
-        {
-            lock (Members) return Members.IndexOf(_s) + 1;
-        }
-
-        public void Set(Session _s, JsonNode _values)
-        {
-            if (!(_values is JsonObject)) return;
-            lock (Members)
-            {
-                if (!mPicks.ContainsKey(_s)) mPicks[_s] = new Dictionary<string, string>();
-                foreach (var kv in _values.AsObject())
-                    if (kv.Value is JsonValue) mPicks[_s][kv.Key] = kv.Value.ToString();
-            }
-        }
-
-        public string Pick(Session _s, string _key)
-        {
-            lock (Members)
-            {
-                Dictionary<string, string> picks;
-                string v;
-                return mPicks.TryGetValue(_s, out picks) && picks.TryGetValue(_key, out v) ? v : string.Empty;
-            }
-        }
-
-        /// <summary>Sends a line to every member but one (null: to all).</summary>
-        public void Others(Session _but, string _name, JsonObject _payload)
-        {
-            foreach (Session m in All())
-                if (m != _but) m.Send(_name, _payload.ToJsonString());
-        }
-
-        public void Relay(Session _from, byte[] _frame)
-        {
-            Session[] others;
-            lock (Members) others = Members.Where(m => m != _from).ToArray();
-            foreach (Session m in others) m.Write(_frame);
         }
     }
 }
