@@ -13,6 +13,13 @@ namespace Ixvirex.Tests.PartD
             Data.Mission.rawData[id] = new Data_Mission { Id = id, 任務類型 = type, 群組 = "a", 前置任務 = front };
         }
 
+        /// <summary>The test's rows leave the shared table again, for the tests that load the real one.</summary>
+        static void DropRows(string prefix)
+        {
+            foreach (string id in Data.Mission.rawData.Keys.Where(k => k.StartsWith(prefix)).ToList())
+                Data.Mission.rawData.Remove(id);
+        }
+
         static string Mission(string id, int progress, int target, int reward, int visible)
         {
             return "{\"mission_id\":\"" + id + "\",\"progress\":" + progress + ",\"target\":" + target + ",\"reward\":" + reward + ",\"visible\":" + visible + "}";
@@ -22,6 +29,7 @@ namespace Ixvirex.Tests.PartD
         public void TheListShowsLifetimeMissionsFirstThenClaimableThenOpenAndClaimedLast()
         {
             using (var server = new LobbyServer())
+            try
             {
                 Row("md_done", 1); Row("md_claimed", 1); Row("md_open", 1); Row("md_hidden", 1);
                 Row("md_life", (int)MissionType.Archivement); Row("md_other", (int)MissionType.Special);
@@ -38,12 +46,14 @@ namespace Ixvirex.Tests.PartD
                     .Select(c => c.mission.Id).Where(id => id.StartsWith("md_")).ToList();
                 Assert.Equal(new[] { "md_life", "md_done", "md_open", "md_claimed" }, ids);
             }
+            finally { DropRows("md_"); }
         }
 
         [Fact]
         public void AMissionWaitsUntilItsPrerequisiteInTheSameGroupIsDone()
         {
             using (var server = new LobbyServer())
+            try
             {
                 Row("mp_first", 1); Row("mp_next", 1, "mp_first\nmp_unknown");
                 bool updated = false;
@@ -59,6 +69,7 @@ namespace Ixvirex.Tests.PartD
                 ClientData.Instance.OnMissionListUpdated -= onUpdate;
                 Assert.Contains(MissionModel.GetMissionList(new HashSet<int> { 1 }), c => c.mission.Id == "mp_next");
             }
+            finally { DropRows("mp_"); }
         }
     }
 }

@@ -30,6 +30,7 @@ namespace Ixvirex.Tests.PartD
         public void EachSellPlanBecomesAnOptionAndTheChosenOneIsBought()
         {
             using (var server = new LobbyServer())
+            try
             {
                 ClientData.Instance.UserData.UpdateMoney(new List<int> { 100, 500 });
                 var model = Load();
@@ -51,12 +52,14 @@ namespace Ixvirex.Tests.PartD
                 Assert.Contains("\"item_num\":\"10\"", buy);
                 Assert.Contains("\"item_livetime\":\"7\"", buy);
             }
+            finally { Data.Item.rawData.Remove("it1"); }
         }
 
         [Fact]
         public void APlanThePlayerCannotAffordIsNotSent()
         {
             using (var server = new LobbyServer())
+            try
             {
                 ClientData.Instance.UserData.UpdateMoney(new List<int> { 10, 500 });
                 var model = Load();
@@ -66,6 +69,7 @@ namespace Ixvirex.Tests.PartD
                 model.Buy();
                 Assert.Contains("\"price\":200", server.Next("mall_buy"));
             }
+            finally { Data.Item.rawData.Remove("it1"); }
         }
     }
 }
