@@ -1,5 +1,6 @@
 // Stand-in for the game server's handlers of more lobby jobs (not available): groceries, opening lucky bags, the
-// monthly card, mission rewards, the leaderboard, the head icon reset and the app-update reward, answered from the
+// monthly card, mission rewards, the leaderboard, the head icon reset, the app-update reward, birthday, serial and
+// invite codes and guest account binding (not logged in), answered from the
 // player's record in the shapes of ClientData's com_* handlers (ClientData.LobbyJobs.cs).
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -19,6 +20,102 @@ namespace GameServer
             mHandlers["reset_mugshot"] = ResetMugshot;
             mHandlers["update_app_reward"] = AppReward;
             mHandlers["ios_bill_done64"] = (s, a, raw) => s.Send("ios_bill_done64", Fail("E0001").ToJsonString());
+            mHandlers["update_birthday"] = Birthday;
+            mHandlers["serial_code_to_reward"] = SerialCode;
+            mHandlers["invite_download"] = InviteDownload;
+            mHandlers["input_invite_code"] = InputInviteCode;
+            // the accounts to bind come from social sign-in, which is not logged in here
+            mHandlers["do_guestID_bind"] = (s, a, raw) => s.Send("do_guestID_bind", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
+            mHandlers["do_guestID_switch"] = (s, a, raw) => s.Send("do_guestID_switch", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
+            mHandlers["do_guestID_unbind"] = (s, a, raw) => s.Send("do_guestID_unbind", new JsonArray(0, First(a), "not bound").ToJsonString());
+        }
+
+        private static string First(JsonNode _args)
+        {
+            return _args is JsonArray list && list.Count > 0 ? list[0].ToString() : "";
+        }
+
+        private const int INVITE_REWARD_DIAMONDS = 20, INVITE_MAX_TIMES = 10;
+
+        /// <summary>update_birthday {"date":"yyyy/MM/dd"}: kept once; a second date is refused.</summary>
+        private void Birthday(Session _s, JsonNode _arg, string _raw)
+        {
+            string date = Str(_arg, "date");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (!System.DateTime.TryParse(date, out _) || Str(p["user"], "birthday").Length > 0) return Fail("E0001");
+                p["user"]["birthday"] = date;
+                return Ok();
+            });
+            _s.Send("update_birthday", reply.ToJsonString());
+        }
+
+        /// <summary>serial_code_to_reward {"serial_code"}: a code of data/serial_codes.json gives its items once a player.</summary>
+        private void SerialCode(Session _s, JsonNode _arg, string _raw)
+        {
+            string code = Str(_arg, "serial_code").Trim().ToUpperInvariant();
+            JsonNode codes = JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(mServer.DataDir, "serial_codes.json")));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject used = (JsonObject)(p["serial_codes"] = p["serial_codes"] ?? new JsonObject());
+                if (codes[code] == null || used[code] != null) return Fail("E0001");
+                used[code] = Now();
+                var changed = new JsonObject();
+                var items = new JsonArray();
+                foreach (JsonNode i in codes[code].AsArray())
+                {
+                    AddItem(p, i[0].ToString(), (int)i[1], 0, changed);
+                    items.Add(new JsonObject { ["item_id"] = i[0].ToString(), ["item_num"] = (int)i[1], ["left_time"] = 0 });
+                }
+                // backpack_refresh lists the changed entries with their keys as "id" (SBackpack_refresh)
+                var units = new JsonArray(changed.Select(kv => { var u = kv.Value.DeepClone(); u["id"] = kv.Key; return u; }).ToArray());
+                _s.Send("backpack_refresh", new JsonObject { ["result"] = 1, ["backpack"] = units }.ToJsonString());
+                var r = Ok();
+                r["item"] = items;
+                return r;
+            });
+            _s.Send("serial_code_to_reward", reply.ToJsonString());
+        }
+
+        /// <summary>invite_download: this player's invite code (made from the player id) and how often it was used.</summary>
+        private void InviteDownload(Session _s, JsonNode _arg, string _raw)
+        {
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (Str(p["user"], "invite_code").Length == 0) p["user"]["invite_code"] = "IX" + Str(p["user"], "fuid");
+                var r = Ok();
+                r["invite_code"] = Str(p["user"], "invite_code");
+                r["used_times"] = Int(p, "invited");
+                r["max_times"] = INVITE_MAX_TIMES;
+                r["reward"] = new JsonArray(new JsonObject { ["item_id"] = "diamond", ["num"] = INVITE_REWARD_DIAMONDS, ["times"] = 1 });
+                r["str"] = "";
+                r["html"] = "";
+                return r;
+            });
+            _s.Send("invite_download", reply.ToJsonString());
+        }
+
+        /// <summary>input_invite_code {"invite_code"}: another player's code, once; both get diamonds (the inviter up to its limit).</summary>
+        private void InputInviteCode(Session _s, JsonNode _arg, string _raw)
+        {
+            string code = Str(_arg, "invite_code").Trim();
+            JsonObject owner = mServer.Players.All().FirstOrDefault(o => code.Length > 0 && Str(o["user"], "invite_code") == code);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                if (owner == null || owner == p || Int(p["user"], "invite_code_used") == 1) return Fail("E0001");
+                p["user"]["invite_code_used"] = 1;
+                p["user"]["money"][0] = (int)p["user"]["money"][0] + INVITE_REWARD_DIAMONDS;
+                if (Int(owner, "invited") < INVITE_MAX_TIMES)
+                {
+                    owner["invited"] = Int(owner, "invited") + 1;
+                    owner["user"]["money"][0] = (int)owner["user"]["money"][0] + INVITE_REWARD_DIAMONDS;
+                }
+                var r = Ok();
+                r["money"] = p["user"]["money"].DeepClone();
+                r["item"] = new JsonArray();
+                return r;
+            });
+            _s.Send("input_invite_code", reply.ToJsonString());
         }
 
         private const int APP_UPDATE_DIAMONDS = 50;

@@ -49,8 +49,10 @@ namespace Ixvirex.Tests.Lobby
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
             if (HintPanel.Instance == null)
             {
-                // the pop-up the lobby's errors show (its prefab is not here: a placeholder-filled one)
+                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+                UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+                PlaceholderFill.Fill(LobbyModal.Instance.LoadingModal);
             }
             if (Client.CurrentLoginState == LoginResult.Unknown || NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
             {

@@ -46,6 +46,126 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void AcceptedFriendIsListedUntilDeleted()
+        {
+            var other = LobbyWorld.OtherPlayer("Fox9");
+            string fuid = (string)other["user"]["fuid"];
+            // the other player invites this one
+            LobbyWorld.Server.Players.Change(other, p => p["relations"] = new System.Text.Json.Nodes.JsonObject { [Client.UserData.fuid] = 1 });
+            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["relations"] = new System.Text.Json.Nodes.JsonObject { [fuid] = 0 });
+
+            var wait = Client.WaitCommand("accept_friend");
+            FriendUtility.AcceptFriend(fuid);
+            LobbyWorld.RunUntil(() => wait.IsDone);
+            Assert.True(Client.Friends.ContainsKey(fuid));
+
+            wait = Client.WaitCommand("del_friend");
+            FriendUtility.DeleteFriend(fuid);
+            LobbyWorld.RunUntil(() => wait.IsDone);
+            Assert.False(Client.Friends.ContainsKey(fuid));
+        }
+
+        [Fact]
+        public void AnotherPlayersProfileComesFromTheirRecord()
+        {
+            var other = LobbyWorld.OtherPlayer("Bear5");
+            ClientData.PlayerDetailData detail = null;
+            UnityEngine.Events.UnityAction<ClientData.PlayerDetailData> onDetail = d => detail = d;
+            Client.Socket_PlayerDetailData += onDetail;
+            FriendUtility.GetPlayerDetail((string)other["user"]["fuid"]);
+            LobbyWorld.RunUntil(() => detail != null);
+            Client.Socket_PlayerDetailData -= onDetail;
+
+            Assert.Equal("Bear5", detail.Nickname);
+            Assert.False(detail.IsMe);
+            Assert.Equal("ace", detail.Roles[0].Role);
+        }
+
+        [Fact]
+        public void MailIsReadItsAttachmentTakenOnceThenDeleted()
+        {
+            uint id = 1;
+            LobbyWorld.Request(Client.RequestMailDetail(id));
+            Assert.True(Client.Mails[id].HasRead);
+
+            // as CommunityMailViewPanel takes the attachment
+            LobbyWorld.Request("get_mail_reward {\"mail_id\":" + id + "}");
+            Assert.Equal(3, Client.GetItemCountInBackpack("80005"));
+            LobbyWorld.Request("get_mail_reward {\"mail_id\":" + id + "}");
+            Assert.Equal(3, Client.GetItemCountInBackpack("80005"));
+
+            LobbyWorld.Request("del_mail {\"mail_id\":" + id + "}");
+            Assert.False(Client.Mails.ContainsKey(id));
+        }
+
+        [Fact]
+        public void SentMailLandsInTheOtherPlayersRecord()
+        {
+            var other = LobbyWorld.OtherPlayer("Owl2");
+            int result = -1;
+            UnityEngine.Events.UnityAction<int> onSent = r => result = r;
+            Client.Socket_SendMail += onSent;
+            // as CommunityMailSendPanel writes it
+            LobbyWorld.Request("send_mail {\"subject\":\"hi\",\"content\":\"see you\",\"to_fuid\":\"" + (string)other["user"]["fuid"] + "\"}");
+            Client.Socket_SendMail -= onSent;
+
+            Assert.Equal(1, result);
+            Assert.Contains(other["mail"].AsObject(), m => (string)m.Value["subject"] == "hi");
+        }
+
+        [Fact]
+        public void RenameAndRandomNames()
+        {
+            System.Collections.Generic.List<string> names = null;
+            UnityEngine.Events.UnityAction<System.Collections.Generic.List<string>> onNames = l => names = l;
+            Client.Socket_RandomName += onNames;
+            LobbyWorld.Request("random_name");
+            Client.Socket_RandomName -= onNames;
+            Assert.Equal(3, names.Count);
+
+            LobbyWorld.Request("rename {\"name\":\"" + names[0] + "\"}");
+            Assert.Equal(names[0], Client.UserName);
+        }
+
+        [Fact]
+        public void SerialCodeRewardsOnceAndInviteCodesRewardBothPlayers()
+        {
+            SSerial_code_to_reward reward = null;
+            System.Action<SSerial_code_to_reward> onReward = r => reward = r;
+            Client.Event_serial_code_to_reward += onReward;
+            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
+            Assert.Equal(1, reward.result);
+            Assert.Equal(2, Client.GetItemCountInBackpack("80005"));
+            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
+            Client.Event_serial_code_to_reward -= onReward;
+            Assert.Equal(0, reward.result);
+
+            var other = LobbyWorld.OtherPlayer("Lynx4");
+            LobbyWorld.Server.Players.Change(other, p => p["user"]["invite_code"] = "IXLYNX");
+            LobbyWorld.Request("input_invite_code {\"invite_code\":\"IXLYNX\"}");
+            Assert.Equal(120, Client.UserData.Diamond);
+            Assert.Equal(1, (int)other["invited"]);
+
+            ClientData.SInviteDownload mine = null;
+            System.Action<ClientData.SInviteDownload> onDownload = d => mine = d;
+            Client.Socket_InviteDownload += onDownload;
+            LobbyWorld.Request("invite_download");
+            Client.Socket_InviteDownload -= onDownload;
+            Assert.Equal("IX" + Client.UserData.fuid, mine.invite_code);
+        }
+
+        [Fact]
+        public void GuestAccountIsNotBoundWithoutSocialSignIn()
+        {
+            bool bound = false;
+            System.Action<Ixvirex.UI.Lobby.SocialUtility.SocialPlatform> onBind = p => bound = true;
+            Client.Event_BindInfo += onBind;
+            LobbyWorld.Request("do_guestID_bind [\"fb\",\"\"]");
+            Client.Event_BindInfo -= onBind;
+            Assert.False(bound);
+        }
+
+        [Fact]
         public void RankingListFillsTheLeaderboardWithThePlayersTier()
         {
             LobbyWorld.OtherPlayer("Wolf3");

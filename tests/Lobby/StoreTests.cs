@@ -63,5 +63,106 @@ namespace Ixvirex.Tests.Lobby
             Assert.Equal(1000, Client.UserData.Gold);
             Assert.Equal("貨幣不足。", LobbyWorld.HintText());
         }
+
+        [Fact]
+        public void GachaDrawTakesTheSlotsPriceAndAddsTheDrawnItem()
+        {
+            GachaData.GatchaSlot slot = Client.GatchaInfo.AllGachaGroups[0].GachaSlotList[0];
+            bool? ok = null;
+            var drawn = new System.Collections.Generic.List<string>();
+            UnityEngine.Events.UnityAction<bool, System.Collections.Generic.List<string>> onDraw = (r, items) => { ok = r; drawn = items; };
+            Client.Event_DrawGasha += onDraw;
+            // as GatchaGroupCell.DrawOneGacha sends it
+            var draw = new Ixvirex.UI.Lobby.Store.Gatcha.GachaDrawData { times = 1, money_type = (int)slot.Currency, slot = slot.GroupName };
+            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("play_gasha " + JsonTools.ToJson(draw));
+            LobbyWorld.RunUntil(() => ok != null);
+            Client.Event_DrawGasha -= onDraw;
+
+            Assert.True(ok);
+            Assert.Single(drawn);
+            Assert.True(Client.GetItemCountInBackpack(drawn[0]) > 0);
+            Assert.True(Client.UserData.Diamond < 100 || Client.UserData.Gold < 1000);
+        }
+
+        [Fact]
+        public void GroceriesAreBoughtAtTheTablesPriceAndSoldBack()
+        {
+            // as BuyItemModal sends it: two of the diamond-priced item
+            LobbyWorld.Request("buy_grocery {\"item_id\":\"80006\",\"money_type\":0,\"amount\":2,\"price\":10}");
+            Assert.Equal(80, Client.UserData.Diamond);
+            string key = Client.FindItemInBackpack("80006")[0];
+            Assert.Equal(2, Client.Backpack[key].Count);
+
+            int gold = Client.UserData.Gold;
+            LobbyWorld.Request(string.Format("sell_item {{\"id\":\"{0}\",\"item_num\":\"1\"}}", key));
+            Assert.Equal(1, Client.Backpack[key].Count);
+            Assert.True(Client.UserData.Gold >= gold);
+
+            // the equipped gun is not sold
+            LobbyWorld.Request("sell_item {\"id\":\"1\",\"item_num\":\"1\"}");
+            Assert.True(Client.Backpack.ContainsKey("1"));
+        }
+
+        [Fact]
+        public void StaminaAndGoldAreBoughtWithDiamonds()
+        {
+            LobbyWorld.Request("buy_stamina_ask");
+            LobbyWorld.Request("buy_stamina");
+            Assert.Equal(90, Client.UserData.Diamond);
+            Assert.Equal(120, Client.UserData.stamina[0]);
+
+            LobbyWorld.Request("buy_gamoney");
+            Assert.Equal(80, Client.UserData.Diamond);
+            Assert.Equal(2000, Client.UserData.Gold);
+        }
+
+        [Fact]
+        public void WeaponLockSkinAndEquipChangeTheRole()
+        {
+            LobbyWorld.Request("trigger_weapon_lock {\"id\":\"1\"}");
+            Assert.Equal(1, ((WeaponItem)Client.Backpack["1"]).Value.locked);
+            LobbyWorld.Request("change_skin {\"role\":\"ace\",\"skin\":\"001\"}");
+            Assert.Equal("001", Client.Roles["ace"].Skin);
+            // a second gun, bought with gold, replaces the first
+            LobbyWorld.Request("buy_grocery {\"item_id\":\"20001\",\"money_type\":1,\"amount\":1,\"price\":1000}");
+            string gun = Client.GetWeaponsInBackpack().Find(k => k != "1");
+            LobbyWorld.Request("equip_weapon {\"role\":\"ace\",\"id\":\"" + gun + "\"}");
+            Assert.Equal("ace", ((WeaponItem)Client.Backpack[gun]).EquipedCharacter);
+            Assert.Equal(string.Empty, ((WeaponItem)Client.Backpack["1"]).EquipedCharacter);
+        }
+
+        [Fact]
+        public void MonthlyCardComesFromTheServersRecord()
+        {
+            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["vipcard"] = new System.Text.Json.Nodes.JsonObject
+                { ["card"] = "110002", ["product_id"] = "month", ["until_time"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86400 });
+            SVipCard card = null;
+            System.Action<SVipCard> onCard = c => card = c;
+            Client.Socket_VipCard += onCard;
+            LobbyWorld.Request("vip_card");
+            Client.Socket_VipCard -= onCard;
+
+            Assert.Equal("110002", card.card);
+            Assert.True(Client.UserData.HasVipCard);
+        }
+
+        [Fact]
+        public void InAppPurchaseListsTheProductsAndStaysUnpaid()
+        {
+            int options = 0, begun = -1;
+            UnityEngine.Events.UnityAction<int, System.Collections.Generic.IList<Ixvirex.Iap.IProductDefinition>> onOptions = (r, list) => options = list.Count;
+            UnityEngine.Events.UnityAction<int, object[]> onBegin = (r, extras) => begun = r;
+            Client.Socket_SetBillOptions += onOptions;
+            Client.Socket_BeginBill += onBegin;
+            // as IapController_Android asks for the payment choices, then begins one
+            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("request_bill_options [0,0]");
+            LobbyWorld.RunUntil(() => options > 0);
+            LobbyWorld.Request("begin_bill [\"" + Data.Iap.rawData.Keys.First() + "\"]");
+            Client.Socket_SetBillOptions -= onOptions;
+            Client.Socket_BeginBill -= onBegin;
+
+            Assert.Equal(0, begun);
+            Assert.Equal(100, Client.UserData.Diamond);
+        }
     }
 }
