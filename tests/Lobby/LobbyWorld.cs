@@ -51,8 +51,15 @@ namespace Ixvirex.Tests.Lobby
             {
                 // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
-                UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
-                PlaceholderFill.Fill(LobbyModal.Instance.LoadingModal);
+                var modal = new GameObject("LobbyModal", typeof(LobbyModal));
+                UnityEngine.Object.DontDestroyOnLoad(modal);
+                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog" })
+                {
+                    var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    GameObject go = SceneTable.Spawn(dialog, field.FieldType);
+                    go.transform.SetParent(modal.transform);
+                    field.SetValue(LobbyModal.Instance, go.GetComponent(field.FieldType));
+                }
             }
             if (Client.CurrentLoginState == LoginResult.Unknown || NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
             {

@@ -45,6 +45,40 @@ namespace Ixvirex.Tests.Lobby
             }
         }
 
+        static T Field<T>(object _o, string _name)
+        {
+            return (T)_o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_o);
+        }
+
+        [Fact]
+        public void ChatLineComesBackToThePublicChannelAndABlankLineCannotBeSent()
+        {
+            var chat = UnityEngine.SceneTable.Spawn("Chat", typeof(Ixvirex.UI.Lobby.Chat.ChatProgressor)).GetComponent<Ixvirex.UI.Lobby.Chat.ChatProgressor>();
+            var input = Field<UnityEngine.UI.InputField>(chat, "m_Input");
+            var send = Field<UnityEngine.UI.Button>(chat, "m_SendButton");
+            string talker = null, said = null;
+            UnityEngine.Events.UnityAction<string, string> onTalk = (t, m) => { talker = t; said = m; };
+            Client.Socket_Talk += onTalk;
+            try
+            {
+                input.text = " \u3000 ";
+                Assert.False(send.interactable);
+
+                input.text = "hello all";
+                Assert.True(send.interactable);
+                send.onClick.Invoke();
+                LobbyWorld.RunUntil(() => said != null);
+                Assert.Equal("hello all", said);
+                Assert.Equal(Client.UserName, talker);
+                Assert.Equal(string.Empty, input.text);
+            }
+            finally
+            {
+                Client.Socket_Talk -= onTalk;
+                UnityEngine.Object.Destroy(chat.gameObject);
+            }
+        }
+
         [Fact]
         public void AcceptedFriendIsListedUntilDeleted()
         {
