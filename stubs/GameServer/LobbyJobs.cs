@@ -1,6 +1,6 @@
 // Stand-in for the game server's handlers of more lobby jobs (not available): groceries, opening lucky bags, the
 // monthly card, mission rewards, the leaderboard, the head icon reset, the app-update reward, birthday, serial and
-// invite codes and guest account binding (not logged in), answered from the
+// invite codes, guest account binding (not logged in) and the level-up notice after a game, answered from the
 // player's record in the shapes of ClientData's com_* handlers (ClientData.LobbyJobs.cs).
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -27,7 +27,22 @@ namespace GameServer
             // the accounts to bind come from social sign-in, which is not logged in here
             mHandlers["do_guestID_bind"] = (s, a, raw) => s.Send("do_guestID_bind", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
             mHandlers["do_guestID_switch"] = (s, a, raw) => s.Send("do_guestID_switch", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
+            foreach (string paid in new[] { "game_finish", "game_sweep" }) mHandlers[paid] = WithLevelUp(mHandlers[paid]);
             mHandlers["do_guestID_unbind"] = (s, a, raw) => s.Send("do_guestID_unbind", new JsonArray(0, First(a), "not bound").ToJsonString());
+        }
+
+        /// <summary>A game's pay that lifts the account level is followed by level_up {user:{level:[old,new], stamina:[old max, new max]}}.</summary>
+        private System.Action<Session, JsonNode, string> WithLevelUp(System.Action<Session, JsonNode, string> _pay)
+        {
+            return (s, a, raw) =>
+            {
+                JsonNode user = s.Player["user"];
+                int level = Int(user, "level", 1), stamina = (int)user["stamina"][2];
+                _pay(s, a, raw);
+                if (Int(user, "level", 1) == level) return;
+                var up = new JsonObject { ["level"] = new JsonArray(level, Int(user, "level", 1)), ["stamina"] = new JsonArray(stamina, (int)user["stamina"][2]), ["unlock_mode"] = 0 };
+                s.Send("level_up", new JsonObject { ["result"] = 1, ["user"] = up }.ToJsonString());
+            };
         }
 
         private static string First(JsonNode _args)

@@ -60,6 +60,42 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void BirthdayIsKeptOnceAndTutorialStepsAndGuidesAreSaved()
+        {
+            bool? kept = null;
+            UnityEngine.Events.UnityAction<bool> onBirthday = r => kept = r;
+            Client.Socket_UpdateBirthday += onBirthday;
+            // as BirthdayMissionModal sends it
+            LobbyWorld.Request("update_birthday {\"date\":\"2000/01/31\"}");
+            Assert.True(kept);
+            LobbyWorld.Request("update_birthday {\"date\":\"2001/02/01\"}");
+            Client.Socket_UpdateBirthday -= onBirthday;
+            Assert.False(kept);
+            Assert.Equal("2000/01/31", (string)LobbyWorld.Me["user"]["birthday"]);
+
+            LobbyWorld.Request("set_tutorial {\"step\":\"3\"}");
+            Assert.Equal(3, Client.UserData.tutorial);
+            // the guide and the preload setting are sent in the background; the server keeps them
+            Ixvirex.Tutorials.Lobby.BeginnerGuide.BeginnerGuideModel.BeginnerGuideCompleted(LobbyPage.Members);
+            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("user_setting {\"preload\":\"1\"}");
+            LobbyWorld.RunUntil(() => LobbyWorld.Me["setting"] != null && LobbyWorld.Me["user"]["guide"].AsObject().Count == 1);
+            Assert.Equal("1", (string)LobbyWorld.Me["setting"]["preload"]);
+        }
+
+        [Fact]
+        public void AWonStageThatLiftsTheAccountLevelBringsTheLevelUpNotice()
+        {
+            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["exp"] = 90);
+            LobbyWorld.Request("team_create {\"mode\":4,\"role\":\"ace\",\"chapter\":1,\"section\":1}");
+            var wait = Client.WaitCommand("level_up");
+            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("game_finish {\"mode\":4,\"score\":[1,0],\"gameStatus\":{\"death_count\":0,\"hp_keeping\":100}}");
+            LobbyWorld.RunUntil(() => wait.IsDone);
+
+            Assert.Equal(new[] { 1, 2 }, Client.LevelUP.user.level);
+            Assert.Equal(new[] { 60, 62 }, Client.LevelUP.user.stamina);
+        }
+
+        [Fact]
         public void DailyCheckInTakesTodaysRewardOnce()
         {
             Assert.True(Client.ChekInAvailable);
