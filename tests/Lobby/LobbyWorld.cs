@@ -49,8 +49,17 @@ namespace Ixvirex.Tests.Lobby
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
             if (HintPanel.Instance == null)
             {
-                // the pop-up the lobby's errors show (its prefab is not here: a placeholder-filled one)
+                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+                var modal = new GameObject("LobbyModal", typeof(LobbyModal));
+                UnityEngine.Object.DontDestroyOnLoad(modal);
+                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog" })
+                {
+                    var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    GameObject go = SceneTable.Spawn(dialog, field.FieldType);
+                    go.transform.SetParent(modal.transform);
+                    field.SetValue(LobbyModal.Instance, go.GetComponent(field.FieldType));
+                }
             }
             if (Client.CurrentLoginState == LoginResult.Unknown || NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
             {
