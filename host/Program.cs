@@ -25,8 +25,54 @@ public static class Host
         SceneTable.Register("Lobby2", () => Scene("Lobby", typeof(Lobby)));
         SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
+        // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
         foreach (string map in Maps)
-            SceneTable.Register(map, () => { Scene("GameLogic", typeof(GameLogic)); Scene("WorldRoot", typeof(WorldRoot)); });
+            SceneTable.Register(map, MapScene);
+        BattlePrefabs();
+    }
+
+    /// <summary>The battle's prefabs the code loads from Resources: each a root with the scripts its users find on it.</summary>
+    private static void BattlePrefabs()
+    {
+        Prefab("Prefabs/GameLoadingPanelPVE", typeof(RectTransform), typeof(GameLoadingPanel_PVE));
+        Prefab("Prefabs/GameLoadingPanelPVP", typeof(RectTransform), typeof(GameLoadingPanel_PVP));
+        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager));
+        Prefab("Prefabs/CameraControlManager", typeof(CameraControlManager));
+        Prefab("Prefabs/Status");
+        Prefab("Prefabs/PlayerPrefab", typeof(CharacterController), typeof(RoleController));
+        SceneTable.RegisterPrefab("Prefabs/UI", () =>
+        {
+            GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
+            foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
+                typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
+                new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
+            return ui;
+        });
+    }
+
+    /// <summary>A map scene: the world root, its spawn points (four a team) and the managers it starts.</summary>
+    private static void MapScene()
+    {
+        GameObject world = Scene("WorldRoot", typeof(WorldRoot), typeof(SpawnPointManager));
+        SpawnPointManager spawns = world.GetComponent<SpawnPointManager>();
+        foreach (string team in new[] { "m_Team1List", "m_Team2List" })
+        {
+            var points = new System.Collections.Generic.List<Transform>();
+            for (int i = 0; i < 4; i++)
+            {
+                Transform point = new GameObject(team + i).transform;
+                point.SetParent(world.transform, false);
+                point.position = new Vector3(i * 2, 0, team == "m_Team1List" ? -20 : 20);
+                points.Add(point);
+            }
+            typeof(SpawnPointManager).GetField(team, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(spawns, points);
+        }
+        typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns });
+    }
+
+    private static void Prefab(string path, params Type[] components)
+    {
+        SceneTable.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1), components));
     }
 
     /// <summary>A scene root and a camera, as every scene has.</summary>

@@ -321,7 +321,8 @@ namespace GameServer
                 stages[owner] = stages[owner] ?? new JsonObject();
                 stages[owner][chapter] = stages[owner][chapter] ?? new JsonObject();
                 JsonNode old = stages[owner][chapter][section];
-                stages[owner][chapter][section] = new JsonObject { ["medal"] = Int(old, "medal") | medal, ["times"] = Int(old, "times") + 1 };
+                stages[owner][chapter][section] = new JsonObject { ["medal"] = Int(old, "medal") | medal, ["times"] = (old == null ? Int(stage, "挑戰次數上限") : Int(old, "times")) - 1 };
+                if (win) Unlock(p, stage);
                 return r;
             });
             room.Leave(_s);
@@ -398,6 +399,7 @@ namespace GameServer
                 var backpack = p["backpack"].AsObject();
                 string ticketKey = backpack.Where(kv => Str(kv.Value, "item_id") == "80005").Select(kv => kv.Key).FirstOrDefault();
                 if (Int(record, "medal") != 7) return Fail("E0001");
+                if (Int(record, "times") < 1) return Fail("E0082");
                 if (ticketKey == null || Int(backpack[ticketKey], "item_num") < tickets) return Fail("E0001");
                 if (!UseStamina(p, Int(stage, "消耗能量"))) return Fail("E0014");
                 var changed = new JsonObject();
@@ -406,7 +408,7 @@ namespace GameServer
                 if (Int(backpack[ticketKey], "item_num") == 0) backpack.Remove(ticketKey);
                 var r = Ok();
                 r["drop"] = PayStage(p, stage, changed);
-                record["times"] = Int(record, "times") + 1;
+                record["times"] = Int(record, "times") - 1;
                 JsonObject user = (JsonObject)p["user"];
                 r["user"] = new JsonObject { ["money"] = user["money"].DeepClone(), ["exp"] = user["exp"].DeepClone(), ["stamina"] = user["stamina"].DeepClone() };
                 r["backpack"] = changed;
