@@ -41,11 +41,14 @@ namespace Ixvirex.Tests.Foundation
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             var manager = NetworkManager.Instance;
+            manager.Disconnect();
             TrafficMonitor.Init(true);
             try
             {
                 manager.Connect(Encoding.UTF8.GetBytes("[\"127.0.0.1\"," + port + "," + port + ",\"pkey\",1,0,\"tw\"]"));
-                using var server = listener.AcceptTcpClient();
+                var accept = listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(5000));
+                using var server = accept.Result;
                 WaitFor(() => manager.ConnectionStatus == ConnectionState.Connected);
                 Assert.Equal("pkey", manager.ProxyKey);
                 Assert.Equal("tw", manager.Country);
@@ -89,6 +92,7 @@ namespace Ixvirex.Tests.Foundation
         public void AServerListWithTooFewItemsIsRefusedAndLeavesTheManagerDisconnected()
         {
             var manager = NetworkManager.Instance;
+            manager.Disconnect();
             manager.Connect(Encoding.UTF8.GetBytes("[\"127.0.0.1\",1,2]"));
             Assert.Equal(ConnectionState.Disconnected, manager.ConnectionStatus);
         }
