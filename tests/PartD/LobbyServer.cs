@@ -27,9 +27,7 @@ namespace Ixvirex.Tests.PartD
             mListener.Start();
             int port = ((IPEndPoint)mListener.LocalEndpoint).Port;
             ClientData data = ClientData.Instance;
-            // the lobby runs with a language table loaded; an empty one answers each key with itself
-            FieldInfo language = typeof(Localization).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static);
-            if (language.GetValue(null) == null) language.SetValue(null, new Localization());
+            EnsureLanguage();
             // a link left open by another test is closed first, so the client dials this server
             NetworkManager.Instance.Disconnect();
             NetworkManager.Instance.Connect(Encoding.UTF8.GetBytes("[\"127.0.0.1\"," + port + "," + port + ",\"k\",1,0,\"tw\"]"));
@@ -42,6 +40,13 @@ namespace Ixvirex.Tests.PartD
             // the login reply logs the client in; it names the account the client already holds
             Send("login {\"result\":1,\"account\":\"" + data.Account + "\",\"session_key\":\"" + data.SessionKey + "\"}");
             Frames(() => data.CurrentLoginState == LoginResult.Done);
+        }
+
+        /// <summary>The lobby runs with a language table loaded; an empty one answers each key with itself.</summary>
+        public static void EnsureLanguage()
+        {
+            FieldInfo language = typeof(Localization).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static);
+            if (language.GetValue(null) == null) language.SetValue(null, new Localization());
         }
 
         /// <summary>Drives the player loop until done says true.</summary>
