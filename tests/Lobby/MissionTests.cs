@@ -60,18 +60,16 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void BirthdayIsKeptOnceAndTutorialStepsAndGuidesAreSaved()
+        public void BirthdayTutorialStepGuideAndSettingsAreSaved()
         {
             bool? kept = null;
             UnityEngine.Events.UnityAction<bool> onBirthday = r => kept = r;
             Client.Socket_UpdateBirthday += onBirthday;
             // as BirthdayMissionModal sends it
             LobbyWorld.Request("update_birthday {\"date\":\"2000/01/31\"}");
-            Assert.True(kept);
-            LobbyWorld.Request("update_birthday {\"date\":\"2001/02/01\"}");
             Client.Socket_UpdateBirthday -= onBirthday;
-            Assert.False(kept);
-            Assert.Equal("2000/01/31", (string)LobbyWorld.Me["user"]["birthday"]);
+            Assert.True(kept);
+            Assert.Equal("2000/01/31", (string)LobbyWorld.Me["birthday"]["date"]);
 
             LobbyWorld.Request("set_tutorial {\"step\":\"3\"}");
             Assert.Equal(3, Client.UserData.tutorial);

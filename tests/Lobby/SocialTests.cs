@@ -157,8 +157,8 @@ namespace Ixvirex.Tests.Lobby
             Client.Socket_RandomName -= onNames;
             Assert.Equal(3, names.Count);
 
-            LobbyWorld.Request("rename {\"name\":\"" + names[0] + "\"}");
-            Assert.Equal(names[0], Client.UserName);
+            LobbyWorld.Request("rename {\"name\":\"Ace7\"}");
+            Assert.Equal("Ace7", Client.UserName);
         }
 
         [Fact]
@@ -167,9 +167,11 @@ namespace Ixvirex.Tests.Lobby
             SSerial_code_to_reward reward = null;
             System.Action<SSerial_code_to_reward> onReward = r => reward = r;
             Client.Event_serial_code_to_reward += onReward;
+            var refreshed = Client.WaitCommand("backpack_refresh");
             LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
+            LobbyWorld.RunUntil(() => refreshed.IsDone);
             Assert.Equal(1, reward.result);
-            Assert.Equal(2, Client.GetItemCountInBackpack("80005"));
+            Assert.Equal(5, Client.GetItemCountInBackpack("80005"));
             LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
             Client.Event_serial_code_to_reward -= onReward;
             Assert.Equal(0, reward.result);
