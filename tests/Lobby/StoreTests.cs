@@ -132,6 +132,28 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void ATimedWeaponIsRenewedAtAnOfferedPrice()
+        {
+            var offers = new System.Collections.Generic.List<RenewWeaponData.WeaponBuyInfo>();
+            bool renewed = false;
+            UnityEngine.Events.UnityAction<bool, string, System.Collections.Generic.List<RenewWeaponData.WeaponBuyInfo>> onInfo = (r, e, list) => offers = list;
+            UnityEngine.Events.UnityAction<bool, string> onRenew = (r, e) => renewed = r;
+            Client.Socket_RenewWeaponInfo += onInfo;
+            Client.Socket_RenewWeapon += onRenew;
+            // as MembersWeaponBuyPanel asks for the offers, then buys the chosen one
+            LobbyWorld.Request("weapon_cbuy_info " + MiniJSON.Encode(new System.Collections.Hashtable { { "id", "1" } }));
+            var offer = offers[0];
+            LobbyWorld.Request("weapon_cbuy " + MiniJSON.Encode(new System.Collections.Hashtable
+                { { "id", "1" }, { "money_type", (int)offer.Currency }, { "price", offer.Price }, { "time_limit", offer.ExpiryDate } }));
+            Client.Socket_RenewWeaponInfo -= onInfo;
+            Client.Socket_RenewWeapon -= onRenew;
+
+            Assert.True(renewed);
+            Assert.Equal(-1, offer.ExpiryDate);
+            Assert.Equal(1000 - offer.Price, Client.UserData.Gold);
+        }
+
+        [Fact]
         public void MonthlyCardComesFromTheServersRecord()
         {
             LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["vipcard"] = new System.Text.Json.Nodes.JsonObject
