@@ -53,7 +53,7 @@ namespace Ixvirex.Tests.Lobby
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
                 var modal = new GameObject("LobbyModal", typeof(LobbyModal));
                 UnityEngine.Object.DontDestroyOnLoad(modal);
-                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog" })
+                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })
                 {
                     var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                     GameObject go = SceneTable.Spawn(dialog, field.FieldType);
