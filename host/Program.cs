@@ -19,22 +19,45 @@ public static class Host
     {
         PlayerLoopDriver.RunInitializeOnLoadMethods(typeof(ManifestScriptable).Assembly, typeof(Ixvirex.Networking.NetworkManager).Assembly, typeof(ClientData).Assembly);
         SceneTable.Register("Launcher", () => { Scene("Launcher", typeof(Launcher)); Scene("Jingle", typeof(Jingle)); });
-        SceneTable.Register("VersionVerify", () => PlaceholderFill.FillArray(Scene("VersionVerify", typeof(VersionVerify)).GetComponent<VersionVerify>(), "m_Buttons", 1));
-        SceneTable.Register("DataUpdate", () => PlaceholderFill.FillArray(Scene("DataUpdate", typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)).GetComponent<ServerSelect>(), "m_ServerLists", 5));
+        SceneTable.Register("VersionVerify", () => Scene("VersionVerify", go => PlaceholderFill.FillArray(go.GetComponent<VersionVerify>(), "m_Buttons", 1), typeof(VersionVerify)));
+        SceneTable.Register("DataUpdate", () => Scene("DataUpdate", go => PlaceholderFill.FillArray(go.GetComponent<ServerSelect>(), "m_ServerLists", 5),
+            typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)));
         SceneTable.Register("Switching", () => { });
-        SceneTable.Register("Lobby2", () => Scene("Lobby", typeof(Lobby)));
+        SceneTable.Register("Lobby2", Lobby2);
         SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         foreach (string map in Maps)
             SceneTable.Register(map, () => { Scene("GameLogic", typeof(GameLogic)); Scene("WorldRoot", typeof(WorldRoot)); });
     }
 
-    /// <summary>A scene root and a camera, as every scene has.</summary>
-    private static GameObject Scene(string root, params Type[] components)
+    /// <summary>The lobby with the panels its start reaches; the arrays its art fills (chests, menu notices, rank groups).</summary>
+    private static void Lobby2()
+    {
+        Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
+        Scene("ChatPanel", typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
+        Scene("Lobby", lobby =>
+        {
+            PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
+            PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
+            PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
+        }, typeof(Lobby));
+    }
+
+    private static GameObject Scene(string root, params Type[] components) { return Scene(root, null, components); }
+
+    /// <summary>A scene root (and a camera, as every scene has), built as SceneTable.Spawn does; content sets what the
+    /// scene file would have set beyond placeholders, before Awake.</summary>
+    private static GameObject Scene(string root, Action<GameObject> content, params Type[] components)
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": " + root);
         if (Camera.main == null) SceneTable.Spawn("Main Camera", typeof(Camera)).tag = "MainCamera";
-        return SceneTable.Spawn(root, components);
+        GameObject go = new GameObject(root);
+        go.SetActive(false);
+        foreach (Type t in components) go.AddComponent(t);
+        foreach (Component c in go.GetComponents<Component>()) PlaceholderFill.Fill(c);
+        if (content != null) content(go);
+        go.SetActive(true);
+        return go;
     }
 
     /// <summary>Loads "Launcher" and runs frames of FrameTime in real time until the limits (0: none), a quit or done().</summary>
@@ -61,5 +84,6 @@ public static class Host
         }
         Setup();
         Run(frames, seconds);
+        Environment.Exit(0); // the game's network threads do not hold the process, as the player's quit does not wait on them
     }
 }

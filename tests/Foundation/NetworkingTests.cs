@@ -17,6 +17,9 @@ namespace Ixvirex.Tests.Foundation
     [Collection("NetworkManager")]
     public class NetworkManagerTests
     {
+        // each test starts from a closed connection (other tests may leave the game's connection open)
+        public NetworkManagerTests() { NetworkManager.Instance.Disconnect(); }
+
         static void WaitFor(Func<bool> condition, int ms = 5000)
         {
             var until = DateTime.UtcNow.AddMilliseconds(ms);

@@ -99,7 +99,8 @@ namespace UnityEngine.Audio
         public bool SetFloat(string name, float value) { m_Floats[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return m_Floats.TryGetValue(name, out value); }
         public bool ClearFloat(string name) { return m_Floats.Remove(name); }
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new AudioMixerGroup[0]; }
+        /// <summary>The mixer asset is not here: it stands in with a group of each name asked for.</summary>
+        public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new[] { new AudioMixerGroup { name = subPath, audioMixer = this } }; }
         public AudioMixerSnapshot FindSnapshot(string name) { return null; }
     }
     public partial class AudioMixerGroup : Object { public AudioMixer audioMixer { get; set; } }
