@@ -49,7 +49,7 @@ namespace Ixvirex.Tests.PartE
 
             var go = new GameObject("Lobby", typeof(RectTransform));
             go.SetActive(false);
-            var lobby = go.AddComponent<Lobby>();
+            var lobby = go.AddComponent<global::Ixvirex.Lobby>();
             LobbyRig.Set(lobby, "m_ChatPanel", new GameObject("chat").AddComponent<ClosedChat>());
             FillTree(lobby, 1);
             LobbyRig.Set(lobby, "m_TopInfo", new TopInfoPanel
