@@ -28,23 +28,33 @@ namespace Ixvirex.Tests.Battle
             LobbyWorld.Request("get_player_initial_data");
         }
 
+        /// <summary>Leaves the engine as other tests find it: the host's scenes empty again, the last one unloaded, the connection closed.</summary>
+        static void Leave()
+        {
+            foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
+                SceneTable.Register(scene, () => { });
+            Application.LoadLevel("Switching");
+            PlayerLoopDriver.Frame(Host.FrameTime);
+            LobbyWorld.Leave();
+        }
+
         [Fact]
         public void AStageIsRefusedWithoutTheEnergyAndNoRoomIsAskedFor()
         {
             Enter(0);
             bool asked = false;
             ClientData.Instance.Socket_TeamCreate += d => asked = true;
-            string shown = null;
-            Application.LogCallback onLog = (text, trace, type) => { if (text.Contains("ShowError:")) shown = text; };
-            Application.logMessageReceived += onLog;
+            object buttons = Field(HintPanel.Instance, "m_Buttons");
+            var topUp = (UnityEngine.UI.Button)Field(buttons, "前往儲值");
+            topUp.gameObject.SetActive(false);
             Undead.StartCo(SinglePlayHelper.Create(Stage()));
-            LobbyWorld.RunUntil(() => shown != null);
-            Application.logMessageReceived -= onLog;
-            Assert.EndsWith("E0047", shown);
+            // too little energy: the pop-up offers buying energy, and once closed no room is asked for
+            LobbyWorld.RunUntil(() => topUp.gameObject.activeSelf);
+            ((UnityEngine.UI.Button)Field(buttons, "確認")).onClick.Invoke();
             for (int i = 0; i < 20; i++) PlayerLoopDriver.Frame(0.02f);
             Assert.False(asked);
-            HintPanel.Hide();
-            LobbyWorld.Leave();
+            Assert.Equal(0, (int)LobbyWorld.Me["user"]["stamina"][0]);
+            Leave();
         }
 
         [Fact]
@@ -66,7 +76,7 @@ namespace Ixvirex.Tests.Battle
             LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2", 20000);
             Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
             Assert.Equal(98, ClientData.Instance.Stages.GetStageData(Stage()).Times);
-            LobbyWorld.Leave();
+            Leave();
         }
     }
 }

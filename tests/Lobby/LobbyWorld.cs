@@ -46,6 +46,13 @@ namespace Ixvirex.Tests.Lobby
                 Undead.Init();
                 AssetMan.Init();
             }
+            if (!Param.Data.testServer.StartsWith(sServer.BaseUrl))
+            {
+                // another test's start fetched the config from its own server: this one's again
+                Environment.SetEnvironmentVariable("IXVIREX_SERVER", sServer.BaseUrl);
+                Param.GetParam();
+                RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
+            }
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
             if (HintPanel.Instance == null)
             {
