@@ -113,6 +113,7 @@ namespace GameServer
             };
             AddGuildHandlers();
             AddLobbyJobs();
+            AddBattles();
         }
 
         public void Handle(Session _session, string _name, string _arg)

@@ -29,7 +29,7 @@ namespace Ixvirex.Tests.Battle
         }
 
         /// <summary>Leaves the engine as other tests find it: the host's scenes empty again, the last one unloaded, the connection closed.</summary>
-        static void Leave()
+        internal static void Leave()
         {
             foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
                 SceneTable.Register(scene, () => { });
