@@ -73,6 +73,7 @@ namespace Ixvirex.Tests.Lobby
                 int info = 0;
                 UnityEngine.Events.UnityAction<int, string> onInfo = (r, m) => info = r;
                 Client.Socket_ConnectInfo += onInfo;
+                NetworkManager.Instance.Disconnect();
                 NetworkManager.Instance.Connect(Param.Data.testServer);
                 RunUntil(() => info == 1);
                 Client.Socket_ConnectInfo -= onInfo;
