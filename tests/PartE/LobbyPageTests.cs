@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -26,6 +28,28 @@ namespace Ixvirex.Tests.PartE
             public override void Hide() { }
         }
 
+        /// <summary>
+        /// The lobby clears the back keys, the lobby events and every page tweener when it closes;
+        /// those of the tests before this one come back afterwards.
+        /// </summary>
+        static Action KeepStatics()
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            var events = typeof(LobbyEventDispatcher).GetFields(statics).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).ToArray();
+            var handlers = events.Select(f => f.GetValue(null)).ToArray();
+            var back = typeof(GlobalBack).GetField("listenerList", statics);
+            var backKeys = new List<Action>((List<Action>)back.GetValue(null));
+            var tweeners = (IList)typeof(PageTweenerBase).GetField("TweenerLists", statics).GetValue(null);
+            var others = tweeners.Cast<object>().ToList();
+            tweeners.Clear();
+            return () =>
+            {
+                for (int i = 0; i < events.Length; i++) events[i].SetValue(null, handlers[i]);
+                back.SetValue(null, backKeys);
+                foreach (var t in others) tweeners.Add(t);
+            };
+        }
+
         /// <summary>Blank placeholders for what the scene would have set, a few levels down.</summary>
         static void FillTree(Component c, int depth)
         {
@@ -40,9 +64,17 @@ namespace Ixvirex.Tests.PartE
         [Fact]
         public void PagesSwitchAndTheBackButtonLeadsBack()
         {
-            GlobalBack.Clear();
+            Action restore = KeepStatics();
             Undead.Init();
-            AudioMixerManager.Init();
+            // The lobby plays its music through the audio manager the start makes once; one made
+            // here is taken down again at the end, so a later start makes its own.
+            var audioInited = typeof(AudioMixerManager).GetField("Inited", BindingFlags.NonPublic | BindingFlags.Static);
+            bool ownAudio = !AudioMixerManager.IsExists;
+            if (ownAudio)
+            {
+                audioInited.SetValue(null, false);
+                AudioMixerManager.Init();
+            }
             var language = typeof(Localization).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static);
             if (language.GetValue(null) == null)
                 language.SetValue(null, Activator.CreateInstance(typeof(Localization), true));
@@ -95,6 +127,13 @@ namespace Ixvirex.Tests.PartE
             UnityEngine.Object.DestroyImmediate(go);
             foreach (var p in pages) UnityEngine.Object.DestroyImmediate(p.gameObject);
             UnityEngine.Object.DestroyImmediate(LobbyRig.Get<Component>(lobby, "m_ChatPanel").gameObject);
+            restore();
+            if (ownAudio)
+            {
+                UnityEngine.Object.DestroyImmediate(AudioMixerManager.Instance.gameObject);
+                typeof(AudioMixerManager).GetProperty("Instance").SetValue(null, null);
+                audioInited.SetValue(null, false);
+            }
         }
     }
 }
