@@ -73,6 +73,7 @@ namespace GameServer
                 { "enhance", Enhance },
                 { "reinforce", Reinforce },
                 { "weapon_exchange", WeaponExchange },
+                { "serial_code_to_reward", SerialCode },
                 { "upgrade_skill", UpgradeSkill },
                 { "buy_stamina_ask", BuyStaminaAsk },
                 { "buy_stamina", BuyStamina },
@@ -112,6 +113,7 @@ namespace GameServer
             };
             AddGuildHandlers();
             AddLobbyJobs();
+            AddBattles();
         }
 
         public void Handle(Session _session, string _name, string _arg)
@@ -561,6 +563,30 @@ namespace GameServer
                 return r;
             });
             _s.Send("weapon_exchange", reply.ToJsonString());
+        }
+
+        /// <summary>serial_code_to_reward {"serial_code"}: a code of data/serial_codes.json gives its items, once for each player.</summary>
+        private void SerialCode(Session _s, JsonNode _arg, string _raw)
+        {
+            string code = Str(_arg, "serial_code").Trim().ToUpperInvariant();
+            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(mServer.DataDir, "serial_codes.json")));
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonArray used = (JsonArray)(p["codes_used"] = p["codes_used"] ?? new JsonArray());
+                JsonArray items = codes[code] as JsonArray;
+                if (items == null || used.Any(u => u.ToString() == code)) return Fail("E0001");
+                used.Add(code);
+                var given = new JsonArray();
+                foreach (JsonNode i in items)
+                {
+                    AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400);
+                    given.Add(new JsonObject { ["item_id"] = i[0].ToString(), ["item_num"] = (int)i[1], ["left_time"] = (int)i[2] });
+                }
+                var r = Ok();
+                r["item"] = given;
+                return r;
+            });
+            _s.Send("serial_code_to_reward", reply.ToJsonString());
         }
 
         /// <summary>

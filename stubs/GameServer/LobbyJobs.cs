@@ -1,7 +1,9 @@
 // Stand-in for the game server's handlers of more lobby jobs (not available): groceries, opening lucky bags, the
-// monthly card, mission rewards, the leaderboard, the head icon reset, the app-update reward, birthday, serial and
-// invite codes, guest account binding (not logged in) and the level-up notice after a game, answered from the
+// monthly card, mission rewards, the leaderboard, the head icon reset, the app-update reward,
+// invite codes, weapon renewal, skin exchange, the level-up notice after a game and the backpack refresh after a
+// serial code, answered from the
 // player's record in the shapes of ClientData's com_* handlers (ClientData.LobbyJobs.cs).
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -20,15 +22,95 @@ namespace GameServer
             mHandlers["reset_mugshot"] = ResetMugshot;
             mHandlers["update_app_reward"] = AppReward;
             mHandlers["ios_bill_done64"] = (s, a, raw) => s.Send("ios_bill_done64", Fail("E0001").ToJsonString());
-            mHandlers["update_birthday"] = Birthday;
-            mHandlers["serial_code_to_reward"] = SerialCode;
+            mHandlers["weapon_cbuy_info"] = (s, a, raw) => { var r = Ok(); r["continue_info"] = RenewOffers(s.Player, Str(a, "id")); s.Send("weapon_cbuy_info", r.ToJsonString()); };
+            mHandlers["weapon_cbuy"] = RenewWeapon;
+            mHandlers["skin_exchange"] = SkinExchange;
             mHandlers["invite_download"] = InviteDownload;
             mHandlers["input_invite_code"] = InputInviteCode;
-            // the accounts to bind come from social sign-in, which is not logged in here
-            mHandlers["do_guestID_bind"] = (s, a, raw) => s.Send("do_guestID_bind", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
-            mHandlers["do_guestID_switch"] = (s, a, raw) => s.Send("do_guestID_switch", new JsonArray(0, First(a), "", "not logged in").ToJsonString());
             foreach (string paid in new[] { "game_finish", "game_sweep" }) mHandlers[paid] = WithLevelUp(mHandlers[paid]);
-            mHandlers["do_guestID_unbind"] = (s, a, raw) => s.Send("do_guestID_unbind", new JsonArray(0, First(a), "not bound").ToJsonString());
+            mHandlers["serial_code_to_reward"] = WithBackpackRefresh(mHandlers["serial_code_to_reward"]);
+        }
+
+        /// <summary>The renewal offers of a gun: the mall's sell plans of that weapon (days, -1 = for good), else for good at the table's price.</summary>
+        private JsonArray RenewOffers(JsonObject _player, string _key)
+        {
+            if (mItems == null) mItems = Table("item");
+            string id = Str(_player["backpack"][_key], "item_id");
+            var offers = new JsonArray();
+            foreach (JsonNode sell in _player["mall"].AsObject().SelectMany(c => c.Value.AsObject()).Where(m => Str(m.Value, "item_id") == id).SelectMany(m => m.Value["sell"].AsArray()))
+                for (int t = 0; t < 2; t++)
+                    if ((int)sell["price"][t] > 0) offers.Add(new JsonObject { ["money_type"] = t == 0 ? 2 : 1, ["price"] = (int)sell["price"][t], ["time_limit"] = Int(sell, "day") == 0 ? -1 : Int(sell, "day") });
+            JsonObject row = mItems.GetValueOrDefault(id);
+            if (offers.Count == 0 && row != null && Int(row, "購買單價1") > 0)
+                offers.Add(new JsonObject { ["money_type"] = Int(row, "購買幣值1"), ["price"] = Int(row, "購買單價1"), ["time_limit"] = -1 });
+            return offers;
+        }
+
+        /// <summary>weapon_cbuy {id, money_type (Currency), price, time_limit}: one of the offers; the gun's time grows, or it becomes for good.</summary>
+        private void RenewWeapon(Session _s, JsonNode _arg, string _raw)
+        {
+            string key = Str(_arg, "id");
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonNode offer = RenewOffers(p, key).FirstOrDefault(o => Int(o, "money_type") == Int(_arg, "money_type") && Int(o, "price") == Int(_arg, "price") && Int(o, "time_limit") == Int(_arg, "time_limit"));
+                if (offer == null) return Fail("E0001");
+                bool diamond = Int(offer, "money_type") == 2;
+                if (!Pay(p, diamond ? 0 : 1, Int(offer, "price"))) return Fail(diamond ? "E0014" : "E0146");
+                JsonNode gun = p["backpack"][key];
+                int days = Int(offer, "time_limit");
+                gun["left_type"] = days < 0 ? 0 : 1;
+                gun["left_time"] = days < 0 ? 0 : System.Math.Max(Int(gun, "left_time"), (int)Now()) + days * 86400;
+                var r = Ok();
+                r["backpack"] = new JsonObject { [key] = gun.DeepClone() };
+                r["money"] = p["user"]["money"].DeepClone();
+                return r;
+            });
+            _s.Send("weapon_cbuy", reply.ToJsonString());
+        }
+
+        /// <summary>skin_exchange {role, skin}: the skin's material (character_skin RequireMaterial, RequireCount) becomes the role's skin.</summary>
+        private void SkinExchange(Session _s, JsonNode _arg, string _raw)
+        {
+            string role = Str(_arg, "role"), skin = Str(_arg, "skin");
+            JsonObject row = Table("character_skin").Values.FirstOrDefault(r => Str(r, "RoleName") == role && Str(r, "SkinModel") == skin);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonObject skins = p["roles"][role] == null ? null : p["roles"][role]["skin"] as JsonObject;
+                var changed = new JsonObject();
+                if (row == null || skins == null || skins[skin] != null || !TakeItem(p, Str(row, "RequireMaterial"), Int(row, "RequireCount"), changed)) return Fail("E0001");
+                skins[skin] = 0;
+                var r = Ok();
+                r["roles"] = new JsonObject { [role] = p["roles"][role].DeepClone() };
+                r["backpack"] = changed;
+                return r;
+            });
+            _s.Send("skin_exchange", reply.ToJsonString());
+        }
+
+        /// <summary>
+        /// A reply that names the items but not their backpack entries (serial_code_to_reward) is followed by
+        /// backpack_refresh {"backpack":[entry with its key as "id"]} of the entries it changed.
+        /// </summary>
+        private System.Action<Session, JsonNode, string> WithBackpackRefresh(System.Action<Session, JsonNode, string> _give)
+        {
+            return (s, a, raw) =>
+            {
+                string before = s.Player["backpack"].ToJsonString();
+                _give(s, a, raw);
+                JsonObject old = (JsonObject)JsonNode.Parse(before);
+                var units = new JsonArray(s.Player["backpack"].AsObject().Where(kv => old[kv.Key] == null || old[kv.Key].ToJsonString() != kv.Value.ToJsonString())
+                    .Select(kv => Unit(kv.Key, kv.Value)).ToArray());
+                if (units.Count > 0) s.Send("backpack_refresh", new JsonObject { ["result"] = 1, ["backpack"] = units }.ToJsonString());
+            };
+        }
+
+        /// <summary>A backpack entry as SBackpack_refresh reads it: its key as "id", item_type as whole numbers.</summary>
+        private static JsonNode Unit(string _key, JsonNode _entry)
+        {
+            JsonNode u = _entry.DeepClone();
+            u["id"] = _key;
+            u["item_type"] = new JsonArray(u["item_type"].AsArray().Select(t => (JsonNode)(int.TryParse(t.ToString(), out int n) ? n : 0)).ToArray());
+            return u;
         }
 
         /// <summary>A game's pay that lifts the account level is followed by level_up {user:{level:[old,new], stamina:[old max, new max]}}.</summary>
@@ -45,52 +127,7 @@ namespace GameServer
             };
         }
 
-        private static string First(JsonNode _args)
-        {
-            return _args is JsonArray list && list.Count > 0 ? list[0].ToString() : "";
-        }
-
         private const int INVITE_REWARD_DIAMONDS = 20, INVITE_MAX_TIMES = 10;
-
-        /// <summary>update_birthday {"date":"yyyy/MM/dd"}: kept once; a second date is refused.</summary>
-        private void Birthday(Session _s, JsonNode _arg, string _raw)
-        {
-            string date = Str(_arg, "date");
-            JsonObject reply = mServer.Players.Change(_s.Player, p =>
-            {
-                if (!System.DateTime.TryParse(date, out _) || Str(p["user"], "birthday").Length > 0) return Fail("E0001");
-                p["user"]["birthday"] = date;
-                return Ok();
-            });
-            _s.Send("update_birthday", reply.ToJsonString());
-        }
-
-        /// <summary>serial_code_to_reward {"serial_code"}: a code of data/serial_codes.json gives its items once a player.</summary>
-        private void SerialCode(Session _s, JsonNode _arg, string _raw)
-        {
-            string code = Str(_arg, "serial_code").Trim().ToUpperInvariant();
-            JsonNode codes = JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(mServer.DataDir, "serial_codes.json")));
-            JsonObject reply = mServer.Players.Change(_s.Player, p =>
-            {
-                JsonObject used = (JsonObject)(p["serial_codes"] = p["serial_codes"] ?? new JsonObject());
-                if (codes[code] == null || used[code] != null) return Fail("E0001");
-                used[code] = Now();
-                var changed = new JsonObject();
-                var items = new JsonArray();
-                foreach (JsonNode i in codes[code].AsArray())
-                {
-                    AddItem(p, i[0].ToString(), (int)i[1], 0, changed);
-                    items.Add(new JsonObject { ["item_id"] = i[0].ToString(), ["item_num"] = (int)i[1], ["left_time"] = 0 });
-                }
-                // backpack_refresh lists the changed entries with their keys as "id" (SBackpack_refresh)
-                var units = new JsonArray(changed.Select(kv => { var u = kv.Value.DeepClone(); u["id"] = kv.Key; return u; }).ToArray());
-                _s.Send("backpack_refresh", new JsonObject { ["result"] = 1, ["backpack"] = units }.ToJsonString());
-                var r = Ok();
-                r["item"] = items;
-                return r;
-            });
-            _s.Send("serial_code_to_reward", reply.ToJsonString());
-        }
 
         /// <summary>invite_download: this player's invite code (made from the player id) and how often it was used.</summary>
         private void InviteDownload(Session _s, JsonNode _arg, string _raw)

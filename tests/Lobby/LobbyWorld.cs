@@ -46,6 +46,13 @@ namespace Ixvirex.Tests.Lobby
                 Undead.Init();
                 AssetMan.Init();
             }
+            if (!Param.Data.testServer.StartsWith(sServer.BaseUrl))
+            {
+                // another test's start fetched the config from its own server: this one's again
+                Environment.SetEnvironmentVariable("IXVIREX_SERVER", sServer.BaseUrl);
+                Param.GetParam();
+                RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
+            }
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
             if (HintPanel.Instance == null)
             {
@@ -53,7 +60,7 @@ namespace Ixvirex.Tests.Lobby
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
                 var modal = new GameObject("LobbyModal", typeof(LobbyModal));
                 UnityEngine.Object.DontDestroyOnLoad(modal);
-                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog" })
+                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })
                 {
                     var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                     GameObject go = SceneTable.Spawn(dialog, field.FieldType);
