@@ -26,6 +26,7 @@ public static class Host
         SceneTable.Register("Lobby2", Lobby2);
         SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
+        SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
         foreach (string map in Maps)
             SceneTable.Register(map, () => { Scene("GameLogic", typeof(GameLogic)); Scene("WorldRoot", typeof(WorldRoot)); });
     }
