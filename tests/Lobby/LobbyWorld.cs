@@ -32,10 +32,41 @@ namespace Ixvirex.Tests.Lobby
                 Environment.SetEnvironmentVariable("IXVIREX_SERVER", sServer.BaseUrl);
                 Undead.Init();
                 AssetMan.Init();
-                HintPanel.Init();
                 bool loaded = false;
                 Undead.StartCo(Load_co(() => loaded = true));
                 RunUntil(() => loaded, 30000);
+            }
+            if (UnityEngine.Object.FindObjectOfType<ClientData.Socket>() == null)
+            {
+                // another test reset the engine's world: the lobby's long-lived objects come back
+                var socket = new GameObject(">Socket<", typeof(ClientData.Socket));
+                UnityEngine.Object.DontDestroyOnLoad(socket);
+                typeof(ClientData).GetField("mSocket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(Client, socket.GetComponent<ClientData.Socket>());
+                Undead.Init();
+                AssetMan.Init();
+            }
+            if (!Param.Data.testServer.StartsWith(sServer.BaseUrl))
+            {
+                // another test's start fetched the config from its own server: this one's again
+                Environment.SetEnvironmentVariable("IXVIREX_SERVER", sServer.BaseUrl);
+                Param.GetParam();
+                RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
+            }
+            NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
+            if (HintPanel.Instance == null)
+            {
+                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
+                UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+                var modal = new GameObject("LobbyModal", typeof(LobbyModal));
+                UnityEngine.Object.DontDestroyOnLoad(modal);
+                foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })
+                {
+                    var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    GameObject go = SceneTable.Spawn(dialog, field.FieldType);
+                    go.transform.SetParent(modal.transform);
+                    field.SetValue(LobbyModal.Instance, go.GetComponent(field.FieldType));
+                }
             }
             if (Client.CurrentLoginState == LoginResult.Unknown || NetworkManager.Instance.ConnectionStatus != ConnectionState.Connected)
             {
@@ -56,12 +87,33 @@ namespace Ixvirex.Tests.Lobby
             Client.Socket_GetPlayerInitialData -= onData;
         }
 
+        /// <summary>Leaves the lobby: the connection is closed, as the other tests expect to find it.</summary>
+        public static void Leave()
+        {
+            NetworkManager.Instance.Disconnect();
+            RunUntil(() => NetworkManager.Instance.ConnectionStatus == ConnectionState.Disconnected);
+        }
+
         static IEnumerator Load_co(Action _done)
         {
             yield return Param.GetParam();
             yield return Localization.Set(PlayerPrefsManager.Localization.Value);
             yield return Data.Load();
             _done();
+        }
+
+        /// <summary>This player's record on the server.</summary>
+        public static System.Text.Json.Nodes.JsonObject Me
+        {
+            get { return sServer.Players.ByFuid(Client.UserData.fuid); }
+        }
+
+        /// <summary>The message HintPanel shows now.</summary>
+        public static string HintText()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object texts = typeof(HintPanel).GetField("m_Texts", flags).GetValue(HintPanel.Instance);
+            return ((UnityEngine.UI.Text)texts.GetType().GetField("內文").GetValue(texts)).text;
         }
 
         /// <summary>Another player's record on the server, named.</summary>
