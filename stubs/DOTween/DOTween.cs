@@ -71,7 +71,12 @@ namespace DG.Tweening.Core
             {
                 Object targetObject = tween.target as Object;
                 if (tween.target != null && targetObject == null) tween.Kill(false);
-                else tween.Update(Time.deltaTime);
+                else
+                {
+                    // safe mode: a tween (or a sequence's part) whose target is gone is killed
+                    try { tween.Update(Time.deltaTime); }
+                    catch (System.NullReferenceException) { tween.Kill(false); }
+                }
             }
         }
     }

@@ -6,8 +6,13 @@ using Xunit;
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>A PvP room from the lobby through matching, loading and the battle to its result, against the stand-in server.</summary>
-    public class MultiPlayTests
+    public class MultiPlayTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            SinglePlayTests.Leave();
+        }
+
         [Theory]
         [InlineData(GameMode.Assault, typeof(MultiPlay))]
         [InlineData(GameMode.Occupy, typeof(OccupyMode))]
@@ -34,7 +39,6 @@ namespace Ixvirex.Tests.Battle
             LobbyWorld.RunUntil(() => ClientData.Instance.Final != null, 10000);
             Assert.Equal(GameLogic.Step.GameOver, GameLogic.Instance.CurrentStep);
             Assert.Equal(50, ClientData.Instance.Final.reward.gamoney);
-            SinglePlayTests.Leave();
         }
     }
 }

@@ -6,8 +6,13 @@ using Xunit;
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>A single-player chapter stage from the lobby, through the client's own code and the stand-in server.</summary>
-    public class SinglePlayTests
+    public class SinglePlayTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Leave();
+        }
+
         static object Field(object _o, string _name)
         {
             return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
@@ -54,7 +59,6 @@ namespace Ixvirex.Tests.Battle
             for (int i = 0; i < 20; i++) PlayerLoopDriver.Frame(0.02f);
             Assert.False(asked);
             Assert.Equal(0, (int)LobbyWorld.Me["user"]["stamina"][0]);
-            Leave();
         }
 
         [Fact]
@@ -76,7 +80,6 @@ namespace Ixvirex.Tests.Battle
             LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2", 20000);
             Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
             Assert.Equal(98, ClientData.Instance.Stages.GetStageData(Stage()).Times);
-            Leave();
         }
     }
 }

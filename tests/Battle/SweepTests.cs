@@ -6,8 +6,19 @@ using Xunit;
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>Sweeping a stage cleared with every medal, from the sweep panel through the stand-in server.</summary>
-    public class SweepTests
+    public class SweepTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            SinglePlayTests.Leave();
+        }
+
+        /// <summary>The sweep tickets (item 80005) in this player's record on the server.</summary>
+        static int Tickets()
+        {
+            return LobbyWorld.Me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == "80005").Sum(kv => (int)kv.Value["item_num"]);
+        }
+
         [Fact]
         public void ASweepSpendsEnergyATicketAndAnAttemptAndPaysTheStage()
         {
@@ -19,6 +30,7 @@ namespace Ixvirex.Tests.Battle
                 p["backpack"]["t1"] = new System.Text.Json.Nodes.JsonObject { ["item_type"] = new System.Text.Json.Nodes.JsonArray(2, 50), ["item_id"] = "80005", ["item_num"] = 2, ["ctime"] = 0, ["left_type"] = 0, ["left_time"] = 0 };
                 return 0;
             });
+            int tickets = Tickets();
             var stage = Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1);
             LobbyWorld.Request("get_player_initial_data");
             LobbyWorld.RunUntil(() => ClientData.Instance.Stages.GetStageData(stage).Medal == 7);
@@ -40,9 +52,8 @@ namespace Ixvirex.Tests.Battle
             Assert.True(ClientData.Instance.GameSweep.IsSucceed);
             Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
             Assert.Equal(98, ClientData.Instance.Stages.GetStageData(stage).Times);
-            Assert.Equal(1, ClientData.Instance.GetItemCountInBackpack("80005"));
+            Assert.Equal(tickets - 1 + ClientData.Instance.GameSweep.drop.Where(d => d.item_id == "80005").Sum(d => d.item_num), Tickets());
             Object.Destroy(panel.gameObject);
-            SinglePlayTests.Leave();
         }
     }
 }
