@@ -113,6 +113,7 @@ namespace GameServer
             };
             AddGuildHandlers();
             AddLobbyJobs();
+            AddSocialJobs();
             AddBattles();
         }
 
