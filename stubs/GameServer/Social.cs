@@ -3,6 +3,7 @@
 // it from their own backpack, until PIECE_NEED have come, and earns gold for each. The pieces wait in the asker's
 // record ("piece_gifts") and go into the backpack when the asker opens the list. The record keeps "piece_ask" (the
 // request) and "piece_request" ([pieces waiting, 1 when asking is open]), which get_player_initial_data carries too.
+// Nearby players: the online players whose last update_location ([longitude, latitude]) lies within NEARBY_METERS.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -11,6 +12,7 @@ namespace GameServer
 {
     internal sealed partial class Commands
     {
+        private const double NEARBY_METERS = 5000, EARTH_METERS = 6371000;
         private const int PIECE_NEED = 5, PIECE_SUPPORT_CAP = 2, PIECE_SUPPORT_GOLD = 50, PIECE_ASK_SECONDS = 86400;
 
         private void AddSocialJobs()
@@ -30,6 +32,32 @@ namespace GameServer
             });
             mHandlers["ask_piece_request"] = AskPieces;
             mHandlers["support_piece_request"] = SupportPieces;
+            mHandlers["nearby_friends"] = NearbyPlayers;
+        }
+
+        /// <summary>nearby_friends: the online players near this one's last location, nearest first, with the distance in metres.</summary>
+        private void NearbyPlayers(Session _s, JsonNode _arg, string _raw)
+        {
+            var r = Ok();
+            r["friend"] = mServer.Players.Change(_s.Player, p =>
+            {
+                var near = new JsonArray();
+                JsonNode here = p["location"] == null ? null : p["location"]["location"];
+                if (here == null) return near;
+                foreach (var o in mServer.Online().Where(o => o.Player != null && o.Player != p && o.Player["location"] != null))
+                {
+                    JsonNode there = o.Player["location"]["location"];
+                    double lat1 = (double)here[1] * Math.PI / 180, lat2 = (double)there[1] * Math.PI / 180, dLon = ((double)there[0] - (double)here[0]) * Math.PI / 180;
+                    double h = Math.Pow(Math.Sin((lat2 - lat1) / 2), 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Pow(Math.Sin(dLon / 2), 2);
+                    int metres = (int)(2 * EARTH_METERS * Math.Asin(Math.Sqrt(h)));
+                    if (metres > NEARBY_METERS) continue;
+                    JsonObject card = FriendCard(o.Player, Relation(p, Fuid(o.Player)));
+                    card["distance"] = metres;
+                    near.Add(card);
+                }
+                return new JsonArray(near.OrderBy(c => (int)c["distance"]).Select(c => c.DeepClone()).ToArray());
+            });
+            _s.Send("nearby_friends", r.ToJsonString());
         }
 
         /// <summary>Runs a request command on the player's record under the lock; a null answer is a refusal, a string one names the error.</summary>
