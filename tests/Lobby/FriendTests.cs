@@ -32,7 +32,8 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void ARecommendedPlayerIsInvitedByIdAndNoLongerRecommended()
         {
-            var deer = LobbyWorld.OtherPlayer("Deer6");
+            using var online = new OtherClient("Deer6"); // online players are recommended first
+            var deer = LobbyWorld.Server.Players.ByName("Deer6");
             string fuid = (string)deer["user"]["fuid"];
             List<FriendData> recommended = null;
             UnityEngine.Events.UnityAction<int, string, List<FriendData>> onList = (s, e, l) => recommended = l;
