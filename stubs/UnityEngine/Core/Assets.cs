@@ -36,6 +36,15 @@ namespace UnityEngine
             if (member.IsDefined(typeof(SerializeField), false)) p.Readable = p.Writable = true;
             return p;
         }
+        // Unity calls ISerializationCallbackReceiver around (de)serialisation; so does this loader.
+        protected override Newtonsoft.Json.Serialization.JsonContract CreateContract(Type objectType)
+        {
+            Newtonsoft.Json.Serialization.JsonContract c = base.CreateContract(objectType);
+            if (!typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType)) return c;
+            c.OnSerializingCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+            c.OnDeserializedCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+            return c;
+        }
     }
 
     internal static partial class AssetLoader
