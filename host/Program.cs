@@ -13,6 +13,8 @@ public static class Host
     public const float FrameTime = 1f / 30f;
     /// <summary>The map scenes the code and the stand-in server's data name.</summary>
     public static readonly string[] Maps = { "mp_1002", "mp_2001" };
+    /// <summary>The role models (role and skin) and weapon models the stand-in server's data names.</summary>
+    public static readonly string[] Models = { "ace_001" }, Weapons = { "ar_01" };
 
     /// <summary>Runs the start-up methods and fills the scene table.</summary>
     public static void Setup()
@@ -48,8 +50,37 @@ public static class Host
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
                 typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
+            // the skill bar's button places, one a skill slot
+            GameSkillUI skills = ui.GetComponentInChildren<GameSkillUI>(true);
+            var places = new System.Collections.Generic.List<RectTransform>();
+            for (int i = 0; i < 3; i++)
+            {
+                places.Add(new GameObject("SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
+                places[i].SetParent(skills.transform, false);
+            }
+            typeof(GameSkillUI).GetField("m_SkillButtonPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(skills, places);
             return ui;
         });
+        foreach (string model in Models)
+            SceneTable.RegisterPrefab(model, () => RoleModel(model));
+        foreach (string model in Weapons)
+            SceneTable.RegisterPrefab(model, () =>
+            {
+                GameObject weapon = new GameObject(model, typeof(WeaponOperator));
+                new GameObject("RagDoll", typeof(Rigidbody)).transform.SetParent(weapon.transform, false);
+                return weapon;
+            });
+    }
+
+    /// <summary>A role model: its operator and an animator whose controller holds the fire pose (FireState) while "isFire" is set.</summary>
+    private static GameObject RoleModel(string name)
+    {
+        GameObject go = new GameObject(name, typeof(CharacterOperator), typeof(Animator));
+        RuntimeAnimatorController controller = new RuntimeAnimatorController { name = name };
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Idle" });
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Fire", parameter = "isFire", value = true, behaviours = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<FireState>() } });
+        go.GetComponent<Animator>().runtimeAnimatorController = controller;
+        return go;
     }
 
     /// <summary>A map scene: the world root, its spawn points (four a team) and the managers it starts.</summary>

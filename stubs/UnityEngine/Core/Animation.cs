@@ -1,5 +1,7 @@
 // Stand-in for the engine's animation types (engine not available): Animator holds its parameters, layer weights, speed and
 // the state last asked for (Play/CrossFade); no clips play, so a state never advances and is never in transition.
+// With a controller that names its states (RuntimeAnimatorController.states, built by a host as the asset would be), the
+// animator goes from state to state once a frame after the scripts' Update and runs the StateMachineBehaviours on them.
 // Also AnimatorStateInfo, RuntimeAnimatorController, StateMachineBehaviour, AnimationCurve, AnimationEvent, AnimationClip.
 using System;
 using System.Collections.Generic;
@@ -47,6 +49,18 @@ namespace UnityEngine
     public partial class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+        /// <summary>A state of the controller's graph: its behaviours and the parameter value that leads into it from any
+        /// state (no parameter: entered by Play/CrossFade only; no value: a trigger, used up on entering).</summary>
+        public sealed class State
+        {
+            public string name;
+            public string parameter;
+            public object value;
+            public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+        }
+        /// <summary>The graph's states, the entry state first. A state left by its parameter goes back to the entry state.</summary>
+        public List<State> states { get; } = new List<State>();
     }
     public partial class AnimatorOverrideController : RuntimeAnimatorController
     {
@@ -61,6 +75,12 @@ namespace UnityEngine
         private readonly Dictionary<int, string> m_Names = new Dictionary<int, string>();
         private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         private int m_State;
+        private static readonly List<Animator> s_All = new List<Animator>();
+        private StateMachineBehaviour[][] m_Behaviours;
+        private int m_StateIndex = -1, m_Pending = -1;
+
+        static Animator() { PlayerLoopDriver.Updated += Tick; }
+        public Animator() { s_All.Add(this); }
 
         public static int StringToHash(string name)
         {
@@ -135,7 +155,12 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash) { Play(stateNameHash, -1, 0f); }
         public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, 0f); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { m_State = stateNameHash; }
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            m_State = stateNameHash;
+            if (runtimeAnimatorController != null)
+                m_Pending = runtimeAnimatorController.states.FindIndex(st => StringToHash(st.name) == stateNameHash);
+        }
         public void CrossFade(string stateName, float duration) { Play(stateName); }
         public void CrossFade(string stateName, float duration, int layer) { Play(stateName, layer); }
         public void CrossFade(string stateName, float duration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
@@ -149,11 +174,66 @@ namespace UnityEngine
         public bool IsInTransition(int layerIndex) { return false; }
         public bool HasState(int layerIndex, int stateID) { return false; }
         public void Update(float deltaTime) { }
-        public void Rebind() { m_Params.Clear(); m_State = 0; }
+        public void Rebind() { m_Params.Clear(); m_State = 0; m_StateIndex = m_Pending = -1; }
         public void StopPlayback() { }
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return null; }
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
+        public T GetBehaviour<T>() where T : StateMachineBehaviour { T[] all = GetBehaviours<T>(); return all.Length > 0 ? all[0] : null; }
+        /// <summary>This animator's own copies of its controller's behaviours (made on first use, as the engine does).</summary>
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+        {
+            List<T> found = new List<T>();
+            for (int i = 0; runtimeAnimatorController != null && i < runtimeAnimatorController.states.Count; i++)
+                foreach (StateMachineBehaviour b in Behaviours(i)) if (b is T) found.Add((T)b);
+            return found.ToArray();
+        }
+        private StateMachineBehaviour[] Behaviours(int state)
+        {
+            List<RuntimeAnimatorController.State> states = runtimeAnimatorController.states;
+            if (m_Behaviours == null || m_Behaviours.Length != states.Count) m_Behaviours = new StateMachineBehaviour[states.Count][];
+            if (m_Behaviours[state] == null) m_Behaviours[state] = Array.ConvertAll(states[state].behaviours, b => Instantiate(b));
+            return m_Behaviours[state];
+        }
+
+        /// <summary>Once a frame: every live animator with a controller takes its transition and updates its state's behaviours.</summary>
+        private static void Tick()
+        {
+            foreach (Animator a in s_All.ToArray())
+            {
+                if (a.m_Destroyed) s_All.Remove(a);
+                else if (a.runtimeAnimatorController != null && a.runtimeAnimatorController.states.Count > 0 && a.isActiveAndEnabled && !a.gameObject.m_IsAsset) a.Step();
+            }
+        }
+        private void Step()
+        {
+            List<RuntimeAnimatorController.State> states = runtimeAnimatorController.states;
+            int next = m_Pending >= 0 ? m_Pending : m_StateIndex < 0 ? 0 : m_StateIndex;
+            m_Pending = -1;
+            if (next == m_StateIndex)
+            {
+                int to = states.FindIndex(st => st.parameter != null && Holds(st));
+                if (to >= 0 && to != m_StateIndex) next = to;
+                else if (states[m_StateIndex].parameter != null && !Holds(states[m_StateIndex])) next = 0;
+            }
+            if (next == m_StateIndex)
+            {
+                foreach (StateMachineBehaviour b in Behaviours(m_StateIndex)) Run(b, () => b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0));
+                return;
+            }
+            if (m_StateIndex >= 0) foreach (StateMachineBehaviour b in Behaviours(m_StateIndex)) Run(b, () => b.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0));
+            m_StateIndex = next;
+            m_State = StringToHash(states[next].name);
+            if (states[next].parameter != null && states[next].value == null) ResetTrigger(states[next].parameter);
+            foreach (StateMachineBehaviour b in Behaviours(next)) Run(b, () => b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0));
+        }
+        private bool Holds(RuntimeAnimatorController.State st)
+        {
+            int id = StringToHash(st.parameter);
+            return st.value == null ? GetBool(id) : st.value is int ? GetInteger(id) == (int)st.value : GetBool(id) == (bool)st.value;
+        }
+        private static void Run(StateMachineBehaviour b, Action call)
+        {
+            try { call(); } catch (Exception e) { Debug.LogException(e); }
+        }
     }
 
     public enum HumanBodyBones { Hips = 0, Spine = 7, Chest = 8, Neck = 9, Head = 10, LeftHand = 17, RightHand = 18 }

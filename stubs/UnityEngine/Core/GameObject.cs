@@ -301,6 +301,7 @@ namespace UnityEngine
                     if (copy[i] is Object && map.TryGetValue((Object)copy[i], out m)) copy[i] = m;
                 return copy;
             }
+            if (!cloneData && v is System.Collections.IDictionary && v.GetType().IsGenericType) return Activator.CreateInstance(v.GetType(), v); // an engine component's own table
             return cloneData && v.GetType().IsSerializable ? s_Clone.Invoke(v, null) : v;
         }
 
