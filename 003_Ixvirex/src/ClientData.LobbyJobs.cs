@@ -21,7 +21,10 @@ public partial class ClientData
         return rewards;
     }
 
-    /// <summary>use_item {"result":1,"item_id":used item,"items":[[id,num,livetime]],"backpack":..,"money":..}: a chest, lucky bag or voucher was opened.</summary>
+    /// <summary>
+    /// use_item {"result":1,"item_id":used item,"items":[[id,num,livetime]],"backpack":..,"money":..}: a chest or lucky
+    /// bag was opened (its rewards are shown), or a weapon voucher was used (the weapon page gets the changed entries).
+    /// </summary>
     private void com_use_item(string _value)
     {
         if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
@@ -32,6 +35,12 @@ public partial class ClientData
         }
         BackpackChange();
         if (Event_OnUseItem != null) Event_OnUseItem();
+        Data_Item used;
+        if (Data.Item.TryGet(json.GetStringValue("item_id", string.Empty), out used) && used.道具類別 == (int)ItemDataType.Voucher)
+        {
+            if (Event_OnUseVoucher != null) Event_OnUseVoucher(json.GetDictionaryValue("backpack"));
+            return;
+        }
         if (Event_ShowChestRewards != null) Event_ShowChestRewards(json.GetStringValue("item_id", string.Empty), ReadRewards(json));
     }
 

@@ -54,8 +54,6 @@ namespace GameServer
                 { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch", a, 4) },
                 { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
                 { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
-                { "iapp_bill_consume", Unpaid },
-                { "ios_bill_done64", Unpaid },
                 { "hinetPing", (s, a, raw) => { } },
                 { "proxyPing", (s, a, raw) => { } },
                 { "appGoBackground", (s, a, raw) => { } },
@@ -87,10 +85,6 @@ namespace GameServer
                 { "del_mail", DeleteMail },
                 { "daily_check_in", DailyCheckIn },
                 { "request_bill_options", (s, a, raw) => s.Send("set_bill_options", new JsonArray(Table("iap").Keys.Select(k => (JsonNode)k).ToArray()).ToJsonString()) },
-                { "begin_bill", Unpaid },
-                { "iapp_bill_plan", Unpaid },
-                { "finish_bill", Unpaid },
-                { "ios_bill_pre", Unpaid },
                 { "team_create", TeamCreate },
                 { "team_start", TeamStart },
                 { "member_invite", (s, a, raw) => MemberInvite(s, "member_invite", o => Str(o.Player["user"], "fuid") == Str(a, "fuid")) },
@@ -113,6 +107,7 @@ namespace GameServer
             };
             AddGuildHandlers();
             AddLobbyJobs();
+            AddStore();
             AddBattles();
         }
 
@@ -546,6 +541,7 @@ namespace GameServer
                 return r;
             });
             _s.Send("reinforce", reply.ToJsonString());
+            if (Int(reply, "result") == 1) _s.Send("wallet", new JsonObject { ["result"] = 1, ["money"] = reply["money"].DeepClone() }.ToJsonString()); // com_reinforce reads the backpack only
         }
 
         /// <summary>weapon_exchange {"item_id": weapon}: a weapon open to exchange, for the count of its pieces the item table names.</summary>
@@ -591,7 +587,7 @@ namespace GameServer
 
         /// <summary>
         /// upgrade_skill {role, skill_id, money_type}: the next skill of an order in the role's skill tree, for its gold
-        /// (or, with money_type 0, diamond) price, once the role's level allows; it replaces the order's lower skill.
+        /// (or, with money_type "diamond", diamond) price, once the role's level allows; it replaces the order's lower skill.
         /// </summary>
         private void UpgradeSkill(Session _s, JsonNode _arg, string _raw)
         {
@@ -609,7 +605,7 @@ namespace GameServer
                 var sameOrder = order.Select(k => Str(k, "pk")).ToList();
                 int had = learnt.Where(k => sameOrder.Contains(Str(k, "skill_id"))).Select(k => Int(order.First(o => Str(o, "pk") == Str(k, "skill_id")), "level")).DefaultIfEmpty(0).Max();
                 if (Int(skill, "level") != had + 1) return Fail("E0001");
-                bool diamond = Str(_arg, "money_type") == "0";
+                bool diamond = Str(_arg, "money_type") == "diamond"; // as the skill page sends it: "diamond" or "gamoney"
                 if (!Pay(p, diamond ? 0 : 1, Int(skill, diamond ? "require_diamond" : "require_gold"))) return Fail("E0014");
                 var skills = new JsonArray(learnt.Where(k => !sameOrder.Contains(Str(k, "skill_id"))).Select(k => k.DeepClone()).ToArray());
                 skills.Add(new JsonObject { ["skill_id"] = pk });
@@ -983,12 +979,6 @@ namespace GameServer
             while (reply.Count < _length - 1) reply.Add(string.Empty);
             reply.Add("not signed in");
             _s.Send(_name, reply.ToJsonString());
-        }
-
-        private void Unpaid(Session _s, JsonNode _arg, string _raw)
-        {
-            Server.Log("payment refused (unpaid): " + _raw);
-            _s.Send("begin_bill", new JsonArray(0, "unpaid").ToJsonString());
         }
     }
 }

@@ -21,7 +21,6 @@ namespace GameServer
             mHandlers["ranking_list_by_group"] = (s, a, raw) => Ranking(s, "ranking_list_by_group", Int(a, "group"));
             mHandlers["reset_mugshot"] = ResetMugshot;
             mHandlers["update_app_reward"] = AppReward;
-            mHandlers["ios_bill_done64"] = (s, a, raw) => s.Send("ios_bill_done64", Fail("E0001").ToJsonString());
             mHandlers["weapon_cbuy_info"] = (s, a, raw) => { var r = Ok(); r["continue_info"] = RenewOffers(s.Player, Str(a, "id")); s.Send("weapon_cbuy_info", r.ToJsonString()); };
             mHandlers["weapon_cbuy"] = RenewWeapon;
             mHandlers["skin_exchange"] = SkinExchange;
@@ -59,7 +58,8 @@ namespace GameServer
                 JsonNode gun = p["backpack"][key];
                 int days = Int(offer, "time_limit");
                 gun["left_type"] = days < 0 ? 0 : 1;
-                gun["left_time"] = days < 0 ? 0 : System.Math.Max(Int(gun, "left_time"), (int)Now()) + days * 86400;
+                // the gun ends at ctime + left_time: the days run on from that end, or from now once it has passed
+                gun["left_time"] = days < 0 ? 0 : System.Math.Max(Int(gun, "ctime") + Int(gun, "left_time"), (int)Now()) + days * 86400 - Int(gun, "ctime");
                 var r = Ok();
                 r["backpack"] = new JsonObject { [key] = gun.DeepClone() };
                 r["money"] = p["user"]["money"].DeepClone();
@@ -193,25 +193,34 @@ namespace GameServer
             _s.Send("buy_grocery", reply.ToJsonString());
         }
 
-        /// <summary>use_item {"id": backpack key}: a lucky bag (luckybag table) is used up and its content goes into the backpack.</summary>
+        /// <summary>
+        /// use_item {"id": backpack key[, "weapon_id"]}: one is used up. A chest or lucky bag (item_type [5, lucky bag id], the
+        /// item's first constant) gives the luckybag table's content; a weapon voucher (category 14) gives the weapon named,
+        /// one of the voucher's grade.
+        /// </summary>
         private void UseItem(Session _s, JsonNode _arg, string _raw)
         {
             string key = Str(_arg, "id");
+            if (mItems == null) mItems = Table("item");
             var bags = Table("luckybag");
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode item = p["backpack"][key];
-                JsonObject bag;
-                if (item == null || Int(item, "item_num") < 1 || !bags.TryGetValue(Str(item, "item_id"), out bag)) return Fail("E0001");
+                JsonObject row, bag = null, weapon = null;
+                if (item == null || Int(item, "item_num") < 1 || !mItems.TryGetValue(Str(item, "item_id"), out row)) return Fail("E0001");
+                if (Int(row, "道具類別") == 5) bags.TryGetValue(Str(row, "道具常數1"), out bag);
+                if (Int(row, "道具類別") == 14 && mItems.TryGetValue(Str(_arg, "weapon_id"), out weapon) && (Int(weapon, "道具類別") != 11 || Int(weapon, "品級") != Int(row, "品級"))) weapon = null;
+                if (bag == null && weapon == null) return Fail("E0001");
                 item["item_num"] = Int(item, "item_num") - 1;
                 var changed = new JsonObject { [key] = item.DeepClone() };
-                if (Int(item, "item_num") == 0) p["backpack"].AsObject().Remove(key);
+                JsonArray content = bag != null ? bag["content"].AsArray() : new JsonArray(new JsonObject { ["Value"] = Str(weapon, "Id") });
                 var items = new JsonArray();
-                foreach (JsonNode c in bag["content"].AsArray())
+                foreach (JsonNode c in content)
                 {
                     AddItem(p, Str(c, "Value"), Int(c, "Amount", 1), Int(c, "ValidDays"), changed);
                     items.Add(new JsonArray(Str(c, "Value"), Int(c, "Amount", 1), Int(c, "ValidDays") * 86400));
                 }
+                if (Int(item, "item_num") == 0) p["backpack"].AsObject().Remove(key); // after the content took new keys, not this one
                 var r = Ok();
                 r["item_id"] = Str(item, "item_id");
                 r["items"] = items;

@@ -183,7 +183,7 @@ namespace Ixvirex.Tests.Lobby
             Client.Socket_SetBillOptions -= onOptions;
             Client.Socket_BeginBill -= onBegin;
 
-            Assert.Equal(0, begun);
+            Assert.Equal(-1, begun);
             Assert.Equal(100, Client.UserData.Diamond);
         }
     }

@@ -1,3 +1,3 @@
 {"material": {"Content": [
-{"Id": "20001", "Parameter": {"Id": "20001", "WeaponType": "步槍", "ParamOptions": []}}
+{"Id": "1", "Parameter": {"Id": "1", "WeaponType": "步槍", "ParamOptions": [{"Option": "傷害力", "Levels": [{"Level": 1, "Gold": 200, "Count": 2}, {"Level": 2, "Gold": 400, "Count": 3}]}]}}
 ]}}
