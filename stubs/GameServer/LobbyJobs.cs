@@ -1,4 +1,4 @@
-// Stand-in for the game server's handlers of more lobby jobs (not available): groceries, opening lucky bags, the
+// Stand-in for the game server's handlers of more lobby jobs (not available): groceries, opening lucky bags and using vouchers, the
 // monthly card, mission rewards, the leaderboard, the head icon reset, the app-update reward,
 // invite codes, weapon renewal, skin exchange, the level-up notice after a game and the backpack refresh after a
 // serial code, answered from the

@@ -111,7 +111,14 @@ namespace Ixvirex.Tests.Lobby
             Assert.Equal(90, Client.UserData.Diamond);
             Assert.Equal(120, Client.UserData.stamina[0]);
 
+            int gold = 0, cost = 0;
+            UnityEngine.Events.UnityAction<int, int, int, string> onQuote = (r, g, d, e) => { gold = g; cost = d; };
+            Client.Socket_BuyGaMoneyAsk += onQuote;
+            // as BuyGoldPanel asks for the quote, then buys
+            LobbyWorld.Request("buy_gamoney_ask");
+            Client.Socket_BuyGaMoneyAsk -= onQuote;
             LobbyWorld.Request("buy_gamoney");
+            Assert.Equal((1000, 10), (gold, cost));
             Assert.Equal(80, Client.UserData.Diamond);
             Assert.Equal(2000, Client.UserData.Gold);
         }
