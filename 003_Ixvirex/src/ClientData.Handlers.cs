@@ -98,7 +98,7 @@ public partial class ClientData
         if (Event_DrawGasha != null) Event_DrawGasha(ok, items);
     }
 
-    /// <summary>mall_buy {"result":1,"money_type":n,"price":n,"backpack":..,"money":..}.</summary>
+    /// <summary>mall_buy {"result":1,"money_type":n,"price":n,"backpack":..,"money":..}; a free chest's also carries the "mall" with its next free time.</summary>
     private void com_mall_buy(string _value)
     {
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
@@ -106,6 +106,10 @@ public partial class ClientData
         {
             if (Event_OnMallBuyFailed != null) Event_OnMallBuyFailed();
             return;
+        }
+        if (json.ContainsKey("mall"))
+        {
+            RefreshMall(json.GetDictionaryValue("mall"));
         }
         int price = json.GetIntValue("price");
         if ((Currency)json.GetIntValue("money_type") == Currency.Diamond)

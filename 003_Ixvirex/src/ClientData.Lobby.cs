@@ -119,7 +119,7 @@ public partial class ClientData
         return list;
     }
 
-    /// <summary>mall: {"category id": {"mall id": item}}. Timed free chests start their countdown here.</summary>
+    /// <summary>mall: {"category id": {"mall id": item}}. Timed free chests start their countdown here (the free chest buttons recount).</summary>
     private void RefreshMall(Dictionary<string, object> dict)
     {
         mMallItems.Clear();
@@ -158,6 +158,10 @@ public partial class ClientData
         if (Event_OnMallRefresh != null)
         {
             Event_OnMallRefresh();
+        }
+        if (Event_OnRefreshFreeChestStatus != null)
+        {
+            Event_OnRefreshFreeChestStatus();
         }
     }
 

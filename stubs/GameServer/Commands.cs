@@ -114,6 +114,7 @@ namespace GameServer
             AddGuildHandlers();
             AddLobbyJobs();
             AddBattles();
+            AddMisc();
         }
 
         public void Handle(Session _session, string _name, string _arg)

@@ -78,6 +78,9 @@ namespace Ixvirex.Tests.Lobby
             Ixvirex.Networking.NetworkManager.Instance.WriteSocket("user_setting {\"preload\":\"1\"}");
             LobbyWorld.RunUntil(() => LobbyWorld.Me["setting"] != null && LobbyWorld.Me["user"]["guide"].AsObject().Count == 1);
             Assert.Equal("1", (string)LobbyWorld.Me["setting"]["preload"]);
+            // the player's data of the next start carries the guide back: that page's guide is not shown again
+            LobbyWorld.Request("get_player_initial_data");
+            Assert.True(Client.UserData.guide.member);
         }
 
         [Fact]
