@@ -87,7 +87,33 @@ public static class Host
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
+            LobbyPages(lobby);
         }, typeof(Lobby));
+    }
+
+    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission pages, and a blank panel for each
+    /// page whose panel is not built here (their art and assets are not here), so a page switch finds a page.</summary>
+    private static void LobbyPages(GameObject lobby)
+    {
+        var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
+        {
+            { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
+            { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
+        };
+        var pages = new UnityEngine.UI.PanelEx[(int)LobbyPage.ChooseGuild + 1];
+        pages[(int)LobbyPage.Main] = lobby.GetComponentInChildren<MainMenuPanel>(true);
+        for (int i = 0; i < pages.Length; i++)
+        {
+            if (pages[i] != null) continue;
+            Type panel;
+            if (!panels.TryGetValue((LobbyPage)i, out panel)) panel = typeof(UnityEngine.UI.PanelEx);
+            GameObject page = new GameObject(((LobbyPage)i).ToString(), typeof(RectTransform));
+            page.transform.SetParent(lobby.transform, false);
+            page.AddComponent(panel);
+            foreach (Component c in page.GetComponents<Component>()) PlaceholderFill.Fill(c);
+            pages[i] = page.GetComponent<UnityEngine.UI.PanelEx>();
+        }
+        typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
 
     private static GameObject Scene(string root, params Type[] components) { return Scene(root, null, components); }
