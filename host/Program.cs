@@ -77,11 +77,12 @@ public static class Host
         SceneTable.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1), components));
     }
 
-    /// <summary>The lobby with the panels its start reaches; the arrays its art fills (chests, menu notices, rank groups).</summary>
+    /// <summary>The lobby with the panels its start reaches, its modals and pages; the arrays its art fills (chests, menu notices, rank groups).</summary>
     private static void Lobby2()
     {
         Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
         Scene("ChatPanel", typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
+        LobbyModals();
         Scene("Lobby", lobby =>
         {
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
@@ -91,13 +92,12 @@ public static class Host
         }, typeof(Lobby));
     }
 
-    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission pages, and a blank panel for each
+    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission list, and a blank panel for each
     /// page whose panel is not built here (their art and assets are not here), so a page switch finds a page.</summary>
     private static void LobbyPages(GameObject lobby)
     {
         var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
         {
-            { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
             { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
         };
         var pages = new UnityEngine.UI.PanelEx[(int)LobbyPage.ChooseGuild + 1];
@@ -107,13 +107,37 @@ public static class Host
             if (pages[i] != null) continue;
             Type panel;
             if (!panels.TryGetValue((LobbyPage)i, out panel)) panel = typeof(UnityEngine.UI.PanelEx);
-            GameObject page = new GameObject(((LobbyPage)i).ToString(), typeof(RectTransform));
-            page.transform.SetParent(lobby.transform, false);
-            page.AddComponent(panel);
-            foreach (Component c in page.GetComponents<Component>()) PlaceholderFill.Fill(c);
-            pages[i] = page.GetComponent<UnityEngine.UI.PanelEx>();
+            pages[i] = (UnityEngine.UI.PanelEx)Child(lobby, ((LobbyPage)i).ToString(), panel);
         }
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
+    }
+
+    /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry) and the scene's
+    /// team-invite panel.</summary>
+    private static void LobbyModals()
+    {
+        Debug.Log("[host] scene " + Application.loadedLevelName + ": LobbyModal");
+        GameObject modals = new GameObject("LobbyModal");
+        modals.SetActive(false);
+        modals.AddComponent<LobbyModal>();
+        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel" })
+        {
+            var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Component inScene = UnityEngine.Object.FindObjectOfType(field.FieldType) as Component;
+            field.SetValue(modals.GetComponent<LobbyModal>(), inScene != null ? inScene : Child(modals, dialog, field.FieldType));
+        }
+        modals.SetActive(true);
+    }
+
+    /// <summary>A UI child holding a script, its serialized fields given placeholders (Awake runs when the scene root is
+    /// switched on).</summary>
+    private static Component Child(GameObject parent, string name, Type script)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        go.AddComponent(script);
+        foreach (Component c in go.GetComponents<Component>()) PlaceholderFill.Fill(c);
+        return go.GetComponent(script);
     }
 
     private static GameObject Scene(string root, params Type[] components) { return Scene(root, null, components); }
