@@ -2,7 +2,6 @@
 // of a free-chest category item at no price), the rating prompt after a won stage and its answer (evaluation_done),
 // and what the client reports without waiting for a reply (user_setting, client_log, log), kept in the player's record.
 using System;
-using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
