@@ -110,6 +110,7 @@ namespace GameServer
             AddSocialJobs();
             AddStore();
             AddBattles();
+            AddMisc();
         }
 
         public void Handle(Session _session, string _name, string _arg)
