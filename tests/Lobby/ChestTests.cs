@@ -31,14 +31,14 @@ namespace Ixvirex.Tests.Lobby
         public void FreeChestIsTakenOnceItsTimeHasComeThenWaitsItsCooldown()
         {
             MallItemData chest = StoreModel.GetAvailableFreeChest();
-            Assert.Equal("90001", chest.ItemId);
+            Assert.Equal("90002", chest.ItemId);
             string early = "mall_buy " + JsonTools.ToJson(new Ixvirex.UI.Lobby.Store.StoreBuyDataJson { idx = chest.Id, item_id = chest.ItemId, item_num = "1", price = 0, money_type = -1, item_livetime = "-1" });
 
             var wait = Client.WaitCommand("mall_buy");
             StoreModel.GetFreeChest();
             LobbyWorld.RunUntil(() => wait.IsDone);
-            Assert.Equal(1, Client.GetItemCountInBackpack("90001"));
-            Assert.InRange(Client.FreeChestCD["90001"] - Client.NowUnixTime, 14000, 14400);
+            Assert.Equal(1, Client.GetItemCountInBackpack("90002"));
+            Assert.InRange(Client.FreeChestCD["90002"] - Client.NowUnixTime, 14000, 14400);
             Assert.Null(StoreModel.GetAvailableFreeChest());
 
             // a claim before the cooldown has passed (as a page still showing the chest as ready would send) is refused
@@ -48,7 +48,7 @@ namespace Ixvirex.Tests.Lobby
             LobbyWorld.Request(early);
             Client.Event_OnMallBuyFailed -= onFailed;
             Assert.True(refused);
-            Assert.Equal(1, Client.GetItemCountInBackpack("90001"));
+            Assert.Equal(1, Client.GetItemCountInBackpack("90002"));
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Ixvirex.Tests.Lobby
                 Field<Button>(info, "m_FreeChestButton").onClick.Invoke();
                 LobbyWorld.RunUntil(() => wait.IsDone);
                 LobbyWorld.RunUntil(() => status.text != "點擊至商城領取!");
-                Assert.Equal(1, Client.GetItemCountInBackpack("90001"));
+                Assert.Equal(1, Client.GetItemCountInBackpack("90002"));
                 Assert.Equal(new Color(1f, 180 / 255f, 0f), status.color); // counting down
             }
             finally
