@@ -59,8 +59,10 @@ public static class Host
                 places[i].SetParent(skills.transform, false);
             }
             typeof(GameSkillUI).GetField("m_SkillButtonPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(skills, places);
+            BattleUIParts(ui);
             return ui;
         });
+        BattleUIPrefabs();
         foreach (string model in Models)
             SceneTable.RegisterPrefab(model, () => RoleModel(model));
         foreach (string model in Weapons)
@@ -100,7 +102,116 @@ public static class Host
             }
             typeof(SpawnPointManager).GetField(team, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(spawns, points);
         }
-        typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns });
+        typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns, ItemPoints(world) });
+    }
+
+    /// <summary>The map's item points (four, between the teams) and their manager, which puts a pickup on each.</summary>
+    private static ItemPointManager ItemPoints(GameObject world)
+    {
+        GameObject root = new GameObject("ItemPointManager");
+        root.SetActive(false);
+        root.transform.SetParent(world.transform, false);
+        var points = new System.Collections.Generic.List<ItemPoint>();
+        for (int i = 0; i < 4; i++)
+        {
+            ItemPoint point = new GameObject("ItemPoint" + i, typeof(ItemPoint)).GetComponent<ItemPoint>();
+            point.transform.SetParent(root.transform, false);
+            point.transform.position = new Vector3(i * 2, 0, 0);
+            SetField(point, "m_ID", i + 1);
+            points.Add(point);
+        }
+        ItemPointManager items = root.AddComponent<ItemPointManager>();
+        SetField(items, "m_ItemPointList", points);
+        root.SetActive(true);
+        return items;
+    }
+
+    /// <summary>The battle UI's parts its scripts reach beyond the placeholders: score backgrounds and digits, sights,
+    /// the shield's block, the emote button sample, the retry button of the result's reward page.</summary>
+    private static void BattleUIParts(GameObject ui)
+    {
+        UIManager manager = ui.GetComponent<UIManager>();
+        Texture2D blank = new Texture2D(2, 2);
+        Sprite[] digits = new Sprite[10];
+        for (int i = 0; i < digits.Length; i++)
+            digits[i] = Sprite.Create(blank, new Rect(0, 0, 2, 2), Vector2.zero);
+        SetField(manager, "m_NumberSpriteSet", digits);
+        GameObject shield = new GameObject("PlayerShield", typeof(RectTransform), typeof(UI_PlayerShield));
+        shield.transform.SetParent(ui.transform, false);
+        GameObject block = new GameObject("ShieldBlockUnit", typeof(RectTransform), typeof(UnityEngine.UI.LayoutElement), typeof(Ixvirex.UI.Game.ShieldBlockUnit));
+        block.transform.SetParent(shield.transform, false);
+        SetField(shield.GetComponent<UI_PlayerShield>(), "m_ShieldBlockUnit", block);
+        SetField(manager, "m_PlayerShield", shield.GetComponent<UI_PlayerShield>());
+
+        GameScoreUI score = ui.GetComponentInChildren<GameScoreUI>(true);
+        PlaceholderFill.FillArray(score, "m_BGs", 2);
+        foreach (string side in new[] { "m_StageScoreAlly", "m_StageScoreEnemy" })
+        {
+            var places = new System.Collections.Generic.List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 3; i++)
+            {
+                places.Add(new GameObject(side + i, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+                places[i].transform.SetParent(score.transform, false);
+            }
+            SetField(score, side, places);
+        }
+
+        GameWeaponUI weapon = ui.GetComponentInChildren<GameWeaponUI>(true);
+        var sights = new System.Collections.Generic.List<UISightBase>();
+        foreach (Type t in new[] { typeof(UISight_Common), typeof(UISight_Duc), typeof(UISight_Fox) })
+        {
+            UISightBase sight = (UISightBase)new GameObject(t.Name, typeof(RectTransform), t).GetComponent(t);
+            sight.transform.SetParent(weapon.transform, false);
+            foreach (string circle in new[] { "m_InnerCircle", "m_OuterCircle" })
+            {
+                GameObject image = new GameObject(circle, typeof(RectTransform), typeof(UnityEngine.UI.Image));
+                image.transform.SetParent(sight.transform, false);
+                SetField(sight, circle, image.GetComponent<UnityEngine.UI.Image>());
+            }
+            sights.Add(sight);
+        }
+        SetField(weapon, "m_Sight", sights);
+
+        GameEmoUI emo = ui.GetComponentInChildren<GameEmoUI>(true);
+        GameObject sample = new GameObject("EmoButtonSample", typeof(RectTransform), typeof(CustomButton), typeof(SlideButton));
+        sample.transform.SetParent(emo.transform, false);
+        SetField(emo, "m_EmoButtonSample", sample.GetComponent<SlideButton>());
+
+        // the result panel's reward page and its retry button lie deeper than placeholders reach
+        PlaceholderFill.Fill(manager);
+        foreach (Ixvirex.UI.Game.AgainButtonTimer again in ui.GetComponentsInChildren<Ixvirex.UI.Game.AgainButtonTimer>(true))
+            PlaceholderFill.Fill(again);
+    }
+
+    /// <summary>The prefabs the battle's UI and map load beside the UI root: modals, the skill hint, the path finder, the
+    /// item point's pickup, the escorted target and its model, the modes' UIs.</summary>
+    private static void BattleUIPrefabs()
+    {
+        Prefab("Prefabs/UI/Lobby/Store/Modal/ChestAnimModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ChestAnimModal));
+        Prefab("Prefabs/UI/Lobby/Item/RewardItemsModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.RewardItemsModal));
+        Prefab("Prefabs/UI/Lobby/Modal/LoadingModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.LoadingModal));
+        Prefab("Prefabs/UI/Lobby/Modal/ConnectionRetry", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ConnectionRetry));
+        SceneTable.RegisterPrefab("Prefabs/Tutorials/TutorialSkillHint", () =>
+        {
+            GameObject hint = new GameObject("TutorialSkillHint", typeof(RectTransform), typeof(Ixvirex.Tutorials.Game.SkillHint));
+            PlaceholderFill.FillArray(hint.GetComponent<Ixvirex.Tutorials.Game.SkillHint>(), "m_SkillTitles", 3);
+            PlaceholderFill.FillArray(hint.GetComponent<Ixvirex.Tutorials.Game.SkillHint>(), "m_SkillDescriptions", 3);
+            return hint;
+        });
+        Prefab("Prefabs/AI/AStarPathFinder", typeof(AstarPath));
+        Prefab(ItemPointManager.ITEM_EFFECT_NAME, typeof(SphereCollider), typeof(MapItem));
+        Prefab("Prefabs/EscortTargetPrefab", typeof(EscortTargetController));
+        Prefab("escort_target_01", typeof(EscortTargetEff));
+        Prefab("Prefabs/UI/Game/GameMode/OccupyMode/OccupyModeUI", typeof(RectTransform), typeof(OccupyModeUI));
+        Prefab("Prefabs/UI/Game/GameMode/DeathMatchMode/DeathMatchUI", typeof(RectTransform), typeof(DeathMatchUI));
+    }
+
+    private static void SetField(object o, string name, object value)
+    {
+        System.Reflection.FieldInfo f = null;
+        for (Type t = o.GetType(); f == null; t = t.BaseType)
+            f = t.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+        f.SetValue(o, value);
     }
 
     private static void Prefab(string path, params Type[] components)
