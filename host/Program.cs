@@ -38,16 +38,18 @@ public static class Host
     {
         Prefab("Prefabs/GameLoadingPanelPVE", typeof(RectTransform), typeof(GameLoadingPanel_PVE));
         Prefab("Prefabs/GameLoadingPanelPVP", typeof(RectTransform), typeof(GameLoadingPanel_PVP));
-        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager));
+        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager), typeof(InteractionManager));
         Prefab("Prefabs/CameraControlManager", typeof(CameraControlManager));
         Prefab("Prefabs/Status");
         Prefab("Prefabs/PlayerPrefab", typeof(CharacterController), typeof(RoleController));
+        Prefab("Prefabs/RivalPrefab", typeof(CharacterController), typeof(RivalController));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
         {
             GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
                 typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
+            PlaceholderFill.FillArray(ui.GetComponentInChildren<GameScoreUI>(), "m_BGs", 2);
             return ui;
         });
     }
@@ -77,7 +79,7 @@ public static class Host
         SceneTable.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1), components));
     }
 
-    /// <summary>The lobby with the panels its start reaches; the arrays its art fills (chests, menu notices, rank groups).</summary>
+    /// <summary>The lobby with the panels its start reaches; the arrays its art fills (chests, menu notices, rank groups, a page for each LobbyPage).</summary>
     private static void Lobby2()
     {
         Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
@@ -87,6 +89,7 @@ public static class Host
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
+            PlaceholderFill.FillArray(lobby.GetComponent<Lobby>(), "m_Pages", (int)System.Linq.Enumerable.Max((LobbyPage[])Enum.GetValues(typeof(LobbyPage))) + 1);
         }, typeof(Lobby));
     }
 

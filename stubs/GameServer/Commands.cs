@@ -99,11 +99,10 @@ namespace GameServer
                 { "join_team_by_invite_code", (s, a, raw) => TeamJoin(s, a, "join_team_by_invite_code") },
                 { "waiting_cancel", (s, a, raw) => CancelWait(s, "waiting_cancel") },
                 { "match_cancel", (s, a, raw) => CancelWait(s, "match_cancel") },
-                { "team_leave", (s, a, raw) => { if (s.Room != null) s.Room.Leave(s); s.Send("team_leave", Ok().ToJsonString()); } },
                 { "player_set", (s, a, raw) => { if (s.Room != null) { s.Room.Set(s, a); SendTeamInfo(s.Room); } } },
                 { "ready_start", ReadyStart },
                 { "start_loading", StartLoading },
-                { "loading_progress", (s, a, raw) => { if (s.Room != null) s.Room.Others(s, "loading_progress", new JsonObject { [s.Room.RidOf(s).ToString()] = Int(a, "progress") }); } },
+                { "loading_progress", (s, a, raw) => { if (s.Room != null) s.Room.Others(s, "loading_progress", new JsonObject { [s.Room.RidOf(s).ToString()] = a == null || a["progress"] == null ? 0 : a["progress"].DeepClone() }); } },
                 { "loading_complete", (s, a, raw) => AllThen(s, "loaded", m => m.Send("scene_transition", Ok().ToJsonString())) },
                 { "scene_transition", (s, a, raw) => { } },
                 { "player_info", PlayerInfo },
@@ -114,6 +113,8 @@ namespace GameServer
             AddGuildHandlers();
             AddLobbyJobs();
             AddBattles();
+            AddRoomJobs();
+            AddBattleEvents();
         }
 
         public void Handle(Session _session, string _name, string _arg)

@@ -211,7 +211,7 @@ namespace GameServer
                 ["testServer"] = b + "/serverlist.php",
                 ["crcCheck"] = 0,
                 ["bundle_mapping"] = new JsonArray(new JsonObject { ["ver"] = "0", ["bundle"] = "v1" }),
-                ["exerciseMap"] = new JsonObject { ["1"] = new JsonArray("mp_1002"), ["8"] = new JsonArray("mp_1002") },
+                ["exerciseMap"] = new JsonObject { ["1"] = new JsonArray("mp_1002", "mp_2001"), ["8"] = new JsonArray("mp_1002") },
             };
         }
 

@@ -39,21 +39,101 @@ namespace GameServer
             if (room.Mode != 4 && room.Mode != 7) SendTeamInfo(room);
         }
 
-        /// <summary>team_info: the members with their roles and ready marks, all in the first team.</summary>
+        private void AddRoomJobs()
+        {
+            mHandlers["team_leave"] = TeamLeave;
+            mHandlers["team_kick"] = TeamKick;
+            mHandlers["team_set"] = TeamSet;
+            mHandlers["team_change"] = TeamChange;
+            mHandlers["team_refuse"] = (s, a, raw) => s.Send("team_refuse", Ok().ToJsonString());
+            mHandlers["get_team_invite_code"] = TeamInviteCode;
+        }
+
+        /// <summary>team_leave: the member leaves; those who stay get the team without it.</summary>
+        private void TeamLeave(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room != null) room.Leave(_s);
+            _s.Send("team_leave", Ok().ToJsonString());
+            if (room != null && room.All().Length > 0) SendTeamInfo(room);
+        }
+
+        /// <summary>team_kick {fuid}: the host sends a member out (kicked_from_team); the others get the team without it.</summary>
+        private void TeamKick(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            Session target = room == null ? null : room.All().FirstOrDefault(m => m != _s && Str(m.Player["user"], "fuid") == Str(_arg, "fuid"));
+            if (target == null || room.All()[0] != _s)
+            {
+                _s.Send("team_kick", Fail("E0001").ToJsonString());
+                return;
+            }
+            room.Leave(target);
+            target.Send("kicked_from_team", Ok().ToJsonString());
+            _s.Send("team_kick", Ok().ToJsonString());
+            SendTeamInfo(room);
+        }
+
+        /// <summary>team_set {map}: the host picks the room's map; every member gets it in team_info.</summary>
+        private void TeamSet(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null || room.All()[0] != _s || Str(_arg, "map").Length == 0)
+            {
+                _s.Send("team_set", Fail("E0001").ToJsonString());
+                return;
+            }
+            room.Map = Str(_arg, "map");
+            _s.Send("team_set", Ok().ToJsonString());
+            SendTeamInfo(room);
+        }
+
+        /// <summary>team_change: the member goes over to the other side of a custom room.</summary>
+        private void TeamChange(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null)
+            {
+                _s.Send("team_change", Fail("E0001").ToJsonString());
+                return;
+            }
+            room.Set(_s, new JsonObject { ["team"] = room.Pick(_s, "team") == "1" ? "0" : "1" });
+            _s.Send("team_change", Ok().ToJsonString());
+            SendTeamInfo(room);
+        }
+
+        /// <summary>
+        /// get_team_invite_code: the room's code and the join-team link that carries it (act 1, value the code), for the
+        /// share text (localization key, "{{url}}" filled from args).
+        /// </summary>
+        private void TeamInviteCode(Session _s, JsonNode _arg, string _raw)
+        {
+            if (_s.Room == null)
+            {
+                _s.Send("get_team_invite_code", Fail("E0001").ToJsonString());
+                return;
+            }
+            var r = Ok();
+            r["localization"] = "sns邀請/網址";
+            r["args"] = new JsonObject { ["code"] = _s.Room.Id, ["url"] = mServer.BaseUrl + "/team?act=1&value=" + _s.Room.Id };
+            _s.Send("get_team_invite_code", r.ToJsonString());
+        }
+
+        /// <summary>team_info: the members (the host first) with their roles and ready marks, and the fuids of each side.</summary>
         private void SendTeamInfo(Room _room)
         {
             var members = new JsonArray();
-            var fuids = new JsonArray();
+            var teams = new JsonArray(new JsonArray(), new JsonArray());
             foreach (Session m in _room.All())
             {
                 members.Add(new JsonObject { ["fuid"] = Str(m.Player["user"], "fuid"), ["name"] = Str(m.Player["user"], "name"), ["role"] = _room.Pick(m, "role"),
                     ["skin"] = _room.Pick(m, "skin"), ["ready"] = _room.Pick(m, "ready") == "1" ? 1 : 0 });
-                fuids.Add(Str(m.Player["user"], "fuid"));
+                teams[_room.Pick(m, "team") == "1" ? 1 : 0].AsArray().Add(Str(m.Player["user"], "fuid"));
             }
             var info = Ok();
             info["members"] = members;
             info["map"] = _room.Map;
-            info["team"] = new JsonArray(fuids);
+            info["team"] = teams;
             _room.Others(null, "team_info", info);
         }
 
@@ -107,11 +187,12 @@ namespace GameServer
         private JsonObject Battle(Room _room)
         {
             var players = new JsonObject();
-            var teams = new JsonArray(new JsonArray(), new JsonArray());
+            // the sides are teams 1 and 2 (the array's index; 0 is no side)
+            var teams = new JsonArray(new JsonArray(), new JsonArray(), new JsonArray());
             foreach (Session m in _room.All())
             {
                 players[_room.RidOf(m).ToString()] = Fighter(_room, m);
-                teams[_room.Pick(m, "team") == "1" ? 1 : 0].AsArray().Add(_room.RidOf(m));
+                teams[_room.Pick(m, "team") == "1" ? 2 : 1].AsArray().Add(_room.RidOf(m));
             }
             return new JsonObject { ["players"] = players, ["team"] = teams };
         }
@@ -135,7 +216,7 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null) return;
             JsonObject r = Battle(room);
-            r["ccs"] = 0;
+            r["ccs"] = 1;
             r["poke"] = 0;
             r["muteVoiceChat"] = 0;
             r["target"] = 0;
@@ -146,7 +227,8 @@ namespace GameServer
             AllThen(_s, "info", m => System.Threading.Tasks.Task.Delay(3000).ContinueWith(t =>
             {
                 m.Send("game_begin", new JsonObject { ["result"] = 1, ["mode"] = room.Mode, ["reconnected"] = 0, ["multi_play_times"] = 1,
-                    ["winningScore"] = 10, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
+                    ["winningScore"] = WINNING_SCORE, ["remainingTime"] = Room.GAME_SECONDS }.ToJsonString());
+                BeginFight(room);
                 System.Threading.Tasks.Task.Delay(Room.GAME_SECONDS * 1000).ContinueWith(u => { if (m.Room == room) Final(room, m); });
             }));
         }
@@ -183,8 +265,10 @@ namespace GameServer
             {
                 foreach (Session m in other.All())
                 {
+                    JsonObject picks = other.PicksOf(m);
                     other.Leave(m);
                     room.Join(m);
+                    room.Set(m, picks);
                     room.Set(m, new JsonObject { ["team"] = "1" });
                 }
                 Match(room);
@@ -332,13 +416,22 @@ namespace GameServer
         private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10;
 
         /// <summary>
-        /// game_over, then final: the server counts no kills, so every team ends even; each member is paid for taking
-        /// part (gold and experience into the record).
+        /// game_over, then final: the side with the higher score wins (1), the other loses (-1), even scores tie (0), with
+        /// each fighter's kills and deaths; each member is paid for taking part (gold and experience into the record).
         /// </summary>
         private void Final(Room _room, Session _m)
         {
+            Fight fight = FightOf(_room);
+            int[] score = new int[2];
+            if (fight != null)
+                lock (fight)
+                {
+                    fight.Over = true;
+                    fight.Score.CopyTo(score, 0);
+                }
             _m.Send("game_over", Ok().ToJsonString());
-            var personal = new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
+            var personal = fight != null ? (JsonArray)Personal(fight)["data"].DeepClone()
+                : new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
             mServer.Players.Change(_m.Player, p =>
             {
                 JsonObject user = (JsonObject)p["user"];
@@ -349,7 +442,7 @@ namespace GameServer
             _m.Send("final", new JsonObject
             {
                 ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
-                ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 0, ["result"] = 0 }, new JsonObject { ["team"] = 1, ["result"] = 0 }),
+                ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 1, ["result"] = Math.Sign(score[0] - score[1]) }, new JsonObject { ["team"] = 2, ["result"] = Math.Sign(score[1] - score[0]) }),
                 ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = 0, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
             }.ToJsonString());
         }
@@ -428,7 +521,8 @@ namespace GameServer
         private static int sNextId = 1000;
         public readonly string Id;
         public readonly int Mode, Chapter, Section;
-        public readonly string Map, Role;
+        public readonly string Role;
+        public string Map;
         public readonly List<Session> Members = new List<Session>();
 
         public const int WAIT_SECONDS = 10;
@@ -514,6 +608,19 @@ namespace GameServer
                 if (!mPicks.ContainsKey(_s)) mPicks[_s] = new Dictionary<string, string>();
                 foreach (var kv in _values.AsObject())
                     if (kv.Value is JsonValue) mPicks[_s][kv.Key] = kv.Value.ToString();
+            }
+        }
+
+        /// <summary>All of a member's choices and marks, to take along to another room.</summary>
+        public JsonObject PicksOf(Session _s)
+        {
+            lock (Members)
+            {
+                Dictionary<string, string> picks;
+                var o = new JsonObject();
+                if (mPicks.TryGetValue(_s, out picks))
+                    foreach (var kv in picks) o[kv.Key] = kv.Value;
+                return o;
             }
         }
 

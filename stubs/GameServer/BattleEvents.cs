@@ -1,0 +1,165 @@
+// Stand-in for the game server's PvP battle rules (not available): each fighter's hp, kills and deaths and the teams'
+// scores, from game_begin to the final. A client's hit takes its weapon's attack (the item table) from each foe it
+// names (hp); a fighter brought to 0 is killed (kill, personal), revived after a wait (revive), and scores for the
+// killer's team where kills count (Assault, DoA: score, the battle ends at the winning score). In Death Match nobody
+// is revived: a side with no one left loses the round (changeRound, score); all come back for the next, and the
+// first to win ROUNDS_TO_WIN rounds wins the battle. Occupy's point (capturePoint) and Death Match's base points
+// (basePoint) are given at the start; the battle's state (gameState) is sent on the server's clock.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    internal sealed partial class Commands
+    {
+        public const int WINNING_SCORE = 10, ROUNDS_TO_WIN = 2, REVIVE_SECONDS = 3, STATE_SECONDS = 5;
+        private static readonly Dictionary<Room, Fight> sFights = new Dictionary<Room, Fight>();
+
+        /// <summary>A room's battle: every fighter's hp, team, kills and deaths (by rid), the two teams' scores.</summary>
+        private sealed class Fight
+        {
+            public readonly Dictionary<int, int> Hp = new Dictionary<int, int>(), MaxHp = new Dictionary<int, int>(), Team = new Dictionary<int, int>(),
+                Kills = new Dictionary<int, int>(), Deaths = new Dictionary<int, int>();
+            public readonly int[] Score = new int[2];
+            public DateTime End;
+            public bool Over;
+        }
+
+        private void AddBattleEvents()
+        {
+            mHandlers["hit"] = Hit;
+        }
+
+        private static Fight FightOf(Room _room)
+        {
+            Fight f;
+            lock (sFights) return _room != null && sFights.TryGetValue(_room, out f) ? f : null;
+        }
+
+        /// <summary>At game_begin (once a room): the fighters at full hp, the mode's points, and the clock's gameState.</summary>
+        private void BeginFight(Room _room)
+        {
+            var fight = new Fight { End = DateTime.UtcNow.AddSeconds(Room.GAME_SECONDS) };
+            lock (sFights)
+            {
+                if (sFights.ContainsKey(_room)) return;
+                sFights[_room] = fight;
+            }
+            foreach (Session m in _room.All())
+            {
+                int rid = _room.RidOf(m);
+                fight.MaxHp[rid] = fight.Hp[rid] = (int)Fighter(_room, m)["maxHP"];
+                fight.Team[rid] = _room.Pick(m, "team") == "1" ? 1 : 0;
+                fight.Kills[rid] = fight.Deaths[rid] = 0;
+            }
+            if (_room.Mode == 8)
+                _room.Others(null, "capturePoint", new JsonObject { ["id"] = 1, ["status"] = 1,
+                    ["extra"] = new JsonObject { ["model"] = "EF_BlueMineral01", ["timeLength"] = 60, ["speedupFactor"] = 1, ["position"] = new JsonArray(0, 0, 0), ["radius"] = 5 } });
+            if (_room.Mode == 10)
+                _room.Others(null, "basePoint", new JsonObject { ["points"] = new JsonArray(new[] { 0, 1 }.Select(t => (JsonNode)new JsonObject
+                    { ["id"] = t + 1, ["rid"] = 0, ["hp"] = 0, ["maxHP"] = 0, ["team"] = t + 1, ["extra"] = new JsonObject { ["model"] = "EF_MineralStove01" } }).ToArray()) });
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (!fight.Over && _room.All().Length > 0)
+                {
+                    await System.Threading.Tasks.Task.Delay(STATE_SECONDS * 1000);
+                    if (!fight.Over) _room.Others(null, "gameState", GameState(fight));
+                }
+            });
+        }
+
+        /// <summary>gameState: the scores, each fighter's record and hp, the time left.</summary>
+        private static JsonObject GameState(Fight _fight)
+        {
+            lock (_fight)
+                return new JsonObject
+                {
+                    ["score"] = Scores(_fight), ["personal"] = Personal(_fight),
+                    ["player"] = new JsonArray(_fight.Hp.Select(kv => (JsonNode)new JsonObject { ["who"] = kv.Key, ["hp"] = kv.Value }).ToArray()),
+                    ["remainingTime"] = Math.Max(0, (int)(_fight.End - DateTime.UtcNow).TotalSeconds),
+                };
+        }
+
+        private static JsonObject Scores(Fight _fight)
+        {
+            return new JsonObject { ["data"] = new JsonArray(new JsonObject { ["team"] = 1, ["score"] = _fight.Score[0] }, new JsonObject { ["team"] = 2, ["score"] = _fight.Score[1] }) };
+        }
+
+        private static JsonObject Personal(Fight _fight)
+        {
+            return new JsonObject { ["data"] = new JsonArray(_fight.Hp.Keys.Select(rid => (JsonNode)new JsonObject
+                { ["who"] = rid, ["kills"] = _fight.Kills[rid], ["deaths"] = _fight.Deaths[rid], ["assist"] = 0, ["score"] = _fight.Kills[rid] }).ToArray()) };
+        }
+
+        /// <summary>hit {who, item | skillID, hits: [rid], origin, hitPosition}: the weapon's attack off each living foe named.</summary>
+        private void Hit(Session _s, JsonNode _arg, string _raw)
+        {
+            Fight fight = FightOf(_s.Room);
+            int who = Int(_arg, "who");
+            JsonObject weapon;
+            Table("item").TryGetValue(Str(_arg, "item"), out weapon);
+            int damage = Int(weapon, "攻擊力");
+            var hits = new JsonArray();
+            var killed = new List<int>();
+            if (fight == null || damage <= 0 || !(_arg["hits"] is JsonArray)) return;
+            lock (fight)
+            {
+                if (fight.Over || !fight.Hp.ContainsKey(who) || fight.Hp[who] <= 0) return;
+                foreach (JsonNode v in _arg["hits"].AsArray())
+                {
+                    int victim = (int)v;
+                    if (!fight.Hp.ContainsKey(victim) || fight.Hp[victim] <= 0 || fight.Team[victim] == fight.Team[who]) continue;
+                    fight.Hp[victim] = Math.Max(0, fight.Hp[victim] - damage);
+                    hits.Add(new JsonObject { ["target"] = victim, ["patch"] = -damage, ["result"] = fight.Hp[victim] });
+                    if (fight.Hp[victim] == 0) killed.Add(victim);
+                }
+            }
+            if (hits.Count == 0) return;
+            _s.Room.Others(null, "hp", new JsonObject { ["who"] = who, ["hits"] = hits });
+            foreach (int victim in killed) Kill(_s.Room, fight, who, victim);
+        }
+
+        /// <summary>A fighter brought to 0 hp: the kill, the records, the score or the round, and the revive or the end.</summary>
+        private void Kill(Room _room, Fight _fight, int _who, int _victim)
+        {
+            int team = _fight.Team[_who];
+            bool roundOver = false, won;
+            lock (_fight)
+            {
+                _fight.Kills[_who]++;
+                _fight.Deaths[_victim]++;
+                if (_room.Mode == 1 || _room.Mode == 3) _fight.Score[team]++;
+                if (_room.Mode == 10 && _fight.Hp.All(kv => _fight.Team[kv.Key] == team || kv.Value == 0))
+                {
+                    roundOver = true;
+                    _fight.Score[team]++;
+                }
+                won = _fight.Score[team] >= (_room.Mode == 10 ? ROUNDS_TO_WIN : WINNING_SCORE) && (_room.Mode == 10 || _room.Mode == 1 || _room.Mode == 3);
+            }
+            _room.Others(null, "kill", new JsonObject { ["who"] = _who, ["victim"] = _victim, ["serial"] = _fight.Kills[_who], ["timeout"] = _room.Mode == 10 ? 0 : REVIVE_SECONDS });
+            _room.Others(null, "personal", Personal(_fight));
+            if (_room.Mode == 10 && roundOver) _room.Others(null, "changeRound", new JsonObject { ["team"] = team + 1 });
+            if (_room.Mode == 1 || _room.Mode == 3 || roundOver) _room.Others(null, "score", Scores(_fight));
+            if (won)
+            {
+                foreach (Session m in _room.All()) Final(_room, m);
+                return;
+            }
+            if (_room.Mode == 10 && !roundOver) return;
+            System.Threading.Tasks.Task.Delay(REVIVE_SECONDS * 1000).ContinueWith(t =>
+            {
+                foreach (int rid in _room.Mode == 10 ? _fight.Hp.Keys.ToArray() : new[] { _victim })
+                {
+                    lock (_fight)
+                    {
+                        if (_fight.Over) return;
+                        _fight.Hp[rid] = _fight.MaxHp[rid];
+                    }
+                    _room.Others(null, "revive", new JsonObject { ["who"] = rid, ["hp"] = _fight.MaxHp[rid] });
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System.Linq;
+using Ixvirex.Tests.Lobby;
+using Ixvirex.Tutorials;
+using UnityEngine;
+using Xunit;
+
+namespace Ixvirex.Tests.Battle
+{
+    /// <summary>The server's battle events from its room state, applied by the mode's logic: this player against a second one (its own connection).</summary>
+    public class BattleEventTests : System.IDisposable
+    {
+        public BattleEventTests()
+        {
+            LobbyWorld.Enter();
+            Host.Setup();
+            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            ClientData.Instance.Final = null;
+        }
+
+        public void Dispose()
+        {
+            SinglePlayTests.Leave();
+        }
+
+        /// <summary>This player's room and the peer's are matched against each other; both load and the battle begins. The peer's rid.</summary>
+        static int Fight(GameMode _mode, Peer _peer)
+        {
+            RoleData role = ClientData.Instance.Roles["ace"];
+            var create = new CTeamCreate { mode = (int)_mode, weapon = role.Gun, role = role.Name, skin = role.Skin, friend = string.Empty, nteam = 2, team_size = 4, region = 1, map = "mp_1002" };
+            SocketRequestFactory.Create(SocketReqMode.Default, "team_create " + JsonTools.ToJson(create)).Send();
+            LobbyWorld.RunUntil(() => TeamInfo.Instance.IsTeamCreated);
+            bool waiting = false;
+            ClientData.Instance.WaitCommand("waiting_start").Event_OnDone += (c, v) => waiting = true;
+            CreateGameHelper.Battle();
+            LobbyWorld.RunUntil(() => waiting);
+            // the peer's room of the same mode, all ready: the waiting room is its opponent
+            string pick = "\"role\":\"ace\",\"skin\":\"001\",\"weapon\":\"" + (string)_peer.Record["roles"]["ace"]["gun"] + "\"";
+            _peer.Send("team_create {\"mode\":" + (int)_mode + "," + pick + ",\"nteam\":2,\"team_size\":4,\"region\":1,\"map\":\"mp_1002\"}");
+            _peer.Wait("team_create");
+            bool loading = false;
+            ClientData.Instance.WaitCommand("start_loading").Event_OnDone += (c, v) => loading = true;
+            _peer.Send("ready_start {" + pick + "}");
+            int rid = (int)_peer.Wait("OLEH")["rid"];
+            _peer.Send("start_loading");
+            // the peer has loaded once this player's loading knows both fighters
+            LobbyWorld.RunUntil(() => loading, 30000);
+            _peer.Send("loading_progress {\"progress\":1,\"reason\":\"done\",\"file\":\"\"}");
+            _peer.Send("loading_complete");
+            _peer.Wait("scene_transition", null, 60000);
+            _peer.Send("scene_transition");
+            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 30000);
+            Assert.Equal(_mode, ClientData.Instance.GameRoom.GameMode);
+            return rid;
+        }
+
+        static int Hp(int _rid)
+        {
+            return Mathf.RoundToInt(CharacterStatus.Instance.GetPlayerEnergy(_rid, CharacterStatus.PlayerStatus.EnergyType.HP));
+        }
+
+        /// <summary>This player's gun hits the peer (as the attack code reports a hit) until the server counts it dead.</summary>
+        static void Shoot(int _victim)
+        {
+            int me = ClientData.Instance.GameRoom.Rid;
+            string gun = ClientData.Instance.Backpack[ClientData.Instance.Roles["ace"].Gun].Id;
+            LobbyWorld.RunUntil(() => Hp(_victim) > 0);
+            int hp = Hp(_victim);
+            for (int i = 0; i < 100 && hp > 0; i++)
+            {
+                var hits = new csHitCollection();
+                hits.Players.Add(new csSingleHitResult(_victim));
+                ClientData.Instance.SendHitInfo(me, gun, DamageSource.Item, hits, Vector3.zero, Vector3.forward * 10);
+                int before = hp;
+                LobbyWorld.RunUntil(() => (hp = Hp(_victim)) < before);
+            }
+        }
+
+        [Fact]
+        public void AssaultHitsTakeHpAKillScoresAndTheVictimComesBackTheScoresDecideTheFinal()
+        {
+            using (var peer = new Peer("Jay4"))
+            {
+                int foe = Fight(GameMode.Assault, peer);
+                int me = ClientData.Instance.GameRoom.Rid;
+                LobbyWorld.RunUntil(() => Hp(foe) == 1000);
+                Shoot(foe);
+                // the kill: the victim is down, the shooter's record and its team's score count it
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.DIED);
+                LobbyWorld.RunUntil(() => ClientData.Instance.GameKD.ContainsKey(me) && ClientData.Instance.GameKD[me].Kill == 1);
+                Assert.Equal(1, ClientData.Instance.GameKD[foe].Die);
+                Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
+                Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
+                // a dead fighter takes no more hits; after the wait it is back with full hp
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
+                Assert.Equal(1000, Hp(foe));
+                // the time runs out: the side ahead wins
+                Ixvirex.Networking.NetworkManager.Instance.WriteSocket("gameTime {\"patch\":-9999999}");
+                LobbyWorld.RunUntil(() => ClientData.Instance.Final != null, 10000);
+                int myTeam = ClientData.Instance.GameRoom.RoleInfo[me].Team;
+                Assert.Equal(1, ClientData.Instance.Final.teamResult.Single(t => t.team == myTeam).result);
+                Assert.Equal(-1, ClientData.Instance.Final.teamResult.Single(t => t.team != myTeam).result);
+                Assert.Equal(1, ClientData.Instance.Final.personal.data.Single(p => p.who == me).kills);
+            }
+        }
+
+        [Fact]
+        public void ADeathMatchRoundEndsWhenASideHasNobodyLeftAndEveryoneComesBack()
+        {
+            using (var peer = new Peer("Rook5"))
+            {
+                int foe = Fight(GameMode.DeathMatch, peer);
+                var mode = Object.FindObjectOfType<DeathMatchMode>();
+                Shoot(foe);
+                // the peer's side has nobody left: the round is this side's (changeRound), which the mode plays out
+                LobbyWorld.RunUntil(() => typeof(DeathMatchMode).GetField("mChangeRoundCo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mode) != null);
+                LobbyWorld.RunUntil(() => UIManager.Instance.ScoreUI.MyTeamScore == 1);
+                Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
+                // the next round: everyone back
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
+                Assert.Equal(1000, Hp(foe));
+            }
+        }
+    }
+}

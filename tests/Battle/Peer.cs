@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Ixvirex.Tests.Lobby;
+
+namespace Ixvirex.Tests.Battle
+{
+    /// <summary>
+    /// Another player on a connection of its own to the stand-in server, speaking the client's frames (serial digit,
+    /// command, NUL) and reading the server's lines, for the room jobs that need a second member.
+    /// </summary>
+    sealed class Peer : IDisposable
+    {
+        readonly TcpClient mClient;
+        readonly List<string> mLines = new List<string>();
+        public readonly JsonObject Record;
+
+        public Peer(string _name)
+        {
+            Record = LobbyWorld.OtherPlayer(_name);
+            mClient = new TcpClient("127.0.0.1", LobbyWorld.Server.TcpPort);
+            new Thread(Read) { IsBackground = true }.Start();
+            Send("login {\"uuid\":\"other-" + _name + "\"}");
+            Wait("login");
+        }
+
+        public string Fuid { get { return (string)Record["user"]["fuid"]; } }
+
+        public void Send(string _cmd)
+        {
+            byte[] frame = Encoding.UTF8.GetBytes("0" + _cmd + "\0");
+            mClient.GetStream().Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>Runs the game's frames until the server sends this player a line of that name (and match), and takes it.</summary>
+        public JsonNode Wait(string _name, Func<JsonNode, bool> _match = null, int _ms = 20000)
+        {
+            JsonNode found = null;
+            LobbyWorld.RunUntil(() =>
+            {
+                lock (mLines)
+                {
+                    for (int i = 0; i < mLines.Count && found == null; i++)
+                    {
+                        if (!mLines[i].StartsWith(_name + " ")) continue;
+                        JsonNode payload = JsonNode.Parse(mLines[i].Substring(_name.Length + 1));
+                        if (_match != null && !_match(payload)) continue;
+                        mLines.RemoveRange(0, i + 1);
+                        found = payload;
+                    }
+                }
+                return found != null;
+            }, _ms);
+            return found;
+        }
+
+        void Read()
+        {
+            var pending = new List<byte>();
+            byte[] buffer = new byte[16384];
+            try
+            {
+                int n;
+                while ((n = mClient.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    pending.AddRange(buffer.Take(n));
+                    while (pending.Count > 0)
+                    {
+                        // a battle frame [type >= 0x80][int32 size][body] is passed over; a text line ends at '\n'
+                        int frame = pending[0] >= 0x80 ? (pending.Count >= 5 ? BitConverter.ToInt32(pending.Skip(1).Take(4).ToArray(), 0) + 5 : 0) : pending.IndexOf((byte)'\n') + 1;
+                        if (frame <= 0 || frame > pending.Count) break;
+                        if (pending[0] < 0x80) lock (mLines) mLines.Add(Encoding.UTF8.GetString(pending.Take(frame - 1).ToArray()));
+                        pending.RemoveRange(0, frame);
+                    }
+                }
+            }
+            catch (Exception) { }
+        }
+
+        public void Dispose()
+        {
+            mClient.Close();
+        }
+    }
+}
