@@ -4,7 +4,8 @@
 // killer's team where kills count (Assault, DoA: score, the battle ends at the winning score). In Death Match nobody
 // is revived: a side with no one left loses the round (changeRound, score); all come back for the next, and the
 // first to win ROUNDS_TO_WIN rounds wins the battle. Occupy's point (capturePoint) and Death Match's base points
-// (basePoint) are given at the start; the battle's state (gameState) is sent on the server's clock.
+// (basePoint) are given at the start; the battle's state (gameState) is sent on the server's clock. A member picks the
+// voice channel it talks on (voiceChannel).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +31,22 @@ namespace GameServer
         private void AddBattleEvents()
         {
             mHandlers["hit"] = Hit;
+            mHandlers["voiceChannel"] = VoiceChannel;
+        }
+
+        /// <summary>voiceChannel {channel}: the member talks to its team (1) or to all (2) from now on.</summary>
+        private void VoiceChannel(Session _s, JsonNode _arg, string _raw)
+        {
+            int channel = Int(_arg, "channel");
+            if (_s.Room == null || channel < 1 || channel > 2)
+            {
+                _s.Send("voiceChannel", Fail("E0001").ToJsonString());
+                return;
+            }
+            _s.Room.Set(_s, new JsonObject { ["voice"] = channel.ToString() });
+            var r = Ok();
+            r["channel"] = channel;
+            _s.Send("voiceChannel", r.ToJsonString());
         }
 
         private static Fight FightOf(Room _room)

@@ -120,5 +120,28 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(1000, Hp(foe));
             }
         }
+
+        [Fact]
+        public void AnEmoteReachesTheOtherPlayerAndTheVoiceChannelIsTheServersChoice()
+        {
+            using (var peer = new Peer("Moth6"))
+            {
+                Fight(GameMode.Assault, peer);
+                int me = ClientData.Instance.GameRoom.Rid;
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                // the channel buttons ask the server; the channel changes once it answers
+                GameChatUI chat = UIManager.Instance.ChatUI;
+                typeof(GameChatUI).GetMethod("SendNewChannel", flags).Invoke(chat, new object[] { GameChatUI.emChatChannel.AllPlayers });
+                LobbyWorld.RunUntil(() => (GameChatUI.emChatChannel)typeof(GameChatUI).GetField("mCurrentChannel", flags).GetValue(chat) == GameChatUI.emChatChannel.AllPlayers);
+                // an emote from the menu goes to every fighter of the room
+                GameEmoUI emo = UIManager.Instance.EmoUI;
+                typeof(GameEmoUI).GetField("mSelectEmotion", flags).SetValue(emo, (EmotionType)1);
+                typeof(GameEmoUI).GetMethod("SendEmotion", flags).Invoke(emo, null);
+                byte[] frame = peer.WaitRpc("RPC_EmotionFace");
+                int args = 14 + "RPC_EmotionFace".Length;
+                Assert.Equal(me, System.BitConverter.ToInt32(frame, args));
+                Assert.Equal(1, System.BitConverter.ToInt32(frame, args + 4));
+            }
+        }
     }
 }

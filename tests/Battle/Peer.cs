@@ -17,6 +17,7 @@ namespace Ixvirex.Tests.Battle
     {
         readonly TcpClient mClient;
         readonly List<string> mLines = new List<string>();
+        readonly List<byte[]> mFrames = new List<byte[]>();
         public readonly JsonObject Record;
 
         public Peer(string _name)
@@ -58,6 +59,21 @@ namespace Ixvirex.Tests.Battle
             return found;
         }
 
+        /// <summary>Runs the game's frames until a battle frame reaches this player calling the named RPC; its bytes.</summary>
+        public byte[] WaitRpc(string _method)
+        {
+            byte[] name = Encoding.UTF8.GetBytes(_method);
+            byte[] found = null;
+            LobbyWorld.RunUntil(() =>
+            {
+                lock (mLines)
+                    // an RPC body: int32 identity, int32 seq, byte name length, the name
+                    found = mFrames.FirstOrDefault(f => f.Length >= 14 + name.Length && f[13] == name.Length && f.Skip(14).Take(name.Length).SequenceEqual(name));
+                return found != null;
+            });
+            return found;
+        }
+
         void Read()
         {
             var pending = new List<byte>();
@@ -74,6 +90,7 @@ namespace Ixvirex.Tests.Battle
                         int frame = pending[0] >= 0x80 ? (pending.Count >= 5 ? BitConverter.ToInt32(pending.Skip(1).Take(4).ToArray(), 0) + 5 : 0) : pending.IndexOf((byte)'\n') + 1;
                         if (frame <= 0 || frame > pending.Count) break;
                         if (pending[0] < 0x80) lock (mLines) mLines.Add(Encoding.UTF8.GetString(pending.Take(frame - 1).ToArray()));
+                        else lock (mLines) mFrames.Add(pending.Take(frame).ToArray());
                         pending.RemoveRange(0, frame);
                     }
                 }
