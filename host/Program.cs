@@ -54,7 +54,7 @@ public static class Host
         });
     }
 
-    /// <summary>A map scene: the world root, its spawn points (four a team) and the managers it starts.</summary>
+    /// <summary>A map scene: the world root, its spawn points (four a team), its mode points and the managers it starts.</summary>
     private static void MapScene()
     {
         GameObject world = Scene("WorldRoot", typeof(WorldRoot), typeof(SpawnPointManager));
@@ -71,7 +71,22 @@ public static class Host
             }
             typeof(SpawnPointManager).GetField(team, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(spawns, points);
         }
-        typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns });
+        // the point to hold (Occupy) and each side's base point (Death Match), numbered as the server names them
+        OccupyPointManager occupy = world.AddComponent<OccupyPointManager>();
+        BasePointManager bases = world.AddComponent<BasePointManager>();
+        typeof(OccupyPointManager).GetField("m_OccupyPointList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(occupy, new System.Collections.Generic.List<OccupyPoint> { Point<OccupyPoint>(world, 1) });
+        typeof(BasePointManager).GetField("m_BasePointList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(bases, new System.Collections.Generic.List<BasePoint> { Point<BasePoint>(world, 1), Point<BasePoint>(world, 2) });
+        typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns, occupy, bases });
+    }
+
+    private static T Point<T>(GameObject world, int id) where T : ModePoint
+    {
+        GameObject go = new GameObject(typeof(T).Name + id);
+        go.transform.SetParent(world.transform, false);
+        T point = go.AddComponent<T>();
+        PlaceholderFill.Fill(point);
+        typeof(ModePoint).GetField("m_ID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(point, id);
+        return point;
     }
 
     private static void Prefab(string path, params Type[] components)

@@ -143,5 +143,24 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(1, System.BitConverter.ToInt32(frame, args + 4));
             }
         }
+
+        [Fact]
+        public void TheModesPointsAreTheServersOccupyHoldsItsPointAndDeathMatchBothBases()
+        {
+            using (var peer = new Peer("Hare7"))
+            {
+                Fight(GameMode.Occupy, peer);
+                LobbyWorld.RunUntil(() => OccupyPointManager.Instance.GetNowPoint() != null && OccupyPointManager.Instance.GetNowPoint().Inited);
+                Assert.Equal(1, OccupyPointManager.Instance.GetNowPoint().ID);
+            }
+            SinglePlayTests.Leave();
+            LobbyWorld.Enter();
+            Host.Setup();
+            using (var peer = new Peer("Crow8"))
+            {
+                Fight(GameMode.DeathMatch, peer);
+                LobbyWorld.RunUntil(() => BasePointManager.Instance.GetPoint(1).Inited && BasePointManager.Instance.GetPoint(2).Inited);
+            }
+        }
     }
 }
