@@ -47,6 +47,21 @@ namespace GameServer
             mHandlers["team_change"] = TeamChange;
             mHandlers["team_refuse"] = (s, a, raw) => s.Send("team_refuse", Ok().ToJsonString());
             mHandlers["get_team_invite_code"] = TeamInviteCode;
+            mHandlers["lobby_invite"] = LobbyInvite;
+        }
+
+        /// <summary>lobby_invite: the host asks the players in the lobby (not in a room) to join (wall, type 4).</summary>
+        private void LobbyInvite(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            if (room == null || room.All()[0] != _s || room.Mode == 4 || room.Mode == 7)
+            {
+                _s.Send("lobby_invite", Fail("E0001").ToJsonString());
+                return;
+            }
+            var wall = new JsonObject { ["result"] = 1, ["type"] = 4, ["mode"] = room.Mode, ["name"] = Str(_s.Player["user"], "name"), ["team_id"] = room.Id, ["region"] = 1 };
+            foreach (Session o in mServer.Online().Where(o => o.Player != null && o.Room == null && o != _s)) o.Send("wall", wall.ToJsonString());
+            _s.Send("lobby_invite", Ok().ToJsonString());
         }
 
         /// <summary>team_leave: the member leaves; those who stay get the team without it.</summary>

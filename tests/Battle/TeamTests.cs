@@ -127,6 +127,34 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Fact]
+        public void AHostsCallToTheLobbyReachesAPlayerThereWhoJoins()
+        {
+            using (var peer = new Peer("Finch4"))
+            {
+                PeerRoom(peer);
+                // the call reaches this player in the lobby; the chat's notice joins with the player's last role
+                STeamInvite call = null;
+                ClientData.Instance.Socket_LobbyInviteBroadcast += d => call = d;
+                peer.Send("lobby_invite");
+                Assert.Equal(1, (int)peer.Wait("lobby_invite")["result"]);
+                LobbyWorld.RunUntil(() => call != null);
+                Assert.Equal("Finch4", call.name);
+                var panel = SceneTable.Spawn("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel)).GetComponent<Ixvirex.UI.Lobby.TeamInvitePanel>();
+                typeof(LobbyModal).GetField("m_TeamInvitePanel", ANY).SetValue(LobbyModal.Instance, panel);
+                Ixvirex.UI.Lobby.Chat.CallbackModel.ConfirmLobbyInvite(call.team_id);
+                LobbyWorld.RunUntil(() => Members == 2);
+                Assert.Equal(peer.Fuid, mTeam.members[0].fuid);
+                // a member who is not the host makes no call
+                string reply = null;
+                ClientData.Instance.WaitCommand("lobby_invite").Event_OnDone += (c, v) => reply = v;
+                SocketRequestFactory.Create(SocketReqMode.Background, "lobby_invite").Send();
+                LobbyWorld.RunUntil(() => reply != null);
+                Assert.Contains("\"result\":0", reply);
+                Object.Destroy(panel.gameObject);
+            }
+        }
+
+        [Fact]
         public void TheCustomRoomsHostPicksTheMapAndAMemberChangesSides()
         {
             using (var peer = new Peer("Lark3"))
