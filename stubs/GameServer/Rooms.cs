@@ -1,7 +1,9 @@
 // Stand-in for the game server's rooms (not available): teams for a single-player stage, the tutorial and PvP, from
 // team_create to the end of the battle (team_info, ready_start, team_start with matching, match_start, OLEH,
 // start_loading, loading progress, scene_transition, player_info, game_begin, game_over, final, game_finish,
-// game_sweep); battle frames are passed between the members of a room.
+// game_sweep); a PvP room's host invites (member_invite, lobby_invite, the invite code and its join-team link), kicks,
+// picks the custom room's map (team_set), members join, change sides and leave; battle frames are passed between the
+// members of a room.
 using System;
 using System.Collections.Generic;
 using System.IO;
