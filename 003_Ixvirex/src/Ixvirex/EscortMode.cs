@@ -28,6 +28,12 @@ namespace Ixvirex
             ClientData.Instance.Socket_GameBegin += new Action<SGameBegin>(this.OnGameBegin);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            ClientData.Instance.Socket_GameBegin -= new Action<SGameBegin>(this.OnGameBegin);
+        }
+
         private void OnGameBegin(SGameBegin _data)
         {
             base.StartCoroutine(CreateEscortTarget_co());
