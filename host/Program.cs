@@ -118,18 +118,22 @@ public static class Host
         {
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
+            MainMenuToggles(lobby.GetComponentInChildren<MainMenuPanel>(true));
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
             LobbyPages(lobby);
         }, typeof(Lobby));
     }
 
-    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission list, and a blank panel for each
-    /// page whose panel is not built here (their art and assets are not here), so a page switch finds a page.</summary>
+    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, and
+    /// a blank panel for each page whose panel is not built here (their art and assets are not here), so a page switch finds
+    /// a page.</summary>
     private static void LobbyPages(GameObject lobby)
     {
         var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
         {
             { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
+            { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
+            { LobbyPage.Attendance, typeof(Ixvirex.UI.Lobby.Mission.AttendancePanel) },
         };
         var pages = new UnityEngine.UI.PanelEx[(int)LobbyPage.ChooseGuild + 1];
         pages[(int)LobbyPage.Main] = lobby.GetComponentInChildren<MainMenuPanel>(true);
@@ -140,24 +144,57 @@ public static class Host
             if (!panels.TryGetValue((LobbyPage)i, out panel)) panel = typeof(UnityEngine.UI.PanelEx);
             pages[i] = (UnityEngine.UI.PanelEx)Child(lobby, ((LobbyPage)i).ToString(), panel);
         }
+        SetField(pages[(int)LobbyPage.Attendance], "m_GotAnimController", GotAnimController());
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
 
-    /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry) and the scene's
-    /// team-invite panel.</summary>
+    /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry), the reward dialogs
+    /// (daily login, reward items in rows of five) and the scene's team-invite panel.</summary>
     private static void LobbyModals()
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": LobbyModal");
         GameObject modals = new GameObject("LobbyModal");
         modals.SetActive(false);
         modals.AddComponent<LobbyModal>();
-        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel" })
+        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems" })
         {
             var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Component inScene = UnityEngine.Object.FindObjectOfType(field.FieldType) as Component;
             field.SetValue(modals.GetComponent<LobbyModal>(), inScene != null ? inScene : Child(modals, dialog, field.FieldType));
         }
+        var rows = typeof(Ixvirex.UI.Lobby.RewardItemsModal).GetField("m_ItemCellPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        PlaceholderFill.FillArray((Component)rows.GetValue(modals.GetComponent<LobbyModal>().RewardItemsDialog), "m_CellView", 5);
         modals.SetActive(true);
+    }
+
+    /// <summary>The main menu's page toggles as its scene sets them: named as its dispatch reads them, in its group, calling it.</summary>
+    private static void MainMenuToggles(MainMenuPanel menu)
+    {
+        object group = typeof(MainMenuPanel).GetField("m_ToggleGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu);
+        foreach (var field in typeof(MainMenuPanel).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+        {
+            if (field.FieldType != typeof(UnityEngine.UI.ToggleEx)) continue;
+            var toggle = (UnityEngine.UI.ToggleEx)field.GetValue(menu);
+            toggle.name = field.Name.Substring(2);
+            SetField(toggle, "m_Group", group);
+            toggle.onValueChanged.AddListener(menu.MenuToggles_OnValueChanged);
+        }
+    }
+
+    /// <summary>The check-in cell's got animation: the trigger "Play" plays its clip (the cell puts its end event on the clip).</summary>
+    private static RuntimeAnimatorController GotAnimController()
+    {
+        AnimationClip clip = new AnimationClip { name = "Got", length = 0.5f };
+        RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "GotAnim", animationClips = new[] { clip } };
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Idle" });
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Got", parameter = "Play", clip = clip });
+        return controller;
+    }
+
+    /// <summary>Sets a script's serialized field as its scene would.</summary>
+    private static void SetField(object script, string field, object value)
+    {
+        script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(script, value);
     }
 
     /// <summary>A UI child holding a script, its serialized fields given placeholders (Awake runs when the scene root is

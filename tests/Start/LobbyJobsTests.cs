@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using Ixvirex.Networking;
+using Ixvirex.UI.Lobby;
+using Ixvirex.UI.Lobby.Information;
+using Ixvirex.UI.Lobby.Mission;
 using Ixvirex.UI.Lobby.Mission.DailyMission;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,13 +33,14 @@ namespace Ixvirex.Tests.Start
             Assert.True(_done());
         }
 
-        [Fact]
-        public void AFinishedMissionsRewardIsTakenFromTheLobbyTheStartOpens()
+        /// <summary>Starts the stand-in server with the player as prepare leaves it, runs the start into the lobby (its
+        /// information panel filled) and play there; no exception is logged on the way.</summary>
+        static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
         {
             var server = new GameServer.Server();
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
-            server.Players.Change(me, p => p["mission"]["1"]["progress"] = 1);
+            server.Players.Change(me, p => { prepare(p); return 0; });
             string before = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
             Environment.SetEnvironmentVariable("IXVIREX_SERVER", server.BaseUrl);
             var errors = new List<string>();
@@ -46,17 +51,9 @@ namespace Ixvirex.Tests.Start
                 if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) NetworkManager.Instance.Disconnect();
                 Host.Setup();
                 Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
-                var info = UnityEngine.Object.FindObjectOfType<Ixvirex.UI.Lobby.Information.InformationManager>();
+                var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
                 Frames(() => Field<Text>(info, "m_FreeChestStatusText").text.Length > 0);
-
-                // the information panel's mission button opens the daily missions; the finished one's button takes its reward
-                Field<Button>(info, "m_MissionListButton").onClick.Invoke();
-                Assert.Equal(LobbyPage.MissionList, Ixvirex.Lobby.Instance.currentPage);
-                MissionListCellView cell = null;
-                Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionListCellView>(), c => c.active)) != null);
-                var wait = ClientData.Instance.WaitCommand("get_mission_reward");
-                Field<Button>(cell, "m_Button").onClick.Invoke();
-                Frames(() => wait.IsDone);
+                play(info);
             }
             finally
             {
@@ -64,15 +61,75 @@ namespace Ixvirex.Tests.Start
                 Environment.SetEnvironmentVariable("IXVIREX_SERVER", before);
                 NetworkManager.Instance.Disconnect();
                 server.Stop();
+                foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
+                    SceneTable.Register(scene, () => { });
+                Application.LoadLevel("Switching");
+                PlayerLoopDriver.Frame(Host.FrameTime);
             }
-
             Assert.Empty(errors);
+        }
+
+        /// <summary>Claims the first finished mission's reward on the mission list page.</summary>
+        static void ClaimFinishedMission()
+        {
+            Assert.Equal(LobbyPage.MissionList, Ixvirex.Lobby.Instance.currentPage);
+            MissionListCellView cell = null;
+            Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionListCellView>(), c => c.active)) != null);
+            var wait = ClientData.Instance.WaitCommand("get_mission_reward");
+            Field<Button>(cell, "m_Button").onClick.Invoke();
+            Frames(() => wait.IsDone);
+        }
+
+        [Fact]
+        public void AFinishedMissionsRewardIsTakenFromTheLobbyTheStartOpens()
+        {
+            // the information panel's mission button opens the daily missions; the finished one's button takes its reward
+            InLobby(p => p["mission"]["1"]["progress"] = 1, info =>
+            {
+                Field<Button>(info, "m_MissionListButton").onClick.Invoke();
+                ClaimFinishedMission();
+            });
+
             Assert.Equal(MissionState.GotReward, ClientData.Instance.Missions["1"].State);
             Assert.Equal(1, ClientData.Instance.GetItemCountInBackpack("80005"));
-            foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
-                SceneTable.Register(scene, () => { });
-            Application.LoadLevel("Switching");
-            PlayerLoopDriver.Frame(Host.FrameTime);
+        }
+
+        [Fact]
+        public void TheMissionHubsClaimShowsTheRewardDialog()
+        {
+            // the main menu's mission toggle opens the hub, its daily button the list; the claim's rewards fill the dialog's row
+            InLobby(p => p["mission"]["1"]["progress"] = 1, info =>
+            {
+                Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_MissionToggle").isOn = true;
+                Assert.Equal(LobbyPage.Mission, Ixvirex.Lobby.Instance.currentPage);
+                Field<Button>(UnityEngine.Object.FindObjectOfType<MissionPanel>(), "m_DailyMissionButton").onClick.Invoke();
+                ClaimFinishedMission();
+                RewardItemCell row = null;
+                Frames(() => (row = Array.Find(UnityEngine.Object.FindObjectsOfType<RewardItemCell>(), c => c.active)) != null);
+                Assert.True(Field<Canvas>(LobbyModal.Instance.RewardItemsDialog, "m_Canvas").enabled);
+                Assert.Equal("80005", row.CellDataList[0].Id);
+                Assert.Equal(1, row.CellDataList[0].Count);
+            });
+        }
+
+        [Fact]
+        public void DailyCheckInRunsFromTheAttendancePage()
+        {
+            // the information panel's daily login button opens the attendance page; today's cell plays its got animation,
+            // whose end sends the check-in; the reward's dialog shows it
+            int before = -1;
+            InLobby(p => { }, info =>
+            {
+                before = ClientData.Instance.GetItemCountInBackpack("80005");
+                var wait = ClientData.Instance.WaitCommand("daily_check_in");
+                Field<Button>(info, "m_DailyLoginRewardButton").onClick.Invoke();
+                Assert.Equal(LobbyPage.Attendance, Ixvirex.Lobby.Instance.currentPage);
+                Frames(() => wait.IsDone);
+                Assert.True(Field<Canvas>(LobbyModal.Instance.DailyLoginRewardModal, "m_Canvas").enabled);
+            });
+
+            Assert.False(ClientData.Instance.ChekInAvailable);
+            Assert.Equal(before + 1, ClientData.Instance.GetItemCountInBackpack("80005"));
         }
     }
 }

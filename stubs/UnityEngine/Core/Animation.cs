@@ -1,7 +1,8 @@
 // Stand-in for the engine's animation types (engine not available): Animator holds its parameters, layer weights, speed and
 // the state last asked for (Play/CrossFade); no clips play, so a state never advances and is never in transition.
 // With a controller that names its states (RuntimeAnimatorController.states, built by a host as the asset would be), the
-// animator goes from state to state once a frame after the scripts' Update and runs the StateMachineBehaviours on them.
+// animator goes from state to state once a frame after the scripts' Update and runs the StateMachineBehaviours on them;
+// a state's clip plays in game time, its animation events sent to the animator's scripts as the clip passes them.
 // Also AnimatorStateInfo, RuntimeAnimatorController, StateMachineBehaviour, AnimationCurve, AnimationEvent, AnimationClip.
 using System;
 using System.Collections.Generic;
@@ -50,13 +51,15 @@ namespace UnityEngine
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 
-        /// <summary>A state of the controller's graph: its behaviours and the parameter value that leads into it from any
-        /// state (no parameter: entered by Play/CrossFade only; no value: a trigger, used up on entering).</summary>
+        /// <summary>A state of the controller's graph: its behaviours, its clip and the parameter value that leads into it from
+        /// any state (no parameter: entered by Play/CrossFade only; no value: a trigger, used up on entering).</summary>
         public sealed class State
         {
             public string name;
             public string parameter;
             public object value;
+            /// <summary>Played once on entering; the state is left by its parameter only after the clip's end (exit time).</summary>
+            public AnimationClip clip;
             public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
         }
         /// <summary>The graph's states, the entry state first. A state left by its parameter goes back to the entry state.</summary>
@@ -78,6 +81,7 @@ namespace UnityEngine
         private static readonly List<Animator> s_All = new List<Animator>();
         private StateMachineBehaviour[][] m_Behaviours;
         private int m_StateIndex = -1, m_Pending = -1;
+        private float m_Time;
 
         static Animator() { PlayerLoopDriver.Updated += Tick; }
         public Animator() { s_All.Add(this); }
@@ -212,18 +216,42 @@ namespace UnityEngine
             {
                 int to = states.FindIndex(st => st.parameter != null && Holds(st));
                 if (to >= 0 && to != m_StateIndex) next = to;
-                else if (states[m_StateIndex].parameter != null && !Holds(states[m_StateIndex])) next = 0;
+                else if (states[m_StateIndex].parameter != null && !Holds(states[m_StateIndex]) && Played(states[m_StateIndex])) next = 0;
             }
             if (next == m_StateIndex)
             {
+                PlayClip(states[m_StateIndex].clip);
                 foreach (StateMachineBehaviour b in Behaviours(m_StateIndex)) Run(b, () => b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0));
                 return;
             }
             if (m_StateIndex >= 0) foreach (StateMachineBehaviour b in Behaviours(m_StateIndex)) Run(b, () => b.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0));
             m_StateIndex = next;
+            m_Time = 0f;
             m_State = StringToHash(states[next].name);
             if (states[next].parameter != null && states[next].value == null) ResetTrigger(states[next].parameter);
             foreach (StateMachineBehaviour b in Behaviours(next)) Run(b, () => b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0));
+        }
+        private bool Played(RuntimeAnimatorController.State st) { return st.clip == null || m_Time >= st.clip.length; }
+        /// <summary>The state's clip goes on by the frame's time; each event it passes calls its function on the animator's
+        /// scripts (a coroutine function is started), as the engine sends animation events.</summary>
+        private void PlayClip(AnimationClip clip)
+        {
+            if (clip == null) return;
+            float from = m_Time;
+            m_Time += Time.deltaTime * speed;
+            foreach (AnimationEvent e in clip.events)
+            {
+                if (e.time <= from || e.time > m_Time) continue;
+                bool any = false;
+                foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
+                {
+                    if (PlayerLoopDriver.Find(b.GetType(), e.functionName, false) == null) continue;
+                    any = true;
+                    System.Collections.IEnumerator routine = PlayerLoopDriver.Call(b, e.functionName, null, true) as System.Collections.IEnumerator;
+                    if (routine != null) b.StartCoroutine(routine);
+                }
+                if (!any) Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver!");
+            }
         }
         private bool Holds(RuntimeAnimatorController.State st)
         {

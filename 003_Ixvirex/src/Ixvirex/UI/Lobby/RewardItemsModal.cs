@@ -203,7 +203,8 @@ namespace Ixvirex.UI.Lobby
 
         public int GetNumberOfCells(EnhancedScroller scroller)
         {
-            // Rows of five, rounded up: 12 rewards give 2 + 1 = 3 rows, and 0 rewards give 0 rows.
+            // Rows of five, rounded up: 12 rewards give 2 + 1 = 3 rows, and 0 rewards (or none yet) give 0 rows.
+            if (this.mData == null) return 0;
             return (this.mData.Count / 5) + (this.mData.Count % 5 > 0 ? 1 : 0);
         }
 
