@@ -124,9 +124,9 @@ public static class Host
         }, typeof(Lobby));
     }
 
-    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, and
-    /// a blank panel for each page whose panel is not built here (their art and assets are not here), so a page switch finds
-    /// a page.</summary>
+    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, the
+    /// store's categories and item list (rows of six), and a blank panel for each page whose panel is not built here (their
+    /// art and assets are not here), so a page switch finds a page.</summary>
     private static void LobbyPages(GameObject lobby)
     {
         var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
@@ -134,6 +134,8 @@ public static class Host
             { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
             { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
             { LobbyPage.Attendance, typeof(Ixvirex.UI.Lobby.Mission.AttendancePanel) },
+            { LobbyPage.Store, typeof(Ixvirex.UI.Lobby.Store.StoreCategoryPanel) },
+            { LobbyPage.StoreMallItem, typeof(Ixvirex.UI.Lobby.Store.StoreItemListPanel) },
         };
         var pages = new UnityEngine.UI.PanelEx[(int)LobbyPage.ChooseGuild + 1];
         pages[(int)LobbyPage.Main] = lobby.GetComponentInChildren<MainMenuPanel>(true);
@@ -145,25 +147,29 @@ public static class Host
             pages[i] = (UnityEngine.UI.PanelEx)Child(lobby, ((LobbyPage)i).ToString(), panel);
         }
         SetField(pages[(int)LobbyPage.Attendance], "m_GotAnimController", GotAnimController());
+        PlaceholderFill.FillArray(pages[(int)LobbyPage.Store], "m_CategoryTexts", 6);
+        PlaceholderFill.FillArray((Component)GetField(pages[(int)LobbyPage.StoreMallItem], "m_ItemCellPrefab"), "m_StoreItems", 6);
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
 
     /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry), the reward dialogs
-    /// (daily login, reward items in rows of five) and the scene's team-invite panel.</summary>
+    /// (daily login, reward items in rows of five), the store's purchase dialog (a cell a buying plan, nine weapon
+    /// parameters) and the scene's team-invite panel.</summary>
     private static void LobbyModals()
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": LobbyModal");
         GameObject modals = new GameObject("LobbyModal");
         modals.SetActive(false);
         modals.AddComponent<LobbyModal>();
-        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems" })
+        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems", "m_PurchaseItemModal" })
         {
             var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Component inScene = UnityEngine.Object.FindObjectOfType(field.FieldType) as Component;
             field.SetValue(modals.GetComponent<LobbyModal>(), inScene != null ? inScene : Child(modals, dialog, field.FieldType));
         }
-        var rows = typeof(Ixvirex.UI.Lobby.RewardItemsModal).GetField("m_ItemCellPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        PlaceholderFill.FillArray((Component)rows.GetValue(modals.GetComponent<LobbyModal>().RewardItemsDialog), "m_CellView", 5);
+        PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().RewardItemsDialog, "m_ItemCellPrefab"), "m_CellView", 5);
+        PlaceholderFill.FillArray(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_Cells", 3);
+        PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_WeaponDetail"), "m_Param", 9);
         modals.SetActive(true);
     }
 
@@ -189,6 +195,12 @@ public static class Host
         controller.states.Add(new RuntimeAnimatorController.State { name = "Idle" });
         controller.states.Add(new RuntimeAnimatorController.State { name = "Got", parameter = "Play", clip = clip });
         return controller;
+    }
+
+    /// <summary>A script's serialized field (a prefab whose arrays its scene would have set).</summary>
+    private static object GetField(object script, string field)
+    {
+        return script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(script);
     }
 
     /// <summary>Sets a script's serialized field as its scene would.</summary>

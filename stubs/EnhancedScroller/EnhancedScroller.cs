@@ -1,5 +1,5 @@
 // Stand-in for EnhancedScroller (EnhancedUI.EnhancedScroller): a list view on a ScrollRect that
-// asks its delegate for the number of cells, their sizes and their views, shows the views in the
+// asks its delegate for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
 // visible range, recycles the others, jumps (at once or tweened) and snaps. The size/offset tables
 // and the jump fields are protected, for EnhancedScrollerEx.
 using System;
@@ -151,7 +151,7 @@ namespace EnhancedUI.EnhancedScroller
             return _cellViewOffsetArray.Count - 1;
         }
 
-        // Hands out a recycled view made from this prefab, or a new copy of the prefab.
+        // Hands out a recycled view made from this prefab, or a new one the delegate makes of the prefab.
         public EnhancedScrollerCellView GetCellView(EnhancedScrollerCellView cellPrefab)
         {
             EnhancedScrollerCellView cellView = _recycledCellViews.Find(v => v != null && v.prefab == cellPrefab);
@@ -161,7 +161,7 @@ namespace EnhancedUI.EnhancedScroller
             }
             else
             {
-                cellView = Instantiate(cellPrefab.gameObject).GetComponent<EnhancedScrollerCellView>();
+                cellView = _delegate.InstantiateCellView(this, cellPrefab);
                 cellView.prefab = cellPrefab;
             }
             cellView.transform.SetParent(ScrollRect.content, false);

@@ -28,6 +28,8 @@ namespace EnhancedUI.EnhancedScroller
         int GetNumberOfCells(EnhancedScroller scroller);
         float GetCellViewSize(EnhancedScroller scroller, int dataIndex);
         EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex);
+        /// <summary>Makes a new view of the prefab when none is left to recycle (the project's version of the library asks its delegate).</summary>
+        EnhancedScrollerCellView InstantiateCellView(EnhancedScroller scroller, EnhancedScrollerCellView prefab);
     }
 
     public delegate void CellViewVisibilityChangedDelegate(EnhancedScrollerCellView cellView);

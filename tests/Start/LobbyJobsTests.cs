@@ -8,6 +8,7 @@ using Ixvirex.UI.Lobby;
 using Ixvirex.UI.Lobby.Information;
 using Ixvirex.UI.Lobby.Mission;
 using Ixvirex.UI.Lobby.Mission.DailyMission;
+using Ixvirex.UI.Lobby.Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,7 +67,7 @@ namespace Ixvirex.Tests.Start
                 Application.LoadLevel("Switching");
                 PlayerLoopDriver.Frame(Host.FrameTime);
             }
-            Assert.Empty(errors);
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
         }
 
         /// <summary>Claims the first finished mission's reward on the mission list page.</summary>
@@ -130,6 +131,30 @@ namespace Ixvirex.Tests.Start
 
             Assert.False(ClientData.Instance.ChekInAvailable);
             Assert.Equal(before + 1, ClientData.Instance.GetItemCountInBackpack("80005"));
+        }
+
+        [Fact]
+        public void AStoreBuyRunsFromTheStorePages()
+        {
+            // the main menu's store toggle opens the categories, the consumables button their list; an item's plan is bought
+            // in the purchase dialog
+            InLobby(p => { }, info =>
+            {
+                int before = ClientData.Instance.GetItemCountInBackpack("80005"), gold = ClientData.Instance.Gold;
+                Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_StoreToggle").isOn = true;
+                Assert.Equal(LobbyPage.Store, Ixvirex.Lobby.Instance.currentPage);
+                Field<Button>(UnityEngine.Object.FindObjectOfType<StoreCategoryPanel>(), "m_ConsumableButton").onClick.Invoke();
+                Assert.Equal(LobbyPage.StoreMallItem, Ixvirex.Lobby.Instance.currentPage);
+                StoreItemListCell row = null;
+                Frames(() => (row = Array.Find(UnityEngine.Object.FindObjectsOfType<StoreItemListCell>(), c => c.active)) != null);
+                object item = Field<Array>(row, "m_StoreItems").GetValue(0);
+                ((Button)item.GetType().GetField("Button").GetValue(item)).onClick.Invoke();
+                var wait = ClientData.Instance.WaitCommand("mall_buy");
+                Field<Button>(LobbyModal.Instance.PurchaseItemModal, "m_ConfirmButton").onClick.Invoke();
+                Frames(() => wait.IsDone);
+                Assert.Equal(before + 1, ClientData.Instance.GetItemCountInBackpack("80005"));
+                Assert.Equal(gold - 100, ClientData.Instance.Gold);
+            });
         }
     }
 }
