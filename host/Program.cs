@@ -245,18 +245,24 @@ public static class Host
         {
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
+            MainMenuToggles(lobby.GetComponentInChildren<MainMenuPanel>(true));
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
             LobbyPages(lobby);
         }, typeof(Lobby));
     }
 
-    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission list, and a blank panel for each
-    /// page whose panel is not built here (their art and assets are not here), so a page switch finds a page.</summary>
+    /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, the
+    /// store's categories and item list (rows of six), and a blank panel for each page whose panel is not built here (their
+    /// art and assets are not here), so a page switch finds a page.</summary>
     private static void LobbyPages(GameObject lobby)
     {
         var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
         {
             { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
+            { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
+            { LobbyPage.Attendance, typeof(Ixvirex.UI.Lobby.Mission.AttendancePanel) },
+            { LobbyPage.Store, typeof(Ixvirex.UI.Lobby.Store.StoreCategoryPanel) },
+            { LobbyPage.StoreMallItem, typeof(Ixvirex.UI.Lobby.Store.StoreItemListPanel) },
         };
         var pages = new UnityEngine.UI.PanelEx[(int)LobbyPage.ChooseGuild + 1];
         pages[(int)LobbyPage.Main] = lobby.GetComponentInChildren<MainMenuPanel>(true);
@@ -267,24 +273,67 @@ public static class Host
             if (!panels.TryGetValue((LobbyPage)i, out panel)) panel = typeof(UnityEngine.UI.PanelEx);
             pages[i] = (UnityEngine.UI.PanelEx)Child(lobby, ((LobbyPage)i).ToString(), panel);
         }
+        SetField(pages[(int)LobbyPage.Attendance], "m_GotAnimController", GotAnimController());
+        PlaceholderFill.FillArray(pages[(int)LobbyPage.Store], "m_CategoryTexts", 6);
+        PlaceholderFill.FillArray((Component)GetField(pages[(int)LobbyPage.StoreMallItem], "m_ItemCellPrefab"), "m_StoreItems", 6);
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
 
-    /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry) and the scene's
-    /// team-invite panel.</summary>
+    /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry), the reward dialogs
+    /// (daily login, reward items in rows of five), the store's purchase dialog (a cell a buying plan, nine weapon
+    /// parameters) and the scene's team-invite panel.</summary>
     private static void LobbyModals()
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": LobbyModal");
         GameObject modals = new GameObject("LobbyModal");
         modals.SetActive(false);
         modals.AddComponent<LobbyModal>();
-        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel" })
+        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems", "m_PurchaseItemModal" })
         {
             var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Component inScene = UnityEngine.Object.FindObjectOfType(field.FieldType) as Component;
             field.SetValue(modals.GetComponent<LobbyModal>(), inScene != null ? inScene : Child(modals, dialog, field.FieldType));
         }
+        PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().RewardItemsDialog, "m_ItemCellPrefab"), "m_CellView", 5);
+        PlaceholderFill.FillArray(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_Cells", 3);
+        PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_WeaponDetail"), "m_Param", 9);
         modals.SetActive(true);
+    }
+
+    /// <summary>The main menu's page toggles as its scene sets them: named as its dispatch reads them, in its group, calling it.</summary>
+    private static void MainMenuToggles(MainMenuPanel menu)
+    {
+        object group = typeof(MainMenuPanel).GetField("m_ToggleGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu);
+        foreach (var field in typeof(MainMenuPanel).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+        {
+            if (field.FieldType != typeof(UnityEngine.UI.ToggleEx)) continue;
+            var toggle = (UnityEngine.UI.ToggleEx)field.GetValue(menu);
+            toggle.name = field.Name.Substring(2);
+            SetField(toggle, "m_Group", group);
+            toggle.onValueChanged.AddListener(menu.MenuToggles_OnValueChanged);
+        }
+    }
+
+    /// <summary>The check-in cell's got animation: the trigger "Play" plays its clip (the cell puts its end event on the clip).</summary>
+    private static RuntimeAnimatorController GotAnimController()
+    {
+        AnimationClip clip = new AnimationClip { name = "Got", length = 0.5f };
+        RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "GotAnim", animationClips = new[] { clip } };
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Idle" });
+        controller.states.Add(new RuntimeAnimatorController.State { name = "Got", parameter = "Play", clip = clip });
+        return controller;
+    }
+
+    /// <summary>A script's serialized field (a prefab whose arrays its scene would have set).</summary>
+    private static object GetField(object script, string field)
+    {
+        return script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(script);
+    }
+
+    /// <summary>Sets a script's serialized field as its scene would.</summary>
+    private static void SetField(object script, string field, object value)
+    {
+        script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(script, value);
     }
 
     /// <summary>A UI child holding a script, its serialized fields given placeholders (Awake runs when the scene root is
