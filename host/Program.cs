@@ -38,18 +38,62 @@ public static class Host
     {
         Prefab("Prefabs/GameLoadingPanelPVE", typeof(RectTransform), typeof(GameLoadingPanel_PVE));
         Prefab("Prefabs/GameLoadingPanelPVP", typeof(RectTransform), typeof(GameLoadingPanel_PVP));
-        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager));
+        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager), typeof(InteractionManager));
         Prefab("Prefabs/CameraControlManager", typeof(CameraControlManager));
         Prefab("Prefabs/Status");
         Prefab("Prefabs/PlayerPrefab", typeof(CharacterController), typeof(RoleController));
+        // bots of a single-player stage and the tutorial's monsters: the body with its controller, the behaviour tree's holder
+        SceneTable.RegisterPrefab("Prefabs/PvE_BotPrefab", () =>
+        {
+            // the bot's motion drives the body it stands on
+            GameObject bot = new GameObject("PvE_BotPrefab", typeof(CapsuleCollider), typeof(PartnerController), typeof(Ixvirex.AI.Bots.MotionAdapter), typeof(Ixvirex.AI.Bots.BotMain));
+            typeof(Ixvirex.AI.Bots.BotMain).GetField("m_Motion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(bot.GetComponent<Ixvirex.AI.Bots.BotMain>(), bot.GetComponent<Ixvirex.AI.Bots.MotionAdapter>());
+            return bot;
+        });
+        SceneTable.RegisterPrefab("Prefabs/AI/BotBehaviorMain", () =>
+        {
+            GameObject main = BehaviorMain(typeof(Ixvirex.AI.Bots.ParamAdapter), new Ixvirex.AI.Bots.Behavior.RoleStatusUpdater());
+            // the skill trees by role (their tasks are assets too): one that runs nothing
+            typeof(Ixvirex.AI.Bots.ParamAdapter).GetField("m_SkillMapping", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(main.GetComponent<Ixvirex.AI.Bots.ParamAdapter>(), new[] { ScriptableObject.CreateInstance<BehaviorDesigner.Runtime.ExternalBehaviorTree>() });
+            return main;
+        });
+        Prefab("Prefabs/AI/Monsters/monster002_Tutorial", typeof(CapsuleCollider), typeof(Ixvirex.AI.Tutorial.TutorialAIMain));
+        Prefab("Prefabs/AI/TutorialAIBehaviorMain", typeof(Ixvirex.AI.Tutorial.TutorialParamAdapter));
+        // the models the role and monster bundles hold (art is not here: the scripts that find their parts)
+        Prefab("ace_001", typeof(CharacterOperator));
+        Prefab("monster_002_01", typeof(MonsterReferencePoints));
+        Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
+        Prefab("Prefabs/Tutorials/GameTutorial", typeof(RectTransform), typeof(Canvas), typeof(GameTutorialMain));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
         {
             GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
                 typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
+            // the arrays the HUD's art fills: the score's two backgrounds, a stage result's stars and drop buttons
+            Component score = ui.GetComponentInChildren<GameScoreUI>(true), single = ui.GetComponentInChildren<SinglePlayUI>(true);
+            PlaceholderFill.Fill(score);
+            PlaceholderFill.Fill(single);
+            PlaceholderFill.FillArray(score, "m_BGs", 2);
+            PlaceholderFill.FillArray(single, "m_Result.m_FrameAnis.Stars", 3);
+            PlaceholderFill.FillArray(single, "m_Result.m_ItemBtns.Drops", 4);
             return ui;
         });
+    }
+
+    /// <summary>A behaviour tree's holder: its adapter's tree (m_Target) runs the root task over and over (the tree assets
+    /// are not here: the root is one of the project's tasks).</summary>
+    private static GameObject BehaviorMain(Type adapter, BehaviorDesigner.Runtime.Tasks.Task root)
+    {
+        GameObject main = new GameObject("BehaviorMain", adapter, typeof(BehaviorDesigner.Runtime.BehaviorTree));
+        var tree = main.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+        tree.GetBehaviorSource().RootTask = root;
+        tree.startWhenEnabled = false;
+        tree.restartWhenComplete = true;
+        adapter.GetField("m_Target", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.GetComponent(adapter), tree);
+        return main;
     }
 
     /// <summary>A map scene: the world root, its spawn points (four a team) and the managers it starts.</summary>

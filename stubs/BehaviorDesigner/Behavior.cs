@@ -28,6 +28,15 @@ namespace BehaviorDesigner.Runtime
             return Variables.Find(v => v.Name == name);
         }
 
+        // The tree's own copy of an asset's tasks and variables, as each loaded tree has.
+        internal BehaviorSource Copy()
+        {
+            BehaviorSource copy = (BehaviorSource)MemberwiseClone();
+            copy.RootTask = RootTask == null ? null : RootTask.Copy();
+            copy.Variables = Variables.ConvertAll(v => v.Copy());
+            return copy;
+        }
+
         public void SetVariable(string name, SharedVariable item)
         {
             if (item == null) return;
@@ -73,7 +82,7 @@ namespace BehaviorDesigner.Runtime
             set
             {
                 mExternalBehavior = value;
-                mBehaviorSource.RootTask = value == null ? null : value.BehaviorSource.RootTask;
+                mBehaviorSource.RootTask = value == null || value.BehaviorSource.RootTask == null ? null : value.BehaviorSource.RootTask.Copy();
                 awoken = false;
             }
         }
@@ -83,9 +92,13 @@ namespace BehaviorDesigner.Runtime
             return mBehaviorSource;
         }
 
+        // The tree's asset declares every variable its users name; here one not yet declared is made when first named,
+        // holding any value until a task declares its type.
         public SharedVariable GetVariable(string name)
         {
-            return mBehaviorSource.GetVariable(name);
+            SharedVariable variable = mBehaviorSource.GetVariable(name);
+            if (variable == null) mBehaviorSource.SetVariable(name, variable = new SharedGenericVariable());
+            return variable;
         }
 
         public void SetVariable(string name, SharedVariable item)
@@ -110,6 +123,11 @@ namespace BehaviorDesigner.Runtime
             if (!running) return;
             running = false;
             BehaviorManager.Remove(this);
+        }
+
+        protected virtual void Awake()
+        {
+            mBehaviorSource = mBehaviorSource.Copy();
         }
 
         protected virtual void OnEnable()

@@ -22,6 +22,11 @@ namespace BehaviorDesigner.Runtime
         public abstract object GetValue();
         public abstract void SetValue(object value);
 
+        internal SharedVariable Copy()
+        {
+            return (SharedVariable)MemberwiseClone();
+        }
+
         protected void ValueChanged()
         {
             if (OnValueChanged != null) OnValueChanged(this);
@@ -56,4 +61,5 @@ namespace BehaviorDesigner.Runtime
     [Serializable] public class SharedVector3 : SharedVariable<Vector3> { public static implicit operator SharedVector3(Vector3 value) { return new SharedVector3 { mValue = value }; } }
     [Serializable] public class SharedTransform : SharedVariable<Transform> { public static implicit operator SharedTransform(Transform value) { return new SharedTransform { mValue = value }; } }
     [Serializable] public class SharedGameObject : SharedVariable<GameObject> { public static implicit operator SharedGameObject(GameObject value) { return new SharedGameObject { mValue = value }; } }
+    [Serializable] public class SharedGenericVariable : SharedVariable<object> { }
 }

@@ -40,7 +40,36 @@ namespace BehaviorDesigner.Runtime.Tasks
             Owner = owner;
             gameObject = owner.gameObject;
             transform = owner.transform;
+            BindVariables(owner);
             OnAwake();
+        }
+
+        // A task's shared field is the tree's variable of that name (typed by the field when the tree held it untyped),
+        // else a value of the task's own.
+        private void BindVariables(Behavior owner)
+        {
+            foreach (System.Reflection.FieldInfo f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+            {
+                if (!typeof(SharedVariable).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
+                SharedVariable declared = owner.GetBehaviorSource().GetVariable(f.Name);
+                if (declared != null && f.FieldType.IsInstanceOfType(declared))
+                {
+                    f.SetValue(this, declared);
+                    continue;
+                }
+                SharedVariable own = (SharedVariable)f.GetValue(this) ?? (SharedVariable)System.Activator.CreateInstance(f.FieldType);
+                if (declared != null)
+                {
+                    if (declared.GetValue() != null) own.SetValue(declared.GetValue());
+                    owner.SetVariable(f.Name, own);
+                }
+                f.SetValue(this, own);
+            }
+        }
+
+        internal virtual Task Copy()
+        {
+            return (Task)MemberwiseClone();
         }
 
         // One tick: starts the task if it is not running, updates it, and ends it when it stops running.
@@ -90,6 +119,13 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
             base.Awake(owner);
             foreach (Task child in Children) child.Awake(owner);
+        }
+
+        internal override Task Copy()
+        {
+            ParentTask copy = (ParentTask)base.Copy();
+            copy.Children = Children.ConvertAll(c => c.Copy());
+            return copy;
         }
 
         internal override TaskStatus Execute()

@@ -18,13 +18,13 @@ namespace Ixvirex.Tests.Battle
             return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
         }
 
-        static Data_Single_Section_2 Stage()
+        internal static Data_Single_Section_2 Stage()
         {
             return Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1);
         }
 
         /// <summary>The lobby with the stage's chapter page: logged in, the server's record as given, the player's data loaded.</summary>
-        static void Enter(int _stamina)
+        internal static void Enter(int _stamina)
         {
             LobbyWorld.Enter();
             Host.Setup();

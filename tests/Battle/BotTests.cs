@@ -1,0 +1,41 @@
+using System.Linq;
+using Ixvirex.AI.Bots;
+using Ixvirex.Tests.Lobby;
+using UnityEngine;
+using Xunit;
+
+namespace Ixvirex.Tests.Battle
+{
+    static class Bots
+    {
+        public const string NEEDS_SKILLS = "A bot's role data names its character's three skills: this needs ace's 技能編號2/3 (character) naming skill rows of groups 2 and 3 at level 1 (character_skill), and the character_ai row as a character (AI類型 角色, 角色 1, 技能2/3等級 1)";
+    }
+
+    /// <summary>The bots that fill a single-player stage, through BotManager and their behaviour trees in the player loop.</summary>
+    public class BotTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            SinglePlayTests.Leave();
+        }
+
+        [Fact(Skip = Bots.NEEDS_SKILLS)]
+        public void TheStagesFoeBotSpawnsAndItsTreeFollowsItsHealth()
+        {
+            SinglePlayTests.Enter(60);
+            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
+            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
+            // the stage's foe group holds one bot that must appear: it takes the first foe seat
+            Assert.True(BotManager.IsAI(5));
+            Assert.Equal(new[] { 5 }, BotManager.Team2Datas.Select(b => b.RID));
+            var tree = GameObject.Find("bot_5").GetComponentInChildren<ParamAdapter>(true).BehaviorSource;
+            System.Func<float> treeHP = () => System.Convert.ToSingle(tree.GetVariable("CurrentHP").GetValue());
+            LobbyWorld.RunUntil(() => treeHP() == BotManager.BotDatas[5].HP);
+            float full = treeHP();
+            // a hit from the player takes a tenth of its health: the bot's tree reads it (in hundredths) on its next tick
+            CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true) / 10f);
+            LobbyWorld.RunUntil(() => treeHP() < full);
+            Assert.Equal(full - 10f, treeHP(), 3);
+        }
+    }
+}
