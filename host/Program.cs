@@ -63,6 +63,12 @@ public static class Host
         Prefab("Prefabs/AI/TutorialAIBehaviorMain", typeof(Ixvirex.AI.Tutorial.TutorialParamAdapter));
         // the models the role and monster bundles hold (art is not here: the scripts that find their parts)
         Prefab("ace_001", typeof(CharacterOperator));
+        SceneTable.RegisterPrefab("ar_01", () =>
+        {
+            GameObject gun = new GameObject("ar_01", typeof(WeaponOperator));
+            new GameObject("RagDoll", typeof(Rigidbody)).transform.SetParent(gun.transform, false);
+            return gun;
+        });
         Prefab("monster_002_01", typeof(MonsterReferencePoints));
         Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
         Prefab("Prefabs/Tutorials/GameTutorial", typeof(RectTransform), typeof(Canvas), typeof(GameTutorialMain));
@@ -72,13 +78,29 @@ public static class Host
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
                 typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
-            // the arrays the HUD's art fills: the score's two backgrounds, a stage result's stars and drop buttons
+            // what the HUD's art sets: the score's two backgrounds, a stage result's stars and drop buttons
             Component score = ui.GetComponentInChildren<GameScoreUI>(true), single = ui.GetComponentInChildren<SinglePlayUI>(true);
             PlaceholderFill.Fill(score);
             PlaceholderFill.Fill(single);
             PlaceholderFill.FillArray(score, "m_BGs", 2);
             PlaceholderFill.FillArray(single, "m_Result.m_FrameAnis.Stars", 3);
             PlaceholderFill.FillArray(single, "m_Result.m_ItemBtns.Drops", 4);
+            // the skill buttons' places, and the med pack button is a button
+            Component skills = ui.GetComponentInChildren<GameSkillUI>(true);
+            PlaceholderFill.Fill(skills);
+            var places = (System.Collections.Generic.List<RectTransform>)typeof(GameSkillUI).GetField("m_SkillButtonPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(skills);
+            for (int i = 0; i < 4; i++)
+            {
+                places.Add(new GameObject("m_SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
+                places[i].SetParent(skills.transform, false);
+            }
+            Component items = ui.GetComponentInChildren<GameItemUI>(true);
+            PlaceholderFill.Fill(items);
+            ((Component)typeof(GameItemUI).GetField("m_MedPackButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(items)).gameObject.AddComponent<UnityEngine.UI.Button>();
+            // the buy box's buttons hold their labels
+            object buyBox = typeof(GameItemUI).GetField("m_BuyCheck", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(items);
+            foreach (string button in new[] { "m_BuyButton", "m_CancelButton" })
+                new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(((Component)buyBox.GetType().GetField(button, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(buyBox)).transform, false);
             return ui;
         });
     }

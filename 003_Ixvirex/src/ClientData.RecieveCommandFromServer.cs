@@ -234,7 +234,7 @@ public partial class ClientData
 			var moneyList = JsonTools.ToListObject(msg.user.money);
 
 			if (ItemManager.IsExists)
-				ItemManager.Instance.AddUsableItem(itemID, itemNum);
+				ItemManager.Instance.AddUsableItem(itemID, itemNum, true);
 
 			//更新金額資料
 			mUserData.UpdateMoney(moneyList);

@@ -1,5 +1,6 @@
 // Stand-in for the game server's battle rules (not available): a won single-player stage opens the next one; the
-// battle's clock can be moved (gameTime), and a battle whose time runs out ends at once (game_over, final).
+// battle's clock can be moved (gameTime), and a battle whose time runs out ends at once (game_over, final); battle items
+// are bought on the spot (buy_scene_item) and those used up leave the backpack at the end (game_finish).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +19,8 @@ namespace GameServer
             // the client's own player_info after that only says it has built them
             mHandlers["scene_transition"] = PlayerInfo;
             mHandlers["player_info"] = (s, a, raw) => { };
+            mHandlers["buy_scene_item"] = BuySceneItem;
+            mHandlers["game_finish"] = WithItemConsume(mHandlers["game_finish"]);
             mHandlers["ready_start"] = (s, a, raw) =>
             {
                 // a PvP team whose members are all ready goes to matching
@@ -44,6 +47,50 @@ namespace GameServer
                 lock (sEnds) sEnds.Remove(room);
                 foreach (Session m in room.All()) Final(room, m);
             }
+        }
+
+        /// <summary>
+        /// buy_scene_item {item_id, mode}: a battle item bought on the spot at its price (pay_ui "場物/id", diamonds or
+        /// gold) goes into the backpack, as the items the player brings along.
+        /// </summary>
+        private void BuySceneItem(Session _s, JsonNode _arg, string _raw)
+        {
+            string id = Str(_arg, "item_id");
+            JsonObject price = Table("pay_ui").GetValueOrDefault("場物/" + id);
+            JsonObject reply = mServer.Players.Change(_s.Player, p =>
+            {
+                JsonArray money = (JsonArray)p["user"]["money"];
+                int type = Str(price, "幣值") == "金幣" ? 1 : 0, cost = Int(price, "總價"), count = Int(price, "數量", 1);
+                if (price == null || _s.Room == null) return Fail("E0001");
+                if ((int)money[type] < cost) return Fail(type == 0 ? "E0014" : "E0001");
+                money[type] = (int)money[type] - cost;
+                AddItem(p, id, count, 0);
+                JsonObject r = Ok();
+                r["get_item"] = new JsonArray(new JsonObject { ["item_id"] = id, ["item_num"] = count });
+                r["user"] = new JsonObject { ["money"] = money.DeepClone() };
+                return r;
+            });
+            _s.Send("buy_scene_item", reply.ToJsonString());
+        }
+
+        /// <summary>game_finish {item_consume: [{item_id, item_num}]}: the battle items used up leave the backpack.</summary>
+        private System.Action<Session, JsonNode, string> WithItemConsume(System.Action<Session, JsonNode, string> _finish)
+        {
+            return (s, a, raw) =>
+            {
+                JsonNode used = a == null ? null : a["item_consume"];
+                if (s.Room != null && used is JsonArray)
+                    mServer.Players.Change(s.Player, p =>
+                    {
+                        foreach (JsonNode item in used.AsArray())
+                        {
+                            JsonNode slot = p["backpack"].AsObject().Select(kv => kv.Value).FirstOrDefault(v => Str(v, "item_id") == Str(item, "item_id"));
+                            if (slot != null) slot["item_num"] = Math.Max(0, Int(slot, "item_num") - Int(item, "item_num"));
+                        }
+                        return 0;
+                    });
+                _finish(s, a, raw);
+            };
         }
 
         /// <summary>Opens the stage after this one (next section, else the next chapter's first) with its full attempts.</summary>

@@ -1,0 +1,52 @@
+using System.Linq;
+using Ixvirex.Tests.Lobby;
+using UnityEngine;
+using Xunit;
+
+namespace Ixvirex.Tests.Battle
+{
+    /// <summary>A battle item in a single-player stage: bought on the spot from the HUD, used, and counted at the end.</summary>
+    public class StageItemTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            SinglePlayTests.Leave();
+        }
+
+        static object Field(object _o, string _name)
+        {
+            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
+        }
+
+        /// <summary>The med packs (item 80025) in this player's record on the server.</summary>
+        static int MedPacks()
+        {
+            return LobbyWorld.Me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == ItemManager.MED_PACK_ID).Sum(kv => (int)kv.Value["item_num"]);
+        }
+
+        [Fact]
+        public void AMedPackBoughtInTheStageIsPaidUsedAndLeavesTheBackpackAtTheEnd()
+        {
+            SinglePlayTests.Enter(60);
+            int diamonds = (int)LobbyWorld.Me["user"]["money"][0];
+            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
+            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
+            var hud = Object.FindObjectOfType<GameItemUI>();
+            var medButton = (UnityEngine.UI.Button)Field(Field(hud, "m_MedPackButton"), "mNormalButton");
+            // none carried in: the med pack button offers one for diamonds, and the purchase goes to the server
+            medButton.onClick.Invoke();
+            ((UnityEngine.UI.Button)Field(Field(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
+            LobbyWorld.RunUntil(() => ItemManager.Instance.MedKitNum == 1);
+            Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
+            Assert.Equal(diamonds - 10, (int)LobbyWorld.Me["user"]["money"][0]);
+            Assert.Equal(1, MedPacks());
+            // used at once; the stage's end reports it used up
+            medButton.onClick.Invoke();
+            Assert.Equal(0, ItemManager.Instance.MedKitNum);
+            ClientData.Instance.GameFinish = null;
+            StageTimer.TimeModel.Reset(0.1f);
+            LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
+            Assert.Equal(0, MedPacks());
+        }
+    }
+}
