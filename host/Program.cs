@@ -76,7 +76,7 @@ public static class Host
         {
             GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
-                typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
+                typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama), typeof(WaitReborn) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
             // what the HUD's art sets: the score's two backgrounds, a stage result's stars and drop buttons
             Component score = ui.GetComponentInChildren<GameScoreUI>(true), single = ui.GetComponentInChildren<SinglePlayUI>(true);

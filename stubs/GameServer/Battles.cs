@@ -1,6 +1,6 @@
 // Stand-in for the game server's battle rules (not available): a won single-player stage opens the next one; the
 // battle's clock can be moved (gameTime), and a battle whose time runs out ends at once (game_over, final); battle items
-// are bought on the spot (buy_scene_item) and those used up leave the backpack at the end (game_finish).
+// are bought on the spot (buy_scene_item); those used up, and quick respawns, are paid at the end (game_finish).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,24 +73,37 @@ namespace GameServer
             _s.Send("buy_scene_item", reply.ToJsonString());
         }
 
-        /// <summary>game_finish {item_consume: [{item_id, item_num}]}: the battle items used up leave the backpack.</summary>
+        /// <summary>
+        /// game_finish {item_consume: [{item_id, item_num}], gameStatus: {shisha_sosei}}: the battle items used up leave
+        /// the backpack; each quick respawn takes a respawn item (80006), else its price in diamonds (pay_ui 立即復活).
+        /// </summary>
         private System.Action<Session, JsonNode, string> WithItemConsume(System.Action<Session, JsonNode, string> _finish)
         {
             return (s, a, raw) =>
             {
                 JsonNode used = a == null ? null : a["item_consume"];
-                if (s.Room != null && used is JsonArray)
+                int respawns = a == null ? 0 : Int(a["gameStatus"], "shisha_sosei");
+                if (s.Room != null)
                     mServer.Players.Change(s.Player, p =>
                     {
-                        foreach (JsonNode item in used.AsArray())
-                        {
-                            JsonNode slot = p["backpack"].AsObject().Select(kv => kv.Value).FirstOrDefault(v => Str(v, "item_id") == Str(item, "item_id"));
-                            if (slot != null) slot["item_num"] = Math.Max(0, Int(slot, "item_num") - Int(item, "item_num"));
-                        }
+                        foreach (JsonNode item in used is JsonArray ? used.AsArray() : new JsonArray())
+                            Consume(p, Str(item, "item_id"), Int(item, "item_num"));
+                        respawns -= Consume(p, "80006", respawns);
+                        JsonArray money = (JsonArray)p["user"]["money"];
+                        money[0] = Math.Max(0, (int)money[0] - respawns * Int(Table("pay_ui").GetValueOrDefault("立即復活"), "總價"));
                         return 0;
                     });
                 _finish(s, a, raw);
             };
+        }
+
+        /// <summary>Takes up to the count of an item out of the backpack; answers how many were taken.</summary>
+        private static int Consume(JsonObject _player, string _itemId, int _count)
+        {
+            JsonNode slot = _player["backpack"].AsObject().Select(kv => kv.Value).FirstOrDefault(v => Str(v, "item_id") == _itemId);
+            int taken = Math.Min(Math.Max(_count, 0), Int(slot, "item_num"));
+            if (taken > 0) slot["item_num"] = Int(slot, "item_num") - taken;
+            return taken;
         }
 
         /// <summary>Opens the stage after this one (next section, else the next chapter's first) with its full attempts.</summary>

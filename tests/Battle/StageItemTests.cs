@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>A battle item in a single-player stage: bought on the spot from the HUD, used, and counted at the end.</summary>
+    /// <summary>Battle items in a single-player stage: bought on the spot from the HUD, used, and paid at the end; a quick respawn.</summary>
     public class StageItemTests : System.IDisposable
     {
         public void Dispose()
@@ -47,6 +47,27 @@ namespace Ixvirex.Tests.Battle
             StageTimer.TimeModel.Reset(0.1f);
             LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
             Assert.Equal(0, MedPacks());
+        }
+
+        [Fact]
+        public void AQuickRespawnInTheStageIsPaidInDiamondsAtTheEnd()
+        {
+            SinglePlayTests.Enter(60);
+            int diamonds = (int)LobbyWorld.Me["user"]["money"][0];
+            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
+            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
+            int me = CharacterStatus.Instance.MinePlayerID;
+            CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true));
+            Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
+            // the reborn panel offers coming back at once for diamonds (no respawn item carried)
+            var reborn = Object.FindObjectOfType<WaitReborn>();
+            LobbyWorld.RunUntil(() => ((CanvasGroup)Field(reborn, "m_RootGroup")).interactable);
+            ((UnityEngine.UI.Button)Field(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
+            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
+            ClientData.Instance.GameFinish = null;
+            StageTimer.TimeModel.Reset(0.1f);
+            LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
+            Assert.Equal(diamonds - Data.Pay_Ui["立即復活"].總價, (int)LobbyWorld.Me["user"]["money"][0]);
         }
     }
 }
