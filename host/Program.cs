@@ -47,16 +47,14 @@ public static class Host
         {
             // the bot's motion drives the body it stands on
             GameObject bot = new GameObject("PvE_BotPrefab", typeof(CapsuleCollider), typeof(PartnerController), typeof(Ixvirex.AI.Bots.MotionAdapter), typeof(Ixvirex.AI.Bots.BotMain));
-            typeof(Ixvirex.AI.Bots.BotMain).GetField("m_Motion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(bot.GetComponent<Ixvirex.AI.Bots.BotMain>(), bot.GetComponent<Ixvirex.AI.Bots.MotionAdapter>());
+            SetField(bot.GetComponent<Ixvirex.AI.Bots.BotMain>(), "m_Motion", bot.GetComponent<Ixvirex.AI.Bots.MotionAdapter>());
             return bot;
         });
         SceneTable.RegisterPrefab("Prefabs/AI/BotBehaviorMain", () =>
         {
             GameObject main = BehaviorMain(typeof(Ixvirex.AI.Bots.ParamAdapter), new Ixvirex.AI.Bots.Behavior.RoleStatusUpdater());
             // the skill trees by role (their tasks are assets too): one that runs nothing
-            typeof(Ixvirex.AI.Bots.ParamAdapter).GetField("m_SkillMapping", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(main.GetComponent<Ixvirex.AI.Bots.ParamAdapter>(), new[] { ScriptableObject.CreateInstance<BehaviorDesigner.Runtime.ExternalBehaviorTree>() });
+            SetField(main.GetComponent<Ixvirex.AI.Bots.ParamAdapter>(), "m_SkillMapping", new[] { ScriptableObject.CreateInstance<BehaviorDesigner.Runtime.ExternalBehaviorTree>() });
             return main;
         });
         Prefab("Prefabs/AI/Monsters/monster002_Tutorial", typeof(CapsuleCollider), typeof(Ixvirex.AI.Tutorial.TutorialAIMain));
@@ -88,7 +86,7 @@ public static class Host
             // the skill buttons' places, and the med pack button is a button
             Component skills = ui.GetComponentInChildren<GameSkillUI>(true);
             PlaceholderFill.Fill(skills);
-            var places = (System.Collections.Generic.List<RectTransform>)typeof(GameSkillUI).GetField("m_SkillButtonPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(skills);
+            var places = (System.Collections.Generic.List<RectTransform>)Field(skills, "m_SkillButtonPos");
             for (int i = 0; i < 4; i++)
             {
                 places.Add(new GameObject("m_SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
@@ -96,11 +94,11 @@ public static class Host
             }
             Component items = ui.GetComponentInChildren<GameItemUI>(true);
             PlaceholderFill.Fill(items);
-            ((Component)typeof(GameItemUI).GetField("m_MedPackButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(items)).gameObject.AddComponent<UnityEngine.UI.Button>();
+            ((Component)Field(items, "m_MedPackButton")).gameObject.AddComponent<UnityEngine.UI.Button>();
             // the buy box's buttons hold their labels
-            object buyBox = typeof(GameItemUI).GetField("m_BuyCheck", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(items);
+            object buyBox = Field(items, "m_BuyCheck");
             foreach (string button in new[] { "m_BuyButton", "m_CancelButton" })
-                new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(((Component)buyBox.GetType().GetField(button, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(buyBox)).transform, false);
+                new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(((Component)Field(buyBox, button)).transform, false);
             return ui;
         });
     }
@@ -114,8 +112,19 @@ public static class Host
         tree.GetBehaviorSource().RootTask = root;
         tree.startWhenEnabled = false;
         tree.restartWhenComplete = true;
-        adapter.GetField("m_Target", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.GetComponent(adapter), tree);
+        SetField(main.GetComponent(adapter), "m_Target", tree);
         return main;
+    }
+
+    /// <summary>A script's serialized field, as the scene or prefab file would have set it.</summary>
+    private static object Field(object o, string name)
+    {
+        return o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+    }
+
+    private static void SetField(object o, string name, object value)
+    {
+        o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(o, value);
     }
 
     /// <summary>A map scene: the world root, its spawn points (four a team) and the managers it starts.</summary>
