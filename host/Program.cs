@@ -45,21 +45,55 @@ public static class Host
         Prefab("Prefabs/Status");
         Prefab("Prefabs/PlayerPrefab", typeof(CharacterController), typeof(RoleController));
         Prefab("Prefabs/RivalPrefab", typeof(CharacterController), typeof(RivalController));
+        // bots of a single-player stage and the tutorial's monsters: the body with its controller, the behaviour tree's holder
+        SceneTable.RegisterPrefab("Prefabs/PvE_BotPrefab", () =>
+        {
+            // the bot's motion drives the body it stands on
+            GameObject bot = new GameObject("PvE_BotPrefab", typeof(CapsuleCollider), typeof(PartnerController), typeof(Ixvirex.AI.Bots.MotionAdapter), typeof(Ixvirex.AI.Bots.BotMain));
+            SetField(bot.GetComponent<Ixvirex.AI.Bots.BotMain>(), "m_Motion", bot.GetComponent<Ixvirex.AI.Bots.MotionAdapter>());
+            return bot;
+        });
+        SceneTable.RegisterPrefab("Prefabs/AI/BotBehaviorMain", () =>
+        {
+            GameObject main = BehaviorMain(typeof(Ixvirex.AI.Bots.ParamAdapter), new Ixvirex.AI.Bots.Behavior.RoleStatusUpdater());
+            // the skill trees by role (their tasks are assets too): one that runs nothing
+            SetField(main.GetComponent<Ixvirex.AI.Bots.ParamAdapter>(), "m_SkillMapping", new[] { ScriptableObject.CreateInstance<BehaviorDesigner.Runtime.ExternalBehaviorTree>() });
+            return main;
+        });
+        Prefab("Prefabs/AI/Monsters/monster002_Tutorial", typeof(CapsuleCollider), typeof(Ixvirex.AI.Tutorial.TutorialAIMain));
+        Prefab("Prefabs/AI/TutorialAIBehaviorMain", typeof(Ixvirex.AI.Tutorial.TutorialParamAdapter));
+        // the monster bundle's models (art is not here: the scripts that find their parts)
+        Prefab("monster_002_01", typeof(MonsterReferencePoints));
+        Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
+        Prefab("Prefabs/Tutorials/GameTutorial", typeof(RectTransform), typeof(Canvas), typeof(GameTutorialMain));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
         {
             GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
             foreach (Type t in new[] { typeof(GameSkillUI), typeof(GameMarksUI), typeof(GameScoreUI), typeof(GameItemUI), typeof(GameBattleWarningUI), typeof(GameWeaponUI),
-                typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama) })
+                typeof(GameMessageUI), typeof(GameChatUI), typeof(GameEmoUI), typeof(BattleMessageManager), typeof(SinglePlayUI), typeof(TinyDrama), typeof(WaitReborn) })
                 new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(ui.transform, false);
-            // the skill bar's button places, one a skill slot
-            GameSkillUI skills = ui.GetComponentInChildren<GameSkillUI>(true);
-            var places = new System.Collections.Generic.List<RectTransform>();
-            for (int i = 0; i < 3; i++)
+            // what the HUD's art sets: the score's two backgrounds, a stage result's stars and drop buttons
+            Component score = ui.GetComponentInChildren<GameScoreUI>(true), single = ui.GetComponentInChildren<SinglePlayUI>(true);
+            PlaceholderFill.Fill(score);
+            PlaceholderFill.Fill(single);
+            PlaceholderFill.FillArray(single, "m_Result.m_FrameAnis.Stars", 3);
+            PlaceholderFill.FillArray(single, "m_Result.m_ItemBtns.Drops", 4);
+            // the skill buttons' places, and the med pack button is a button
+            Component skills = ui.GetComponentInChildren<GameSkillUI>(true);
+            PlaceholderFill.Fill(skills);
+            var places = (System.Collections.Generic.List<RectTransform>)GetField(skills, "m_SkillButtonPos");
+            for (int i = 0; i < 4; i++)
             {
-                places.Add(new GameObject("SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
+                places.Add(new GameObject("m_SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
                 places[i].SetParent(skills.transform, false);
             }
-            typeof(GameSkillUI).GetField("m_SkillButtonPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(skills, places);
+            Component items = ui.GetComponentInChildren<GameItemUI>(true);
+            PlaceholderFill.Fill(items);
+            ((Component)GetField(items, "m_MedPackButton")).gameObject.AddComponent<UnityEngine.UI.Button>();
+            // the buy box's buttons hold their labels
+            object buyBox = GetField(items, "m_BuyCheck");
+            foreach (string button in new[] { "m_BuyButton", "m_CancelButton" })
+                new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(((Component)GetField(buyBox, button)).transform, false);
             BattleUIParts(ui);
             return ui;
         });
@@ -84,6 +118,19 @@ public static class Host
         controller.states.Add(new RuntimeAnimatorController.State { name = "Fire", parameter = "isFire", value = true, behaviours = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<FireState>() } });
         go.GetComponent<Animator>().runtimeAnimatorController = controller;
         return go;
+    }
+
+    /// <summary>A behaviour tree's holder: its adapter's tree (m_Target) runs the root task over and over (the tree assets
+    /// are not here: the root is one of the project's tasks).</summary>
+    private static GameObject BehaviorMain(Type adapter, BehaviorDesigner.Runtime.Tasks.Task root)
+    {
+        GameObject main = new GameObject("BehaviorMain", adapter, typeof(BehaviorDesigner.Runtime.BehaviorTree));
+        var tree = main.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+        tree.GetBehaviorSource().RootTask = root;
+        tree.startWhenEnabled = false;
+        tree.restartWhenComplete = true;
+        SetField(main.GetComponent(adapter), "m_Target", tree);
+        return main;
     }
 
     /// <summary>A map scene: the world root, its spawn points (four a team), its mode points and the managers it starts.</summary>
@@ -328,12 +375,6 @@ public static class Host
     private static object GetField(object script, string field)
     {
         return script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(script);
-    }
-
-    /// <summary>Sets a script's serialized field as its scene would.</summary>
-    private static void SetField(object script, string field, object value)
-    {
-        script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(script, value);
     }
 
     /// <summary>A UI child holding a script, its serialized fields given placeholders (Awake runs when the scene root is
