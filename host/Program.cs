@@ -190,7 +190,7 @@ public static class Host
     }
 
     /// <summary>The battle UI's parts its scripts reach beyond the placeholders: score backgrounds and digits, sights,
-    /// the shield's block, the emote button sample, the retry button of the result's reward page.</summary>
+    /// the shield's block, the emote button sample, the result's two sides, its reward page's animation and retry button.</summary>
     private static void BattleUIParts(GameObject ui)
     {
         UIManager manager = ui.GetComponent<UIManager>();
@@ -242,18 +242,31 @@ public static class Host
 
         // the result panel's reward page and its retry button lie deeper than placeholders reach
         PlaceholderFill.Fill(manager);
+        // the final board's two sides, four rows each
+        PlaceholderFill.FillArray(manager.ResultPanel, "m_TeamResultPanels", 2);
+        foreach (TeamResultPanel side in (TeamResultPanel[])GetField(manager.ResultPanel, "m_TeamResultPanels"))
+            PlaceholderFill.FillArray(side, "m_PlayerResultCells", 4);
+        // the reward page's animation (its art is not here): a short "play" the page waits on, then its "repeat"
+        UltraAnimFile clip = ScriptableObject.CreateInstance<UltraAnimFile>();
+        clip.FrameRate = 30;
+        clip.EndFrame = 2;
+        clip.Images = new[] { new UltraAnimImage { Sprite = digits[0] } };
+        clip.Sections = new[] { new UltraAnimSection { Name = "play", EndFrame = 2 }, new UltraAnimSection { Name = "repeat", EndFrame = 2 } };
+        clip.Frames = new[] { new UltraAnimFrame(), new UltraAnimFrame(), new UltraAnimFrame() };
+        SetField(GetField(GetField(manager.ResultPanel, "m_RewardUI"), "m_Animation"), "m_UltraAnimFile", clip);
         foreach (Ixvirex.UI.Game.AgainButtonTimer again in ui.GetComponentsInChildren<Ixvirex.UI.Game.AgainButtonTimer>(true))
             PlaceholderFill.Fill(again);
     }
 
-    /// <summary>The prefabs the battle's UI and map load beside the UI root: modals, the skill hint, the path finder, the
-    /// item point's pickup, the escorted target and its model, the modes' UIs.</summary>
+    /// <summary>The prefabs the battle's UI and map load beside the UI root: modals, the level-up notice, the skill hint, the
+    /// path finder, the item point's pickup, the escorted target and its model, the modes' UIs.</summary>
     private static void BattleUIPrefabs()
     {
         Prefab("Prefabs/UI/Lobby/Store/Modal/ChestAnimModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ChestAnimModal));
         Prefab("Prefabs/UI/Lobby/Item/RewardItemsModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.RewardItemsModal));
         Prefab("Prefabs/UI/Lobby/Modal/LoadingModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.LoadingModal));
         Prefab("Prefabs/UI/Lobby/Modal/ConnectionRetry", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ConnectionRetry));
+        Prefab("Prefabs/UI/Lobby/LevelUpPanel", typeof(RectTransform), typeof(Ixvirex.UI.LevelUp.LevelUpMain));
         SceneTable.RegisterPrefab("Prefabs/Tutorials/TutorialSkillHint", () =>
         {
             GameObject hint = new GameObject("TutorialSkillHint", typeof(RectTransform), typeof(Ixvirex.Tutorials.Game.SkillHint));

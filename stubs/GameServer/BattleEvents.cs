@@ -5,7 +5,8 @@
 // is revived: a side with no one left loses the round (changeRound, score); all come back for the next, and the
 // first to win ROUNDS_TO_WIN rounds wins the battle. Occupy's point (capturePoint) and Death Match's base points
 // (basePoint) are given at the start; the battle's state (gameState) is sent on the server's clock. A member picks the
-// voice channel it talks on (voiceChannel).
+// voice channel it talks on (voiceChannel). A battle item from the member's stock is used (useItem): it leaves the
+// backpack, every member sees the use, and a healing item gives hp back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,59 @@ namespace GameServer
         {
             mHandlers["hit"] = Hit;
             mHandlers["voiceChannel"] = VoiceChannel;
+            mHandlers["useItem"] = UseBattleItem;
+        }
+
+        /// <summary>
+        /// useItem {position, orientation, itemID}: a living fighter uses one of the items it brought or bought (its stock,
+        /// item/&lt;id&gt;): one fewer in the stock (itemChange) and the backpack, the use (with its rid) to every member, and
+        /// what the item's buff heals at once (RecoverHP) back to its hp, up to the most.
+        /// </summary>
+        private void UseBattleItem(Session _s, JsonNode _arg, string _raw)
+        {
+            Room room = _s.Room;
+            Fight fight = FightOf(room);
+            string id = Str(_arg, "itemID");
+            int rid = room == null ? 0 : room.RidOf(_s), left, hp;
+            if (fight == null || !int.TryParse(room.Pick(_s, "item/" + id), out left) || left <= 0) return;
+            lock (fight)
+                if (fight.Over || !fight.Hp.ContainsKey(rid) || fight.Hp[rid] <= 0) return;
+            room.Set(_s, new JsonObject { ["item/" + id] = (left - 1).ToString() });
+            mServer.Players.Change(_s.Player, p => Consume(p, id, 1));
+            JsonObject item;
+            Table("item").TryGetValue(id, out item);
+            ItemChange(_s, id, -1, Int(item, "冷卻時間"));
+            room.Others(null, "useItem", new JsonObject { ["rid"] = rid, ["itemID"] = id, ["position"] = _arg["position"]?.DeepClone(),
+                ["orientation"] = _arg["orientation"]?.DeepClone(), ["itemRID"] = 0 });
+            int heal = Heal(id);
+            if (heal <= 0) return;
+            lock (fight) hp = fight.Hp[rid] = Math.Min(fight.MaxHp[rid], fight.Hp[rid] + heal);
+            room.Others(null, "hp", new JsonObject { ["who"] = rid, ["hits"] = new JsonArray(new JsonObject { ["target"] = rid, ["patch"] = heal, ["result"] = hp }) });
+        }
+
+        /// <summary>itemChange {itemID, amount, acquired, patch, cooldown}: the member's stock of an item after a change, and the wait (ms) before its next use.</summary>
+        private static void ItemChange(Session _s, string _id, int _patch, int _cooldown)
+        {
+            int left;
+            int.TryParse(_s.Room.Pick(_s, "item/" + _id), out left);
+            var r = Ok();
+            r["itemID"] = _id;
+            r["amount"] = left;
+            r["acquired"] = 0;
+            r["patch"] = _patch;
+            r["cooldown"] = _cooldown;
+            _s.Send("itemChange", r.ToJsonString());
+        }
+
+        /// <summary>What a supply item (type 10) heals at once: the RecoverHP commands (59001, first variable) of its buff (item constant 1).</summary>
+        private int Heal(string _itemId)
+        {
+            JsonObject item, buff;
+            if (!Table("item").TryGetValue(_itemId, out item) || Int(item, "道具類別") != 10 || !Table("buff").TryGetValue(Str(item, "道具常數1"), out buff)) return 0;
+            int heal = 0;
+            for (int i = 1; i <= 4; i++)
+                if (Int(buff, "指令" + i + "編號") == 59001) heal += Int(buff, "指令" + i + "變數1");
+            return heal;
         }
 
         /// <summary>voiceChannel {channel}: the member talks to its team (1) or to all (2) from now on.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game server's battle rules (not available): a won single-player stage opens the next one; the
 // battle's clock can be moved (gameTime), and a battle whose time runs out ends at once (game_over, final); battle items
-// are bought on the spot (buy_scene_item); those used up, and quick respawns, are paid at the end (game_finish).
+// are bought on the spot (buy_scene_item, into the battle's stock); those used up, and quick respawns, are paid at the
+// end (game_finish).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,7 +52,7 @@ namespace GameServer
 
         /// <summary>
         /// buy_scene_item {item_id, mode}: a battle item bought on the spot at its price (pay_ui "場物/id", diamonds or
-        /// gold) goes into the backpack, as the items the player brings along.
+        /// gold) goes into the backpack and the battle's stock, as the items the player brings along.
         /// </summary>
         private void BuySceneItem(Session _s, JsonNode _arg, string _raw)
         {
@@ -70,6 +71,13 @@ namespace GameServer
                 r["user"] = new JsonObject { ["money"] = money.DeepClone() };
                 return r;
             });
+            if (Int(reply, "result") == 1)
+            {
+                int.TryParse(_s.Room.Pick(_s, "item/" + id), out int stock);
+                _s.Room.Set(_s, new JsonObject { ["item/" + id] = (stock + Int(price, "數量", 1)).ToString() });
+                // a PvP battle's items are counted by the server: the client takes the new stock
+                if (_s.Room.Mode != 4 && _s.Room.Mode != 7) ItemChange(_s, id, Int(price, "數量", 1), 0);
+            }
             _s.Send("buy_scene_item", reply.ToJsonString());
         }
 

@@ -166,6 +166,11 @@ namespace GameServer
             }
             _s.Room.Set(_s, _arg);
             _s.Room.Set(_s, new JsonObject { ["ready"] = "1" });
+            // the battle items brought along (item/<id>: the stock), as many as the backpack holds
+            foreach (JsonNode item in _arg["item"] as JsonArray ?? new JsonArray())
+                if (item != null)
+                    _s.Room.Set(_s, new JsonObject { ["item/" + Str(item, "item_id")] = Math.Min(Int(item, "item_num"),
+                        _s.Player["backpack"].AsObject().Where(kv => Str(kv.Value, "item_id") == Str(item, "item_id")).Sum(kv => Int(kv.Value, "item_num"))).ToString() });
             var r = Ok();
             r["weapon"] = Str(_arg, "weapon");
             r["role"] = role;
@@ -295,16 +300,17 @@ namespace GameServer
             System.Threading.Tasks.Task.Delay(Room.WAIT_SECONDS * 1000).ContinueWith(t => { if (Room.StopWaiting(room)) Match(room); });
         }
 
-        /// <summary>match_start for every member; a battle with other players also gets each one's rid (OLEH).</summary>
+        /// <summary>match_start for every member with the items it brought; a battle with other players also gets each one's rid (OLEH).</summary>
         private static void Match(Room _room)
         {
             JsonObject match = Ok();
             match["mode"] = _room.Mode;
             match["region"] = 1;
-            match["item"] = new JsonArray();
             match["multi_play_times"] = 1;
             foreach (Session m in _room.All())
             {
+                match["item"] = new JsonArray(_room.PicksOf(m).Where(kv => kv.Key.StartsWith("item/") && (string)kv.Value != "0")
+                    .Select(kv => (JsonNode)new JsonObject { ["item_id"] = kv.Key.Substring(5), ["item_num"] = int.Parse((string)kv.Value) }).ToArray());
                 if (_room.Mode == 4) match["stamina"] = m.Player["user"]["stamina"].DeepClone();
                 m.Send("match_start", match.ToJsonString());
                 if (_room.Mode != 4 && _room.Mode != 7) m.Send("OLEH", new JsonObject { ["rid"] = _room.RidOf(m) }.ToJsonString());
@@ -430,11 +436,12 @@ namespace GameServer
             _s.Send("game_finish", reply.ToJsonString());
         }
 
-        private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10;
+        private const int TAKE_PART_GOLD = 50, TAKE_PART_EXP = 10, TAKE_PART_ROLE_EXP = 20;
 
         /// <summary>
         /// game_over, then final: the side with the higher score wins (1), the other loses (-1), even scores tie (0), with
-        /// each fighter's kills and deaths; each member is paid for taking part (gold and experience into the record).
+        /// each fighter's kills and deaths; each member is paid for taking part (gold, experience and the role's experience
+        /// into the record), and told first of the levels that rose (level_up: user and role [old, new]).
         /// </summary>
         private void Final(Room _room, Session _m)
         {
@@ -449,18 +456,25 @@ namespace GameServer
             _m.Send("game_over", Ok().ToJsonString());
             var personal = fight != null ? (JsonArray)Personal(fight)["data"].DeepClone()
                 : new JsonArray(_room.All().Select(o => (JsonNode)new JsonObject { ["who"] = _room.RidOf(o), ["kills"] = 0, ["deaths"] = 0, ["assist"] = 0, ["score"] = 0 }).ToArray());
-            mServer.Players.Change(_m.Player, p =>
+            string role = _room.Pick(_m, "role");
+            JsonObject up = mServer.Players.Change(_m.Player, p =>
             {
-                JsonObject user = (JsonObject)p["user"];
+                JsonObject user = (JsonObject)p["user"], r = Ok();
+                int level = Int(user, "level", 1), stamina = (int)user["stamina"][2];
                 user["money"][1] = (int)user["money"][1] + TAKE_PART_GOLD;
                 AddExp(user, TAKE_PART_EXP);
-                return 0;
+                if (Int(user, "level", 1) != level)
+                    r["user"] = new JsonObject { ["level"] = new JsonArray(level, Int(user, "level", 1)), ["stamina"] = new JsonArray(stamina, (int)user["stamina"][2]), ["unlock_mode"] = 0 };
+                JsonObject roleUp = AddRoleExp(p["roles"][role] as JsonObject, role, TAKE_PART_ROLE_EXP);
+                if (roleUp != null) r["role"] = roleUp;
+                return r;
             });
+            if (up.Count > 1) _m.Send("level_up", up.ToJsonString());
             _m.Send("final", new JsonObject
             {
                 ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
                 ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 1, ["result"] = Math.Sign(score[0] - score[1]) }, new JsonObject { ["team"] = 2, ["result"] = Math.Sign(score[1] - score[0]) }),
-                ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = 0, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
+                ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = TAKE_PART_ROLE_EXP, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
             }.ToJsonString());
         }
 
@@ -474,6 +488,30 @@ namespace GameServer
                 _user["level"] = int.Parse(Str(rank, "Id"));
                 _user["stamina"][2] = Int(rank, "行動體力");
             }
+        }
+
+        /// <summary>
+        /// Adds a role's experience; its level is the highest role rank reached (to the role's cap). When it rose, the
+        /// level_up's role part: level, arm and hp [old, new].
+        /// </summary>
+        private JsonObject AddRoleExp(JsonObject _role, string _name, int _exp)
+        {
+            if (_role == null) return null;
+            JsonObject c = Table("character").Values.FirstOrDefault(r => Str(r, "名稱") == _name);
+            int level = Int(_role, "level", 1);
+            _role["exp"] = Int(_role, "exp") + _exp;
+            JsonObject rank = Table("character_rank").Values.Where(r => Int(r, "累積經驗值") <= (int)_role["exp"]).OrderBy(r => Int(r, "累積經驗值")).LastOrDefault();
+            int now = rank == null ? level : Math.Min(int.Parse(Str(rank, "Id")), Int(c, "角色等級上限", 1));
+            if (now <= level) return null;
+            _role["level"] = now;
+            return new JsonObject { ["level"] = new JsonArray(level, now), ["arm"] = new JsonArray(Int(_role, "arm"), Int(_role, "arm")), ["hp"] = new JsonArray(RoleHp(c, level), RoleHp(c, now)) };
+        }
+
+        /// <summary>A role's hp at a level: from the table's base to its top, evenly over the levels to the cap.</summary>
+        private static int RoleHp(JsonObject _character, int _level)
+        {
+            int cap = Int(_character, "角色等級上限", 1), hp = Int(_character, "HP值"), top = Int(_character, "HP值上限");
+            return cap <= 1 ? hp : (int)Math.Round(hp + (double)(top - hp) * (Math.Min(_level, cap) - 1) / (cap - 1));
         }
 
         /// <summary>Stage rewards: gold, experience and each listed drop with an even chance, into the record.</summary>

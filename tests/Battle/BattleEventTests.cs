@@ -23,7 +23,7 @@ namespace Ixvirex.Tests.Battle
         }
 
         /// <summary>This player's room and the peer's are matched against each other; both load and the battle begins. The peer's rid.</summary>
-        static int Fight(GameMode _mode, Peer _peer)
+        internal static int Fight(GameMode _mode, Peer _peer)
         {
             RoleData role = ClientData.Instance.Roles["ace"];
             var create = new CTeamCreate { mode = (int)_mode, weapon = role.Gun, role = role.Name, skin = role.Skin, friend = string.Empty, nteam = 2, team_size = 4, region = 1, map = "mp_1002" };
@@ -53,13 +53,13 @@ namespace Ixvirex.Tests.Battle
             return rid;
         }
 
-        static int Hp(int _rid)
+        internal static int Hp(int _rid)
         {
             return Mathf.RoundToInt(CharacterStatus.Instance.GetPlayerEnergy(_rid, CharacterStatus.PlayerStatus.EnergyType.HP));
         }
 
         /// <summary>This player's gun hits the peer (as the attack code reports a hit) until the server counts it dead.</summary>
-        static void Shoot(int _victim)
+        internal static void Shoot(int _victim)
         {
             int me = ClientData.Instance.GameRoom.Rid;
             string gun = ClientData.Instance.Backpack[ClientData.Instance.Roles["ace"].Gun].Id;

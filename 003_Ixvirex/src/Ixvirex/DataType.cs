@@ -11,9 +11,9 @@ namespace Ixvirex
         public static class ThrowItemType
         {
             public const int SpecialBullet = 21;
-            public const int StickyBullet = 22;
-            public const int MineBullet = 23;
-            public const int Buff = 24;
+            public const int StickyBullet = (int)ItemDataType.BattleItem_Throw;
+            public const int MineBullet = (int)ItemDataType.BattleItem_Put;
+            public const int Buff = (int)ItemDataType.BattleItem_Supply;
         }
     }
 }
