@@ -27,6 +27,8 @@ namespace GameServer
             public readonly int[] Score = new int[2];
             public DateTime End;
             public bool Over;
+            /// <summary>The members told of the end: the game-length timer, the winning kill and the stage clock end it once each.</summary>
+            public readonly HashSet<Session> Ended = new HashSet<Session>();
         }
 
         private void AddBattleEvents()

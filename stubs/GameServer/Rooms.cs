@@ -450,6 +450,7 @@ namespace GameServer
             if (fight != null)
                 lock (fight)
                 {
+                    if (!fight.Ended.Add(_m)) return;
                     fight.Over = true;
                     fight.Score.CopyTo(score, 0);
                 }
