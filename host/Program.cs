@@ -26,7 +26,7 @@ public static class Host
             typeof(LoginFlowCore), typeof(ServerSelect), typeof(DataUpdateMain), typeof(Login2)));
         SceneTable.Register("Switching", () => { });
         SceneTable.Register("Lobby2", Lobby2);
-        SceneTable.Register("LobbyTutorial", () => Scene("LobbyTutorial", typeof(Lobby), typeof(LobbyTutorialMain)));
+        SceneTable.Register("LobbyTutorial", LobbyTutorial);
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
         // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
@@ -65,7 +65,8 @@ public static class Host
         // the monster bundle's models (art is not here: the scripts that find their parts)
         Prefab("monster_002_01", typeof(MonsterReferencePoints));
         Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
-        Prefab("Prefabs/Tutorials/GameTutorial", typeof(RectTransform), typeof(Canvas), typeof(GameTutorialMain));
+        SceneTable.RegisterPrefab("Prefabs/Tutorials/GameTutorial", GameTutorial);
+        Prefab(Ixvirex.UI.Lobby.Rename.NamedPanel.PREFAB_NAME, typeof(RectTransform), typeof(Ixvirex.UI.Lobby.Rename.NamedPanel));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
         {
             GameObject ui = new GameObject("UI", typeof(UIManager), typeof(StageTimer));
@@ -107,6 +108,62 @@ public static class Host
                 new GameObject("RagDoll", typeof(Rigidbody)).transform.SetParent(weapon.transform, false);
                 return weapon;
             });
+    }
+
+    /// <summary>The battle tutorial's panel: its tree (an asset, not here) as a sequence of the project's step tasks (the
+    /// dialogues 1 to 3 of the scenarios, the move tip, the naming), each step's function (the detector that ends it)
+    /// under the panel, named in the tree's variables as the asset names them.</summary>
+    private static GameObject GameTutorial()
+    {
+        GameObject panel = new GameObject("GameTutorial", typeof(RectTransform), typeof(Canvas), typeof(BehaviorDesigner.Runtime.BehaviorTree), typeof(GameTutorialMain));
+        GameTutorialMain main = panel.GetComponent<GameTutorialMain>();
+        var tree = panel.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+        tree.startWhenEnabled = false;
+        SetField(main, "m_Behavior", tree);
+        SetField(main, "m_Message", Child(panel, "GameMessage", typeof(GameMessage)));
+        var functions = new System.Collections.Generic.List<GameObject>();
+        foreach (Type t in new[] { typeof(Ixvirex.Tutorials.Game.MovingDetect), typeof(Ixvirex.Tutorials.Game.RegisterNameInGame) })
+        {
+            GameObject function = new GameObject(t.Name, typeof(RectTransform));
+            function.SetActive(false);
+            function.transform.SetParent(panel.transform, false);
+            SetField(function.AddComponent(t), "m_Main", main);
+            tree.SetVariable(t.Name, new BehaviorDesigner.Runtime.SharedGameObject { Value = function });
+            functions.Add(function);
+        }
+        SetField(main, "m_AllFunctions", functions.ToArray());
+        tree.SetVariable("Main", new SharedGameTutorialMain { Value = main });
+        tree.SetVariable("IsCompleted", new BehaviorDesigner.Runtime.SharedBool());
+        var steps = new BehaviorDesigner.Runtime.Tasks.Sequence();
+        steps.Children.Add(TutorialDialogue(TutorialStep.Game_Dialogue_1, 1));
+        steps.Children.Add(TutorialTask(TutorialStep.Game_Move_Tip, "MovingDetect"));
+        steps.Children.Add(TutorialDialogue(TutorialStep.Game_Dialogue_2, 2));
+        steps.Children.Add(TutorialTask(TutorialStep.Game_Register_Name, "RegisterNameInGame"));
+        steps.Children.Add(TutorialDialogue(TutorialStep.Game_Dialogue_3, 3));
+        tree.GetBehaviorSource().RootTask = steps;
+        return panel;
+    }
+
+    private static GameTutorialScenario TutorialDialogue(TutorialStep step, int index)
+    {
+        return new GameTutorialScenario
+        {
+            CurrentStep = new BehaviorDesigner.Runtime.SharedTutorialStep { Value = step },
+            Main = new SharedGameTutorialMain { Name = "Main" },
+            Drama = new BehaviorDesigner.Runtime.SharedTinyDrama { Name = "DramaMain" },
+            DramaIndex = index,
+            DramaTag = "main",
+        };
+    }
+
+    private static GameTutorialStep TutorialTask(TutorialStep step, string function)
+    {
+        return new GameTutorialStep
+        {
+            CurrentStep = new BehaviorDesigner.Runtime.SharedTutorialStep { Value = step },
+            Main = new SharedGameTutorialMain { Name = "Main" },
+            Targets = new[] { new BehaviorDesigner.Runtime.SharedGameObject { Name = function } },
+        };
     }
 
     /// <summary>A role model: its operator and an animator whose controller holds the fire pose (FireState) while "isFire" is set.</summary>
@@ -254,6 +311,7 @@ public static class Host
         Prefab("Prefabs/UI/Lobby/Item/RewardItemsModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.RewardItemsModal));
         Prefab("Prefabs/UI/Lobby/Modal/LoadingModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.LoadingModal));
         Prefab("Prefabs/UI/Lobby/Modal/ConnectionRetry", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ConnectionRetry));
+        Prefab("Prefabs/Tutorials/TutorialButtonHint", typeof(RectTransform));
         SceneTable.RegisterPrefab("Prefabs/Tutorials/TutorialSkillHint", () =>
         {
             GameObject hint = new GameObject("TutorialSkillHint", typeof(RectTransform), typeof(Ixvirex.Tutorials.Game.SkillHint));
@@ -296,6 +354,16 @@ public static class Host
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
             LobbyPages(lobby);
         }, typeof(Lobby));
+    }
+
+    /// <summary>The tutorial lobby: the lobby's parts as Lobby2 has them, the event system whose input module the tutorial
+    /// limits, and the tutorial's root (its tree is an asset, not here).</summary>
+    private static void LobbyTutorial()
+    {
+        Lobby2();
+        if (UnityEngine.EventSystems.EventSystem.current == null)
+            Scene("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(UnityEngine.EventSystems.StandaloneInputModuleEx));
+        Scene("LobbyTutorial", typeof(LobbyTutorialMain));
     }
 
     /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, the

@@ -44,14 +44,29 @@ namespace BehaviorDesigner.Runtime.Tasks
             OnAwake();
         }
 
-        // A task's shared field is the tree's variable of that name (typed by the field when the tree held it untyped),
-        // else a value of the task's own.
+        // A task's shared field is the tree's variable it names (or, unnamed, the variable of the field's name; typed by the
+        // field when the tree held it untyped), else a value of the task's own; so is each of an array of shared values.
         private void BindVariables(Behavior owner)
         {
             foreach (System.Reflection.FieldInfo f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
             {
+                if (f.FieldType.IsArray && typeof(SharedVariable).IsAssignableFrom(f.FieldType.GetElementType()))
+                {
+                    if (f.GetValue(this) == null) continue;
+                    System.Array values = (System.Array)((System.Array)f.GetValue(this)).Clone();
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        SharedVariable named = (SharedVariable)values.GetValue(i);
+                        SharedVariable bound = named == null || string.IsNullOrEmpty(named.Name) ? null : owner.GetBehaviorSource().GetVariable(named.Name);
+                        if (bound != null && f.FieldType.GetElementType().IsInstanceOfType(bound)) values.SetValue(bound, i);
+                    }
+                    f.SetValue(this, values);
+                    continue;
+                }
                 if (!typeof(SharedVariable).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
-                SharedVariable declared = owner.GetBehaviorSource().GetVariable(f.Name);
+                SharedVariable mine = (SharedVariable)f.GetValue(this);
+                string name = mine != null && !string.IsNullOrEmpty(mine.Name) ? mine.Name : f.Name;
+                SharedVariable declared = owner.GetBehaviorSource().GetVariable(name);
                 if (declared != null && f.FieldType.IsInstanceOfType(declared))
                 {
                     f.SetValue(this, declared);
@@ -61,7 +76,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                 if (declared != null)
                 {
                     if (declared.GetValue() != null) own.SetValue(declared.GetValue());
-                    owner.SetVariable(f.Name, own);
+                    owner.SetVariable(name, own);
                 }
                 f.SetValue(this, own);
             }
@@ -153,6 +168,9 @@ namespace BehaviorDesigner.Runtime.Tasks
             base.Complete();
         }
     }
+
+    // Runs its children in order until one fails.
+    public class Sequence : ParentTask { }
 
     public abstract class Decorator : ParentTask
     {

@@ -124,6 +124,8 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void AnEmoteReachesTheOtherPlayerAndTheVoiceChannelIsTheServersChoice()
         {
+            // the start's audio manager, which the emote face's sound plays through
+            if (!AudioMixerManager.IsExists) AudioMixerManager.Init();
             using (var peer = new Peer("Moth6"))
             {
                 Fight(GameMode.Assault, peer);

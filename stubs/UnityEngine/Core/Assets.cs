@@ -1,7 +1,7 @@
 // Stand-in for the engine's assets: Resources, AssetBundle (+ requests), TextAsset, Texture/Texture2D, Sprite, Material,
 // Shader, AudioClip, Caching, JsonUtility (engine not available).
 // Resources.Load looks in the host's prefab table (SceneTable.RegisterPrefab), then in a folder (env UNITY_RESOURCES_DIR,
-// default ./Resources): a file there is a TextAsset, or JSON filled into the requested ScriptableObject type. Missing art
+// default ./Resources, else the program's own Resources folder): a file there is a TextAsset, or JSON filled into the requested ScriptableObject type. Missing art
 // (Sprite, Texture2D, AudioClip, Material, GameObject, components...) is a blank placeholder named after the path.
 // AssetBundle format (plain data, no art): a UTF-8 JSON object {"assetName": content, ...}; a string content is a
 // TextAsset's text; an object or array content is JSON filled into the requested ScriptableObject type (or a TextAsset
@@ -53,7 +53,12 @@ namespace UnityEngine
 
         internal static string Folder
         {
-            get { string d = Environment.GetEnvironmentVariable("UNITY_RESOURCES_DIR"); return string.IsNullOrEmpty(d) ? "Resources" : d; }
+            get
+            {
+                string d = Environment.GetEnvironmentVariable("UNITY_RESOURCES_DIR");
+                if (!string.IsNullOrEmpty(d)) return d;
+                return Directory.Exists("Resources") ? "Resources" : Path.Combine(AppContext.BaseDirectory, "Resources");
+            }
         }
         internal static Object Load(string path, Type type)
         {

@@ -286,8 +286,20 @@ namespace UnityEngine
                 }
             }
         }
+        /// <summary>A serialized data object inside a script is its copy's own, its references into the tree pointing at the
+        /// copies, as the engine copies inline data.</summary>
+        private static object CopyData(object v, Dictionary<Object, Object> map, int depth)
+        {
+            object copy = s_Clone.Invoke(v, null);
+            if (depth > 8) return copy;
+            for (Type t = copy.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                        f.SetValue(copy, CopyValue(f.GetValue(copy), map, true, depth + 1));
+            return copy;
+        }
         private static readonly MethodInfo s_Clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-        private static object CopyValue(object v, Dictionary<Object, Object> map, bool cloneData)
+        private static object CopyValue(object v, Dictionary<Object, Object> map, bool cloneData, int depth = 0)
         {
             Object o = v as Object;
             Object m;
@@ -299,10 +311,11 @@ namespace UnityEngine
                 System.Collections.IList copy = v is Array ? (System.Collections.IList)((Array)v).Clone() : (System.Collections.IList)Activator.CreateInstance(v.GetType(), v);
                 for (int i = 0; i < copy.Count; i++)
                     if (copy[i] is Object && map.TryGetValue((Object)copy[i], out m)) copy[i] = m;
+                    else if (cloneData && copy[i] != null && !(copy[i] is Object) && !(copy[i] is string) && !copy[i].GetType().IsValueType && copy[i].GetType().IsSerializable) copy[i] = CopyData(copy[i], map, depth);
                 return copy;
             }
             if (!cloneData && v is System.Collections.IDictionary && v.GetType().IsGenericType) return Activator.CreateInstance(v.GetType(), v); // an engine component's own table
-            return cloneData && v.GetType().IsSerializable ? s_Clone.Invoke(v, null) : v;
+            return cloneData && v.GetType().IsSerializable ? CopyData(v, map, depth) : v;
         }
 
         internal override void DestroyNow()

@@ -69,5 +69,10 @@
 {"key": "標題/組織同盟", "value": "Allies"},
 {"key": "標題/開戰", "value": "Battle"},
 {"key": "聊天/新訊息", "value": "New message"},
-{"key": "聊天/系統訊息", "value": "System"}
+{"key": "聊天/系統訊息", "value": "System"},
+{"key": "教學/遊戲劇情1_1", "value": "Training starts. Follow the tips."},
+{"key": "教學/遊戲劇情2_1", "value": "Well fought. Tell us your name."},
+{"key": "教學/遊戲劇情3_1", "value": "Welcome, {0}."},
+{"key": "教學/遊戲劇情3_2", "value": "{0}, the team waits for you."},
+{"key": "教學/遊戲劇情3_3", "value": "Training is over."}
 ]}}
