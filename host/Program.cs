@@ -299,6 +299,8 @@ public static class Host
 
         // the result panel's reward page and its retry button lie deeper than placeholders reach
         PlaceholderFill.Fill(manager);
+        // the dodge button holds the custom button whose hint root the tutorial's hint goes under
+        ((Component)GetField(manager, "m_ActionButton")).gameObject.AddComponent<CustomButton>();
         foreach (Ixvirex.UI.Game.AgainButtonTimer again in ui.GetComponentsInChildren<Ixvirex.UI.Game.AgainButtonTimer>(true))
             PlaceholderFill.Fill(again);
     }
