@@ -307,7 +307,7 @@ namespace GameServer
         {
             var names = new JsonArray();
             for (int i = 0; i < 3; i++)
-                names.Add(NAME_PARTS[Random.Shared.Next(6)] + NAME_PARTS[6 + Random.Shared.Next(6)] + Random.Shared.Next(100));
+                names.Add(NAME_PARTS[Random.Shared.Next(6)] + NAME_PARTS[6 + Random.Shared.Next(6)] + Random.Shared.Next(10)); // at most 12 letters, as rename takes them
             var r = Ok();
             r["name"] = names;
             _s.Send("random_name", r.ToJsonString());
