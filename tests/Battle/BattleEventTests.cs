@@ -11,9 +11,7 @@ namespace Ixvirex.Tests.Battle
     {
         public BattleEventTests()
         {
-            LobbyWorld.Enter();
-            Host.Setup();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            SinglePlayTests.EnterWithHost();
             ClientData.Instance.Final = null;
         }
 

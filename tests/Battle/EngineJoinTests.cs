@@ -17,9 +17,7 @@ namespace Ixvirex.Tests.Battle
         /// <summary>The first stage of the first chapter, begun from the lobby with the role's learnt skills as given.</summary>
         static void Begin(params string[] _learnt)
         {
-            LobbyWorld.Enter();
-            Host.Setup();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            SinglePlayTests.EnterWithHost();
             LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["roles"]["ace"]["skill"] = new JsonArray(_learnt.Select(k => (JsonNode)new JsonObject { ["skill_id"] = k }).ToArray()));
             LobbyWorld.Request("get_player_initial_data");
             Undead.StartCo(SinglePlayHelper.Create(Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1)));

@@ -16,9 +16,7 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void TheStagesItemPointsOpenAtItsEndAndAPickupGivesTheDropTablesMedKit()
         {
-            LobbyWorld.Enter();
-            Host.Setup();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            SinglePlayTests.EnterWithHost();
             LobbyWorld.Request("get_player_initial_data");
             Undead.StartCo(SinglePlayHelper.Create(Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1)));
             LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);

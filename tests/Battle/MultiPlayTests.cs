@@ -20,9 +20,7 @@ namespace Ixvirex.Tests.Battle
         [InlineData(GameMode.DeathMatch, typeof(DeathMatchMode))]
         public void ARoomOfEachModeIsMatchedLoadedPlayedAndEndsWithTheServersFinal(GameMode _mode, System.Type _logic)
         {
-            LobbyWorld.Enter();
-            Host.Setup();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            SinglePlayTests.EnterWithHost();
             ClientData.Instance.Final = null;
             // the room as the mode's map page asks for it
             RoleData role = ClientData.Instance.Roles["ace"];

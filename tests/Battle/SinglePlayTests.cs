@@ -23,12 +23,18 @@ namespace Ixvirex.Tests.Battle
             return Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1);
         }
 
-        /// <summary>The lobby with the stage's chapter page: logged in, the server's record as given, the player's data loaded.</summary>
-        internal static void Enter(int _stamina)
+        /// <summary>Logs in (LobbyWorld) with the host's scene table set up and the lobby's modal holder, as the start leaves them.</summary>
+        internal static void EnterWithHost()
         {
             LobbyWorld.Enter();
             Host.Setup();
             if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+        }
+
+        /// <summary>The lobby with the stage's chapter page: logged in, the server's record as given, the player's data loaded.</summary>
+        internal static void Enter(int _stamina)
+        {
+            EnterWithHost();
             LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["stamina"][0] = _stamina);
             LobbyWorld.Request("get_player_initial_data");
         }

@@ -15,9 +15,7 @@ namespace Ixvirex.Tests.Battle
 
         public TeamTests()
         {
-            LobbyWorld.Enter();
-            Host.Setup();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
+            SinglePlayTests.EnterWithHost();
             TeamInfo.Instance.Clear();
             ClientData.Instance.Socket_TeamInfo += OnTeamInfo;
         }

@@ -48,14 +48,14 @@ namespace Ixvirex.Tests.Lobby
             try
             {
                 mChat.SpeakerChannelBtnInit(); // as ChatPanel opens
-                using (var mole = new OtherClient("Mole4"))
+                using (var mole = new Peer("Mole4"))
                 {
                     // as the player menu's whisper item picks the target
                     ChatEventDispatcher.SetWhisper("Mole4");
                     Say("meet at the gate");
                     LobbyWorld.RunUntil(() => said != null);
                     Assert.Equal(new[] { Client.UserName, "Mole4", "meet at the gate" }, new[] { from, to, said });
-                    Assert.Contains("\"msg\":\"meet at the gate\"", mole.Next("ch_talk"));
+                    Assert.Contains("\"msg\":\"meet at the gate\"", mole.Wait("ch_talk").ToJsonString());
                 }
 
                 ChatEventDispatcher.SetWhisper("Ghost0");

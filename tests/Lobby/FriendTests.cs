@@ -32,7 +32,7 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void ARecommendedPlayerIsInvitedByIdAndNoLongerRecommended()
         {
-            using var online = new OtherClient("Deer6"); // online players are recommended first
+            using var online = new Peer("Deer6"); // online players are recommended first
             var deer = LobbyWorld.Server.Players.ByName("Deer6");
             string fuid = (string)deer["user"]["fuid"];
             List<FriendData> recommended = null;
@@ -60,7 +60,7 @@ namespace Ixvirex.Tests.Lobby
         public void InvitationsAreRejectedOneAtATimeOrAllAcceptedOrAllRejected()
         {
             string me = Client.UserData.fuid;
-            var inviters = new[] { "Elk1", "Elk2", "Elk3", "Elk4", "Elk5" }.Select(n => new OtherClient(n)).ToList();
+            var inviters = new[] { "Elk1", "Elk2", "Elk3", "Elk4", "Elk5" }.Select(n => new Peer(n)).ToList();
             try
             {
                 string[] fuids = new[] { "Elk1", "Elk2", "Elk3" }.Select(n => (string)LobbyWorld.Server.Players.ByName(n)["user"]["fuid"]).ToArray();
@@ -99,7 +99,7 @@ namespace Ixvirex.Tests.Lobby
         public void FriendsSupportAWeaponMaterialRequestThatReachesTheBackpackWhenTheListIsOpened()
         {
             Assert.True(Client.CanAskWeaponMaterial);
-            using (var yak = new OtherClient("Yak7"))
+            using (var yak = new Peer("Yak7"))
             {
                 BefriendOther("Yak7");
                 WeaponMaterialRequestData self = null;
@@ -140,7 +140,7 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void SupportingAFriendsRequestGivesAPieceForGoldAndAFriendWithoutOneIsRefused()
         {
-            using (var ram = new OtherClient("Ram8"))
+            using (var ram = new Peer("Ram8"))
             {
                 string fuid = BefriendOther("Ram8");
                 int gold = Client.Gold;

@@ -54,8 +54,8 @@ namespace Ixvirex.Tests.Lobby
             Assert.Equal(name, created.guild.name);
             string id = created.guild.guild_id;
 
-            using (var kite = new OtherClient("Kite1"))
-            using (var crow = new OtherClient("Crow2"))
+            using (var kite = new Peer("Kite1"))
+            using (var crow = new Peer("Crow2"))
             {
                 Assert.Contains("\"result\":1", kite.Ask("guild_apply_for {\"guild_id\":\"" + id + "\"}"));
                 crow.Ask("guild_apply_for {\"guild_id\":\"" + id + "\"}");
@@ -104,7 +104,7 @@ namespace Ixvirex.Tests.Lobby
         public void APlayerFindsAnOpenGuildJoinsItReadsItsDetailAndLeaves()
         {
             string name = "Otters" + Environment.TickCount % 10000;
-            using (var seal = new OtherClient("Seal3"))
+            using (var seal = new Peer("Seal3"))
             {
                 seal.Ask("guild_create {\"name\":\"" + name + "\",\"icon\":[\"2\",\"2\",\"2\",\"2\",\"2\",\"2\"],\"introduce\":\"\",\"msg\":\"\",\"apply_for\":1,\"member_invite\":1}");
 

@@ -40,8 +40,8 @@ namespace Ixvirex.Tests.Lobby
         {
             // as the lobby reports the device's location
             Ixvirex.Networking.NetworkManager.Instance.WriteSocket("update_location " + JsonTools.ToJson(new CUpdateLocation { location = new[] { 121.5f, 25.0f } }));
-            using (var near = new OtherClient("Lark5"))
-            using (var far = new OtherClient("Tern6"))
+            using (var near = new Peer("Lark5"))
+            using (var far = new Peer("Tern6"))
             {
                 near.Send("update_location {\"location\":[121.501,25.0]}");
                 far.Send("update_location {\"location\":[-0.12,51.5]}");

@@ -5,13 +5,12 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
-using Ixvirex.Tests.Lobby;
-
-namespace Ixvirex.Tests.Battle
+namespace Ixvirex.Tests.Lobby
 {
     /// <summary>
     /// Another player on a connection of its own to the stand-in server, speaking the client's frames (serial digit,
-    /// command, NUL) and reading the server's lines, for the room jobs that need a second member.
+    /// command, NUL) and reading the server's lines, for the jobs that need a second player online (whispers, guild
+    /// applicants, friends, room members).
     /// </summary>
     sealed class Peer : IDisposable
     {
@@ -35,6 +34,13 @@ namespace Ixvirex.Tests.Battle
         {
             byte[] frame = Encoding.UTF8.GetBytes("0" + _cmd + "\0");
             mClient.GetStream().Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>Sends a command and returns the payload of the first line of that name the server sends back.</summary>
+        public string Ask(string _cmd)
+        {
+            Send(_cmd);
+            return Wait(_cmd.Split(' ')[0]).ToJsonString();
         }
 
         /// <summary>Runs the game's frames until the server sends this player a line of that name (and match), and takes it.</summary>
