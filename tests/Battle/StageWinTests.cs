@@ -24,6 +24,8 @@ namespace Ixvirex.Tests.Battle
             int gold = (int)LobbyWorld.Me["user"]["money"][1], exp = (int)LobbyWorld.Me["user"]["exp"];
             Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
             LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
+            // the target is in the table and past its start-up protection
+            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
             // the player downs the stage's foe bot: one point to none
             CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true));
             Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
