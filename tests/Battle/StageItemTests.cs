@@ -57,9 +57,9 @@ namespace Ixvirex.Tests.Battle
             Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
             LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
             int me = CharacterStatus.Instance.MinePlayerID;
-            // the target is in the table and past its start-up protection
-            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me) && !CharacterStatus.Instance.IsInvincible(me));
-            CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true));
+            // a direct hit of the whole health, past any protection, shield or revive the role may have at the start
+            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
+            CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true), directDamage: true);
             Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
             // the reborn panel offers coming back at once for diamonds (no respawn item carried)
             var reborn = Object.FindObjectOfType<WaitReborn>();
