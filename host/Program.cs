@@ -2,13 +2,14 @@
 // table with the root objects of each scene the code loads, loads "Launcher" and drives frames in real time.
 // Usage: host [--frames N] [--seconds S]   (no limit: until stopped or Application.Quit)
 using System;
+using System.Linq;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Threading;
 using Ixvirex;
 using Ixvirex.Tutorials;
 using UnityEngine;
 
-public static class Host
+public static partial class Host
 {
     public const float FrameTime = 1f / 30f;
     /// <summary>The map scenes the code and the stand-in server's data name.</summary>
@@ -358,16 +359,21 @@ public static class Host
     /// <summary>The lobby with the panels its start reaches, its modals and pages; the arrays its art fills (chests, menu notices, rank groups).</summary>
     private static void Lobby2()
     {
+        var parts = new LobbyParts();
+        MembersPages(parts);
+        CommunityPages(parts);
+        SettingsPages(parts);
+        BattlePages(parts);
         Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
         Scene("ChatPanel", typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
-        LobbyModals();
+        LobbyModals(parts);
         Scene("Lobby", lobby =>
         {
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.ChestStudio>(true), "m_Treasure", 3);
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<MainMenuPanel>(true), "m_MenuNotice.NoticeIcons", 7);
             MainMenuToggles(lobby.GetComponentInChildren<MainMenuPanel>(true));
             PlaceholderFill.FillArray(lobby.GetComponentInChildren<Ixvirex.UI.Lobby.Information.InformationManager>(true), "m_RankGroupTextures", 6);
-            LobbyPages(lobby);
+            LobbyPages(lobby, parts);
         }, typeof(Lobby));
     }
 
@@ -384,9 +390,9 @@ public static class Host
     /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, the
     /// store's categories and item list (rows of six), and a blank panel for each page whose panel is not built here (their
     /// art and assets are not here), so a page switch finds a page.</summary>
-    private static void LobbyPages(GameObject lobby)
+    private static void LobbyPages(GameObject lobby, LobbyParts parts)
     {
-        var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>
+        var panels = new System.Collections.Generic.Dictionary<LobbyPage, Type>(parts.Pages)
         {
             { LobbyPage.MissionList, typeof(Ixvirex.UI.Lobby.Mission.DailyMission.MissionListPanel) },
             { LobbyPage.Mission, typeof(Ixvirex.UI.Lobby.Mission.MissionPanel) },
@@ -406,19 +412,20 @@ public static class Host
         SetField(pages[(int)LobbyPage.Attendance], "m_GotAnimController", GotAnimController());
         PlaceholderFill.FillArray(pages[(int)LobbyPage.Store], "m_CategoryTexts", 6);
         PlaceholderFill.FillArray((Component)GetField(pages[(int)LobbyPage.StoreMallItem], "m_ItemCellPrefab"), "m_StoreItems", 6);
+        foreach (Action<UnityEngine.UI.PanelEx[]> fill in parts.Fills) fill(pages);
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
 
     /// <summary>The lobby's modals (LobbyModal) with the dialogs a request opens (loading, messages, retry), the reward dialogs
     /// (daily login, reward items in rows of five), the store's purchase dialog (a cell a buying plan, nine weapon
     /// parameters) and the scene's team-invite panel.</summary>
-    private static void LobbyModals()
+    private static void LobbyModals(LobbyParts parts)
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": LobbyModal");
         GameObject modals = new GameObject("LobbyModal");
         modals.SetActive(false);
         modals.AddComponent<LobbyModal>();
-        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems", "m_PurchaseItemModal" })
+        foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_ConnectionRetry", "m_TeamInvitePanel", "m_DailyLoginRewardModal", "m_RewardItems", "m_PurchaseItemModal" }.Concat(parts.Modals))
         {
             var field = typeof(LobbyModal).GetField(dialog, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Component inScene = UnityEngine.Object.FindObjectOfType(field.FieldType) as Component;
@@ -427,8 +434,24 @@ public static class Host
         PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().RewardItemsDialog, "m_ItemCellPrefab"), "m_CellView", 5);
         PlaceholderFill.FillArray(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_Cells", 3);
         PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_WeaponDetail"), "m_Param", 9);
+        foreach (Action<LobbyModal> fill in parts.ModalFills) fill(modals.GetComponent<LobbyModal>());
         modals.SetActive(true);
     }
+
+    /// <summary>What each group of the lobby's pages adds to the lobby scene (host/Pages.*.cs): page scripts by page, the
+    /// LobbyModal fields it fills, and what its scene sets once the modals or pages stand.</summary>
+    private sealed class LobbyParts
+    {
+        public readonly System.Collections.Generic.Dictionary<LobbyPage, Type> Pages = new System.Collections.Generic.Dictionary<LobbyPage, Type>();
+        public readonly System.Collections.Generic.List<string> Modals = new System.Collections.Generic.List<string>();
+        public readonly System.Collections.Generic.List<Action<LobbyModal>> ModalFills = new System.Collections.Generic.List<Action<LobbyModal>>();
+        public readonly System.Collections.Generic.List<Action<UnityEngine.UI.PanelEx[]>> Fills = new System.Collections.Generic.List<Action<UnityEngine.UI.PanelEx[]>>();
+    }
+
+    static partial void MembersPages(LobbyParts parts);
+    static partial void CommunityPages(LobbyParts parts);
+    static partial void SettingsPages(LobbyParts parts);
+    static partial void BattlePages(LobbyParts parts);
 
     /// <summary>The main menu's page toggles as its scene sets them: named as its dispatch reads them, in its group, calling it.</summary>
     private static void MainMenuToggles(MainMenuPanel menu)

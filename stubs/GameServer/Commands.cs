@@ -16,6 +16,12 @@ namespace GameServer
         private readonly Dictionary<string, Action<Session, JsonNode, string>> mHandlers;
         private Dictionary<string, JsonObject> mItems;
 
+        // the handlers of each group of the lobby's pages, in files of their own
+        partial void AddMembersPages();
+        partial void AddCommunityPages();
+        partial void AddSettingsPages();
+        partial void AddBattlePages();
+
         public Commands(Server _server)
         {
             mServer = _server;
@@ -108,6 +114,10 @@ namespace GameServer
             AddMisc();
             AddRoomJobs();
             AddBattleEvents();
+            AddMembersPages();
+            AddCommunityPages();
+            AddSettingsPages();
+            AddBattlePages();
         }
 
         public void Handle(Session _session, string _name, string _arg)

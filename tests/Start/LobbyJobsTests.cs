@@ -12,64 +12,13 @@ using Ixvirex.UI.Lobby.Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Start
 {
     /// <summary>A lobby job from the lobby the start opens (issue 14): the host's lobby scene, the stand-in server in-process.</summary>
     public class LobbyJobsTests
     {
-        static T Field<T>(object _o, string _name)
-        {
-            return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
-        }
-
-        /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
-        static void Frames(Func<bool> _done)
-        {
-            for (int i = 0; i < 300 && !_done(); i++)
-            {
-                PlayerLoopDriver.Frame(Host.FrameTime);
-                System.Threading.Thread.Sleep(5);
-            }
-            Assert.True(_done());
-        }
-
-        /// <summary>Starts the stand-in server with the player as prepare leaves it, runs the start into the lobby (its
-        /// information panel filled) and play there; no exception is logged on the way.</summary>
-        static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
-        {
-            var server = new GameServer.Server();
-            server.Start(0, 0);
-            var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
-            server.Players.Change(me, p => { prepare(p); return 0; });
-            string before = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
-            Environment.SetEnvironmentVariable("IXVIREX_SERVER", server.BaseUrl);
-            var errors = new List<string>();
-            Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text + trace); };
-            Application.logMessageReceived += onLog;
-            try
-            {
-                if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) NetworkManager.Instance.Disconnect();
-                Host.Setup();
-                Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
-                var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
-                Frames(() => Field<Text>(info, "m_FreeChestStatusText").text.Length > 0);
-                play(info);
-            }
-            finally
-            {
-                Application.logMessageReceived -= onLog;
-                Environment.SetEnvironmentVariable("IXVIREX_SERVER", before);
-                NetworkManager.Instance.Disconnect();
-                server.Stop();
-                foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
-                    SceneTable.Register(scene, () => { });
-                Application.LoadLevel("Switching");
-                PlayerLoopDriver.Frame(Host.FrameTime);
-            }
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
-
         /// <summary>Claims the first finished mission's reward on the mission list page.</summary>
         static void ClaimFinishedMission()
         {

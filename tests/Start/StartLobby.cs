@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Ixvirex.Networking;
+using Ixvirex.UI.Lobby.Information;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests.Start
+{
+    /// <summary>The lobby the start opens, for the tests that tap through its pages: the stand-in server in-process, the
+    /// host's scenes, frames until a condition holds.</summary>
+    public static class StartLobby
+    {
+        public static T Field<T>(object _o, string _name)
+        {
+            return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
+        }
+
+        /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
+        public static void Frames(Func<bool> _done)
+        {
+            for (int i = 0; i < 300 && !_done(); i++)
+            {
+                PlayerLoopDriver.Frame(Host.FrameTime);
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.True(_done());
+        }
+
+        /// <summary>Starts the stand-in server with the player as prepare leaves it, runs the start into the lobby (its
+        /// information panel filled) and play there; no exception is logged on the way.</summary>
+        public static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
+        {
+            var server = new GameServer.Server();
+            server.Start(0, 0);
+            var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
+            server.Players.Change(me, p => { prepare(p); return 0; });
+            string before = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
+            Environment.SetEnvironmentVariable("IXVIREX_SERVER", server.BaseUrl);
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text + trace); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) NetworkManager.Instance.Disconnect();
+                Host.Setup();
+                Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
+                var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
+                Frames(() => Field<Text>(info, "m_FreeChestStatusText").text.Length > 0);
+                play(info);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                Environment.SetEnvironmentVariable("IXVIREX_SERVER", before);
+                NetworkManager.Instance.Disconnect();
+                server.Stop();
+                foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
+                    SceneTable.Register(scene, () => { });
+                Application.LoadLevel("Switching");
+                PlayerLoopDriver.Frame(Host.FrameTime);
+            }
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        }
+    }
+}
