@@ -363,7 +363,9 @@ public static partial class Host
         MembersPages(parts);
         CommunityPages(parts);
         SettingsPages(parts);
+        GuildPages(parts);
         BattlePages(parts);
+        SinglePlayPages(parts);
         Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
         Scene("ChatPanel", typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
         LobbyModals(parts);
@@ -451,7 +453,9 @@ public static partial class Host
     static partial void MembersPages(LobbyParts parts);
     static partial void CommunityPages(LobbyParts parts);
     static partial void SettingsPages(LobbyParts parts);
+    static partial void GuildPages(LobbyParts parts);
     static partial void BattlePages(LobbyParts parts);
+    static partial void SinglePlayPages(LobbyParts parts);
 
     /// <summary>The main menu's page toggles as its scene sets them: named as its dispatch reads them, in its group, calling it.</summary>
     private static void MainMenuToggles(MainMenuPanel menu)

@@ -20,7 +20,9 @@ namespace GameServer
         partial void AddMembersPages();
         partial void AddCommunityPages();
         partial void AddSettingsPages();
+        partial void AddGuildPages();
         partial void AddBattlePages();
+        partial void AddSinglePlayPages();
 
         public Commands(Server _server)
         {
@@ -117,7 +119,9 @@ namespace GameServer
             AddMembersPages();
             AddCommunityPages();
             AddSettingsPages();
+            AddGuildPages();
             AddBattlePages();
+            AddSinglePlayPages();
         }
 
         public void Handle(Session _session, string _name, string _arg)
