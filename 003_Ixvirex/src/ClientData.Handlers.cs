@@ -32,6 +32,7 @@ public partial class ClientData
     /// <summary>daily_check_in {"result":1,"day":n,"backpack":..,"money":..}: today's reward (day from 1) is taken.</summary>
     private void com_daily_check_in(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         if (Socket_DailyCheckInSource != null) Socket_DailyCheckInSource(_value);
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         if (!ApplyLobbyReply(json))
@@ -52,6 +53,7 @@ public partial class ClientData
     /// <summary>get_mail_reward {"result":1,"mail_id":n,..}: the mail's rewards went into the backpack.</summary>
     private void com_get_mail_reward(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         var rewards = new List<IRewardItem>();
         MailData mail;
@@ -66,6 +68,7 @@ public partial class ClientData
     /// <summary>del_mail {"result":1,"mail_id":n}.</summary>
     private void com_del_mail(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         int result = json == null ? 0 : json.GetIntValue("result");
         if (result == 1)
@@ -79,6 +82,7 @@ public partial class ClientData
     /// <summary>send_mail {"result":1}.</summary>
     private void com_send_mail(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         int result = ApplyLobbyReply(json) ? 1 : 0;
         if (Socket_SendMail != null) Socket_SendMail(result);
@@ -101,6 +105,7 @@ public partial class ClientData
     /// <summary>mall_buy {"result":1,"money_type":n,"price":n,"backpack":..,"money":..}; a free chest's also carries the "mall" with its next free time.</summary>
     private void com_mall_buy(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         if (!ApplyLobbyReply(json))
         {
@@ -129,6 +134,7 @@ public partial class ClientData
     /// </summary>
     private void com_player_data(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         if (json == null || json.GetIntValue("result") != 1)
         {

@@ -72,6 +72,7 @@ public partial class ClientData
 
     private void com_get_mail_detail(string _value)
     {
+        if (LobbyModal.IsExists) { LobbyModal.Instance.LoadingModal.Hide(); }
         var json = JsonReader.Deserialize(_value) as Dictionary<string, object>;
         int result = json == null ? 0 : json.GetIntValue("result");
         MailData mail;

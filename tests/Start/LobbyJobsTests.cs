@@ -30,6 +30,15 @@ namespace Ixvirex.Tests.Start
             Frames(() => wait.IsDone);
         }
 
+        /// <summary>The reply hides the loading overlay, and no retry dialog opens once its timeout (15 s) has passed.</summary>
+        static void OverlayGoesWithoutRetry()
+        {
+            Frames(() => !Field<Canvas>(LobbyModal.Instance.LoadingModal, "m_Canvas").enabled);
+            for (int i = 0; i < 17 * 30; i++) PlayerLoopDriver.Frame(Host.FrameTime);
+            Assert.False(Field<Canvas>(LobbyModal.Instance.LoadingModal, "m_Canvas").enabled);
+            Assert.Null(Field<ConnectionRetry.EventHandler>(LobbyModal.Instance.ConnectionRetry, "mCurrentHandler"));
+        }
+
         [Fact]
         public void AFinishedMissionsRewardIsTakenFromTheLobbyTheStartOpens()
         {
@@ -66,7 +75,7 @@ namespace Ixvirex.Tests.Start
         public void DailyCheckInRunsFromTheAttendancePage()
         {
             // the information panel's daily login button opens the attendance page; today's cell plays its got animation,
-            // whose end sends the check-in; the reward's dialog shows it
+            // whose end sends the check-in; the reward's dialog shows it and the loading overlay goes
             int before = -1;
             InLobby(p => { }, info =>
             {
@@ -76,6 +85,7 @@ namespace Ixvirex.Tests.Start
                 Assert.Equal(LobbyPage.Attendance, Ixvirex.Lobby.Instance.currentPage);
                 Frames(() => wait.IsDone);
                 Assert.True(Field<Canvas>(LobbyModal.Instance.DailyLoginRewardModal, "m_Canvas").enabled);
+                OverlayGoesWithoutRetry();
             });
 
             Assert.False(ClientData.Instance.ChekInAvailable);
@@ -86,7 +96,7 @@ namespace Ixvirex.Tests.Start
         public void AStoreBuyRunsFromTheStorePages()
         {
             // the main menu's store toggle opens the categories, the consumables button their list; an item's plan is bought
-            // in the purchase dialog
+            // in the purchase dialog; the loading overlay goes with the answer
             InLobby(p => { }, info =>
             {
                 int before = ClientData.Instance.GetItemCountInBackpack("80005"), gold = ClientData.Instance.Gold;
@@ -103,6 +113,7 @@ namespace Ixvirex.Tests.Start
                 Frames(() => wait.IsDone);
                 Assert.Equal(before + 1, ClientData.Instance.GetItemCountInBackpack("80005"));
                 Assert.Equal(gold - 100, ClientData.Instance.Gold);
+                OverlayGoesWithoutRetry();
             });
         }
     }
