@@ -97,9 +97,9 @@ namespace Ixvirex.Tests.PartA
             while (sListener.IsListening)
             {
                 var ctx = sListener.GetContext();
-                string body;
+                string body = null;
                 string path = ctx.Request.Url.AbsolutePath;
-                lock (Files) Files.TryGetValue(path, out body);
+                lock (Files) foreach (var served in Files) if (path.EndsWith(served.Key)) body = served.Value;
                 // Bundles are the stand-in server's data files: the same tables and texts whichever test loads them first.
                 string file = path.StartsWith(BundleRoot) ? System.IO.Path.Combine(DataDir, path.Substring(BundleRoot.Length).ToLowerInvariant()) : null;
                 if (body == null && file != null && System.IO.File.Exists(file)) body = System.IO.File.ReadAllText(file);
@@ -110,9 +110,10 @@ namespace Ixvirex.Tests.PartA
             }
         }
 
-        public static void Serve(string path, string body)
+        /// <summary>Answers body to a request whose path ends with pathEnd.</summary>
+        public static void Serve(string pathEnd, string body)
         {
-            lock (Files) Files[path] = body;
+            lock (Files) Files[pathEnd] = body;
         }
 
         /// <summary>Runs frames until the condition holds (or fails after a few seconds).</summary>

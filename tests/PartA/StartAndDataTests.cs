@@ -21,7 +21,7 @@ namespace Ixvirex.Tests.PartA
         [Fact]
         public void ConfigIsReadFromTheParamReply()
         {
-            PartAWorld.Serve("/gunsrushm/param.php", "{\"bundle\":[\"http://bundle.example/b\"],\"icon\":[\"http://icon.example/i\"],"
+            PartAWorld.Serve("/param.php", "{\"bundle\":[\"http://bundle.example/b\"],\"icon\":[\"http://icon.example/i\"],"
                 + "\"mapList\":[\"mp_1002\"],\"testServer\":\"http://list.example/servers\",\"crcCheck\":0,"
                 + "\"bundle_mapping\":[{\"ver\":\"1.1\",\"bundle\":\"v11\"},{\"ver\":\"1.0\",\"bundle\":\"v10\"}],"
                 + "\"exerciseMap\":{\"8\":[\"mp_2001\",\"mp_2002\"]}}");

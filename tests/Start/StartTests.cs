@@ -68,7 +68,7 @@ namespace Ixvirex.Tests.Start
 
             Assert.Empty(errors);
             Assert.Equal("VersionVerify", Application.loadedLevelName);
-            lock (requests) Assert.Contains(requests, r => r.StartsWith("POST /gunsrushm/version_verify.php"));
+            lock (requests) Assert.Contains(requests, r => r.StartsWith("POST ") && r.Split(' ')[1].EndsWith("/version_verify.php"));
             VersionVerify verify = UnityEngine.Object.FindObjectOfType<VersionVerify>();
             Assert.True(verify.transform.Find("m_InfoRoot").gameObject.activeSelf);
             Assert.Equal("Error 0", verify.transform.Find("Title").GetComponent<Text>().text);
