@@ -380,13 +380,13 @@ public static partial class Host
     }
 
     /// <summary>The tutorial lobby: the lobby's parts as Lobby2 has them, the event system whose input module the tutorial
-    /// limits, and the tutorial's root (its tree is an asset, not here).</summary>
+    /// limits, and the tutorial's root (host/Tutorial.Lobby.cs).</summary>
     private static void LobbyTutorial()
     {
         Lobby2();
         if (UnityEngine.EventSystems.EventSystem.current == null)
             Scene("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(UnityEngine.EventSystems.StandaloneInputModuleEx));
-        Scene("LobbyTutorial", typeof(LobbyTutorialMain));
+        LobbyTutorialRoot();
     }
 
     /// <summary>The lobby's pages by LobbyPage (its m_Pages): the main menu, the mission hub, list and attendance pages, the

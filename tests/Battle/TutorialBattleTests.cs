@@ -14,7 +14,7 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Fact]
-        public void ANewPlayerWithNoNameRunsTheTutorialBattleToItsEndAndLandsInTheTutorialLobby()
+        public void ANewPlayerRunsTheTutorialBattleAndTheLobbyTutorialToTheLobby()
         {
             LobbyWorld.Enter();
             Host.Setup();
@@ -55,6 +55,51 @@ namespace Ixvirex.Tests.Battle
             Assert.Equal(name, (string)LobbyWorld.Me["user"]["name"]);
             Assert.Equal(name, ClientData.Instance.UserName);
             Assert.NotNull(Object.FindObjectOfType<LobbyTutorialMain>());
+
+            // the lobby tutorial, each step through the button it points at: the daily login's reward dialog, the dialogues,
+            // the mission menu button, the mission page's achievement, the achievement's button, the multiplayer page's
+            // button; the members page completes the tutorial and its back button leaves for the lobby
+            LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_DailyLogin);
+            var reward = LobbyModal.Instance.DailyLoginRewardModal;
+            LobbyWorld.RunUntil(() => reward.Event_Confirm != null, 20000);
+            ((UnityEngine.UI.Button)Field(reward, "m_ConfirmButton")).onClick.Invoke();
+            Skip(TutorialStep.Lobby_Dialogue_1);
+            Skip(TutorialStep.Lobby_Mission);
+            var menu = (Ixvirex.Tutorials.Lobby.MenuButtonControl[])Field(Page("MissionMenu").GetComponent<LobbyPageSettings>(), "m_ActivatedMainMenuButtons");
+            Running();
+            menu[0].ButtonTarget.GetComponent<UnityEngine.UI.ToggleEx>().isOn = true;
+            Skip(TutorialStep.Lobby_Mission_Achievement);
+            Running();
+            Page("Mission").transform.Find("StepButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Skip(TutorialStep.Lobby_Mission_RedirectToMultiPlay);
+            Running();
+            Page("Achievement").transform.Find("StepButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Skip(TutorialStep.Lobby_MultiPlay_Members_Intro);
+            Running();
+            ((UnityEngine.UI.Button)Field(Page("MultiPlay").GetComponent<Ixvirex.Tutorials.Lobby.MultiPlay>(), "m_Button")).onClick.Invoke();
+            LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_MultiPlay_Members_Back && Page("Members").activeSelf);
+            Page("Members").transform.Find("StepButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2" && (int)LobbyWorld.Me["user"]["tutorial"] == (int)ServerTutorialStep.TutorialCompleted, 20000);
+
+            // a second start: the player's data says the tutorial is done, the login's route goes straight to the lobby
+            LobbyWorld.Request("get_player_initial_data");
+            Assert.True(TutorialSwitch.IsTutorialCompleted());
+            Application.LoadLevel("Switching");
+            TutorialSwitch.Launch();
+            LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2");
+        }
+
+        /// <summary>Waits until the lobby tutorial's step after a dialogue waits for its button.</summary>
+        private static void Running()
+        {
+            var tree = (BehaviorDesigner.Runtime.BehaviorTree)Field(Object.FindObjectOfType<LobbyTutorialMain>(), "m_Behavior");
+            LobbyWorld.RunUntil(() => !(bool)tree.GetVariable("IsCompleted").GetValue());
+        }
+
+        /// <summary>A page of the lobby tutorial's steps.</summary>
+        private static GameObject Page(string _name)
+        {
+            return GameObject.Find("LobbyTutorial").transform.Find(_name).gameObject;
         }
 
         private static TutorialStep Step()
@@ -62,16 +107,15 @@ namespace Ixvirex.Tests.Battle
             return (TutorialStep)PlayerPrefs.GetInt(PrefsKey.GetKeyWithAccount("playerpref_tutorial_step"), 0);
         }
 
-        /// <summary>Presses the dialogue's skip button until the next step begins or the tutorial is over.</summary>
+        /// <summary>Presses the dialogue's skip button, once the step's dialogue plays, until it is over.</summary>
         private static void Skip(TutorialStep _dialogue)
         {
-            var drama = Object.FindObjectOfType<TinyDrama>();
-            var skip = (UnityEngine.UI.Button)Field(drama, "m_SkipBtn");
-            LobbyWorld.RunUntil(() => Step() == _dialogue);
+            UnityEngine.UI.Button skip = null;
+            LobbyWorld.RunUntil(() => Step() == _dialogue && (skip = (UnityEngine.UI.Button)Field(Object.FindObjectOfType<TinyDrama>(), "m_SkipBtn")).gameObject.activeSelf, 20000);
             LobbyWorld.RunUntil(() =>
             {
                 skip.onClick.Invoke();
-                return Step() != _dialogue || Object.FindObjectOfType<GameTutorialMain>() == null;
+                return !skip.gameObject.activeSelf;
             }, 20000);
         }
 
