@@ -465,7 +465,7 @@ public static partial class Host
         {
             if (field.FieldType != typeof(UnityEngine.UI.ToggleEx)) continue;
             var toggle = (UnityEngine.UI.ToggleEx)field.GetValue(menu);
-            toggle.name = field.Name.Substring(2);
+            toggle.name = field.Name == "m_CommunityToggle" ? "CompanyToggle" : field.Name.Substring(2);
             SetField(toggle, "m_Group", group);
             toggle.onValueChanged.AddListener(menu.MenuToggles_OnValueChanged);
         }

@@ -1,5 +1,5 @@
 // Stand-in for EnhancedScroller (EnhancedUI.EnhancedScroller): a list view on a ScrollRect that
-// asks its delegate for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
+// asks its delegate (once told to reload) for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
 // visible range, recycles the others, jumps (at once or tweened) and snaps. The size/offset tables
 // and the jump fields are protected, for EnhancedScrollerEx.
 using System;
@@ -47,13 +47,13 @@ namespace EnhancedUI.EnhancedScroller
         private readonly List<EnhancedScrollerCellView> _activeCellViews = new List<EnhancedScrollerCellView>();
         private readonly List<EnhancedScrollerCellView> _recycledCellViews = new List<EnhancedScrollerCellView>();
         private float _scrollPosition;
-        private bool _reloadData, _scrolling, _listening;
+        private bool _scrolling, _listening;
         private int _startIndex, _endIndex = -1;
 
         public IEnhancedScrollerDelegate Delegate
         {
             get { return _delegate; }
-            set { _delegate = value; _reloadData = true; }
+            set { _delegate = value; }
         }
 
         public ScrollRect ScrollRect
@@ -161,7 +161,7 @@ namespace EnhancedUI.EnhancedScroller
             }
             else
             {
-                cellView = _delegate.InstantiateCellView(this, cellPrefab);
+                cellView = _delegate.InstantiateCellView(this, cellPrefab) ?? Instantiate(cellPrefab); // a delegate that makes none leaves it to the scroller
                 cellView.prefab = cellPrefab;
             }
             cellView.transform.SetParent(ScrollRect.content, false);
@@ -171,7 +171,6 @@ namespace EnhancedUI.EnhancedScroller
 
         public void ReloadData(float scrollPositionFactor = 0f)
         {
-            _reloadData = false;
             while (_activeCellViews.Count > 0) Recycle(_activeCellViews[0]);
             _cellViewSizeArray.Clear();
             _cellViewOffsetArray.Clear();
@@ -306,7 +305,6 @@ namespace EnhancedUI.EnhancedScroller
 
         protected virtual void Update()
         {
-            if (_reloadData) ReloadData();
             bool scrolling = Mathf.Abs(LinearVelocity) > 0f;
             if (scrolling == _scrolling) return;
             _scrolling = scrolling;

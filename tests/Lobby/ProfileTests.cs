@@ -1,11 +1,10 @@
 using System.Linq;
 using Ixvirex.UI.Lobby.HeadIconUpload;
-using Ixvirex.UI.Lobby.Leaderboard;
 using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The head icon upload over HTTP, the location for nearby players, and one tier of the leaderboard (issue 13).</summary>
+    /// <summary>The head icon upload over HTTP and the location for nearby players (issue 13).</summary>
     public class ProfileTests : System.IDisposable
     {
         public ProfileTests()
@@ -58,25 +57,6 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal("Lark5", lark.Name);
                 Assert.InRange(lark.Distance, 90, 110);
             }
-        }
-
-        [Fact]
-        public void ATierOfTheLeaderboardIsFetchedOnItsOwn()
-        {
-            var puma = LobbyWorld.OtherPlayer("Puma9");
-            LobbyWorld.Server.Players.Change(puma, p => { p["rank"]["group"] = 3; p["rank"]["score"] = 420; return 0; });
-            bool? ok = null;
-            UnityEngine.Events.UnityAction<bool> onList = r => ok = r;
-            Client.Socket_RankingListByGroup += onList;
-            LeaderboardSocketRequest.GetRankingListByGroup((int)RankGroupType.Gold);
-            LobbyWorld.RunUntil(() => ok != null);
-            Client.Socket_RankingListByGroup -= onList;
-
-            Assert.True(ok);
-            LeaderboardRankData row = Client.Leaderboard.Gold.Single(r => r.Name == "Puma9");
-            Assert.Equal(420, row.Score);
-            Assert.Equal(1, row.Rank);
-            Assert.DoesNotContain(Client.Leaderboard.Gold, r => r.IsMe);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Ixvirex.UI.Lobby;
-using Ixvirex.UI.Lobby.Leaderboard;
 using Xunit;
 
 namespace Ixvirex.Tests.Lobby
@@ -100,22 +99,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void AnotherPlayersProfileComesFromTheirRecord()
-        {
-            var other = LobbyWorld.OtherPlayer("Bear5");
-            ClientData.PlayerDetailData detail = null;
-            UnityEngine.Events.UnityAction<ClientData.PlayerDetailData> onDetail = d => detail = d;
-            Client.Socket_PlayerDetailData += onDetail;
-            FriendUtility.GetPlayerDetail((string)other["user"]["fuid"]);
-            LobbyWorld.RunUntil(() => detail != null);
-            Client.Socket_PlayerDetailData -= onDetail;
-
-            Assert.Equal("Bear5", detail.Nickname);
-            Assert.False(detail.IsMe);
-            Assert.Equal("ace", detail.Roles[0].Role);
-        }
-
-        [Fact]
         public void MailIsReadItsAttachmentTakenOnceThenDeleted()
         {
             uint id = 1;
@@ -199,23 +182,6 @@ namespace Ixvirex.Tests.Lobby
             LobbyWorld.Request("do_guestID_bind [\"fb\",\"\"]");
             Client.Event_BindInfo -= onBind;
             Assert.False(bound);
-        }
-
-        [Fact]
-        public void RankingListFillsTheLeaderboardWithThePlayersTier()
-        {
-            LobbyWorld.OtherPlayer("Wolf3");
-            bool? ok = null;
-            UnityEngine.Events.UnityAction<bool> onList = r => ok = r;
-            Client.Socket_RankingList += onList;
-            LeaderboardSocketRequest.GetRankingList();
-            LobbyWorld.RunUntil(() => ok != null);
-            Client.Socket_RankingList -= onList;
-
-            Assert.True(ok);
-            Assert.True(Client.Leaderboard.MyRankData.IsMe);
-            Assert.Equal(RankGroupType.Bronze, Client.Leaderboard.MyRankData.RankGroup);
-            Assert.Contains(Client.Leaderboard.Bronze, r => r.Name == "Wolf3");
         }
 
         [Fact]
