@@ -35,6 +35,8 @@ namespace GameServer
             reply["skin"] = Str(_arg, "skin");
             reply["nteam"] = Int(_arg, "nteam", 1);
             reply["team_size"] = Int(_arg, "team_size", 1);
+            // the room's places: one side's, both sides' in a custom room (region 0)
+            reply["party_size"] = Int(_arg, "team_size", 1) * (Int(_arg, "region", 1) == 0 ? Int(_arg, "nteam", 1) : 1);
             reply["region"] = Int(_arg, "region", 1);
             reply["teamNO"] = Int(_arg, "teamNO");
             _s.Send("team_create", reply.ToJsonString());
@@ -473,7 +475,7 @@ namespace GameServer
             if (up.Count > 1) _m.Send("level_up", up.ToJsonString());
             _m.Send("final", new JsonObject
             {
-                ["region"] = 1, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
+                ["region"] = Int(_room.PicksOf(_room.All()[0]), "region", 1), ["partyRemainTime"] = Room.WAIT_SECONDS * 3, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
                 ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 1, ["result"] = Math.Sign(score[0] - score[1]) }, new JsonObject { ["team"] = 2, ["result"] = Math.Sign(score[1] - score[0]) }),
                 ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = TAKE_PART_ROLE_EXP, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
             }.ToJsonString());

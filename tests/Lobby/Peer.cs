@@ -21,8 +21,11 @@ namespace Ixvirex.Tests.Lobby
 
         public Peer(string _name)
         {
-            Record = LobbyWorld.OtherPlayer(_name);
-            mClient = new TcpClient("127.0.0.1", LobbyWorld.Server.TcpPort);
+            // on the server of the start's lobby when a test runs in it
+            var server = Ixvirex.Tests.Start.StartLobby.Server;
+            Record = server == null ? LobbyWorld.OtherPlayer(_name) : server.Players.Find("other-" + _name, System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataDir, "new_player.json")));
+            if (server != null) server.Players.Change(Record, p => p["user"]["name"] = _name);
+            mClient = new TcpClient("127.0.0.1", (server ?? LobbyWorld.Server).TcpPort);
             new Thread(Read) { IsBackground = true }.Start();
             Send("login {\"uuid\":\"other-" + _name + "\"}");
             Wait("login");

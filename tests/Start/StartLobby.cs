@@ -15,6 +15,9 @@ namespace Ixvirex.Tests.Start
     /// host's scenes, frames until a condition holds.</summary>
     public static class StartLobby
     {
+        /// <summary>The stand-in server of the lobby InLobby runs (null outside it).</summary>
+        public static GameServer.Server Server { get; private set; }
+
         public static T Field<T>(object _o, string _name)
         {
             return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
@@ -35,7 +38,7 @@ namespace Ixvirex.Tests.Start
         /// information panel filled) and play there; no exception is logged on the way.</summary>
         public static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
         {
-            var server = new GameServer.Server();
+            var server = Server = new GameServer.Server();
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
             server.Players.Change(me, p => { prepare(p); return 0; });
@@ -59,6 +62,7 @@ namespace Ixvirex.Tests.Start
                 Environment.SetEnvironmentVariable("IXVIREX_SERVER", before);
                 NetworkManager.Instance.Disconnect();
                 server.Stop();
+                Server = null;
                 foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
                     SceneTable.Register(scene, () => { });
                 Application.LoadLevel("Switching");
