@@ -1,6 +1,7 @@
 // Stand-in for EnhancedScroller (EnhancedUI.EnhancedScroller): a list view on a ScrollRect that
 // asks its delegate for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
-// visible range, recycles the others, jumps (at once or tweened) and snaps. The size/offset tables
+// visible range, recycles the others, jumps (at once or tweened) and snaps (with snapping on, a list at rest that has moved
+// since its last snap settles on the cell under its watch point and reports it). The size/offset tables
 // and the jump fields are protected, for EnhancedScrollerEx.
 using System;
 using System.Collections;
@@ -47,7 +48,7 @@ namespace EnhancedUI.EnhancedScroller
         private readonly List<EnhancedScrollerCellView> _activeCellViews = new List<EnhancedScrollerCellView>();
         private readonly List<EnhancedScrollerCellView> _recycledCellViews = new List<EnhancedScrollerCellView>();
         private float _scrollPosition;
-        private bool _reloadData, _scrolling, _listening;
+        private bool _reloadData, _scrolling, _listening, _settled;
         private int _startIndex, _endIndex = -1;
 
         public IEnhancedScrollerDelegate Delegate
@@ -118,6 +119,7 @@ namespace EnhancedUI.EnhancedScroller
             set
             {
                 _scrollPosition = Mathf.Clamp(value, 0f, ScrollSize);
+                _settled = false;
                 float normalized = ScrollSize > 0f ? _scrollPosition / ScrollSize : 0f;
                 if (Vertical) ScrollRect.verticalNormalizedPosition = 1f - normalized;
                 else ScrollRect.horizontalNormalizedPosition = normalized;
@@ -250,6 +252,7 @@ namespace EnhancedUI.EnhancedScroller
             JumpToDataIndex(index, snapJumpToOffset, snapCellCenterOffset, snapUseCellSpacing, snapTweenType, snapTweenTime, () =>
             {
                 _snapJumping = false;
+                _settled = true;
                 if (scrollerSnapped != null) scrollerSnapped(this, index, index);
             });
         }
@@ -257,6 +260,7 @@ namespace EnhancedUI.EnhancedScroller
         private void OnScrollRectValueChanged(Vector2 value)
         {
             _scrollPosition = ScrollSize * (Vertical ? 1f - value.y : value.x);
+            _settled = false;
             RefreshVisibleCellViews();
             if (scrollerScrolled != null) scrollerScrolled(this, value, _scrollPosition);
         }
@@ -308,10 +312,12 @@ namespace EnhancedUI.EnhancedScroller
         {
             if (_reloadData) ReloadData();
             bool scrolling = Mathf.Abs(LinearVelocity) > 0f;
-            if (scrolling == _scrolling) return;
-            _scrolling = scrolling;
-            if (scrollerScrollingChanged != null) scrollerScrollingChanged(this, scrolling);
-            if (!scrolling && snapping && !_snapJumping) Snap();
+            if (scrolling != _scrolling)
+            {
+                _scrolling = scrolling;
+                if (scrollerScrollingChanged != null) scrollerScrollingChanged(this, scrolling);
+            }
+            if (!scrolling && snapping && !_snapJumping && !_settled) Snap();
         }
     }
 }

@@ -1,3 +1,3 @@
 {"single_section_1": {"Content": [
-{"Id": "1", "是否開放": true}
+{"Id": "ace", "是否開放": true}
 ]}}
