@@ -17,7 +17,7 @@ public static partial class Host
         parts.Fills.Add(pages =>
         {
             // the cell prefabs (typed as the list's base cell) hold the page's own cell
-            SetField(pages[(int)LobbyPage.Members], "m_MemberCellPrefab", Child(pages[(int)LobbyPage.Members].gameObject, "MemberCell", typeof(MemberCell)));
+            SetField(pages[(int)LobbyPage.Members], "m_MemberCellPrefab", CellPrefab(typeof(MemberCell)));
             foreach (LobbyPage page in new[] { LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect })
                 SkinSelect(pages[(int)page]);
             foreach (LobbyPage page in new[] { LobbyPage.MembersWeaponSelect, LobbyPage.GameWeaponSelect })

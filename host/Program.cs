@@ -356,6 +356,13 @@ public static partial class Host
         SceneTable.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1), components));
     }
 
+    /// <summary>A list's cell prefab (an asset, as a scene's reference to it is): the cell's script on a UI root.</summary>
+    private static Component CellPrefab(Type cell)
+    {
+        Prefab("Cells/" + cell.Name, typeof(RectTransform), cell);
+        return (Component)Resources.Load("Cells/" + cell.Name, cell);
+    }
+
     /// <summary>The lobby with the panels its start reaches, its modals and pages; the arrays its art fills (chests, menu notices, rank groups).</summary>
     private static void Lobby2()
     {
