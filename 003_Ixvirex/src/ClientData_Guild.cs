@@ -72,8 +72,7 @@ public partial class ClientData
     }
     
     /// <summary>
-    /// Members are appended to the cached list, which is not cleared here, and no listener is
-    /// notified.
+    /// Members are appended to the cached list, which is not cleared here.
     /// </summary>
     private void com_guild_member_list (string _data)
     {
@@ -92,6 +91,8 @@ public partial class ClientData
                 mGuildMemberList.Add(guildMemberData);
             }
         }
+        if(Socket_GuildMemberList!=null)
+          Socket_GuildMemberList(data);
     }
 
     private void com_guild_create (string _data)

@@ -18,7 +18,8 @@ namespace GameServer
             mHandlers["guild_create"] = GuildCreate;
             mHandlers["guild_list"] = (s, a, raw) => GuildReply(s, "guild_list", g => new JsonObject { ["guilds"] = new JsonArray(GuildCards(x => true)) });
             mHandlers["guild_search"] = (s, a, raw) => GuildReply(s, "guild_search", g => new JsonObject { ["guilds"] = new JsonArray(GuildCards(x => Str(x, "name").Contains(Str(a, "name")))) });
-            mHandlers["guild_detail"] = (s, a, raw) => GuildReply(s, "guild_detail", g => Guild(Str(a, "guild_id")) == null ? null : new JsonObject { ["guild"] = GuildUnit(Guild(Str(a, "guild_id"))) });
+            // no id (the guild page opened without one): the player's own guild
+            mHandlers["guild_detail"] = (s, a, raw) => GuildReply(s, "guild_detail", g => (Str(a, "guild_id") == "" ? g : Guild(Str(a, "guild_id"))) is JsonObject x ? new JsonObject { ["guild"] = GuildUnit(x) } : null);
             mHandlers["guild_member_list"] = (s, a, raw) => GuildReply(s, "guild_member_list", g => Guild(Str(a, "guild_id")) == null ? null : new JsonObject { ["members"] = GuildMembers(Guild(Str(a, "guild_id"))) });
             mHandlers["guild_apply_for"] = GuildApplyFor;
             mHandlers["guild_apply_list"] = (s, a, raw) => GuildReply(s, "guild_apply_list", g => g == null || Job(g, s) < VICE ? null : new JsonObject { ["members"] = Applicants(g) });
@@ -134,13 +135,18 @@ namespace GameServer
             return list;
         }
 
-        /// <summary>guild_create {name, icon, introduce, msg, apply_for, member_invite}: a named player outside any guild founds one and leads it.</summary>
+        /// <summary>guild_create {name, icon, introduce, msg, apply_for, member_invite}: a named player outside any guild founds one
+        /// and leads it, paying the gold of the pay table's 創立公會 row (the new wallet follows).</summary>
         private void GuildCreate(Session _s, JsonNode _arg, string _raw)
         {
             string name = Str(_arg, "name").Trim();
+            JsonObject price;
+            Table("pay_ui").TryGetValue("創立公會", out price);
+            JsonArray money = (JsonArray)_s.Player["user"]["money"];
             GuildReply(_s, "guild_create", g =>
             {
-                if (g != null || name.Length == 0 || mServer.Players.Guilds.Any(x => Str(x.Value, "name") == name)) return null;
+                if (g != null || name.Length == 0 || mServer.Players.Guilds.Any(x => Str(x.Value, "name") == name) || (int)money[1] < Int(price, "總價")) return null;
+                money[1] = (int)money[1] - Int(price, "總價");
                 string id = (mServer.Players.Guilds.Select(x => int.Parse(x.Key)).DefaultIfEmpty(500).Max() + 1).ToString();
                 var guild = new JsonObject
                 {
@@ -151,6 +157,7 @@ namespace GameServer
                 mServer.Players.Guilds[id] = guild;
                 return new JsonObject { ["guild"] = GuildUnit(guild) };
             });
+            _s.Send("wallet", new JsonObject { ["result"] = 1, ["money"] = money.DeepClone() }.ToJsonString());
         }
 
         /// <summary>guild_apply_for {guild_id}: joins at once where the guild takes everyone, else waits for approval.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The news page and the lobby's banners, each asking for its list as it starts (issue 13).</summary>
+    /// <summary>The lobby's banners, asking for their list as they start (issue 13).</summary>
     public class NewsTests : System.IDisposable
     {
         public NewsTests()
@@ -25,23 +25,18 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void TheNewsPageAndTheBannersShowTheServersCurrentNews()
+        public void TheBannersShowTheServersCurrentNews()
         {
-            var news = Client.WaitCommand("news");
-            var page = UnityEngine.SceneTable.Spawn("News", typeof(NewsPanel)).GetComponent<NewsPanel>();
             var banners = Client.WaitCommand("news_v2");
             var bar = UnityEngine.SceneTable.Spawn("Banners", typeof(LobbyBannerController)).GetComponent<LobbyBannerController>();
             try
             {
-                LobbyWorld.RunUntil(() => news.IsDone && banners.IsDone);
-                Assert.Equal("1", Client.News[0].Id);
-                Assert.Equal(1, Field(page, "mData").Count);
+                LobbyWorld.RunUntil(() => banners.IsDone);
                 Assert.Equal("1", Client.NewsV2[0].Id);
                 Assert.Equal(1, Field(bar, "mAllData").Count);
             }
             finally
             {
-                UnityEngine.Object.Destroy(page.gameObject);
                 UnityEngine.Object.Destroy(bar.gameObject);
             }
         }

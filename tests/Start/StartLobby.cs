@@ -20,6 +20,9 @@ namespace Ixvirex.Tests.Start
             return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
         }
 
+        /// <summary>The stand-in server of the lobby InLobby runs (the player records it keeps).</summary>
+        public static GameServer.Server Server { get; private set; }
+
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
         {
@@ -35,7 +38,7 @@ namespace Ixvirex.Tests.Start
         /// information panel filled) and play there; no exception is logged on the way.</summary>
         public static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
         {
-            var server = new GameServer.Server();
+            var server = Server = new GameServer.Server();
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
             server.Players.Change(me, p => { prepare(p); return 0; });

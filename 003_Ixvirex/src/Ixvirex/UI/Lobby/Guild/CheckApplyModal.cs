@@ -65,6 +65,7 @@ namespace Ixvirex.UI.Lobby.Guild
 
             // The first Show argument is read as an int through the IList GetInt helper.
             mPreviousPage = ((System.Collections.IList)args).GetInt(0);
+            GuildUtility.GuildApplyList(string.Empty);
 
             if (m_EnhancedScroller.ScrollRect != null)
             {

@@ -92,8 +92,8 @@ namespace Ixvirex.UI.Lobby.Guild
             // All toggles are cleared so the choice from an earlier member is not shown again.
             m_ToggleGroup.SetAllTogglesOff();
 
-            m_JobButton.gameObject.SetActive(false);
-            m_KickButton.gameObject.SetActive(false);
+            m_JobButton.gameObject.SetActive(true);
+            m_KickButton.gameObject.SetActive(true);
         }
 
         public override void Hide()

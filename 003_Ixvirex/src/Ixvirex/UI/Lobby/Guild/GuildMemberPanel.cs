@@ -84,9 +84,7 @@ namespace Ixvirex.UI.Lobby.Guild
         {
             base.Show();
             m_Canvas.enabled = true;
-            // The review button is hidden on every show, and nothing in this class turns it back
-            // on.
-            m_CheckApplyButton.gameObject.SetActive(false);
+            m_CheckApplyButton.gameObject.SetActive(true);
             if (args.Length > 0)
             {
                 // A non-GuildUnit argument makes this null, and the next line then throws.

@@ -1,0 +1,55 @@
+// The lobby's guild pages (ChooseGuild, Guild) and news page (News): their scripts, the guild modals, and what their
+// scenes set (tab toggles in their groups, cell prefabs holding their cell scripts, the news cells by type, the badge
+// editor's colours).
+using System;
+using Ixvirex;
+using Ixvirex.UI.Lobby.Guild;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Host
+{
+    static partial void GuildPages(LobbyParts parts)
+    {
+        parts.Pages[LobbyPage.ChooseGuild] = typeof(NoGuildPanel);
+        parts.Pages[LobbyPage.Guild] = typeof(GuildPanel);
+        parts.Pages[LobbyPage.News] = typeof(Ixvirex.UI.Lobby.News.NewsPanel);
+        parts.Modals.AddRange(new[] { "m_GuildSettingModal", "m_EditGuildIconPanel", "m_EditGuildJobPanel", "m_CheckApplyModal" });
+        parts.ModalFills.Add(m =>
+        {
+            // the badge editor's choices: each part's colours
+            foreach (string part in new[] { "m_Icon", "m_IconFrame", "m_IconBackground" })
+                SetField(GetField(m.EditGuildIconPanel, part), "m_color", new[] { Color.white, Color.red, Color.blue });
+            InGroup(m.EditGuildJobPanel, "m_JobButton", "m_KickButton");
+            CellPrefab(m.CheckApplyModal, typeof(ApplyInfoCell));
+        });
+        parts.Fills.Add(pages =>
+        {
+            Component none = pages[(int)LobbyPage.ChooseGuild], guild = pages[(int)LobbyPage.Guild];
+            InGroup(GetField(none, "m_Toggle"), none, "GuildList", "GuildInvite", "GuildCreate");
+            InGroup(GetField(guild, "m_Toggle"), guild, "GuildLobby", "GuildMembers", "GuildMission", "GuildSkill", "GroupMail");
+            SetField(GetField(guild, "m_GuildLobbyPanel"), "m_GuildSettingPanel", GetField(guild, "m_GuildSettingPanel"));
+            CellPrefab((Component)GetField(guild, "m_GuildMemberPanel"), typeof(GuildMemberCell));
+            // eight news cells, by the news' type (1 to 8), each with two content slots
+            PlaceholderFill.FillArray(pages[(int)LobbyPage.News], "m_NewsCellPrefabs", 8);
+            foreach (Component cell in (Component[])GetField(pages[(int)LobbyPage.News], "m_NewsCellPrefabs"))
+                PlaceholderFill.FillArray(cell, "m_Contents", 2);
+        });
+    }
+
+    /// <summary>The toggles (fields of holder) in the group of owner's m_ToggleGroup.</summary>
+    private static void InGroup(object holder, Component owner, params string[] toggles)
+    {
+        foreach (string toggle in toggles)
+            SetField(holder.GetType().GetField(toggle, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(holder),
+                "m_Group", GetField(owner, "m_ToggleGroup"));
+    }
+
+    private static void InGroup(Component owner, params string[] toggles) { InGroup(owner, owner, toggles); }
+
+    /// <summary>A list's cell prefab (a plain cell view field) holding the cell script the list asks of it.</summary>
+    private static void CellPrefab(Component list, Type cell)
+    {
+        SetField(list, "m_CellPrefab", Child(list.gameObject, "m_CellPrefab", cell));
+    }
+}

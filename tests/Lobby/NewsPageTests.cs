@@ -1,0 +1,29 @@
+using System.Linq;
+using Ixvirex.UI.Lobby.News;
+using UnityEngine.UI;
+using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
+
+namespace Ixvirex.Tests.Lobby
+{
+    /// <summary>The news page from the lobby the start opens (issue 22).</summary>
+    public class NewsPageTests
+    {
+        [Fact]
+        public void TheNewsPageShowsTheServersNewsWhoseContentGoesToTheStore()
+        {
+            // the main menu's news button opens the page; the news (type 1) has its cell, whose content (action 2) opens the store
+            InLobby(p => { }, info =>
+            {
+                UnityEngine.Object.FindObjectOfType<MainMenuPanel>().NewsButton_OnClick();
+                Assert.Equal(LobbyPage.News, Ixvirex.Lobby.Instance.currentPage);
+                NewsCell cell = null;
+                Frames(() => (cell = UnityEngine.Object.FindObjectsOfType<NewsCell>().FirstOrDefault(c => c.active)) != null);
+                Assert.Equal("歡迎", Field<Text>(cell, "MainTitle").text);
+                object content = Field<System.Array>(cell, "m_Contents").GetValue(0);
+                ((Button)content.GetType().GetField("button").GetValue(content)).onClick.Invoke();
+                Assert.Equal(LobbyPage.Store, Ixvirex.Lobby.Instance.currentPage);
+            });
+        }
+    }
+}
