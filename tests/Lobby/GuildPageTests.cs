@@ -90,7 +90,7 @@ namespace Ixvirex.Tests.Lobby
                 Frames(() => create.IsDone);
                 Confirm();
                 Assert.Equal(LobbyPage.Guild, Ixvirex.Lobby.Instance.currentPage);
-                Assert.Equal(500, ClientData.Instance.Gold);
+                Frames(() => ClientData.Instance.Gold == 500); // the founding's price, from the wallet the server sends after
             });
 
             JsonObject guild = (JsonObject)Server.Players.Guilds.Single().Value;
