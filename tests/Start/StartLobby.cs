@@ -23,6 +23,9 @@ namespace Ixvirex.Tests.Start
             return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
         }
 
+        /// <summary>The stand-in server of the lobby InLobby runs (the player records it keeps).</summary>
+        public static GameServer.Server Server { get; private set; }
+
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
         {
