@@ -30,6 +30,7 @@ public static partial class Host
         SceneTable.Register("LobbyTutorial", LobbyTutorial);
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel)); // the pop-up the lobby's pages confirm through
         // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
         foreach (string map in Maps)
             SceneTable.Register(map, MapScene);
@@ -356,6 +357,13 @@ public static partial class Host
         SceneTable.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1), components));
     }
 
+    /// <summary>A list's cell prefab (an asset, as a scene's reference to it is): the cell's script on a UI root.</summary>
+    private static Component CellPrefab(Type cell)
+    {
+        Prefab("Cells/" + cell.Name, typeof(RectTransform), cell);
+        return (Component)Resources.Load("Cells/" + cell.Name, cell);
+    }
+
     /// <summary>The lobby with the panels its start reaches, its modals and pages; the arrays its art fills (chests, menu notices, rank groups).</summary>
     private static void Lobby2()
     {
@@ -465,7 +473,7 @@ public static partial class Host
         {
             if (field.FieldType != typeof(UnityEngine.UI.ToggleEx)) continue;
             var toggle = (UnityEngine.UI.ToggleEx)field.GetValue(menu);
-            toggle.name = field.Name.Substring(2);
+            toggle.name = field.Name == "m_CommunityToggle" ? "CompanyToggle" : field.Name.Substring(2);
             SetField(toggle, "m_Group", group);
             toggle.onValueChanged.AddListener(menu.MenuToggles_OnValueChanged);
         }

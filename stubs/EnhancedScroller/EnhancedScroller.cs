@@ -1,6 +1,7 @@
 // Stand-in for EnhancedScroller (EnhancedUI.EnhancedScroller): a list view on a ScrollRect that
-// asks its delegate for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
-// visible range, recycles the others, jumps (at once or tweened) and snaps. The size/offset tables
+// asks its delegate (once told to reload) for the number of cells, their sizes, their views and (none left to recycle) new views, shows the views in the
+// visible range, recycles the others, jumps (at once or tweened) and snaps (with snapping on, a list at rest that has moved
+// since its last snap settles on the cell under its watch point and reports it). The size/offset tables
 // and the jump fields are protected, for EnhancedScrollerEx.
 using System;
 using System.Collections;
@@ -47,13 +48,13 @@ namespace EnhancedUI.EnhancedScroller
         private readonly List<EnhancedScrollerCellView> _activeCellViews = new List<EnhancedScrollerCellView>();
         private readonly List<EnhancedScrollerCellView> _recycledCellViews = new List<EnhancedScrollerCellView>();
         private float _scrollPosition;
-        private bool _reloadData, _scrolling, _listening;
+        private bool _scrolling, _listening, _settled;
         private int _startIndex, _endIndex = -1;
 
         public IEnhancedScrollerDelegate Delegate
         {
             get { return _delegate; }
-            set { _delegate = value; _reloadData = true; }
+            set { _delegate = value; }
         }
 
         public ScrollRect ScrollRect
@@ -118,6 +119,7 @@ namespace EnhancedUI.EnhancedScroller
             set
             {
                 _scrollPosition = Mathf.Clamp(value, 0f, ScrollSize);
+                _settled = false;
                 float normalized = ScrollSize > 0f ? _scrollPosition / ScrollSize : 0f;
                 if (Vertical) ScrollRect.verticalNormalizedPosition = 1f - normalized;
                 else ScrollRect.horizontalNormalizedPosition = normalized;
@@ -161,7 +163,7 @@ namespace EnhancedUI.EnhancedScroller
             }
             else
             {
-                cellView = _delegate.InstantiateCellView(this, cellPrefab);
+                cellView = _delegate.InstantiateCellView(this, cellPrefab) ?? Instantiate(cellPrefab); // a delegate that makes none leaves it to the scroller
                 cellView.prefab = cellPrefab;
             }
             cellView.transform.SetParent(ScrollRect.content, false);
@@ -171,7 +173,6 @@ namespace EnhancedUI.EnhancedScroller
 
         public void ReloadData(float scrollPositionFactor = 0f)
         {
-            _reloadData = false;
             while (_activeCellViews.Count > 0) Recycle(_activeCellViews[0]);
             _cellViewSizeArray.Clear();
             _cellViewOffsetArray.Clear();
@@ -250,6 +251,7 @@ namespace EnhancedUI.EnhancedScroller
             JumpToDataIndex(index, snapJumpToOffset, snapCellCenterOffset, snapUseCellSpacing, snapTweenType, snapTweenTime, () =>
             {
                 _snapJumping = false;
+                _settled = true;
                 if (scrollerSnapped != null) scrollerSnapped(this, index, index);
             });
         }
@@ -257,6 +259,7 @@ namespace EnhancedUI.EnhancedScroller
         private void OnScrollRectValueChanged(Vector2 value)
         {
             _scrollPosition = ScrollSize * (Vertical ? 1f - value.y : value.x);
+            _settled = false;
             RefreshVisibleCellViews();
             if (scrollerScrolled != null) scrollerScrolled(this, value, _scrollPosition);
         }
@@ -306,12 +309,13 @@ namespace EnhancedUI.EnhancedScroller
 
         protected virtual void Update()
         {
-            if (_reloadData) ReloadData();
             bool scrolling = Mathf.Abs(LinearVelocity) > 0f;
-            if (scrolling == _scrolling) return;
-            _scrolling = scrolling;
-            if (scrollerScrollingChanged != null) scrollerScrollingChanged(this, scrolling);
-            if (!scrolling && snapping && !_snapJumping) Snap();
+            if (scrolling != _scrolling)
+            {
+                _scrolling = scrolling;
+                if (scrollerScrollingChanged != null) scrollerScrollingChanged(this, scrolling);
+            }
+            if (!scrolling && snapping && !_snapJumping && !_settled) Snap();
         }
     }
 }
