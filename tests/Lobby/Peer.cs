@@ -22,7 +22,7 @@ namespace Ixvirex.Tests.Lobby
         public Peer(string _name)
         {
             // on the server of the start's lobby when a test runs in it
-            var server = Ixvirex.Tests.Start.StartLobby.Server;
+            var server = Ixvirex.Tests.Start.StartLobby.Running ? Ixvirex.Tests.Start.StartLobby.Server : null;
             Record = server == null ? LobbyWorld.OtherPlayer(_name) : server.Players.Find("other-" + _name, System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataDir, "new_player.json")));
             if (server != null) server.Players.Change(Record, p => p["user"]["name"] = _name);
             mClient = new TcpClient("127.0.0.1", (server ?? LobbyWorld.Server).TcpPort);

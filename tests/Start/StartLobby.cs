@@ -15,16 +15,16 @@ namespace Ixvirex.Tests.Start
     /// host's scenes, frames until a condition holds.</summary>
     public static class StartLobby
     {
-        /// <summary>The stand-in server of the lobby InLobby runs (null outside it).</summary>
+        /// <summary>The stand-in server of the lobby InLobby runs (the last one, after it: the player records it kept).</summary>
         public static GameServer.Server Server { get; private set; }
+
+        /// <summary>Whether a test's play runs in the start's lobby now.</summary>
+        public static bool Running { get; private set; }
 
         public static T Field<T>(object _o, string _name)
         {
             return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
         }
-
-        /// <summary>The stand-in server of the lobby InLobby runs (the player records it keeps).</summary>
-        public static GameServer.Server Server { get; private set; }
 
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
@@ -57,15 +57,16 @@ namespace Ixvirex.Tests.Start
                 Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
                 var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
                 Frames(() => Field<Text>(info, "m_FreeChestStatusText").text.Length > 0);
+                Running = true;
                 play(info);
             }
             finally
             {
+                Running = false;
                 Application.logMessageReceived -= onLog;
                 Environment.SetEnvironmentVariable("IXVIREX_SERVER", before);
                 NetworkManager.Instance.Disconnect();
                 server.Stop();
-                Server = null;
                 foreach (string scene in new[] { "Launcher", "VersionVerify", "DataUpdate", "Lobby2", "LobbyTutorial", "GameLoading" })
                     SceneTable.Register(scene, () => { });
                 Application.LoadLevel("Switching");

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Ixvirex.Tests.Start.StartLobby;
 
-namespace Ixvirex.Tests.Pages
+namespace Ixvirex.Tests.Lobby
 {
     /// <summary>The community pages (hub, leaderboard, friends, mail, profile) tapped through in the lobby the start opens (issue 21).</summary>
     public class CommunityPageTests

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Ixvirex.Tests.Start.StartLobby;
 
-namespace Ixvirex.Tests.Pages
+namespace Ixvirex.Tests.Lobby
 {
     /// <summary>The role pages and the armory's pages, tapped through in the lobby the start opens (issue 20).</summary>
     public class MembersPagesTests
