@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>The tutorial battle a new player is sent to after the login, through the client's own code and the stand-in server.</summary>
+    /// <summary>The tutorial a new player is sent to after the login (its battle, then the tutorial lobby), through the client's own code and the stand-in server.</summary>
     public class TutorialBattleTests : System.IDisposable
     {
         public void Dispose()
