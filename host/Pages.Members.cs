@@ -4,10 +4,11 @@ using System;
 using Ixvirex;
 using Ixvirex.UI.Lobby.Members;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Host
 {
+    static readonly LobbyPage[] MembersPageSlots = { LobbyPage.Members, LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect, LobbyPage.MembersWeaponSelect, LobbyPage.GameWeaponSelect };
+
     static partial void MembersPages(LobbyParts parts)
     {
         parts.Pages[LobbyPage.Members] = typeof(MembersPanel);
@@ -16,8 +17,12 @@ public static partial class Host
         parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel" });
         parts.Fills.Add(pages =>
         {
+            // the scene keeps a page's canvas off until the page is shown
+            foreach (LobbyPage page in MembersPageSlots)
+                ((Canvas)GetField(pages[(int)page], "m_Canvas")).enabled = false;
             // the cell prefabs (typed as the list's base cell) hold the page's own cell
-            SetField(pages[(int)LobbyPage.Members], "m_MemberCellPrefab", Child(pages[(int)LobbyPage.Members].gameObject, "MemberCell", typeof(MemberCell)));
+            SetField(pages[(int)LobbyPage.Members], "m_MemberCellPrefab", CellPrefab(typeof(MemberCell)));
+            ListSize(pages[(int)LobbyPage.Members], "m_EnhancedScroller");
             foreach (LobbyPage page in new[] { LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect })
                 SkinSelect(pages[(int)page]);
             foreach (LobbyPage page in new[] { LobbyPage.MembersWeaponSelect, LobbyPage.GameWeaponSelect })
@@ -28,12 +33,26 @@ public static partial class Host
     /// <summary>A role's skin page (the members' one and the room's one): its skin cell.</summary>
     private static void SkinSelect(UnityEngine.UI.PanelEx page)
     {
-        SetField(page, "m_CellPrefab", Child(page.gameObject, "MemberSkinCell", typeof(MemberSkinCell)));
+        SetField(page, "m_CellPrefab", CellPrefab(typeof(MemberSkinCell)));
+        ListSize(page, "m_EnhancedScroller");
     }
 
     /// <summary>A role's weapon page (the members' one and the room's one): its weapon cell.</summary>
     private static void WeaponSelect(UnityEngine.UI.PanelEx page)
     {
-        SetField(page, "m_CellPrefab", Child(page.gameObject, "MembersWeaponCell", typeof(MembersWeaponCell)));
+        SetField(page, "m_CellPrefab", CellPrefab(typeof(MembersWeaponCell)));
+        ListSize(page, "m_EnhancedScroller");
+    }
+
+    /// <summary>A list's cell prefab (an asset, placeholders filled) holding the list's own cell script.</summary>
+    private static Component CellPrefab(Type cell)
+    {
+        return (Component)Resources.Load("Prefabs/UI/Lobby/Cells/" + cell.Name, cell);
+    }
+
+    /// <summary>A page's list is as large as its scene lays it out: five cells of 288.</summary>
+    private static void ListSize(Component page, string scroller)
+    {
+        ((RectTransform)((EnhancedUI.EnhancedScroller.EnhancedScroller)GetField(page, scroller)).ScrollRect.transform).sizeDelta = new Vector2(1440, 1440);
     }
 }
