@@ -7,14 +7,19 @@ using UnityEngine;
 
 public static partial class Host
 {
-    static readonly LobbyPage[] MembersPageSlots = { LobbyPage.Members, LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect, LobbyPage.MembersWeaponSelect, LobbyPage.GameWeaponSelect };
+    static readonly LobbyPage[] MembersPageSlots = { LobbyPage.Members, LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect, LobbyPage.MembersWeaponSelect,
+        LobbyPage.GameWeaponSelect, LobbyPage.MembersWeaponParameterUpgrade, LobbyPage.MembersSkillUpgrade };
 
     static partial void MembersPages(LobbyParts parts)
     {
         parts.Pages[LobbyPage.Members] = typeof(MembersPanel);
         parts.Pages[LobbyPage.MembersSkinSelect] = parts.Pages[LobbyPage.GameSkinSelect] = typeof(MembersSkinPanel);
         parts.Pages[LobbyPage.MembersWeaponSelect] = parts.Pages[LobbyPage.GameWeaponSelect] = typeof(MembersWeaponSelectPanel);
-        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel" });
+        parts.Pages[LobbyPage.MembersWeaponParameterUpgrade] = typeof(MembersWeaponParametersUpgradePanel);
+        parts.Pages[LobbyPage.MembersSkillUpgrade] = typeof(MembersSkillUpgradePanel);
+        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel", "m_ParameterConfirmDialog", "m_SkillUpgradeConfirmDialog" });
+        // the voucher dialog's cells, a voucher each
+        parts.ModalFills.Add(m => PlaceholderFill.FillArray(m.VoucherModel, "m_Cells", 3));
         parts.Fills.Add(pages =>
         {
             // the scene keeps a page's canvas off until the page is shown
@@ -27,6 +32,17 @@ public static partial class Host
                 SkinSelect(pages[(int)page]);
             foreach (LobbyPage page in new[] { LobbyPage.MembersWeaponSelect, LobbyPage.GameWeaponSelect })
                 WeaponSelect(pages[(int)page]);
+            // the parameter page: its cells (two parameters a row) and the upgrade's material cell
+            UnityEngine.UI.PanelEx parameters = pages[(int)LobbyPage.MembersWeaponParameterUpgrade];
+            SetField(parameters, "m_CellPrefab", CellPrefab(typeof(MembersWeaponParametersCell)));
+            ListSize(parameters, "m_EnhancedScroller");
+            PlaceholderFill.FillArray(parameters, "m_MaterialCells", 1);
+            // the skill page: a skill slot for each order of the skill tree (the server's data has one), its level-up animations
+            UnityEngine.UI.PanelEx skills = pages[(int)LobbyPage.MembersSkillUpgrade];
+            PlaceholderFill.FillArray(skills, "m_Skills", 1);
+            foreach (object skill in (Array)GetField(skills, "m_Skills"))
+                foreach (string anim in new[] { "nextAnim", "levelupAnim", "levelupArrowAnim" })
+                    SetField(skill.GetType().GetField(anim).GetValue(skill), "m_UltraAnimFile", AnimClip());
         });
     }
 
@@ -48,6 +64,18 @@ public static partial class Host
     private static Component CellPrefab(Type cell)
     {
         return (Component)Resources.Load("Prefabs/UI/Lobby/Cells/" + cell.Name, cell);
+    }
+
+    /// <summary>An animation of the page's art (not here): a short "play" section.</summary>
+    private static UltraAnimFile AnimClip()
+    {
+        UltraAnimFile clip = ScriptableObject.CreateInstance<UltraAnimFile>();
+        clip.FrameRate = 30;
+        clip.EndFrame = 2;
+        clip.Images = new[] { new UltraAnimImage { Sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero) } };
+        clip.Sections = new[] { new UltraAnimSection { Name = "play", EndFrame = 2 } };
+        clip.Frames = new[] { new UltraAnimFrame(), new UltraAnimFrame(), new UltraAnimFrame() };
+        return clip;
     }
 
     /// <summary>A page's list is as large as its scene lays it out: five cells of 288.</summary>

@@ -326,6 +326,7 @@ public static partial class Host
         Prefab("Prefabs/UI/Lobby/Item/RewardItemsModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.RewardItemsModal));
         Prefab("Prefabs/UI/Lobby/Modal/LoadingModal", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.LoadingModal));
         Prefab("Prefabs/UI/Lobby/Modal/ConnectionRetry", typeof(RectTransform), typeof(Ixvirex.UI.Lobby.ConnectionRetry));
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel));
         Prefab("Prefabs/UI/Lobby/LevelUpPanel", typeof(RectTransform), typeof(Ixvirex.UI.LevelUp.LevelUpMain));
         Prefab("Prefabs/Tutorials/TutorialButtonHint", typeof(RectTransform));
         SceneTable.RegisterPrefab("Prefabs/Tutorials/TutorialSkillHint", () =>

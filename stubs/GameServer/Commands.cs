@@ -701,6 +701,9 @@ namespace GameServer
                 o["unequip"] = Str(r, "gun");
                 o["equiped"] = key;
                 o["role"] = role;
+                // the backpack entry names the role holding it, as the client reads it
+                if (p["backpack"][Str(r, "gun")] is JsonObject old) old["equiped"] = "";
+                gun["equiped"] = role;
                 r["gun"] = key;
                 return o;
             });

@@ -53,28 +53,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void AVoucherBecomesTheWeaponOfItsGrade()
-        {
-            Reload(p => p["backpack"]["3"] = Entry(14, "", "60001", 1));
-            Assert.Single(Client.GetAllVouchersInBackpack(1));
-            Dictionary<string, object> changed = null;
-            bool chest = false;
-            System.Action<Dictionary<string, object>> onVoucher = d => changed = d;
-            System.Action<string, List<IRewardItem>> onChest = (c, r) => chest = true;
-            Client.Event_OnUseVoucher += onVoucher;
-            Client.Event_ShowChestRewards += onChest;
-            // as VoucherModel sends it for the weapon shown
-            LobbyWorld.Request("use_item " + JsonTools.ToJson(new VoucherSendData { id = "3", weapon_id = "20001" }));
-            Client.Event_OnUseVoucher -= onVoucher;
-            Client.Event_ShowChestRewards -= onChest;
-
-            Assert.False(chest);
-            Assert.Contains(changed.Values, e => ((Dictionary<string, object>)e).GetStringValue("item_id", "") == "20001");
-            Assert.Equal(2, Client.GetWeaponsInBackpack().Count);
-            Assert.Null(Client.GetAllVouchersInBackpack(1));
-        }
-
-        [Fact]
         public void SkinPiecesBecomeTheRolesSkin()
         {
             Reload(p => p["backpack"]["3"] = Entry(6, "002", "60002", 5));

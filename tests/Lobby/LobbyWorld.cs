@@ -54,10 +54,10 @@ namespace Ixvirex.Tests.Lobby
                 RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
             }
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
-            if (HintPanel.Instance == null)
+            if (HintPanel.Instance == null || LobbyModal.Instance == null)
             {
-                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
-                UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones; the start's hint panel stays)
+                if (HintPanel.Instance == null) UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
                 var modal = new GameObject("LobbyModal", typeof(LobbyModal));
                 UnityEngine.Object.DontDestroyOnLoad(modal);
                 foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })

@@ -42,6 +42,12 @@ namespace Ixvirex.Tests.Lobby
             Tap(Page<MembersPanel>(), _button);
         }
 
+        /// <summary>The player's gold on the server, as if spent elsewhere.</summary>
+        static void ServerGold(int _gold)
+        {
+            Server.Players.Change(Me, p => p["user"]["money"][1] = _gold);
+        }
+
         /// <summary>Runs frames until the command's reply is handled.</summary>
         static void Reply(string _command, Action _send)
         {
@@ -54,13 +60,100 @@ namespace Ixvirex.Tests.Lobby
         public void ASecondGunIsEquippedFromTheWeaponPage()
         {
             // the weapon page lists the role's guns, the equipped one first; the other one's equip button equips it
-            InLobby(p => p["backpack"]["3"] = p["backpack"]["1"].DeepClone(), info =>
+            InLobby(p => { p["backpack"]["3"] = p["backpack"]["1"].DeepClone(); p["backpack"]["3"]["equiped"] = ""; }, info =>
             {
                 RolePage("m_WeaponUpgradeButton");
                 TapCell<MembersWeaponCell>(c => Field<WeaponCellData>(c, "mCellData").backpackID == "3");
                 Reply("equip_weapon", () => Tap(Shown<MembersWeaponDetailPanel>("m_WeaponDetail"), "m_EquipButton"));
                 Assert.Equal("3", ClientData.Instance.Roles["ace"].Gun);
                 Assert.Equal(MemberItemState.Equiped, Shown<MembersWeaponDetailPanel>("m_WeaponDetail").WeaponData.State);
+            });
+        }
+
+        /// <summary>The weapon page's cell of the weapon the role may get (not owned), selected.</summary>
+        static MembersWeaponDetailPanel WeaponToGet()
+        {
+            RolePage("m_WeaponUpgradeButton");
+            TapCell<MembersWeaponCell>(c => Field<WeaponCellData>(c, "mCellData").Detail.Id == "10006");
+            return Shown<MembersWeaponDetailPanel>("m_WeaponDetail");
+        }
+
+        [Fact]
+        public void PiecesAreExchangedForAWeaponOnTheWeaponPage()
+        {
+            // with the pieces it takes, the weapon's exchange button opens the exchange dialog, whose confirm gets it
+            InLobby(p => p["backpack"]["2"]["item_num"] = 10, info =>
+            {
+                Tap(WeaponToGet(), "m_ExchangeButton");
+                Reply("weapon_exchange", () => Field<Button>(LobbyModal.Instance.ExchangeWeaponModal, "m_ConfirmButton").onClick.Invoke());
+                Assert.Contains(ClientData.Instance.Backpack.Values, i => i.Id == "10006");
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("70001"));
+                Assert.Equal(MemberItemState.Owned, Shown<MembersWeaponDetailPanel>("m_WeaponDetail").WeaponData.State);
+            });
+        }
+
+        [Fact]
+        public void AVoucherGetsTheWeaponOnTheWeaponPage()
+        {
+            // the weapon's voucher button opens the voucher dialog with the voucher chosen; its confirm uses it for the weapon
+            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(14, "", "60001", 1), info =>
+            {
+                Tap(WeaponToGet(), "m_VoucherButton");
+                Reply("use_item", () => Field<Button>(LobbyModal.Instance.VoucherModel, "m_ConfirmButton").onClick.Invoke());
+                Assert.Contains(ClientData.Instance.Backpack.Values, i => i.Id == "10006");
+                Assert.Null(ClientData.Instance.GetAllVouchersInBackpack(1));
+            });
+        }
+
+        /// <summary>From the equipped gun's upgrade button to the parameter page's upgrade-all and its confirm dialog.</summary>
+        static void UpgradeParameter()
+        {
+            RolePage("m_WeaponUpgradeButton");
+            Tap(Shown<MembersWeaponDetailPanel>("m_WeaponDetail"), "m_UpgradeButton");
+            Assert.Equal(LobbyPage.MembersWeaponParameterUpgrade, Current);
+            Tap(Shown<PanelEx>(), "m_UpgradeMaxButton");
+            Reply("upgrade", () => Field<Button>(LobbyModal.Instance.ParameterConfirmDialog, "m_ConfirmButton").onClick.Invoke());
+        }
+
+        [Fact]
+        public void AParameterIsUpgradedOnTheParameterPage()
+        {
+            // upgrading all the pieces allow: level 1 to 2 for 200 gold and 2 pieces (the next takes 3, one is left)
+            InLobby(p => p["backpack"]["1"]["item_extra"]["level"] = 5, info =>
+            {
+                UpgradeParameter();
+                Assert.Equal(2, ((WeaponItem)ClientData.Instance.Backpack["1"]).GetParameterLevel("傷害力"));
+                Assert.Equal(800, ClientData.Instance.UserData.Gold);
+                Assert.Equal(1, ClientData.Instance.GetItemCountInBackpack("70001"));
+            });
+        }
+
+        [Fact]
+        public void AParameterUpgradeTheServerFindsTooDearShowsItsDialog()
+        {
+            // the gold was spent elsewhere: the page still shows 1000, the server has 100 and refuses
+            InLobby(p => p["backpack"]["1"]["item_extra"]["level"] = 5, info =>
+            {
+                ServerGold(100);
+                UpgradeParameter();
+                Assert.Equal("貨幣不足。", LobbyWorld.HintText());
+                Assert.Equal(1, ((WeaponItem)ClientData.Instance.Backpack["1"]).GetParameterLevel("傷害力"));
+            });
+        }
+
+        [Fact]
+        public void ASkillIsUpgradedWithDiamondsOnTheSkillPage()
+        {
+            // the skill page's diamond button opens the confirm dialog; once the level-up plays, the page says so
+            InLobby(p => { }, info =>
+            {
+                RolePage("m_SkillUpgradeButton");
+                Field<Button>(Shown<PanelEx>(), "m_UpgradeDiamondButton").onClick.Invoke();
+                Reply("upgrade_skill", () => Field<Button>(LobbyModal.Instance.SkillUpgradeConfirmDialog, "m_ConfirmButton").onClick.Invoke());
+                Frames(() => Field<Canvas>(LobbyModal.Instance.SystemMessageDialog, "m_Canvas").enabled);
+                Assert.Equal(95, ClientData.Instance.UserData.Diamond);
+                Assert.Equal(1000, ClientData.Instance.UserData.Gold);
+                Assert.Null(ClientData.Instance.Roles["ace"].NextSkill);
             });
         }
 

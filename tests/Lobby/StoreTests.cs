@@ -124,18 +124,11 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void WeaponLockSkinAndEquipChangeTheRole()
+        public void AWeaponLockIsSetOnTheServer()
         {
+            // as MembersWeaponDetailPanel's lock button sends it (the page keeps that button hidden)
             LobbyWorld.Request("trigger_weapon_lock {\"id\":\"1\"}");
             Assert.Equal(1, ((WeaponItem)Client.Backpack["1"]).Value.locked);
-            LobbyWorld.Request("change_skin {\"role\":\"ace\",\"skin\":\"001\"}");
-            Assert.Equal("001", Client.Roles["ace"].Skin);
-            // a second gun, bought with gold, replaces the first
-            LobbyWorld.Request("buy_grocery {\"item_id\":\"20001\",\"money_type\":1,\"amount\":1,\"price\":1000}");
-            string gun = Client.GetWeaponsInBackpack().Find(k => k != "1");
-            LobbyWorld.Request("equip_weapon {\"role\":\"ace\",\"id\":\"" + gun + "\"}");
-            Assert.Equal("ace", ((WeaponItem)Client.Backpack[gun]).EquipedCharacter);
-            Assert.Equal(string.Empty, ((WeaponItem)Client.Backpack["1"]).EquipedCharacter);
         }
 
         [Fact]

@@ -23,22 +23,6 @@ namespace Ixvirex.Tests.Lobby
         static WeaponItem Gun { get { return (WeaponItem)Client.Backpack["1"]; } }
 
         [Fact]
-        public void WeaponPiecesAreExchangedForTheWeapon()
-        {
-            ItemTests.Reload(p => p["backpack"]["2"]["item_num"] = 10);
-            bool exchanged = false;
-            System.Action onExchange = () => exchanged = true;
-            Client.Event_OnWeaponExchange += onExchange;
-            // as ExchangeWeaponModal sends it
-            LobbyWorld.Request("weapon_exchange " + JsonTools.ToJson(new Ixvirex.UI.Lobby.ExchangeJsonData { item_id = "20001" }));
-            Client.Event_OnWeaponExchange -= onExchange;
-
-            Assert.True(exchanged);
-            Assert.Equal(2, Client.GetWeaponsInBackpack().Count);
-            Assert.Equal(0, Client.GetItemCountInBackpack("70001"));
-        }
-
-        [Fact]
         public void EnhancingSpendsMaterialsAndGoldForLevels()
         {
             // as MembersWeaponUpgradePanel sends it: two weapon parts of 50 experience into the gun
@@ -65,44 +49,6 @@ namespace Ixvirex.Tests.Lobby
             Assert.Equal(1, Gun.Value.reinforce);
             Assert.Equal(1, Client.GetItemCountInBackpack("70001"));
             Assert.Equal(0, Client.UserData.Gold);
-        }
-
-        // as MembersWeaponParameterUpgradeConfirmDialog sends it
-        static string Upgrade(string _parameter, bool _all)
-        {
-            return string.Format("upgrade {{\"id\":\"{0}\",\"ability\":\"{1}\"{2}}}", "1", WeaponItem.ConvertWeaponParamToFormat(_parameter), _all ? ",\"all\":\"1\"" : string.Empty);
-        }
-
-        [Fact]
-        public void AParameterUpgradeTakesGoldAndPiecesUpToWhatThePlayerHas()
-        {
-            ItemTests.Reload(p => p["backpack"]["1"]["item_extra"]["level"] = 5);
-            Assert.True(Gun.IsUpgradable());
-            LobbyWorld.Request(Upgrade("傷害力", true));
-            // level 1 to 2 for 200 gold and 2 pieces; the next takes 3 pieces, and one is left
-            Assert.Equal(2, Gun.GetParameterLevel("傷害力"));
-            Assert.Equal(800, Client.UserData.Gold);
-            Assert.Equal(1, Client.GetItemCountInBackpack("70001"));
-
-            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["money"][1] = 100);
-            LobbyWorld.Request(Upgrade("傷害力", false));
-            Assert.Equal("貨幣不足。", LobbyWorld.HintText());
-            Assert.Equal(2, Gun.GetParameterLevel("傷害力"));
-        }
-
-        [Fact]
-        public void ASkillUpgradePaidWithDiamondsTakesDiamonds()
-        {
-            int result = -1;
-            UnityEngine.Events.UnityAction<int, string> onUpgrade = (r, e) => result = r;
-            Client.Socket_UpgradeSkill += onUpgrade;
-            // as MembersSkillUpgradeConfirmDialog sends it after the diamond button
-            LobbyWorld.Request("upgrade_skill {\"role\":\"ace\",\"skill_id\":\"ace_2\",\"money_type\":\"diamond\"}");
-            Client.Socket_UpgradeSkill -= onUpgrade;
-
-            Assert.Equal(1, result);
-            Assert.Equal(95, Client.UserData.Diamond);
-            Assert.Equal(1000, Client.UserData.Gold);
         }
 
         [Fact]

@@ -20,6 +20,10 @@ namespace Ixvirex.Tests.Start
             return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
         }
 
+        /// <summary>The stand-in server of the lobby InLobby runs, and the player's record there.</summary>
+        public static GameServer.Server Server;
+        public static JsonObject Me;
+
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
         {
@@ -39,6 +43,7 @@ namespace Ixvirex.Tests.Start
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
             server.Players.Change(me, p => { prepare(p); return 0; });
+            (Server, Me) = (server, me);
             string before = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
             Environment.SetEnvironmentVariable("IXVIREX_SERVER", server.BaseUrl);
             var errors = new List<string>();
