@@ -8,7 +8,8 @@ using UnityEngine;
 public static partial class Host
 {
     static readonly LobbyPage[] MembersPageSlots = { LobbyPage.Members, LobbyPage.MembersSkinSelect, LobbyPage.GameSkinSelect, LobbyPage.MembersWeaponSelect,
-        LobbyPage.GameWeaponSelect, LobbyPage.MembersWeaponParameterUpgrade, LobbyPage.MembersSkillUpgrade };
+        LobbyPage.GameWeaponSelect, LobbyPage.MembersWeaponParameterUpgrade, LobbyPage.MembersSkillUpgrade, LobbyPage.Warehouse, LobbyPage.WarehouseExchangeWeapon,
+        LobbyPage.WarehouseExchangeSkin, LobbyPage.StoreItemSell };
 
     static partial void MembersPages(LobbyParts parts)
     {
@@ -17,7 +18,18 @@ public static partial class Host
         parts.Pages[LobbyPage.MembersWeaponSelect] = parts.Pages[LobbyPage.GameWeaponSelect] = typeof(MembersWeaponSelectPanel);
         parts.Pages[LobbyPage.MembersWeaponParameterUpgrade] = typeof(MembersWeaponParametersUpgradePanel);
         parts.Pages[LobbyPage.MembersSkillUpgrade] = typeof(MembersSkillUpgradePanel);
-        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel", "m_ParameterConfirmDialog", "m_SkillUpgradeConfirmDialog" });
+        parts.Pages[LobbyPage.Warehouse] = typeof(Ixvirex.UI.Lobby.Warehouse.WarehouseMain);
+        parts.Pages[LobbyPage.WarehouseExchangeWeapon] = typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.WarehouseExchangeMain);
+        parts.Pages[LobbyPage.WarehouseExchangeSkin] = typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.SkinExchangePanel);
+        parts.Pages[LobbyPage.StoreItemSell] = typeof(Ixvirex.UI.Lobby.Store.ItemBox.StoreItemSellPanel);
+        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel", "m_ParameterConfirmDialog", "m_SkillUpgradeConfirmDialog", "m_SellItemModal", "m_ChestAnimPanel" });
+        // the chest dialog's studio: the three chests of the lobby's own
+        SceneTable.RegisterPrefab("Prefabs/ChestStudio", () =>
+        {
+            GameObject studio = new GameObject("ChestStudio", typeof(Ixvirex.UI.Lobby.ChestStudio));
+            PlaceholderFill.FillArray(studio.GetComponent<Ixvirex.UI.Lobby.ChestStudio>(), "m_Treasure", 3);
+            return studio;
+        });
         // the voucher dialog's cells, a voucher each
         parts.ModalFills.Add(m => PlaceholderFill.FillArray(m.VoucherModel, "m_Cells", 3));
         parts.Fills.Add(pages =>
@@ -43,6 +55,22 @@ public static partial class Host
             foreach (object skill in (Array)GetField(skills, "m_Skills"))
                 foreach (string anim in new[] { "nextAnim", "levelupAnim", "levelupArrowAnim" })
                     SetField(skill.GetType().GetField(anim).GetValue(skill), "m_UltraAnimFile", AnimClip());
+            // the armory: its six texts, the exchange lists' cells, the item list's cells and a lucky bag's content rows
+            PlaceholderFill.FillArray(pages[(int)LobbyPage.Warehouse], "m_Texts", 6);
+            foreach (var (page, list, cell, type) in new[] { (LobbyPage.WarehouseExchangeWeapon, "m_EnhancedScroller", "m_CellPrefab", typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.ExchangeWeaponCell)),
+                (LobbyPage.WarehouseExchangeSkin, "m_ItemScroller", "m_ItemCellPrefab", typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.ExchangeSkinCell)),
+                (LobbyPage.StoreItemSell, "m_EnhancedScroller", "m_CellPrefab", typeof(Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView)) })
+            {
+                SetField(pages[(int)page], cell, CellPrefab(type));
+                ListSize(pages[(int)page], list);
+            }
+            // the exchange lists' filters show their choice in a caption
+            foreach (LobbyPage page in new[] { LobbyPage.WarehouseExchangeWeapon, LobbyPage.WarehouseExchangeSkin })
+            {
+                var filter = (UnityEngine.UI.Dropdown)GetField(pages[(int)page], "m_Filter");
+                filter.captionText = (UnityEngine.UI.Text)Child(filter.gameObject, "Label", typeof(UnityEngine.UI.Text));
+            }
+            SetField(GetField(pages[(int)LobbyPage.StoreItemSell], "m_LuckyBagPanel"), "m_CellPrefab", CellPrefab(typeof(Ixvirex.UI.Lobby.Store.ItemBox.LuckyBag.LuckyBagCellView)));
         });
     }
 

@@ -447,7 +447,7 @@ public partial class ClientData
             }
             else
             {
-                ErrorHandler.ShowError(json.GetString("err"));
+                ErrorHandler.ShowError(err = json.GetString("err"));
             }
         }
         if (Socket_UpgradeSkill != null)

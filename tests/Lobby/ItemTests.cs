@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Chests, lucky bags, vouchers, skin exchange and the payment ends through the stand-in server (issue 12).</summary>
+    /// <summary>The payment ends through the stand-in server (issue 12); the record helpers the lobby tests share.</summary>
     public class ItemTests : System.IDisposable
     {
         public ItemTests()
@@ -32,41 +32,6 @@ namespace Ixvirex.Tests.Lobby
         internal static JsonObject Entry(int _type, string _value, string _itemId, int _count)
         {
             return new JsonObject { ["item_type"] = new JsonArray(_type, _value), ["item_id"] = _itemId, ["item_num"] = _count, ["ctime"] = 0, ["left_type"] = 0, ["left_time"] = 0 };
-        }
-
-        [Fact]
-        public void ALuckyBagIsOpenedIntoItsContent()
-        {
-            Reload(p => p["backpack"]["3"] = Entry(5, "90001", "90001", 1));
-            string chest = null;
-            List<IRewardItem> rewards = null;
-            System.Action<string, List<IRewardItem>> onOpened = (c, r) => { chest = c; rewards = r; };
-            Client.Event_ShowChestRewards += onOpened;
-            // as LuckyBagPanel sends it
-            LobbyWorld.Request("use_item " + JsonTools.ToJson(new Ixvirex.UI.Lobby.Store.ItemBox.LuckyBag.LuckyBagData { id = "3" }));
-            Client.Event_ShowChestRewards -= onOpened;
-
-            Assert.Equal("90001", chest);
-            Assert.Equal("80005", rewards[0].Id);
-            Assert.Equal(0, Client.GetItemCountInBackpack("90001"));
-            Assert.Equal(1, Client.GetItemCountInBackpack("80005"));
-        }
-
-        [Fact]
-        public void SkinPiecesBecomeTheRolesSkin()
-        {
-            Reload(p => p["backpack"]["3"] = Entry(6, "002", "60002", 5));
-            bool exchanged = false;
-            System.Action onExchange = () => exchanged = true;
-            Client.Event_OnSkinExchange += onExchange;
-            // as SkinExchangePanel sends it
-            LobbyWorld.Request("skin_exchange " + JsonTools.ToJson(new Ixvirex.UI.Lobby.Warehouse.Exchange.SkinBuyData { role = "ace", skin = "002" }));
-            Client.Event_OnSkinExchange -= onExchange;
-
-            Assert.True(exchanged);
-            Assert.True(Client.Roles["ace"].HasSkin("002"));
-            Assert.Equal("001", Client.Roles["ace"].Skin);
-            Assert.Equal(0, Client.GetItemCountInBackpack("60002"));
         }
 
         [Fact]

@@ -32,7 +32,24 @@ namespace Ixvirex.Tests.Lobby
         {
             T cell = null;
             Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.active && _match(c))) != null);
-            Field<Button>(cell, "m_Button").onClick.Invoke();
+            var own = typeof(T).GetField("m_Button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            (own != null ? (Button)own.GetValue(cell) : View<Button>(cell, "button")).onClick.Invoke();
+        }
+
+        /// <summary>A part of a cell's view (the cells of the armory's lists keep theirs in m_CellView).</summary>
+        static T View<T>(Component _cell, string _part)
+        {
+            object view = Field<object>(_cell, "m_CellView");
+            return (T)view.GetType().GetField(_part).GetValue(view);
+        }
+
+        /// <summary>From the main menu's armory toggle to the armory's page behind its button.</summary>
+        static void ArmoryPage(string _button, LobbyPage _page)
+        {
+            Field<ToggleEx>(Page<MainMenuPanel>(), "m_ArmoryToggle").isOn = true;
+            Assert.Equal(LobbyPage.Warehouse, Current);
+            Field<Button>(Shown<PanelEx>(), _button).onClick.Invoke();
+            Assert.Equal(_page, Current);
         }
 
         /// <summary>From the main menu to the first role's page behind the members page's button.</summary>
@@ -150,10 +167,25 @@ namespace Ixvirex.Tests.Lobby
                 RolePage("m_SkillUpgradeButton");
                 Field<Button>(Shown<PanelEx>(), "m_UpgradeDiamondButton").onClick.Invoke();
                 Reply("upgrade_skill", () => Field<Button>(LobbyModal.Instance.SkillUpgradeConfirmDialog, "m_ConfirmButton").onClick.Invoke());
-                Frames(() => Field<Canvas>(LobbyModal.Instance.SystemMessageDialog, "m_Canvas").enabled);
+                Frames(() => Field<Text>(LobbyModal.Instance.SystemMessageDialog, "m_ContentText").text == Localization.Get("系統訊息/升級成功"));
                 Assert.Equal(95, ClientData.Instance.UserData.Diamond);
                 Assert.Equal(1000, ClientData.Instance.UserData.Gold);
                 Assert.Null(ClientData.Instance.Roles["ace"].NextSkill);
+            });
+        }
+
+        [Fact]
+        public void ASkillUpgradeTheServerFindsTooDearShowsItsDialog()
+        {
+            // the diamonds were spent elsewhere: the server refuses, the page's message dialog shows its error
+            InLobby(p => { }, info =>
+            {
+                Server.Players.Change(Me, p => p["user"]["money"][0] = 0);
+                RolePage("m_SkillUpgradeButton");
+                Field<Button>(Shown<PanelEx>(), "m_UpgradeDiamondButton").onClick.Invoke();
+                Reply("upgrade_skill", () => Field<Button>(LobbyModal.Instance.SkillUpgradeConfirmDialog, "m_ConfirmButton").onClick.Invoke());
+                Assert.Equal(Localization.Get("錯誤代碼/E0014"), Field<Text>(LobbyModal.Instance.SystemMessageDialog, "m_ContentText").text);
+                Assert.NotNull(ClientData.Instance.Roles["ace"].NextSkill);
             });
         }
 
@@ -168,6 +200,82 @@ namespace Ixvirex.Tests.Lobby
                 Reply("change_skin", () => Tap(Shown<MembersSkinDetailPanel>("m_SkinDetail"), "m_ApplyButton"));
                 Assert.Equal("002", ClientData.Instance.Roles["ace"].Skin);
                 Assert.Equal(LobbyPage.Members, Current);
+            });
+        }
+
+        [Fact]
+        public void PiecesAreExchangedForAWeaponInTheArmory()
+        {
+            // the armory's weapon exchange lists the weapons pieces get; the detail's exchange button opens the exchange dialog
+            InLobby(p => p["backpack"]["2"]["item_num"] = 10, info =>
+            {
+                ArmoryPage("m_WeaponExchangeButton", LobbyPage.WarehouseExchangeWeapon);
+                TapCell<Ixvirex.UI.Lobby.Warehouse.Exchange.ExchangeWeaponCell>(c => View<Ixvirex.UI.Lobby.Warehouse.Exchange.WeaponCellData>(c, "data").data.Id == "10006");
+                Field<Button>(Shown<Component>("m_WeaponDetailPanel"), "m_ExchangeButton").onClick.Invoke();
+                Reply("weapon_exchange", () => Field<Button>(LobbyModal.Instance.ExchangeWeaponModal, "m_ConfirmButton").onClick.Invoke());
+                Assert.Contains(ClientData.Instance.Backpack.Values, i => i.Id == "10006");
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("70001"));
+            });
+        }
+
+        [Fact]
+        public void SkinPiecesAreExchangedForTheSkinInTheArmory()
+        {
+            // the armory's skin exchange shows the skin the pieces get; its exchange button gets it, and the page then says owned
+            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(6, "002", "60002", 5), info =>
+            {
+                ArmoryPage("m_SkinExchangeButton", LobbyPage.WarehouseExchangeSkin);
+                Reply("skin_exchange", () => Field<Button>(Shown<PanelEx>(), "m_BuyButton").onClick.Invoke());
+                Assert.True(ClientData.Instance.Roles["ace"].HasSkin("002"));
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("60002"));
+                Assert.False(Field<Button>(Shown<PanelEx>(), "m_BuyButton").interactable);
+            });
+        }
+
+        [Fact]
+        public void ItemsAreSoldInTheArmory()
+        {
+            // the armory's item list: the pieces' sell button opens the sell dialog (all of them), its confirm sells them
+            InLobby(p => { }, info =>
+            {
+                ArmoryPage("m_ItemSellButton", LobbyPage.StoreItemSell);
+                TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "2");
+                Field<Button>(Shown<Component>("m_NormalPanel"), "m_SellButton").onClick.Invoke();
+                Reply("sell_item", () => Field<Button>(LobbyModal.Instance.SellItemModal, "m_ConfirmButton").onClick.Invoke());
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("70001"));
+                Assert.Equal(1015, ClientData.Instance.UserData.Gold);
+            });
+        }
+
+        [Fact]
+        public void SellingTheEquippedGunIsRefusedWithItsDialog()
+        {
+            // the item list holds the gun too; the server refuses to sell the one a role holds, and the error dialog says so
+            InLobby(p => { }, info =>
+            {
+                ArmoryPage("m_ItemSellButton", LobbyPage.StoreItemSell);
+                TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "1");
+                Field<Button>(Shown<Component>("m_NormalPanel"), "m_SellButton").onClick.Invoke();
+                Reply("sell_item", () => Field<Button>(LobbyModal.Instance.SellItemModal, "m_ConfirmButton").onClick.Invoke());
+                Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                Assert.Equal(Localization.Get("錯誤代碼/E0001"), LobbyWorld.HintText());
+                Assert.True(ClientData.Instance.Backpack.ContainsKey("1"));
+            });
+        }
+
+        [Fact]
+        public void ALuckyBagIsOpenedInTheArmory()
+        {
+            // the lucky bag's open button uses it; the chest animation plays, then the reward dialog shows what was in it
+            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(5, "90001", "90001", 1), info =>
+            {
+                ArmoryPage("m_ItemSellButton", LobbyPage.StoreItemSell);
+                TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "3");
+                Reply("use_item", () => Field<Button>(Shown<Component>("m_LuckyBagPanel"), "m_OpenBagButton").onClick.Invoke());
+                Assert.NotNull(LobbyModal.Instance.ChestAnimModal.m_ChestStudio);
+                Frames(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<RewardItemCell>(), c => c.active && c.CellDataList[0].Id == "80005"));
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("90001"));
+                Assert.Equal(1, ClientData.Instance.GetItemCountInBackpack("80005"));
             });
         }
 

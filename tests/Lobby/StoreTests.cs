@@ -85,22 +85,12 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void GroceriesAreBoughtAtTheTablesPriceAndSoldBack()
+        public void GroceriesAreBoughtAtTheTablesPrice()
         {
             // as BuyItemModal sends it: two of the diamond-priced item
             LobbyWorld.Request("buy_grocery {\"item_id\":\"80006\",\"money_type\":0,\"amount\":2,\"price\":10}");
             Assert.Equal(80, Client.UserData.Diamond);
-            string key = Client.FindItemInBackpack("80006")[0];
-            Assert.Equal(2, Client.Backpack[key].Count);
-
-            int gold = Client.UserData.Gold;
-            LobbyWorld.Request(string.Format("sell_item {{\"id\":\"{0}\",\"item_num\":\"1\"}}", key));
-            Assert.Equal(1, Client.Backpack[key].Count);
-            Assert.True(Client.UserData.Gold >= gold);
-
-            // the equipped gun is not sold
-            LobbyWorld.Request("sell_item {\"id\":\"1\",\"item_num\":\"1\"}");
-            Assert.True(Client.Backpack.ContainsKey("1"));
+            Assert.Equal(2, Client.Backpack[Client.FindItemInBackpack("80006")[0]].Count);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
         /// Payload for the exchange modal; it is refilled only when the player owns enough parts,
         /// so on other paths it keeps earlier values.
         /// </summary>
-        private ExchageInfo mExchangeInfo = new ExchageInfo();
+        private Members.ExchageInfo mExchangeInfo = new Members.ExchageInfo();
         private Data_Item mRequireItemData;
         private IconLoader mIconLoader;
         private WeaponCellData mNowCellData;
