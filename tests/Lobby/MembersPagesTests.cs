@@ -122,6 +122,35 @@ namespace Ixvirex.Tests.Lobby
             });
         }
 
+        [Fact]
+        public void BoughtPiecesGetTheWeaponOnTheWeaponPage()
+        {
+            // the weapon's buy button offers the seven pieces still missing; once bought, the page exchanges them for it
+            InLobby(p => { }, info =>
+            {
+                Tap(WeaponToGet(), "m_DirectBuyButton");
+                var exchange = ClientData.Instance.WaitCommand("weapon_exchange");
+                Reply("buy_grocery", () => Field<Button>(LobbyModal.Instance.PurchaseItemModal, "m_ConfirmButton").onClick.Invoke());
+                Frames(() => exchange.IsDone);
+                Assert.Contains(ClientData.Instance.Backpack.Values, i => i.Id == "10006");
+                Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("70001"));
+                Assert.Equal(300, ClientData.Instance.UserData.Gold);
+            });
+        }
+
+        [Fact]
+        public void PiecesDearerThanTheGoldShowTheShortfallDialog()
+        {
+            // with 500 gold the seven pieces (700) are not asked for: the error dialog says the gold is short
+            InLobby(p => p["user"]["money"][1] = 500, info =>
+            {
+                Tap(WeaponToGet(), "m_DirectBuyButton");
+                Field<Button>(LobbyModal.Instance.PurchaseItemModal, "m_ConfirmButton").onClick.Invoke();
+                Assert.Equal(Localization.Get("錯誤代碼/E0146"), LobbyWorld.HintText());
+                Assert.Equal(3, ClientData.Instance.GetItemCountInBackpack("70001"));
+            });
+        }
+
         /// <summary>From the equipped gun's upgrade button to the parameter page's upgrade-all and its confirm dialog.</summary>
         static void UpgradeParameter()
         {
