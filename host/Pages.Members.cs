@@ -22,7 +22,8 @@ public static partial class Host
         parts.Pages[LobbyPage.WarehouseExchangeWeapon] = typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.WarehouseExchangeMain);
         parts.Pages[LobbyPage.WarehouseExchangeSkin] = typeof(Ixvirex.UI.Lobby.Warehouse.Exchange.SkinExchangePanel);
         parts.Pages[LobbyPage.StoreItemSell] = typeof(Ixvirex.UI.Lobby.Store.ItemBox.StoreItemSellPanel);
-        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel", "m_ParameterConfirmDialog", "m_SkillUpgradeConfirmDialog", "m_SellItemModal", "m_ChestAnimPanel" });
+        parts.Modals.AddRange(new[] { "m_ItemDetailDialog", "m_ExchangeModal", "m_VoucherModel", "m_ParameterConfirmDialog", "m_SkillUpgradeConfirmDialog", "m_SellItemModal", "m_ChestAnimPanel",
+            "m_MembersWeaponBuyPanel" });
         // the chest dialog's studio: the three chests of the lobby's own
         SceneTable.RegisterPrefab("Prefabs/ChestStudio", () =>
         {
