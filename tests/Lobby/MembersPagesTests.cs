@@ -59,12 +59,6 @@ namespace Ixvirex.Tests.Lobby
             Tap(Page<MembersPanel>(), _button);
         }
 
-        /// <summary>The player's gold on the server, as if spent elsewhere.</summary>
-        static void ServerGold(int _gold)
-        {
-            Server.Players.Change(Me, p => p["user"]["money"][1] = _gold);
-        }
-
         /// <summary>Runs frames until the command's reply is handled.</summary>
         static void Reply(string _command, Action _send)
         {
@@ -180,7 +174,7 @@ namespace Ixvirex.Tests.Lobby
             // the gold was spent elsewhere: the page still shows 1000, the server has 100 and refuses
             InLobby(p => p["backpack"]["1"]["item_extra"]["level"] = 5, info =>
             {
-                ServerGold(100);
+                Server.Players.Change(Me, p => p["user"]["money"][1] = 100);
                 UpgradeParameter();
                 Assert.Equal("貨幣不足。", LobbyWorld.HintText());
                 Assert.Equal(1, ((WeaponItem)ClientData.Instance.Backpack["1"]).GetParameterLevel("傷害力"));
