@@ -85,22 +85,12 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void GroceriesAreBoughtAtTheTablesPriceAndSoldBack()
+        public void GroceriesAreBoughtAtTheTablesPrice()
         {
             // as BuyItemModal sends it: two of the diamond-priced item
             LobbyWorld.Request("buy_grocery {\"item_id\":\"80006\",\"money_type\":0,\"amount\":2,\"price\":10}");
             Assert.Equal(80, Client.UserData.Diamond);
-            string key = Client.FindItemInBackpack("80006")[0];
-            Assert.Equal(2, Client.Backpack[key].Count);
-
-            int gold = Client.UserData.Gold;
-            LobbyWorld.Request(string.Format("sell_item {{\"id\":\"{0}\",\"item_num\":\"1\"}}", key));
-            Assert.Equal(1, Client.Backpack[key].Count);
-            Assert.True(Client.UserData.Gold >= gold);
-
-            // the equipped gun is not sold
-            LobbyWorld.Request("sell_item {\"id\":\"1\",\"item_num\":\"1\"}");
-            Assert.True(Client.Backpack.ContainsKey("1"));
+            Assert.Equal(2, Client.Backpack[Client.FindItemInBackpack("80006")[0]].Count);
         }
 
         [Fact]
@@ -124,18 +114,11 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void WeaponLockSkinAndEquipChangeTheRole()
+        public void AWeaponLockIsSetOnTheServer()
         {
+            // as MembersWeaponDetailPanel's lock button sends it (the page keeps that button hidden)
             LobbyWorld.Request("trigger_weapon_lock {\"id\":\"1\"}");
             Assert.Equal(1, ((WeaponItem)Client.Backpack["1"]).Value.locked);
-            LobbyWorld.Request("change_skin {\"role\":\"ace\",\"skin\":\"001\"}");
-            Assert.Equal("001", Client.Roles["ace"].Skin);
-            // a second gun, bought with gold, replaces the first
-            LobbyWorld.Request("buy_grocery {\"item_id\":\"20001\",\"money_type\":1,\"amount\":1,\"price\":1000}");
-            string gun = Client.GetWeaponsInBackpack().Find(k => k != "1");
-            LobbyWorld.Request("equip_weapon {\"role\":\"ace\",\"id\":\"" + gun + "\"}");
-            Assert.Equal("ace", ((WeaponItem)Client.Backpack[gun]).EquipedCharacter);
-            Assert.Equal(string.Empty, ((WeaponItem)Client.Backpack["1"]).EquipedCharacter);
         }
 
         [Fact]

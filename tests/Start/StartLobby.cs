@@ -15,8 +15,10 @@ namespace Ixvirex.Tests.Start
     /// host's scenes, frames until a condition holds.</summary>
     public static class StartLobby
     {
-        /// <summary>The stand-in server of the lobby InLobby runs (the last one, after it: the player records it kept).</summary>
+        /// <summary>The stand-in server of the lobby InLobby runs (the last one, after it: the player records it kept), and
+        /// the player's record there.</summary>
         public static GameServer.Server Server { get; private set; }
+        public static JsonObject Me { get; private set; }
 
         /// <summary>Whether a test's play runs in the start's lobby now.</summary>
         public static bool Running { get; private set; }
@@ -45,6 +47,7 @@ namespace Ixvirex.Tests.Start
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
             server.Players.Change(me, p => { prepare(p); return 0; });
+            (Server, Me) = (server, me);
             string before = Environment.GetEnvironmentVariable("IXVIREX_SERVER");
             Environment.SetEnvironmentVariable("IXVIREX_SERVER", server.BaseUrl);
             var errors = new List<string>();
