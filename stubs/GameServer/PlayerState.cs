@@ -36,7 +36,7 @@ namespace GameServer
                 {
                     player = (JsonObject)JsonNode.Parse(_template);
                     JsonObject user = (JsonObject)player["user"];
-                    string userId = (mAll.Select(kv => int.TryParse((string)kv.Value["user"]["userid"], out int n) ? n : 10000).DefaultIfEmpty(10000).Max() + 1).ToString(); // not reused after a delete
+                    string userId = (mAll.Select(kv => int.TryParse((string)kv.Value["user"]["userid"], out int n) ? n : 1000000000).DefaultIfEmpty(1000000000).Max() + 1).ToString(); // ten digits, as the add-friend dialog takes them; not reused after a delete
                     user["userid"] = userId;
                     user["fuid"] = userId;
                     mAll[_account] = player;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Ixvirex.UI.Lobby;
+using Ixvirex.UI.Lobby.Community.Friends;
 using Ixvirex.UI.Lobby.Leaderboard;
 using Ixvirex.UI.Lobby.PreferenceMenu;
 using UnityEngine;
@@ -21,6 +22,50 @@ namespace Ixvirex.Tests.Lobby
             var other = Server.Players.Find("other-" + _name, File.ReadAllText(Path.Combine(Server.DataDir, "new_player.json")));
             Server.Players.Change(other, p => p["user"]["name"] = _name);
             return other;
+        }
+
+        /// <summary>Other players in a relation to this one (its record as prepare has it): 2 friends, 0 they invited this one.</summary>
+        static string[] Related(JsonObject _me, int _mine, params string[] _names)
+        {
+            string me = (string)_me["user"]["fuid"];
+            var mine = (JsonObject)(_me["relations"] = _me["relations"] ?? new JsonObject());
+            return _names.Select(n =>
+            {
+                var other = Other(n);
+                Server.Players.Change(other, o => o["relations"] = new JsonObject { [me] = _mine == 0 ? 1 : _mine });
+                mine[(string)other["user"]["fuid"]] = _mine;
+                return (string)other["user"]["fuid"];
+            }).ToArray();
+        }
+
+        /// <summary>Opens the friend page from the hub on the tab of that name (its list asked of the server).</summary>
+        static CommunityFriendPanel FriendTab(string _tab)
+        {
+            var list = ClientData.Instance.WaitCommand("get_friend_list");
+            FromHub("m_CompanyButton", LobbyPage.CommunityFriend);
+            var page = UnityEngine.Object.FindObjectOfType<CommunityFriendPanel>();
+            object toggles = Field<object>(page, "m_Toggles");
+            ((ToggleEx)toggles.GetType().GetField(_tab).GetValue(toggles)).isOn = true;
+            Frames(() => list.IsDone);
+            return page;
+        }
+
+        static CommunityFriendCell FriendCell(string _name)
+        {
+            return Active<CommunityFriendCell>(c => Field<Text>(c, "m_NameText").text == _name);
+        }
+
+        /// <summary>Taps the button and runs frames until the command's reply is handled.</summary>
+        static void Tap(Button _button, string _command)
+        {
+            var wait = ClientData.Instance.WaitCommand(_command);
+            _button.onClick.Invoke();
+            Frames(() => wait.IsDone);
+        }
+
+        static bool Shown(Component _dialog)
+        {
+            return Field<Canvas>(_dialog, "m_Canvas").enabled;
         }
 
         /// <summary>The main menu's community toggle opens the hub; its button of that name opens its page.</summary>
@@ -78,6 +123,85 @@ namespace Ixvirex.Tests.Lobby
                 var puma = Active<LeaderboardRankCellView>(c => RankName(c) == "Puma9");
                 Assert.Equal("420", Field<Text>(puma, "m_Score").text);
                 Assert.Equal(RankGroupType.Silver, LeaderboardRankModel.Instance.CurrentGroupPage);
+            });
+        }
+    
+        [Fact]
+        public void AFriendsProfileOpensFromTheListAndTheFriendIsDeleted()
+        {
+            string[] fox = null;
+            InLobby(p => fox = Related(p, 2, "Fox9"), info =>
+            {
+                FriendTab("Friend");
+                Field<Button>(FriendCell("Fox9"), "m_DetailButton").onClick.Invoke();
+                Frames(() => Ixvirex.Lobby.Instance.currentPage == LobbyPage.PlayerInfo);
+                Ixvirex.GlobalBack.OnBack();
+                Assert.Equal(LobbyPage.CommunityFriend, Ixvirex.Lobby.Instance.currentPage);
+
+                Field<Button>(FriendCell("Fox9"), "m_FunctionButton").onClick.Invoke();
+                Assert.True(Shown(LobbyModal.Instance.CommunityFriendDeletePanel));
+                Tap(Field<Button>(LobbyModal.Instance.CommunityFriendDeletePanel, "m_ConfirmButton"), "del_friend");
+                Assert.False(ClientData.Instance.Friends.ContainsKey(fox[0]));
+            });
+            Assert.Null(Server.Players.ByFuid(fox[0])["relations"][ClientData.Instance.UserData.fuid]);
+        }
+
+        [Fact]
+        public void InvitationsAreAnsweredOneAtATimeThenTheRestRejected()
+        {
+            // the invitations tab: one rejected and one accepted from their cells' confirm dialog, the rest rejected at once
+            string[] elks = null;
+            InLobby(p => elks = Related(p, 0, "Elk1", "Elk2", "Elk3", "Elk4"), info =>
+            {
+                FriendTab("Invite");
+                var answer = LobbyModal.Instance.CommunityFriendResponsePanel;
+                Field<Button>(FriendCell("Elk1"), "m_DisagreeButton").onClick.Invoke();
+                Tap(Field<Button>(answer, "m_ConfirmButton"), "reject_friend");
+                Field<Button>(FriendCell("Elk2"), "m_AgreeButton").onClick.Invoke();
+                Tap(Field<Button>(answer, "m_ConfirmButton"), "accept_friend");
+                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+                object buttons = Field<object>(Field<object>(UnityEngine.Object.FindObjectOfType<CommunityFriendPanel>(), "m_InviteListPage"), "m_Btns");
+                Tap((Button)buttons.GetType().GetField("RejectAll").GetValue(buttons), "reject_all_friend");
+                Assert.Equal(new[] { elks[1] }, ClientData.Instance.Friends.Keys);
+                Assert.Equal(FriendData.RelationType.Friend, ClientData.Instance.Friends[elks[1]].Relationship);
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main); // the page left: its tab lets go of the client's replies
+            });
+            Assert.Equal(2, (int)Server.Players.ByFuid(elks[1])["relations"][ClientData.Instance.UserData.fuid]);
+        }
+
+        [Fact]
+        public void AllInvitationsAreAccepted()
+        {
+            string[] yaks = null;
+            InLobby(p => yaks = Related(p, 0, "Yak1", "Yak2"), info =>
+            {
+                object buttons = Field<object>(Field<object>(FriendTab("Invite"), "m_InviteListPage"), "m_Btns");
+                Tap((Button)buttons.GetType().GetField("AgreeAll").GetValue(buttons), "accept_all_friend");
+                Assert.All(yaks, y => Assert.Equal(FriendData.RelationType.Friend, ClientData.Instance.Friends[y].Relationship));
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
+        }
+
+        [Fact]
+        public void APlayerIsInvitedByIdAndAnIdOfAnotherLengthIsRefused()
+        {
+            // the friend list's add button opens the dialog; an id that is not ten characters shows C0003 and sends nothing
+            InLobby(p => { }, info =>
+            {
+                var deer = Other("Deer6");
+                object buttons = Field<object>(Field<object>(FriendTab("Friend"), "m_FriendPage"), "m_Btns");
+                ((Button)buttons.GetType().GetField("AddByFUID").GetValue(buttons)).onClick.Invoke();
+                var add = LobbyModal.Instance.CommunityFriendAddModal;
+                Assert.True(Shown(add));
+                Field<InputField>(add, "m_InputField").text = "12345";
+                Field<Button>(add, "m_ConfirmButton").onClick.Invoke();
+                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+                Assert.Null(deer["relations"]);
+
+                Field<InputField>(add, "m_InputField").text = (string)deer["user"]["fuid"];
+                Tap(Field<Button>(add, "m_ConfirmButton"), "invite_friend");
+                Assert.Equal(0, (int)deer["relations"][ClientData.Instance.UserData.fuid]);
+                Assert.Equal(FriendData.RelationType.Invite, ClientData.Instance.Friends[(string)deer["user"]["fuid"]].Relationship);
             });
         }
     }

@@ -56,35 +56,6 @@ namespace Ixvirex.Tests.Lobby
             }
         }
 
-        [Fact]
-        public void InvitationsAreRejectedOneAtATimeOrAllAcceptedOrAllRejected()
-        {
-            string me = Client.UserData.fuid;
-            var inviters = new[] { "Elk1", "Elk2", "Elk3", "Elk4", "Elk5" }.Select(n => new Peer(n)).ToList();
-            try
-            {
-                string[] fuids = new[] { "Elk1", "Elk2", "Elk3" }.Select(n => (string)LobbyWorld.Server.Players.ByName(n)["user"]["fuid"]).ToArray();
-                foreach (var o in inviters.Take(3)) o.Ask("invite_friend {\"fuid\":\"" + me + "\"}");
-                Wait("get_friend_list", () => FriendUtility.GetFriendList(true));
-                Assert.All(fuids, f => Assert.Equal(Relation.BeInvited, Client.Friends[f].Relationship));
-
-                Wait("reject_friend", () => FriendUtility.RejectFriend(fuids[0]));
-                Assert.False(Client.Friends.ContainsKey(fuids[0]));
-                Wait("accept_all_friend", FriendUtility.AcceptAllFriends);
-                Assert.Equal(new[] { Relation.Friend, Relation.Friend }, fuids.Skip(1).Select(f => Client.Friends[f].Relationship));
-
-                foreach (var o in inviters.Skip(3)) o.Ask("invite_friend {\"fuid\":\"" + me + "\"}");
-                Wait("get_friend_list", () => FriendUtility.GetFriendList(true));
-                Assert.Equal(4, Client.Friends.Count);
-                Wait("reject_all_friend", FriendUtility.RejectAllFriends);
-                Assert.Equal(fuids.Skip(1).OrderBy(f => f), Client.Friends.Keys.OrderBy(f => f));
-            }
-            finally
-            {
-                inviters.ForEach(o => o.Dispose());
-            }
-        }
-
         /// <summary>Makes this player and the other one friends, as an accepted invitation leaves them.</summary>
         static string BefriendOther(string _name)
         {

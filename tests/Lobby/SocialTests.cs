@@ -79,26 +79,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void AcceptedFriendIsListedUntilDeleted()
-        {
-            var other = LobbyWorld.OtherPlayer("Fox9");
-            string fuid = (string)other["user"]["fuid"];
-            // the other player invites this one
-            LobbyWorld.Server.Players.Change(other, p => p["relations"] = new System.Text.Json.Nodes.JsonObject { [Client.UserData.fuid] = 1 });
-            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["relations"] = new System.Text.Json.Nodes.JsonObject { [fuid] = 0 });
-
-            var wait = Client.WaitCommand("accept_friend");
-            FriendUtility.AcceptFriend(fuid);
-            LobbyWorld.RunUntil(() => wait.IsDone);
-            Assert.True(Client.Friends.ContainsKey(fuid));
-
-            wait = Client.WaitCommand("del_friend");
-            FriendUtility.DeleteFriend(fuid);
-            LobbyWorld.RunUntil(() => wait.IsDone);
-            Assert.False(Client.Friends.ContainsKey(fuid));
-        }
-
-        [Fact]
         public void MailIsReadItsAttachmentTakenOnceThenDeleted()
         {
             uint id = 1;
