@@ -38,17 +38,20 @@ public static partial class Host
                     ((RectTransform)list.transform).sizeDelta = new Vector2(1280, 720);
             Component info = pages[(int)LobbyPage.PlayerInfo], record = (Component)GetField(info, "m_BattleRecordControl");
             foreach (string cell in new[] { "SubTitle", "Row", "SplitLine", "Rank" })
-                SetField(record, "m_" + cell + "CellViewPrefab", Cell(typeof(PlayerInfoMain).Assembly.GetType("Ixvirex.UI.Lobby.PreferenceMenu.PlayerInfo.CellView_" + cell)));
+                SetCell(record, "m_" + cell + "CellViewPrefab", typeof(PlayerInfoMain).Assembly.GetType("Ixvirex.UI.Lobby.PreferenceMenu.PlayerInfo.CellView_" + cell));
             PlaceholderFill.FillArray((Component)GetField(record, "m_RankCellViewPrefab"), "m_Contents", 5);
             PlaceholderFill.FillArray((Component)GetField(record, "m_RankCellViewPrefab"), "m_RankGroupTextures", 5);
         });
     }
 
-    /// <summary>A cell prefab of a page's art: an asset holding the cell's script, its parts blank.</summary>
-    private static Component Cell(Type cell)
+    /// <summary>A cell prefab of a page's art in the field: an asset holding the cell's script, its parts blank (in place of
+    /// the scene placeholder of the field's type).</summary>
+    private static void SetCell(object owner, string field, Type cell)
     {
+        Component placeholder = GetField(owner, field) as Component;
+        if (placeholder != null) UnityEngine.Object.Destroy(placeholder.gameObject);
         SceneTable.RegisterPrefab("Cells/" + cell.Name, () => new GameObject(cell.Name, typeof(RectTransform), cell));
-        return (Component)Resources.Load("Cells/" + cell.Name, cell);
+        SetField(owner, field, Resources.Load("Cells/" + cell.Name, cell));
     }
 
     /// <summary>Toggles in one group, as their scene sets them.</summary>
@@ -67,12 +70,12 @@ public static partial class Host
         SetField(page, "m_DefaultToggle", tabs[0]);
         SetField(tabs[0], "m_IsOn", true);
         Component list = (Component)GetField(page, "m_ListPanel"), rewards = (Component)GetField(page, "m_RewardPanel");
-        SetField(list, "m_CellPrefab", Cell(typeof(LeaderboardRankCellView)));
+        SetCell(list, "m_CellPrefab", typeof(LeaderboardRankCellView));
         PlaceholderFill.FillArray((Component)GetField(list, "m_CellPrefab"), "m_RankTextures", 10);
         PlaceholderFill.FillArray(list, "m_RankGroupTextures", 5);
         PlaceholderFill.FillArray((Component)GetField(list, "m_ListMenu"), "m_MenuIconList", 5);
-        SetField(rewards, "m_CellPrefab", Cell(typeof(LeaderboardRewardCellView)));
-        SetField(rewards, "m_HelpCellPrefab", Cell(typeof(LeaderboardRewardHelpCellView)));
+        SetCell(rewards, "m_CellPrefab", typeof(LeaderboardRewardCellView));
+        SetCell(rewards, "m_HelpCellPrefab", typeof(LeaderboardRewardHelpCellView));
         var tiers = (System.Collections.Generic.List<LeaderboardRankGroupToggle>)GetField(rewards, "m_Menus");
         for (int i = 1; i <= 5; i++) tiers.Add((LeaderboardRankGroupToggle)Child(rewards.gameObject, "Tier" + i, typeof(LeaderboardRankGroupToggle)));
         Group(rewards, tiers);
@@ -88,25 +91,25 @@ public static partial class Host
         Group(page, Array.ConvertAll(new[] { "Friend", "Recommand", "Invite", "WeaponMaterial", "FBInvite" }, t => toggles.GetType().GetField(t).GetValue(toggles)),
             (ToggleExGroup)GetField(page, "m_ToggleGroup"));
         foreach (string list in new[] { "m_FriendPage", "m_InviteListPage", "m_NearFriendPage" })
-            SetField(GetField(page, list), "m_CellPrefab", Cell(typeof(CommunityFriendCell)));
-        SetField(GetField(GetField(page, "m_FbPage"), "m_FbPanel"), "m_CellPrefab", Cell(typeof(Ixvirex.UI.Lobby.Community.Facebook.CommunityFacebookCell)));
+            SetCell(GetField(page, list), "m_CellPrefab", typeof(CommunityFriendCell));
+        SetCell(GetField(GetField(page, "m_FbPage"), "m_FbPanel"), "m_CellPrefab", typeof(Ixvirex.UI.Lobby.Community.Facebook.CommunityFacebookCell));
         Component requests = (Component)GetField(GetField(page, "m_WeaponMaterialPage"), "m_WeaponMaterialRequestPanel");
-        SetField(requests, "m_Prefab", Cell(typeof(WeaponMaterialRequestCell)));
+        SetCell(requests, "m_Prefab", typeof(WeaponMaterialRequestCell));
         Component members = (Component)GetField(requests, "m_WeaponMaterialMemberPanel");
-        SetField(members, "m_MemberCellPrefab", Cell(typeof(Ixvirex.UI.Lobby.Members.MemberCell)));
+        SetCell(members, "m_MemberCellPrefab", typeof(Ixvirex.UI.Lobby.Members.MemberCell));
         Component ask = (Component)GetField(members, "m_WeaponMaterialAskPanel");
         PlaceholderFill.Fill(ask);
-        SetField(ask, "m_Prefab", Cell(typeof(WeaponMaterialAskCellView)));
+        SetCell(ask, "m_Prefab", typeof(WeaponMaterialAskCellView));
     }
 
     /// <summary>The mail page's cell, the view's reward slots, the send panel's input placeholders and its friend chooser's cell.</summary>
     private static void Mail(Component page)
     {
-        SetField(page, "m_CellPrefab", Cell(typeof(CommunityCommonCellView)));
+        SetCell(page, "m_CellPrefab", typeof(CommunityCommonCellView));
         PlaceholderFill.FillArray((Component)GetField(page, "m_MailViewPanel"), "m_RewardCells", 5);
         Component send = (Component)GetField(page, "m_MailSendPanel");
         foreach (string input in new[] { "m_TitleInput", "m_ContentInput" })
             ((InputField)GetField(send, input)).placeholder = (Text)Child(((Component)GetField(send, input)).gameObject, "Placeholder", typeof(Text));
-        SetField(GetField(send, "m_ChooseFriendPanel"), "m_CellPrefab", Cell(typeof(CommunityMailChooseFriendCellView)));
+        SetCell(GetField(send, "m_ChooseFriendPanel"), "m_CellPrefab", typeof(CommunityMailChooseFriendCellView));
     }
 }

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Ixvirex.UI.Lobby;
+using Ixvirex.UI.Lobby.Community;
 using Ixvirex.UI.Lobby.Community.Friends;
+using Ixvirex.UI.Lobby.Community.Mail;
 using Ixvirex.UI.Lobby.Leaderboard;
 using Ixvirex.UI.Lobby.PreferenceMenu;
 using UnityEngine;
@@ -66,6 +68,14 @@ namespace Ixvirex.Tests.Lobby
         static bool Shown(Component _dialog)
         {
             return Field<Canvas>(_dialog, "m_Canvas").enabled;
+        }
+
+        /// <summary>Types the text into the field and ends the edit.</summary>
+        static void Type(InputField _field, string _text)
+        {
+            _field.ActivateInputField();
+            _field.text = _text;
+            _field.DeactivateInputField();
         }
 
         /// <summary>The main menu's community toggle opens the hub; its button of that name opens its page.</summary>
@@ -203,6 +213,66 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(0, (int)deer["relations"][ClientData.Instance.UserData.fuid]);
                 Assert.Equal(FriendData.RelationType.Invite, ClientData.Instance.Friends[(string)deer["user"]["fuid"]].Relationship);
             });
+        }
+    
+        [Fact]
+        public void AMailIsReadItsAttachmentTakenAndThenItIsDeleted()
+        {
+            // the hub's mail button lists the welcome mail; its cell opens it, the view's button takes the attachment (the
+            // reward dialog shows it), and on the mail opened again the same button asks to delete it
+            InLobby(p => { }, info =>
+            {
+                FromHub("m_MailButton", LobbyPage.CommunityMail);
+                var page = UnityEngine.Object.FindObjectOfType<CommunityMailPanel>();
+                var view = Field<CommunityMailViewPanel>(page, "m_MailViewPanel");
+                Tap(Active<CommunityCommonCellView>(c => c.TopText.text == "Welcome").BigButton, "get_mail_detail");
+                Assert.True(Shown(view));
+                Assert.Equal("Welcome", Field<Text>(view, "m_TitleText").text);
+                Assert.True(ClientData.Instance.Mails[1].HasRead);
+
+                Tap(Field<Button>(view, "m_ActionButton"), "get_mail_reward");
+                Assert.True(Shown(LobbyModal.Instance.RewardItemsDialog));
+                Assert.Equal(3, ClientData.Instance.GetItemCountInBackpack("80005"));
+
+                Tap(Active<CommunityCommonCellView>(c => c.TopText.text == "Welcome").BigButton, "get_mail_detail");
+                Field<Button>(view, "m_ActionButton").onClick.Invoke();
+                Assert.True(Shown(LobbyModal.Instance.CommunityDeleteMailAlertModal));
+                Tap(Field<Button>(LobbyModal.Instance.CommunityDeleteMailAlertModal, "m_ConfirmButton"), "del_mail");
+                Assert.False(ClientData.Instance.Mails.ContainsKey(1));
+                Assert.Equal(3, ClientData.Instance.GetItemCountInBackpack("80005"));
+            });
+        }
+
+        [Fact]
+        public void AMailIsSentToAFriendChosenFromTheListAndABlankOneOrOneWithoutReceiverIsNot()
+        {
+            string[] owl = null;
+            InLobby(p => owl = Related(p, 2, "Owl2"), info =>
+            {
+                FromHub("m_MailButton", LobbyPage.CommunityMail);
+                Field<Button>(UnityEngine.Object.FindObjectOfType<CommunityMailPanel>(), "m_WriteMailButton").onClick.Invoke();
+                var send = UnityEngine.Object.FindObjectOfType<CommunityMailSendPanel>();
+                var button = Field<Button>(send, "m_SendMailButton");
+                Type(Field<InputField>(send, "m_TitleInput"), "hi");
+                Type(Field<InputField>(send, "m_ContentInput"), "see you");
+                Assert.False(button.interactable); // no receiver yet
+                button.onClick.Invoke();
+                Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable); // C0003
+                HintPanel.Hide();
+
+                Tap(Field<Button>(send, "m_ChooseFriendButton"), "get_friend_list");
+                Field<Button>(Active<CommunityMailChooseFriendCellView>(c => Field<Text>(c, "m_Nickname").text == "Owl2"), "m_Button").onClick.Invoke();
+                Assert.Equal("Owl2", Field<InputField>(send, "m_ReceiverInput").text);
+                Type(Field<InputField>(send, "m_ContentInput"), "   ");
+                Assert.False(button.interactable);
+                Type(Field<InputField>(send, "m_ContentInput"), "see you");
+                Assert.True(button.interactable);
+                Tap(button, "send_mail");
+                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+            });
+            // one mail reached the friend: the one with its receiver and a body
+            var mails = Server.Players.ByFuid(owl[0])["mail"].AsObject();
+            Assert.Equal(new[] { "see you" }, mails.Where(m => (string)m.Value["subject"] == "hi").Select(m => (string)m.Value["content"]));
         }
     }
 }

@@ -79,38 +79,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void MailIsReadItsAttachmentTakenOnceThenDeleted()
-        {
-            uint id = 1;
-            LobbyWorld.Request(Client.RequestMailDetail(id));
-            Assert.True(Client.Mails[id].HasRead);
-
-            // as CommunityMailViewPanel takes the attachment
-            LobbyWorld.Request("get_mail_reward {\"mail_id\":" + id + "}");
-            Assert.Equal(3, Client.GetItemCountInBackpack("80005"));
-            LobbyWorld.Request("get_mail_reward {\"mail_id\":" + id + "}");
-            Assert.Equal(3, Client.GetItemCountInBackpack("80005"));
-
-            LobbyWorld.Request("del_mail {\"mail_id\":" + id + "}");
-            Assert.False(Client.Mails.ContainsKey(id));
-        }
-
-        [Fact]
-        public void SentMailLandsInTheOtherPlayersRecord()
-        {
-            var other = LobbyWorld.OtherPlayer("Owl2");
-            int result = -1;
-            UnityEngine.Events.UnityAction<int> onSent = r => result = r;
-            Client.Socket_SendMail += onSent;
-            // as CommunityMailSendPanel writes it
-            LobbyWorld.Request("send_mail {\"subject\":\"hi\",\"content\":\"see you\",\"to_fuid\":\"" + (string)other["user"]["fuid"] + "\"}");
-            Client.Socket_SendMail -= onSent;
-
-            Assert.Equal(1, result);
-            Assert.Contains(other["mail"].AsObject(), m => (string)m.Value["subject"] == "hi");
-        }
-
-        [Fact]
         public void RenameAndRandomNames()
         {
             System.Collections.Generic.List<string> names = null;
