@@ -43,6 +43,7 @@ namespace Ixvirex.Tests.Lobby
         /// <summary>Opens the friend page from the hub on the tab of that name (its list asked of the server).</summary>
         static CommunityFriendPanel FriendTab(string _tab)
         {
+            Frames(() => Time.time > 10.5f); // a tab asks for its list at most once in ten seconds of the game's clock
             var list = ClientData.Instance.WaitCommand("get_friend_list");
             FromHub("m_CompanyButton", LobbyPage.CommunityFriend);
             var page = UnityEngine.Object.FindObjectOfType<CommunityFriendPanel>();
@@ -68,6 +69,23 @@ namespace Ixvirex.Tests.Lobby
         static bool Shown(Component _dialog)
         {
             return Field<Canvas>(_dialog, "m_Canvas").enabled;
+        }
+
+        /// <summary>Opens the player's own profile from the leaderboard (its own row's info button).</summary>
+        static PlayerInfoMain OwnProfile()
+        {
+            var list = ClientData.Instance.WaitCommand("ranking_list");
+            FromHub("m_RankingButton", LobbyPage.CommunityRanking);
+            Frames(() => list.IsDone);
+            Field<Button>(Active<LeaderboardRankCellView>(c => RankName(c) == ClientData.Instance.UserName), "m_InfoButton").onClick.Invoke();
+            Assert.Equal(LobbyPage.PlayerInfo, Ixvirex.Lobby.Instance.currentPage);
+            return UnityEngine.Object.FindObjectOfType<PlayerInfoMain>();
+        }
+
+        static T Member<T>(object _o, string _data, string _member)
+        {
+            object data = Field<object>(_o, _data);
+            return (T)data.GetType().GetField(_member).GetValue(data);
         }
 
         /// <summary>Types the text into the field and ends the edit.</summary>
@@ -273,6 +291,54 @@ namespace Ixvirex.Tests.Lobby
             // one mail reached the friend: the one with its receiver and a body
             var mails = Server.Players.ByFuid(owl[0])["mail"].AsObject();
             Assert.Equal(new[] { "see you" }, mails.Where(m => (string)m.Value["subject"] == "hi").Select(m => (string)m.Value["content"]));
+        }
+    
+        [Fact]
+        public void TheOwnProfileRenamesThePlayerAndANameOfSymbolsOnlyCannotBeConfirmed()
+        {
+            InLobby(p => p["user"]["name"] = "Ace1", info =>
+            {
+                var profile = OwnProfile();
+                Field<Button>(profile, "m_RenameButton").onClick.Invoke();
+                var rename = Field<Component>(profile, "m_RenamePanel");
+                var input = Field<InputField>(rename, "m_InputField");
+                var confirm = Member<Button>(rename, "m_Buttons", "Confirm");
+                input.text = " \u3000 ";
+                Assert.False(confirm.interactable);
+                input.text = "Ace7";
+                Tap(confirm, "rename");
+                Assert.Equal("Ace7", Member<Text>(profile, "m_Texts", "Name").text);
+                Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+            });
+            var me = Server.Players.ByFuid(ClientData.Instance.UserData.fuid);
+            Assert.Equal("Ace7", (string)me["user"]["name"]);
+            Assert.Equal(0, (int)me["user"]["money"][2]); // a second name costs the rename card
+        }
+
+        [Fact]
+        public void AHeadIconChosenOnTheDeviceIsUploadedAndThenResetToTheRolesHead()
+        {
+            // the profile's head icon opens the upload dialog: upload, the album, the device's picture, confirm; then reset
+            byte[] picture = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+            InLobby(p => p["user"]["name"] = "Ace1", info =>
+            {
+                var profile = OwnProfile();
+                var upload = LobbyModal.Instance.HeadIconUploader;
+                Field<Button>(profile, "m_HeadIconButton").onClick.Invoke();
+                Field<Button>(upload, "m_Button1").onClick.Invoke();
+                Field<Button>(upload, "m_Button1").onClick.Invoke();
+                UnityEngine.Object.FindObjectOfType<Undead>().SendMessage("ReceivePhotoBase64", Convert.ToBase64String(picture)); // as the device's picker answers
+                Frames(() => Field<Canvas>(LobbyModal.Instance.LoadingModal, "m_Canvas").enabled == false);
+                Field<Button>(upload, "m_Button1").onClick.Invoke();
+                Frames(() => ClientData.Instance.UserData.mugshot.customized == 1);
+                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+                Assert.Equal(ClientData.Instance.UserData.mugshot.url, (string)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["user"]["mugshot"]["url"]);
+
+                Field<Button>(profile, "m_HeadIconButton").onClick.Invoke();
+                Tap(Field<Button>(upload, "m_Button2"), "reset_mugshot");
+                Assert.Equal(0, ClientData.Instance.UserData.mugshot.customized);
+            });
+            Assert.Equal(0, (int)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["user"]["mugshot"]["customized"]);
         }
     }
 }

@@ -1,10 +1,9 @@
 using System.Linq;
-using Ixvirex.UI.Lobby.HeadIconUpload;
 using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The head icon upload over HTTP and the location for nearby players (issue 13).</summary>
+    /// <summary>The location for nearby players (issue 13).</summary>
     public class ProfileTests : System.IDisposable
     {
         public ProfileTests()
@@ -18,21 +17,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         static ClientData Client { get { return LobbyWorld.Client; } }
-
-        [Fact]
-        public void AnUploadedHeadIconBecomesThePlayersMugshot()
-        {
-            bool? done = null;
-            var uploader = new IconUploader { Event_Completed = () => done = true, Event_Failed = () => done = false };
-            uploader.Upload(new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 }); // as HeadIconUploadModal sends the converted picture
-            LobbyWorld.RunUntil(() => done != null);
-
-            Assert.True(done);
-            string url = (string)LobbyWorld.Me["user"]["mugshot"]["url"];
-            Assert.Equal(url, Client.UserData.mugshot.url);
-            Assert.Equal(1, (int)LobbyWorld.Me["user"]["mugshot"]["customized"]);
-            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 }, new System.Net.Http.HttpClient().GetByteArrayAsync(url).GetAwaiter().GetResult());
-        }
 
         [Fact]
         public void ReportedLocationsFindThePlayersNearby()

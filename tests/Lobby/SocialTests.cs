@@ -79,7 +79,7 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void RenameAndRandomNames()
+        public void RandomNamesComeInThrees()
         {
             System.Collections.Generic.List<string> names = null;
             UnityEngine.Events.UnityAction<System.Collections.Generic.List<string>> onNames = l => names = l;
@@ -87,9 +87,6 @@ namespace Ixvirex.Tests.Lobby
             LobbyWorld.Request("random_name");
             Client.Socket_RandomName -= onNames;
             Assert.Equal(3, names.Count);
-
-            LobbyWorld.Request("rename {\"name\":\"Ace7\"}");
-            Assert.Equal("Ace7", Client.UserName);
         }
 
         [Fact]
@@ -130,21 +127,6 @@ namespace Ixvirex.Tests.Lobby
             LobbyWorld.Request("do_guestID_bind [\"fb\",\"\"]");
             Client.Event_BindInfo -= onBind;
             Assert.False(bound);
-        }
-
-        [Fact]
-        public void ResetMugshotGoesBackToTheRolesHead()
-        {
-            LobbyWorld.Server.Players.SetMugshot(Client.Account, "http://127.0.0.1/uploads/1");
-            bool? ok = null;
-            UnityEngine.Events.UnityAction<bool> onReset = r => ok = r;
-            Client.Socket_ResetMugshot += onReset;
-            LobbyWorld.Request("reset_mugshot");
-            Client.Socket_ResetMugshot -= onReset;
-
-            Assert.True(ok);
-            Assert.Equal(0, Client.UserData.mugshot.customized);
-            Assert.Equal(0, (int)LobbyWorld.Me["user"]["mugshot"]["customized"]);
         }
     }
 }
