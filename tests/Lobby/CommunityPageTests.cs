@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using Ixvirex.UI.Lobby;
 using Ixvirex.UI.Lobby.Community;
 using Ixvirex.UI.Lobby.Community.Friends;
+using Ixvirex.UI.Lobby.Community.Friends.WeaponMaterial;
 using Ixvirex.UI.Lobby.Community.Mail;
 using Ixvirex.UI.Lobby.Leaderboard;
 using Ixvirex.UI.Lobby.PreferenceMenu;
@@ -109,6 +110,7 @@ namespace Ixvirex.Tests.Lobby
         {
             T found = null;
             Frames(() => (found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && _match(c))) != null);
+            PlayerLoopDriver.Frame(Host.FrameTime); // on screen: its Start has run
             return found;
         }
 
@@ -339,6 +341,119 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(0, ClientData.Instance.UserData.mugshot.customized);
             });
             Assert.Equal(0, (int)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["user"]["mugshot"]["customized"]);
+        }
+    
+        [Fact]
+        public void ARecommendedPlayerIsInvitedFromTheList()
+        {
+            // the player turned location on before (kept in the preferences): the recommended tab asks for its list
+            var deer = (JsonObject)null;
+            PlayerPrefsManager.LocationActivated = true;
+            try
+            {
+                InLobby(p => deer = Other("Deer6"), info =>
+                {
+                    var recommended = ClientData.Instance.WaitCommand("recommend_friend");
+                    FriendTab("Recommand");
+                    Frames(() => recommended.IsDone);
+                    var cell = FriendCell("Deer6");
+                    Tap(Field<Button>(cell, "m_FunctionButton"), "invite_friend");
+                    Assert.False(Field<Button>(cell, "m_FunctionButton").interactable); // marked invited
+                    Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+                });
+            }
+            finally
+            {
+                PlayerPrefsManager.LocationActivated = false;
+            }
+            Assert.Equal(0, (int)deer["relations"][ClientData.Instance.UserData.fuid]);
+        }
+
+        static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        [Fact]
+        public void PiecesGivenToThePlayerArriveAndAFriendsRequestIsSupported()
+        {
+            // a friend gave two pieces (shown in the support dialog as the tab opens); another friend's open request gets one
+            // of the player's pieces, for gold (the reward dialog)
+            string[] ram = null;
+            InLobby(p =>
+            {
+                ram = Related(p, 2, "Ram8");
+                p["piece_gifts"] = new JsonArray(new JsonObject { ["name"] = "Yak7", ["item_id"] = "70001", ["amount"] = 2 });
+                Server.Players.Change(Server.Players.ByFuid(ram[0]), o => o["piece_ask"] = new JsonObject
+                    { ["item_id"] = "70001", ["got"] = 0, ["ctime"] = Now(), ["until"] = Now() + 3600, ["supporters"] = new JsonObject() });
+            }, info =>
+            {
+                var list = ClientData.Instance.WaitCommand("piece_request_list");
+                FriendTab("WeaponMaterial");
+                Frames(() => list.IsDone);
+                Assert.True(Shown(LobbyModal.Instance.WeaponMaterialGetSupportModal));
+                Assert.Equal(5, ClientData.Instance.GetItemCountInBackpack("70001"));
+                int gold = ClientData.Instance.Gold;
+                var cell = Active<WeaponMaterialRequestCell>(c => Field<Text>(c, "m_Nickname").text == "Ram8");
+                Tap(Field<Button>(cell, "m_SupportButton"), "support_piece_request");
+                Active<WeaponMaterialRequestRewardItem>(c => true); // the gold flies from the cell
+                Assert.Equal(4, ClientData.Instance.GetItemCountInBackpack("70001"));
+                Assert.Equal(gold + 50, ClientData.Instance.Gold);
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
+            Assert.Equal(1, (int)Server.Players.ByFuid(ram[0])["piece_ask"]["got"]);
+        }
+
+        [Fact]
+        public void APieceIsAskedForFromTheRolesWeaponMaterials()
+        {
+            // the ask button lists the roles, the first one's weapon materials; a material's detail dialog confirms the ask
+            InLobby(p => { }, info =>
+            {
+                var list = ClientData.Instance.WaitCommand("piece_request_list");
+                var page = FriendTab("WeaponMaterial");
+                Frames(() => list.IsDone);
+                var requests = Field<WeaponMaterialRequestPanel>(Field<object>(page, "m_WeaponMaterialPage"), "m_WeaponMaterialRequestPanel");
+                Field<Button>(requests, "m_AskButton").onClick.Invoke();
+                var material = Active<WeaponMaterialAskCellView>(c => true);
+                object left = Field<object>(material, "m_LeftContentView");
+                ((Button)left.GetType().GetField("m_Button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(left)).onClick.Invoke();
+                Assert.True(Shown(LobbyModal.Instance.ItemDetailDialog));
+                Tap(Field<Button>(LobbyModal.Instance.ItemDetailDialog, "m_ConfirmButton"), "ask_piece_request");
+                Assert.False(Field<Button>(requests, "m_AskButton").interactable);
+                Assert.False(ClientData.Instance.CanAskWeaponMaterial);
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
+            Assert.Equal("70001", (string)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["piece_ask"]["item_id"]);
+        }
+    
+        [Fact]
+        public void AskingTwiceADayAndGivingAFriendMoreThanTwoPiecesAreRefused()
+        {
+            // the player's request of today is complete: the ask button tells it can't ask again today; the friend's open
+            // request already has the two pieces a friend may give: the server's E0212 shows
+            InLobby(p =>
+            {
+                p["piece_ask"] = new JsonObject { ["item_id"] = "70001", ["got"] = 5, ["ctime"] = Now(), ["until"] = Now() + 3600, ["supporters"] = new JsonObject() };
+                string me = (string)p["user"]["fuid"];
+                Server.Players.Change(Server.Players.ByFuid(Related(p, 2, "Ram8")[0]), o => o["piece_ask"] = new JsonObject
+                    { ["item_id"] = "70001", ["got"] = 2, ["ctime"] = Now(), ["until"] = Now() + 3600, ["supporters"] = new JsonObject { [me] = 2 } });
+            }, info =>
+            {
+                var list = ClientData.Instance.WaitCommand("piece_request_list");
+                var page = FriendTab("WeaponMaterial");
+                Frames(() => list.IsDone);
+                Assert.False(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                Field<Button>(Field<WeaponMaterialRequestPanel>(Field<object>(page, "m_WeaponMaterialPage"), "m_WeaponMaterialRequestPanel"), "m_AskButton").onClick.Invoke();
+                Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                HintPanel.Hide();
+
+                int pieces = ClientData.Instance.GetItemCountInBackpack("70001");
+                Tap(Field<Button>(Active<WeaponMaterialRequestCell>(c => Field<Text>(c, "m_Nickname").text == "Ram8"), "m_SupportButton"), "support_piece_request");
+                Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                Assert.Equal(pieces, ClientData.Instance.GetItemCountInBackpack("70001"));
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
         }
     }
 }

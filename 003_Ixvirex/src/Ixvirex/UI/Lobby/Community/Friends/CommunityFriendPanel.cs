@@ -1009,6 +1009,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
                 if (ClientData.Instance != null)
                 {
                     ClientData.Instance.Socket_RecommandFriend -= this.Socket_FriendRecommand;
+                    ClientData.Instance.Socket_InviteFriend -= this.Socket_FriendInvite;
                 }
             }
 
@@ -1035,6 +1036,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
                 // Removes first so repeated Shows never double-subscribe.
                 this.ClearEvent();
                 ClientData.Instance.Socket_RecommandFriend += this.Socket_FriendRecommand;
+                ClientData.Instance.Socket_InviteFriend += this.Socket_FriendInvite;
                 this.m_EnhancedScroller.ScrollRect.enabled = true;
                 this.m_PageRoot.SetActive(true);
                 this.Refresh();
@@ -1067,6 +1069,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
             {
                 base.Hide_Inter();
                 ClientData.Instance.Socket_RecommandFriend -= this.Socket_FriendRecommand;
+                ClientData.Instance.Socket_InviteFriend -= this.Socket_FriendInvite;
                 this.m_EnhancedScroller.ScrollRect.verticalNormalizedPosition = 1;
                 this.m_EnhancedScroller.ScrollRect.enabled = false;
                 this.m_PageRoot.SetActive(false);
