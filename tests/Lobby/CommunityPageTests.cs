@@ -455,5 +455,42 @@ namespace Ixvirex.Tests.Lobby
                 Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
             });
         }
+    
+        [Fact]
+        public void TheRewardTabListsEachTiersRewardsAndTheRulesTabOpensTheRulesPage()
+        {
+            InLobby(p => { }, info =>
+            {
+                var list = ClientData.Instance.WaitCommand("ranking_list");
+                FromHub("m_RankingButton", LobbyPage.CommunityRanking);
+                Frames(() => list.IsDone);
+                var board = UnityEngine.Object.FindObjectOfType<LeaderboardMain>();
+                var tabs = Field<System.Collections.Generic.List<MenuToggleStyle1>>(board, "m_MenuToggles");
+                tabs[2].isOn = true;
+                var rewards = Field<LeaderboardRewardPanel>(board, "m_RewardPanel");
+                Active<LeaderboardRewardCellView>(c => Field<LeaderboardRewardData>(c, "mData").RankGroup == RankGroupType.Bronze);
+                Field<System.Collections.Generic.List<LeaderboardRankGroupToggle>>(rewards, "m_Menus")[2].isOn = true;
+                Active<LeaderboardRewardCellView>(c => Field<LeaderboardRewardData>(c, "mData").RankGroup == RankGroupType.Gold);
+                Assert.False(Field<GameObject>(Field<LeaderboardListPanel>(board, "m_ListPanel"), "m_Root").activeSelf);
+
+                tabs[3].isOn = true;
+                Assert.False(Field<GameObject>(rewards, "m_Root").activeSelf);
+                Assert.StartsWith("https://www.game-studio.example/ranking/charts-rules.html?lang=", Field<string>(Field<CommonWebViewPage>(board, "m_WebView"), "mCachedURL"));
+            });
+        }
+
+        [Fact]
+        public void TheFacebookTabShowsNoFriendsWhileNobodyIsSignedIn()
+        {
+            InLobby(p => { }, info =>
+            {
+                var page = FriendTab("FBInvite");
+                var facebook = Field<Ixvirex.UI.Lobby.Community.Facebook.CommunityFacebookPanel>(Field<object>(page, "m_FbPage"), "m_FbPanel");
+                Assert.True(Field<Text>(facebook, "m_NoDataText").enabled);
+                Assert.False(Field<Button>(facebook, "m_FunctionButton").interactable); // send
+                Assert.False(Field<Button>(facebook, "m_FunctionButton2").interactable); // sign in
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
+        }
     }
 }
