@@ -54,10 +54,12 @@ namespace Ixvirex.Tests.Lobby
                 RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
             }
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
+            // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones); a start's lobby leaves
+            // its pop-up but not its dialogs
             if (HintPanel.Instance == null)
-            {
-                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+            if (!LobbyModal.IsExists)
+            {
                 var modal = new GameObject("LobbyModal", typeof(LobbyModal));
                 UnityEngine.Object.DontDestroyOnLoad(modal);
                 foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })
