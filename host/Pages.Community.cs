@@ -36,11 +36,13 @@ public static partial class Host
             foreach (LobbyPage page in new[] { LobbyPage.CommunityRanking, LobbyPage.CommunityFriend, LobbyPage.CommunityMail, LobbyPage.PlayerInfo })
                 foreach (EnhancedUI.EnhancedScroller.EnhancedScroller list in pages[(int)page].GetComponentsInChildren<EnhancedUI.EnhancedScroller.EnhancedScroller>(true))
                     ((RectTransform)list.transform).sizeDelta = new Vector2(1280, 720);
+            // the profile's battle record cells (its rank cell a row per tier) and role cells
             Component info = pages[(int)LobbyPage.PlayerInfo], record = (Component)GetField(info, "m_BattleRecordControl");
             foreach (string cell in new[] { "SubTitle", "Row", "SplitLine", "Rank" })
                 SetCell(record, "m_" + cell + "CellViewPrefab", typeof(PlayerInfoMain).Assembly.GetType("Ixvirex.UI.Lobby.PreferenceMenu.PlayerInfo.CellView_" + cell));
             PlaceholderFill.FillArray((Component)GetField(record, "m_RankCellViewPrefab"), "m_Contents", 5);
             PlaceholderFill.FillArray((Component)GetField(record, "m_RankCellViewPrefab"), "m_RankGroupTextures", 5);
+            PlaceholderFill.FillArray(info, "m_Roles", 3); // the profile's best roles
         });
     }
 

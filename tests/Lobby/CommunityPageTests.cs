@@ -140,12 +140,14 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void TheNextTierIsAskedOfTheServerAndListed()
         {
-            // the list menu's next button pages from the player's tier (bronze) to silver, which is fetched on its own
+            // the information panel's rank button opens the leaderboard; the list menu's next button pages from the
+            // player's tier (bronze) to silver, which is fetched on its own; back goes to the main page
             InLobby(p => { }, info =>
             {
                 Server.Players.Change(Other("Puma9"), p => { p["rank"]["group"] = 2; p["rank"]["score"] = 420; return 0; });
                 var list = ClientData.Instance.WaitCommand("ranking_list");
-                FromHub("m_RankingButton", LobbyPage.CommunityRanking);
+                Field<Button>(info, "m_RankGroupButton").onClick.Invoke();
+                Assert.Equal(LobbyPage.CommunityRanking, Ixvirex.Lobby.Instance.currentPage);
                 Frames(() => list.IsDone);
                 var wait = ClientData.Instance.WaitCommand("ranking_list_by_group");
                 Field<Button>(Field<LeaderboardListMenu>(Field<LeaderboardListPanel>(UnityEngine.Object.FindObjectOfType<LeaderboardMain>(), "m_ListPanel"), "m_ListMenu"), "m_NextButton").onClick.Invoke();
@@ -153,6 +155,8 @@ namespace Ixvirex.Tests.Lobby
                 var puma = Active<LeaderboardRankCellView>(c => RankName(c) == "Puma9");
                 Assert.Equal("420", Field<Text>(puma, "m_Score").text);
                 Assert.Equal(RankGroupType.Silver, LeaderboardRankModel.Instance.CurrentGroupPage);
+                Ixvirex.GlobalBack.OnBack();
+                Assert.Equal(LobbyPage.Main, Ixvirex.Lobby.Instance.currentPage);
             });
         }
     
@@ -242,13 +246,16 @@ namespace Ixvirex.Tests.Lobby
             // reward dialog shows it), and on the mail opened again the same button asks to delete it
             InLobby(p => { }, info =>
             {
+                var hub = UnityEngine.Object.FindObjectOfType<CommunityPanel>();
                 FromHub("m_MailButton", LobbyPage.CommunityMail);
+                Assert.Equal("1", Field<Text>(hub, "m_MailCount").text); // the hub's unread badge
                 var page = UnityEngine.Object.FindObjectOfType<CommunityMailPanel>();
                 var view = Field<CommunityMailViewPanel>(page, "m_MailViewPanel");
                 Tap(Active<CommunityCommonCellView>(c => c.TopText.text == "Welcome").BigButton, "get_mail_detail");
                 Assert.True(Shown(view));
                 Assert.Equal("Welcome", Field<Text>(view, "m_TitleText").text);
                 Assert.True(ClientData.Instance.Mails[1].HasRead);
+                Assert.False(Field<GameObject>(hub, "m_MailCountRoot").activeSelf);
 
                 Tap(Field<Button>(view, "m_ActionButton"), "get_mail_reward");
                 Assert.True(Shown(LobbyModal.Instance.RewardItemsDialog));
