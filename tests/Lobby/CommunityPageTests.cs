@@ -129,14 +129,12 @@ namespace Ixvirex.Tests.Lobby
                 var wolf = Active<LeaderboardRankCellView>(c => RankName(c) == "Wolf3");
                 Field<Button>(wolf, "m_InfoButton").onClick.Invoke();
                 Frames(() => Ixvirex.Lobby.Instance.currentPage == LobbyPage.PlayerInfo);
-                var profile = UnityEngine.Object.FindObjectOfType<PlayerInfoMain>();
-                object texts = Field<object>(profile, "m_Texts");
-                Assert.Equal("Wolf3", ((Text)texts.GetType().GetField("Name").GetValue(texts)).text);
+                Assert.Equal("Wolf3", Member<Text>(UnityEngine.Object.FindObjectOfType<PlayerInfoMain>(), "m_Texts", "Name").text);
                 Ixvirex.GlobalBack.OnBack();
                 Assert.Equal(LobbyPage.CommunityRanking, Ixvirex.Lobby.Instance.currentPage);
             });
         }
-    
+
         [Fact]
         public void TheNextTierIsAskedOfTheServerAndListed()
         {
@@ -159,7 +157,7 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(LobbyPage.Main, Ixvirex.Lobby.Instance.currentPage);
             });
         }
-    
+
         [Fact]
         public void AFriendsProfileOpensFromTheListAndTheFriendIsDeleted()
         {
@@ -238,7 +236,7 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(FriendData.RelationType.Invite, ClientData.Instance.Friends[(string)deer["user"]["fuid"]].Relationship);
             });
         }
-    
+
         [Fact]
         public void AMailIsReadItsAttachmentTakenAndThenItIsDeleted()
         {
@@ -301,7 +299,7 @@ namespace Ixvirex.Tests.Lobby
             var mails = Server.Players.ByFuid(owl[0])["mail"].AsObject();
             Assert.Equal(new[] { "see you" }, mails.Where(m => (string)m.Value["subject"] == "hi").Select(m => (string)m.Value["content"]));
         }
-    
+
         [Fact]
         public void TheOwnProfileRenamesThePlayerAndANameOfSymbolsOnlyCannotBeConfirmed()
         {
@@ -349,12 +347,12 @@ namespace Ixvirex.Tests.Lobby
             });
             Assert.Equal(0, (int)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["user"]["mugshot"]["customized"]);
         }
-    
+
         [Fact]
         public void ARecommendedPlayerIsInvitedFromTheList()
         {
             // the player turned location on before (kept in the preferences): the recommended tab asks for its list
-            var deer = (JsonObject)null;
+            JsonObject deer = null;
             PlayerPrefsManager.LocationActivated = true;
             try
             {
@@ -433,7 +431,7 @@ namespace Ixvirex.Tests.Lobby
             });
             Assert.Equal("70001", (string)Server.Players.ByFuid(ClientData.Instance.UserData.fuid)["piece_ask"]["item_id"]);
         }
-    
+
         [Fact]
         public void AskingTwiceADayAndGivingAFriendMoreThanTwoPiecesAreRefused()
         {
@@ -462,7 +460,7 @@ namespace Ixvirex.Tests.Lobby
                 Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
             });
         }
-    
+
         [Fact]
         public void TheRewardTabListsEachTiersRewardsAndTheRulesTabOpensTheRulesPage()
         {
