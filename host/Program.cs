@@ -34,6 +34,7 @@ public static partial class Host
         foreach (string map in Maps)
             SceneTable.Register(map, MapScene);
         BattlePrefabs();
+        SettingsPrefabs();
     }
 
     /// <summary>The battle's prefabs the code loads from Resources: each a root with the scripts its users find on it.</summary>

@@ -2,7 +2,8 @@
 // requests reach it because the engine stand-in sends every "*.example" (and fixed-IP) address here, keeping path
 // and query, so requests are told apart by the end of their path, not by host: version_verify.php, param.php,
 // serverlist.php, bundles under /bundle/an/<version>/<name>.gs (files in the data folder), pregetdevice.php and
-// preget_adID.php, the log uploads .cgi27 and .cgi280, the head icon upload upload.ace.php and /uploads/<n>.
+// preget_adID.php, the log uploads .cgi27 and .cgi280, the customer service page report.php, the head icon upload
+// upload.ace.php and /uploads/<n>.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -146,6 +147,8 @@ namespace GameServer
                     log.Length, log.Replace('\n', '|')));
                 text = "1";
             }
+            else if (_path.EndsWith("/report.php"))
+                text = Report(Get(_param, "PSKEY"));
             else if (_path.EndsWith("/upload.ace.php"))
                 text = UploadIcon(_param, _body);
             else if (_path.StartsWith("/uploads/"))
@@ -162,6 +165,21 @@ namespace GameServer
                 return new byte[0];
             }
             return Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>The customer service page (report.php): the visit is counted in the record of the session key's player;
+        /// [1, visits], or [0] without a session.</summary>
+        private string Report(string _sessionKey)
+        {
+            string account = mServer.Players.AccountOfSession(_sessionKey);
+            if (account == null) return new JsonArray(0).ToJsonString();
+            int visits = mServer.Players.Change(mServer.Players.Find(account, null), p =>
+            {
+                p["reports"] = (p["reports"] == null ? 0 : (int)p["reports"]) + 1;
+                return (int)p["reports"];
+            });
+            mServer.Record("report: " + account + " (" + visits + ")");
+            return new JsonArray(1, visits).ToJsonString();
         }
 
         private static string Unpack(string _base64)

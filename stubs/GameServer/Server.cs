@@ -6,7 +6,8 @@
 // --refuse-login / IXVIREX_REFUSE_LOGIN (1 = every login is refused; an account or device id "refused" always is);
 // --tutorial / IXVIREX_TUTORIAL (the tutorial step new players start at: 0 = the tutorial, default 4 from
 // data/new_player.json = done); --state / IXVIREX_STATE (a JSON file keeping the players between runs); --data /
-// IXVIREX_DATA (the bundle folder, default data/ beside the program).
+// IXVIREX_DATA (the bundle folder, default data/ beside the program); --debug-code / IXVIREX_DEBUG_CODE (the serial code
+// that answers E9527, which shows the debug window's button; default none).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,7 @@ namespace GameServer
         public int VersionCode = 1;
         public bool RefuseLogin;
         public int NewPlayerTutorial = -1;
+        public string DebugCode = string.Empty;
         public string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
         public readonly Players Players;
         /// <summary>The last log uploads (FailureHandle, LogSender) and device registrations, newest last.</summary>
@@ -102,6 +104,7 @@ namespace GameServer
             server.RefuseLogin = arg("--refuse-login", "IXVIREX_REFUSE_LOGIN", "0") == "1";
             server.NewPlayerTutorial = int.Parse(arg("--tutorial", "IXVIREX_TUTORIAL", "-1"));
             server.DataDir = arg("--data", "IXVIREX_DATA", server.DataDir);
+            server.DebugCode = arg("--debug-code", "IXVIREX_DEBUG_CODE", string.Empty);
             server.Start(int.Parse(arg("--http-port", "IXVIREX_HTTP_PORT", "8500")), int.Parse(arg("--tcp-port", "IXVIREX_TCP_PORT", "8501")));
             Console.WriteLine("IXVIREX_SERVER=" + server.BaseUrl);
             ManualResetEvent quit = new ManualResetEvent(false);

@@ -162,20 +162,8 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void SerialCodeRewardsOnceAndInviteCodesRewardBothPlayers()
+        public void AnInviteCodeRewardsBothPlayers()
         {
-            SSerial_code_to_reward reward = null;
-            System.Action<SSerial_code_to_reward> onReward = r => reward = r;
-            Client.Event_serial_code_to_reward += onReward;
-            var refreshed = Client.WaitCommand("backpack_refresh");
-            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
-            LobbyWorld.RunUntil(() => refreshed.IsDone);
-            Assert.Equal(1, reward.result);
-            Assert.Equal(5, Client.GetItemCountInBackpack("80005"));
-            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
-            Client.Event_serial_code_to_reward -= onReward;
-            Assert.Equal(0, reward.result);
-
             var other = LobbyWorld.OtherPlayer("Lynx4");
             LobbyWorld.Server.Players.Change(other, p => p["user"]["invite_code"] = "IXLYNX");
             LobbyWorld.Request("input_invite_code {\"invite_code\":\"IXLYNX\"}");

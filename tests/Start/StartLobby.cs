@@ -31,11 +31,14 @@ namespace Ixvirex.Tests.Start
             Assert.True(_done());
         }
 
+        /// <summary>The stand-in server of the lobby that InLobby opens (its settings may be set in prepare).</summary>
+        public static GameServer.Server Server { get; private set; }
+
         /// <summary>Starts the stand-in server with the player as prepare leaves it, runs the start into the lobby (its
         /// information panel filled) and play there; no exception is logged on the way.</summary>
         public static void InLobby(Action<JsonObject> prepare, Action<InformationManager> play)
         {
-            var server = new GameServer.Server();
+            var server = Server = new GameServer.Server();
             server.Start(0, 0);
             var me = server.Players.Find(Platform.getUUID(), File.ReadAllText(Path.Combine(server.DataDir, "new_player.json")));
             server.Players.Change(me, p => { prepare(p); return 0; });

@@ -73,6 +73,12 @@ namespace Ixvirex
                 m_SwitchingBtn.gameObject.SetActive(false);
                 m_SwitchingBtn.onClick.AddListener(() => OpenWindow(0));
             }
+            // the function list's buttons (1..) open the page of their number
+            DebugFunctionSelection selection = m_Pages != null && m_Pages.Length > 0 ? m_Pages[0] as DebugFunctionSelection : null;
+            if (selection != null)
+            {
+                selection.Event_OnChanged += OpenWindow;
+            }
             CloseWindow();
         }
     }

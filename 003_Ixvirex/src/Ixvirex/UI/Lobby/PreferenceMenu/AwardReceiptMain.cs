@@ -80,7 +80,7 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
                     // Both confirm and cancel on the reward dialog go back.
                     LobbyModal.Instance.RewardItemsDialog.Event_Confirm = m_GetReward_Event_OnDone;
                     LobbyModal.Instance.RewardItemsDialog.Event_Cancel = m_GetReward_Event_OnDone;
-                    LobbyModal.Instance.RewardItemsDialog.Show(_data.item);
+                    LobbyModal.Instance.RewardItemsDialog.Show(new object[] { _data.item });
                 }
                 else if( _data.err.Equals("E9527"))
                 {

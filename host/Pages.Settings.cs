@@ -1,0 +1,97 @@
+// The lobby's settings pages (the main menu's settings button and its menu: account, sign-in form, game settings and the
+// battle buttons' layout, report, serial code, invite code), the payment pages (the diamond and gold "+") and the debug
+// window's prefab, as their scenes and prefabs set them.
+using System;
+using Ixvirex;
+using Ixvirex.UI.Lobby.PreferenceMenu;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Host
+{
+    static partial void SettingsPages(LobbyParts parts)
+    {
+        parts.Pages[LobbyPage.PreferenceMenu] = typeof(PreferenceMenuMain);
+        parts.Pages[LobbyPage.AccountSetting] = typeof(AccountSetting);
+        parts.Pages[LobbyPage.Authentication] = typeof(AccountInfoMain);
+        parts.Pages[LobbyPage.GameSetting] = typeof(GameSettingMain);
+        parts.Pages[LobbyPage.CustomizeGameUISettings] = typeof(CustomizeGameUISettings);
+        parts.Pages[LobbyPage.Report] = typeof(ReportMenuMain);
+        parts.Pages[LobbyPage.AwardReceipt] = typeof(AwardReceiptMain);
+        parts.Pages[LobbyPage.InviteCode] = typeof(Ixvirex.UI.Lobby.PreferenceMenu.InviteCode.InviteCodeMain);
+        parts.Pages[LobbyPage.Iap] = typeof(Ixvirex.UI.Lobby.Iap.IapPanel);
+        parts.Pages[LobbyPage.IapDiamondToGold] = typeof(Ixvirex.UI.Lobby.Iap.BuyGoldPanel);
+        parts.Modals.AddRange(new[] { "m_WarningPanel", "m_SwitchAccPanel", "m_IapDialog", "m_ItemDetailDialog" });
+        parts.Fills.Add(pages =>
+        {
+            // the main menu's settings button (its scene calls Option)
+            MainMenuPanel menu = (MainMenuPanel)pages[(int)LobbyPage.Main];
+            ((Button)Child(menu.gameObject, "OptionButton", typeof(Button))).onClick.AddListener(menu.Option);
+            // the menu's eight entries, a title and a description each
+            PlaceholderFill.FillArray(pages[(int)LobbyPage.PreferenceMenu], "m_TitleTexts", 8);
+            PlaceholderFill.FillArray(pages[(int)LobbyPage.PreferenceMenu], "m_DescriptionTexts", 8);
+            // the layout editor's three skill buttons
+            PlaceholderFill.FillArray(pages[(int)LobbyPage.CustomizeGameUISettings], "m_SkillButtons", 3);
+            // the invite code page's tabs (its main page, its help) in their group, and its reward slots
+            var invite = pages[(int)LobbyPage.InviteCode];
+            var group = (ToggleExGroup)Child(invite.gameObject, "Tabs", typeof(ToggleExGroup));
+            var tabs = (System.Collections.Generic.List<Ixvirex.UI.Lobby.MenuToggleStyle1>)GetField(invite, "m_MenuToggles");
+            foreach (string tab in new[] { "MainPageToggle", "HelpToggle" })
+            {
+                var toggle = (Ixvirex.UI.Lobby.MenuToggleStyle1)Child(group.gameObject, tab, typeof(Ixvirex.UI.Lobby.MenuToggleStyle1));
+                SetField(toggle, "m_Group", group);
+                tabs.Add(toggle);
+            }
+            tabs[0].isOn = true;
+            PlaceholderFill.FillArray((Component)GetField(invite, "m_MainPage"), "m_Rewards", 3);
+        });
+    }
+
+    /// <summary>The error and notice dialog (HintPanel), the settings screen the game settings page and the battle's menu
+    /// load, and the debug window (its switch button, its window and its pages: the function list first, a button of it
+    /// for each other page).</summary>
+    private static void SettingsPrefabs()
+    {
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel));
+        SceneTable.RegisterPrefab("Prefabs/UI/Common/SystemSettingsUI", () =>
+        {
+            GameObject ui = new GameObject("SystemSettingsUI", typeof(RectTransform), typeof(Ixvirex.UI.SystemSettingsUI));
+            Component main = Child(ui, "MainSettings", typeof(Ixvirex.UI.Common.SystemSettings.MainSettings));
+            SetField(ui.GetComponent<Ixvirex.UI.SystemSettingsUI>(), "m_MainSettings", main);
+            // performance: high, medium, low, custom; language: one a language type
+            foreach (var choice in new[] { Tuple.Create("m_Performance", Enum.GetValues(typeof(SystemSettings.PerformanceType)).Length), Tuple.Create("m_Language", Enum.GetValues(typeof(LanguageType)).Length) })
+                foreach (string part in new[] { "m_Buttons", "m_Icons", "m_Titles" })
+                    PlaceholderFill.FillArray(main, choice.Item1 + "." + part, choice.Item2);
+            SetField(GetField(main, "m_TexturesFilter"), "m_DisplayValues", new[] { 0, 1, 2 });
+            foreach (string bar in new[] { "m_Resolution", "m_FPS", "m_TexturesFilter", "m_NormalSensitivity", "m_SniperSensitivity" })
+            {
+                Slider slider = (Slider)GetField(GetField(main, bar), "m_Bar");
+                slider.maxValue = bar == "m_FPS" ? 60 : bar == "m_TexturesFilter" ? 2 : bar == "m_NormalSensitivity" ? 200 : bar == "m_SniperSensitivity" ? 5 : 1;
+                slider.minValue = bar == "m_FPS" ? 30 : bar == "m_Resolution" ? 0.5f : 0;
+            }
+            return ui;
+        });
+        SceneTable.RegisterPrefab("Prefabs/DebuggerUI", () =>
+        {
+            GameObject debug = new GameObject("DebuggerUI", typeof(RectTransform), typeof(DebuggerUI));
+            GameObject window = new GameObject("m_Window", typeof(RectTransform));
+            window.transform.SetParent(debug.transform, false);
+            SetField(debug.GetComponent<DebuggerUI>(), "m_Window", window);
+            Type[] kinds = { typeof(DebugFunctionSelection), typeof(LoggerUI), typeof(DebugTestButtonPage), typeof(DebugTestSettingPage),
+                typeof(DebugSwithButtonSettingUI), typeof(DebugOtherTest), typeof(Ixvirex.Debugger.Profiler.DebugRenderProfiler), typeof(Ixvirex.Debugger.CustomBattle.CustomBattle) };
+            var pages = new FunctionUIBase[kinds.Length];
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                pages[i] = (FunctionUIBase)Child(window, kinds[i].Name, kinds[i]);
+                pages[i].gameObject.SetActive(false);
+            }
+            SetField(debug.GetComponent<DebuggerUI>(), "m_Pages", pages);
+            PlaceholderFill.FillArray(pages[0], "m_FunctionBtns", kinds.Length - 1);
+            // the log rows' sample stands in a list of its own (the page hides the list while it rewrites the rows)
+            GameObject rows = new GameObject("Rows", typeof(RectTransform));
+            rows.transform.SetParent(pages[1].transform, false);
+            SetField(pages[1], "m_LogSample", Child(rows, "LogSample", typeof(LogUnitUI)));
+            return debug;
+        });
+    }
+}
