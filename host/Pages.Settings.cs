@@ -30,8 +30,11 @@ public static partial class Host
             // the menu's eight entries, a title and a description each
             PlaceholderFill.FillArray(pages[(int)LobbyPage.PreferenceMenu], "m_TitleTexts", 8);
             PlaceholderFill.FillArray(pages[(int)LobbyPage.PreferenceMenu], "m_DescriptionTexts", 8);
-            // the layout editor's three skill buttons
-            PlaceholderFill.FillArray(pages[(int)LobbyPage.CustomizeGameUISettings], "m_SkillButtons", 3);
+            // the layout editor's three skill buttons, on its screen and its smaller view of the battle
+            var layout = pages[(int)LobbyPage.CustomizeGameUISettings];
+            PlaceholderFill.FillArray(layout, "m_SkillButtons", 3);
+            ((RectTransform)GetField(layout, "m_RootRectTrans")).sizeDelta = new Vector2(1280, 720);
+            ((RectTransform)GetField(layout, "m_ViewAreaRectTrans")).sizeDelta = new Vector2(1024, 576);
             // the invite code page's tabs (its main page, its help) in their group, and its reward slots
             var invite = pages[(int)LobbyPage.InviteCode];
             var group = (ToggleExGroup)Child(invite.gameObject, "Tabs", typeof(ToggleExGroup));
@@ -47,6 +50,14 @@ public static partial class Host
         });
     }
 
+    /// <summary>The battle HUD's layout script on its screen: it puts the skill buttons' places where the saved layout has them.</summary>
+    private static void BattleLayout(GameObject ui, System.Collections.Generic.List<RectTransform> skillPlaces)
+    {
+        var layout = Child(ui, "CustomizeGameUI", typeof(Ixvirex.Game.CustomizeGameUI));
+        ((RectTransform)GetField(layout, "m_RootRectTrans")).sizeDelta = new Vector2(1280, 720);
+        SetField(layout, "m_SkillButtons", skillPlaces.GetRange(0, 3).ToArray());
+    }
+
     /// <summary>The error and notice dialog (HintPanel), the settings screen the game settings page and the battle's menu
     /// load, and the debug window (its switch button, its window and its pages: the function list first, a button of it
     /// for each other page).</summary>
@@ -60,8 +71,14 @@ public static partial class Host
             SetField(ui.GetComponent<Ixvirex.UI.SystemSettingsUI>(), "m_MainSettings", main);
             // performance: high, medium, low, custom; language: one a language type
             foreach (var choice in new[] { Tuple.Create("m_Performance", Enum.GetValues(typeof(SystemSettings.PerformanceType)).Length), Tuple.Create("m_Language", Enum.GetValues(typeof(LanguageType)).Length) })
-                foreach (string part in new[] { "m_Buttons", "m_Icons", "m_Titles" })
-                    PlaceholderFill.FillArray(main, choice.Item1 + "." + part, choice.Item2);
+            {
+                PlaceholderFill.FillArray(main, choice.Item1 + ".m_Buttons", choice.Item2);
+                PlaceholderFill.FillArray(main, choice.Item1 + ".m_Icons", choice.Item2);
+                var titles = new Graphic[choice.Item2];
+                for (int i = 0; i < titles.Length; i++)
+                    titles[i] = (Graphic)Child(main.gameObject, choice.Item1 + "Title" + i, typeof(Text));
+                SetField(GetField(main, choice.Item1), "m_Titles", titles);
+            }
             SetField(GetField(main, "m_TexturesFilter"), "m_DisplayValues", new[] { 0, 1, 2 });
             foreach (string bar in new[] { "m_Resolution", "m_FPS", "m_TexturesFilter", "m_NormalSensitivity", "m_SniperSensitivity" })
             {

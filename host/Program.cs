@@ -90,6 +90,7 @@ public static partial class Host
                 places.Add(new GameObject("m_SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
                 places[i].SetParent(skills.transform, false);
             }
+            BattleLayout(ui, places);
             Component items = ui.GetComponentInChildren<GameItemUI>(true);
             PlaceholderFill.Fill(items);
             ((Component)GetField(items, "m_MedPackButton")).gameObject.AddComponent<UnityEngine.UI.Button>();

@@ -54,10 +54,11 @@ namespace Ixvirex.Tests.Lobby
                 RunUntil(() => Param.Data.testServer.StartsWith(sServer.BaseUrl));
             }
             NetworkManager.Instance.ClientCallback = UnityEngine.Object.FindObjectOfType<ClientData.Socket>();
+            // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones; a start leaves its pop-up)
             if (HintPanel.Instance == null)
-            {
-                // the lobby's pop-ups and dialogs (their prefabs are not here: placeholder-filled ones)
                 UnityEngine.Object.DontDestroyOnLoad(SceneTable.Spawn("HintPanel", typeof(HintPanel)));
+            if (LobbyModal.Instance == null)
+            {
                 var modal = new GameObject("LobbyModal", typeof(LobbyModal));
                 UnityEngine.Object.DontDestroyOnLoad(modal);
                 foreach (string dialog in new[] { "m_LoadingModal", "m_SystemMessageDialog", "m_EnergyDialogPanel" })

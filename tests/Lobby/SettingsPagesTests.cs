@@ -1,6 +1,9 @@
 using System;
+using System.Text.Json.Nodes;
 using Ixvirex.UI.Lobby;
+using Ixvirex.UI.Lobby.Iap;
 using Ixvirex.UI.Lobby.PreferenceMenu;
+using Ixvirex.UI.Lobby.PreferenceMenu.InviteCode;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -24,6 +27,17 @@ namespace Ixvirex.Tests.Lobby
             Tap(UnityEngine.Object.FindObjectOfType<PreferenceMenuMain>(), _entry);
             Assert.Equal(_page, Ixvirex.Lobby.Instance.currentPage);
             return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>A serialized field of a data object (a page's button group, a setting's control).</summary>
+        static T Part<T>(object _o, string _name)
+        {
+            return (T)_o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
+        }
+
+        static bool Shown(Component _dialog)
+        {
+            return Field<Canvas>(_dialog, "m_Canvas").enabled;
         }
 
         static bool Hinted()
@@ -77,6 +91,175 @@ namespace Ixvirex.Tests.Lobby
                 Text row = null;
                 Frames(() => (row = Array.Find(pages[1].GetComponentsInChildren<LogUnitUI>(), u => u.Data != null)?.GetComponentInChildren<Text>()) != null);
                 Assert.NotEmpty(row.text);
+            });
+        }
+
+        [Fact]
+        public void TheInviteCodePageShowsThePlayersOwnCodeAndItsRewards()
+        {
+            InLobby(p => { }, info =>
+            {
+                var page = Open<InviteCodeMain>("m_InviteCodeButton", LobbyPage.InviteCode);
+                var main = Field<InviteCodeMainPage>(page, "m_MainPage");
+                Frames(() => Field<Text>(main, "m_MyInviteCode").text.Length > 0);
+                Assert.Equal("IX" + ClientData.Instance.UserData.fuid, Field<Text>(main, "m_MyInviteCode").text);
+                var rewards = Field<InviteCodeReward[]>(main, "m_Rewards");
+                Assert.True(Field<GameObject>(rewards[0], "m_Root").activeSelf);
+                Assert.Equal("x20", Field<Text>(rewards[0], "m_Count").text);
+                Assert.False(Field<GameObject>(rewards[1], "m_Root").activeSelf);
+            });
+        }
+
+        [Fact]
+        public void TheReportPagesRequestReachesTheServer()
+        {
+            JsonObject me = null;
+            InLobby(p => me = p, info =>
+            {
+                var page = Open<ReportMenuMain>("m_CustomerServiceButton", LobbyPage.Report);
+                Frames(() => me["reports"] != null);
+                Frames(() => Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL").EndsWith("report.php", StringComparison.Ordinal) || Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL").Contains("report.php?"));
+            });
+            Assert.Equal(1, (int)me["reports"]);
+        }
+
+        [Fact]
+        public void TheGuestAccountShowsUnboundAndTheCancelledSignInSendsNoBind()
+        {
+            InLobby(p => { }, info =>
+            {
+                var page = Open<AccountSetting>("m_AccountSettingButton", LobbyPage.AccountSetting);
+                Assert.Equal(ClientData.Instance.UserData.userid, Field<Text>(page, "m_AccountID").text);
+                // the guest id answer (do_guestID_info) names no platform: the account's warning shows
+                Assert.True(Field<Text>(page, "m_AccountStatus").enabled);
+                // bind and switch go through the sign-ins, which cancel: nothing reaches the server
+                var bind = ClientData.Instance.WaitCommand("do_guestID_bind");
+                var change = ClientData.Instance.WaitCommand("do_guestID_switch");
+                Part<Button>(Field<object>(page, "m_Facebook"), "Button").onClick.Invoke();
+                Part<Button>(Field<object>(page, "m_Google"), "Button").onClick.Invoke();
+                Tap(page, "m_SwitchAccBtn");
+                Assert.True(Shown(LobbyModal.Instance.SwitchAccPanel));
+                Tap(LobbyModal.Instance.SwitchAccPanel, "m_FacebookBtn");
+                Tap(LobbyModal.Instance.SwitchAccPanel, "m_GooglePlusBtn");
+                for (int i = 0; i < 30; i++) PlayerLoopDriver.Frame(Host.FrameTime);
+                Assert.False(bind.IsDone || change.IsDone);
+                Assert.Equal(Localization.Get("帳號設定/未綁定", "未綁定"), Part<Text>(Field<object>(page, "m_Facebook"), "Status").text);
+                // the sign-in form opens and sends nothing
+                LobbyModal.Instance.SwitchAccPanel.Hide();
+                GlobalBack.OnBack();
+                Tap(UnityEngine.Object.FindObjectOfType<PreferenceMenuMain>(), "m_AuthenticateButton");
+                Assert.Equal(LobbyPage.Authentication, Ixvirex.Lobby.Instance.currentPage);
+                Assert.True(Shown(UnityEngine.Object.FindObjectOfType<AccountInfoMain>()));
+            });
+        }
+
+        [Fact]
+        public void GameSettingsAreKeptAndTheButtonsLayoutIsSaved()
+        {
+            string language = PlayerPrefsManager.Localization.Value;
+            try
+            {
+                InLobby(p => { }, info =>
+                {
+                    Open<GameSettingMain>("m_GameSettingButton", LobbyPage.GameSetting);
+                    var main = UnityEngine.Object.FindObjectOfType<Ixvirex.UI.Common.SystemSettings.MainSettings>();
+                    // the layout button leads to the battle buttons' layout; a skill button moved there is saved on confirm
+                    Tap(main, "m_CustomizeGameUIButton");
+                    Assert.Equal(LobbyPage.CustomizeGameUISettings, Ixvirex.Lobby.Instance.currentPage);
+                    var layout = UnityEngine.Object.FindObjectOfType<CustomizeGameUISettings>();
+                    Field<RectTransform[]>(layout, "m_SkillButtons")[0].anchoredPosition = new Vector2(-256, 144); // a quarter in from the left, three quarters up
+                    Tap(layout, "m_ConfirmButton");
+                    Tap(LobbyModal.Instance.SystemMessageDialog, "m_ConfirmButton");
+                    Assert.Equal(new Vector2(0.25f, 0.75f), Ixvirex.Game.CustomizeGameUIModel.GetRelativePoint(Ixvirex.Game.CustomizeGameUIModel.ElementType.SkillButton1));
+                    Assert.Equal(LobbyPage.GameSetting, Ixvirex.Lobby.Instance.currentPage);
+
+                    bool music = PlayerPrefsManager.MusicActivated, aim = PlayerPrefsManager.AimAssistActivated;
+                    Part<Button>(Field<object>(main, "m_Music"), "m_Button").onClick.Invoke();
+                    Part<Button>(Field<object>(main, "m_AimAssist"), "m_Button").onClick.Invoke();
+                    Part<Button[]>(Field<object>(main, "m_Performance"), "m_Buttons")[(int)SystemSettings.PerformanceType.Low].onClick.Invoke();
+                    LanguageType other = language == LanguageType.en_us.ToString() ? LanguageType.zh_tw : LanguageType.en_us;
+                    Part<Button[]>(Field<object>(main, "m_Language"), "m_Buttons")[(int)other].onClick.Invoke();
+                    Part<Slider>(Field<object>(main, "m_NormalSensitivity"), "m_Bar").value = 150;
+
+                    // leaving the settings keeps them; the new language asks for a restart
+                    GlobalBack.OnBack();
+                    Assert.Equal(LobbyPage.PreferenceMenu, Ixvirex.Lobby.Instance.currentPage);
+                    Assert.Equal(!music, PlayerPrefsManager.MusicActivated);
+                    Assert.Equal(!aim, PlayerPrefsManager.AimAssistActivated);
+                    Assert.Equal(SystemSettings.PerformanceType.Low, PlayerPrefsManager.PerformanceOption);
+                    Assert.Equal(150f, PlayerPrefsManager.NormalSensitivity);
+                    Assert.Equal(other.ToString(), PlayerPrefsManager.Localization.Value);
+                    Assert.True(Hinted());
+                    HintPanel.Hide();
+                });
+            }
+            finally
+            {
+                PlayerPrefsManager.Localization.Value = language;
+                Ixvirex.Game.CustomizeGameUIModel.SaveRelativePoint(Ixvirex.Game.CustomizeGameUIModel.ElementType.SkillButton1, Ixvirex.Game.CustomizeGameUIModel.SkillButtonDefault1);
+            }
+        }
+
+        [Fact]
+        public void APurchaseOnTheTopUpPageStaysUnpaid()
+        {
+            JsonObject me = null;
+            InLobby(p => me = p, info =>
+            {
+                int diamonds = ClientData.Instance.Diamond;
+                Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_PurchaseToggle").isOn = true;
+                Assert.Equal(LobbyPage.Iap, Ixvirex.Lobby.Instance.currentPage);
+                IapProductCell cell = null;
+                Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<IapProductCell>(), c => c.active)) != null);
+                var wait = ClientData.Instance.WaitCommand("begin_bill");
+                Tap(cell, "m_BuyButton");
+                Frames(() => wait.IsDone);
+                Assert.True(Shown(LobbyModal.Instance.IapDialog));
+                Assert.Equal(diamonds, ClientData.Instance.Diamond);
+                Assert.Equal(diamonds, (int)me["user"]["money"][0]);
+                // the diamond "+" opens the same page
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+                Tap(UnityEngine.Object.FindObjectOfType<MoneyInfoPanel>(), "m_DiamondButton");
+                Assert.Equal(LobbyPage.Iap, Ixvirex.Lobby.Instance.currentPage);
+            });
+        }
+
+        static BuyGoldPanel OpenGold()
+        {
+            var wait = ClientData.Instance.WaitCommand("buy_gamoney_ask");
+            Tap(UnityEngine.Object.FindObjectOfType<MoneyInfoPanel>(), "m_GoldButton");
+            Assert.Equal(LobbyPage.IapDiamondToGold, Ixvirex.Lobby.Instance.currentPage);
+            Frames(() => wait.IsDone);
+            return UnityEngine.Object.FindObjectOfType<BuyGoldPanel>();
+        }
+
+        [Fact]
+        public void TheGoldPlusBuysGoldWithDiamonds()
+        {
+            InLobby(p => { }, info =>
+            {
+                int diamonds = ClientData.Instance.Diamond, gold = ClientData.Instance.Gold;
+                var page = OpenGold();
+                Assert.Equal("x1000", Field<Text>(page, "m_GoldText").text);
+                Assert.Equal("x10", Field<Text>(page, "m_DiamondText").text);
+                var wait = ClientData.Instance.WaitCommand("buy_gamoney");
+                Tap(page, "m_ConfirmButton");
+                Frames(() => wait.IsDone);
+                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+                Assert.Equal(gold + 1000, ClientData.Instance.Gold);
+                Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
+            });
+        }
+
+        [Fact]
+        public void WithTooFewDiamondsTheGoldPageLeadsToTheTopUpPage()
+        {
+            InLobby(p => p["user"]["money"][0] = 5, info =>
+            {
+                var page = OpenGold();
+                Tap(page, "m_ConfirmButton");
+                Assert.Equal(LobbyPage.Iap, Ixvirex.Lobby.Instance.currentPage);
+                Assert.Equal(5, ClientData.Instance.Diamond);
             });
         }
     }

@@ -169,24 +169,6 @@ namespace Ixvirex.Tests.Lobby
             LobbyWorld.Request("input_invite_code {\"invite_code\":\"IXLYNX\"}");
             Assert.Equal(120, Client.UserData.Diamond);
             Assert.Equal(1, (int)other["invited"]);
-
-            ClientData.SInviteDownload mine = null;
-            System.Action<ClientData.SInviteDownload> onDownload = d => mine = d;
-            Client.Socket_InviteDownload += onDownload;
-            LobbyWorld.Request("invite_download");
-            Client.Socket_InviteDownload -= onDownload;
-            Assert.Equal("IX" + Client.UserData.fuid, mine.invite_code);
-        }
-
-        [Fact]
-        public void GuestAccountIsNotBoundWithoutSocialSignIn()
-        {
-            bool bound = false;
-            System.Action<Ixvirex.UI.Lobby.SocialUtility.SocialPlatform> onBind = p => bound = true;
-            Client.Event_BindInfo += onBind;
-            LobbyWorld.Request("do_guestID_bind [\"fb\",\"\"]");
-            Client.Event_BindInfo -= onBind;
-            Assert.False(bound);
         }
 
         [Fact]

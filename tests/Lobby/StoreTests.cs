@@ -104,23 +104,12 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void StaminaAndGoldAreBoughtWithDiamonds()
+        public void StaminaIsBoughtWithDiamonds()
         {
             LobbyWorld.Request("buy_stamina_ask");
             LobbyWorld.Request("buy_stamina");
             Assert.Equal(90, Client.UserData.Diamond);
             Assert.Equal(120, Client.UserData.stamina[0]);
-
-            int gold = 0, cost = 0;
-            UnityEngine.Events.UnityAction<int, int, int, string> onQuote = (r, g, d, e) => { gold = g; cost = d; };
-            Client.Socket_BuyGaMoneyAsk += onQuote;
-            // as BuyGoldPanel asks for the quote, then buys
-            LobbyWorld.Request("buy_gamoney_ask");
-            Client.Socket_BuyGaMoneyAsk -= onQuote;
-            LobbyWorld.Request("buy_gamoney");
-            Assert.Equal((1000, 10), (gold, cost));
-            Assert.Equal(80, Client.UserData.Diamond);
-            Assert.Equal(2000, Client.UserData.Gold);
         }
 
         [Fact]
@@ -173,25 +162,6 @@ namespace Ixvirex.Tests.Lobby
 
             Assert.Equal("110002", card.card);
             Assert.True(Client.UserData.HasVipCard);
-        }
-
-        [Fact]
-        public void InAppPurchaseListsTheProductsAndStaysUnpaid()
-        {
-            int options = 0, begun = -1;
-            UnityEngine.Events.UnityAction<int, System.Collections.Generic.IList<Ixvirex.Iap.IProductDefinition>> onOptions = (r, list) => options = list.Count;
-            UnityEngine.Events.UnityAction<int, object[]> onBegin = (r, extras) => begun = r;
-            Client.Socket_SetBillOptions += onOptions;
-            Client.Socket_BeginBill += onBegin;
-            // as IapController_Android asks for the payment choices, then begins one
-            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("request_bill_options [0,0]");
-            LobbyWorld.RunUntil(() => options > 0);
-            LobbyWorld.Request("begin_bill [\"" + Data.Iap.rawData.Keys.First() + "\"]");
-            Client.Socket_SetBillOptions -= onOptions;
-            Client.Socket_BeginBill -= onBegin;
-
-            Assert.Equal(-1, begun);
-            Assert.Equal(100, Client.UserData.Diamond);
         }
     }
 }
