@@ -80,11 +80,14 @@ public static partial class Host
                 SetField(GetField(main, choice.Item1), "m_Titles", titles);
             }
             SetField(GetField(main, "m_TexturesFilter"), "m_DisplayValues", new[] { 0, 1, 2 });
-            foreach (string bar in new[] { "m_Resolution", "m_FPS", "m_TexturesFilter", "m_NormalSensitivity", "m_SniperSensitivity" })
+            // the bars' ranges around the values the settings take (resolution 0.6 to 1, 30 to 60 fps, texture levels 0 to 2,
+            // sensitivities about their defaults 100 and 2)
+            foreach (var bar in new[] { Tuple.Create("m_Resolution", 0.5f, 1f), Tuple.Create("m_FPS", 30f, 60f), Tuple.Create("m_TexturesFilter", 0f, 2f),
+                Tuple.Create("m_NormalSensitivity", 0f, 200f), Tuple.Create("m_SniperSensitivity", 0f, 5f) })
             {
-                Slider slider = (Slider)GetField(GetField(main, bar), "m_Bar");
-                slider.maxValue = bar == "m_FPS" ? 60 : bar == "m_TexturesFilter" ? 2 : bar == "m_NormalSensitivity" ? 200 : bar == "m_SniperSensitivity" ? 5 : 1;
-                slider.minValue = bar == "m_FPS" ? 30 : bar == "m_Resolution" ? 0.5f : 0;
+                Slider slider = (Slider)GetField(GetField(main, bar.Item1), "m_Bar");
+                slider.minValue = bar.Item2;
+                slider.maxValue = bar.Item3;
             }
             return ui;
         });
@@ -104,11 +107,20 @@ public static partial class Host
             }
             SetField(debug.GetComponent<DebuggerUI>(), "m_Pages", pages);
             PlaceholderFill.FillArray(pages[0], "m_FunctionBtns", kinds.Length - 1);
-            // the log rows' sample stands in a list of its own (the page hides the list while it rewrites the rows)
-            GameObject rows = new GameObject("Rows", typeof(RectTransform));
-            rows.transform.SetParent(pages[1].transform, false);
-            SetField(pages[1], "m_LogSample", Child(rows, "LogSample", typeof(LogUnitUI)));
+            // the samples the pages copy (log rows, test buttons, test switches) stand in lists of their own, with their titles
+            DebugSample(pages[1], "m_LogSample", typeof(LogUnitUI));
+            DebugSample(pages[2], "m_ButtonSample", typeof(Button));
+            DebugSample(pages[3], "m_ToggleSample", typeof(Toggle));
             return debug;
         });
+    }
+
+    private static void DebugSample(Component page, string field, Type sample)
+    {
+        GameObject list = new GameObject("List", typeof(RectTransform));
+        list.transform.SetParent(page.transform, false);
+        Component made = Child(list, field.Substring(2), sample);
+        if (sample != typeof(LogUnitUI)) Child(made.gameObject, "Title", typeof(Text));
+        SetField(page, field, made);
     }
 }

@@ -85,12 +85,17 @@ namespace Ixvirex.Tests.Lobby
                 var pages = Field<FunctionUIBase[]>(DebuggerUI.Singleton, "m_Pages");
                 Assert.True(pages[0].gameObject.activeInHierarchy);
                 PlayerLoopDriver.Frame(Host.FrameTime);
-                // the function list's first button opens the log viewer, whose rows show the game's log
-                Field<Button[]>(pages[0], "m_FunctionBtns")[0].onClick.Invoke();
-                Assert.True(pages[1].gameObject.activeInHierarchy && !pages[0].gameObject.activeInHierarchy);
-                Text row = null;
-                Frames(() => (row = Array.Find(pages[1].GetComponentsInChildren<LogUnitUI>(), u => u.Data != null)?.GetComponentInChildren<Text>()) != null);
-                Assert.NotEmpty(row.text);
+                // each button of the function list opens its page; the first, the log viewer, shows the game's log
+                for (int i = pages.Length - 1; i > 0; i--)
+                {
+                    Field<Button>(DebuggerUI.Singleton, "m_SwitchingBtn").onClick.Invoke();
+                    Field<Button[]>(pages[0], "m_FunctionBtns")[i - 1].onClick.Invoke();
+                    PlayerLoopDriver.Frame(Host.FrameTime);
+                    Assert.True(pages[i].gameObject.activeInHierarchy && !pages[0].gameObject.activeInHierarchy);
+                }
+                LogUnitUI row = null;
+                Frames(() => (row = Array.Find(pages[1].GetComponentsInChildren<LogUnitUI>(), u => u.Data != null)) != null);
+                Assert.NotEmpty(Field<Text>(row, "m_Text").text);
             });
         }
 
@@ -118,7 +123,8 @@ namespace Ixvirex.Tests.Lobby
             {
                 var page = Open<ReportMenuMain>("m_CustomerServiceButton", LobbyPage.Report);
                 Frames(() => me["reports"] != null);
-                Frames(() => Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL").EndsWith("report.php", StringComparison.Ordinal) || Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL").Contains("report.php?"));
+                // the web view opens the page asked for
+                Frames(() => Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL").Contains("report.php"));
             });
             Assert.Equal(1, (int)me["reports"]);
         }
