@@ -40,6 +40,12 @@ namespace Ixvirex.Tests.Lobby
             return Field<Canvas>(_dialog, "m_Canvas").enabled;
         }
 
+        /// <summary>The message a lobby dialog (LobbyModal's) was last given.</summary>
+        static string Message(Component _dialog)
+        {
+            return Field<Text>(_dialog, "m_ContentText").text;
+        }
+
         static bool Hinted()
         {
             return HintPanel.Instance != null && Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable;
@@ -61,7 +67,7 @@ namespace Ixvirex.Tests.Lobby
                 var page = Open<AwardReceiptMain>("m_RewardSNButton", LobbyPage.AwardReceipt);
                 int before = ClientData.Instance.GetItemCountInBackpack("80005");
                 SendSerialCode(page, "welcome");
-                Frames(() => Field<Canvas>(LobbyModal.Instance.RewardItemsDialog, "m_Canvas").enabled);
+                Frames(() => Shown(LobbyModal.Instance.RewardItemsDialog));
                 Frames(() => ClientData.Instance.GetItemCountInBackpack("80005") == before + 5);
 
                 SendSerialCode(page, "welcome");
@@ -69,6 +75,7 @@ namespace Ixvirex.Tests.Lobby
                 HintPanel.Hide();
                 SendSerialCode(page, "nothing");
                 Frames(Hinted);
+                HintPanel.Hide();
                 Assert.Equal(before + 5, ClientData.Instance.GetItemCountInBackpack("80005"));
             });
         }
@@ -96,6 +103,8 @@ namespace Ixvirex.Tests.Lobby
                 LogUnitUI row = null;
                 Frames(() => (row = Array.Find(pages[1].GetComponentsInChildren<LogUnitUI>(), u => u.Data != null)) != null);
                 Assert.NotEmpty(Field<Text>(row, "m_Text").text);
+                DebuggerUI.Singleton.CloseWindow();
+                DebuggerUI.Singleton.SwitchingBtnVisible = false;
             });
         }
 
@@ -130,18 +139,31 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void TheGuestAccountShowsUnboundAndTheCancelledSignInSendsNoBind()
+        public void TheGuestAccountsBindingIsShownAndUnboundAndTheCancelledSignInsBindNothing()
         {
-            InLobby(p => { }, info =>
+            JsonObject me = null;
+            InLobby(p => { me = p; p["bind"] = new JsonObject { ["fb"] = "fb-friend" }; }, info =>
             {
                 var page = Open<AccountSetting>("m_AccountSettingButton", LobbyPage.AccountSetting);
                 Assert.Equal(ClientData.Instance.UserData.userid, Field<Text>(page, "m_AccountID").text);
-                // the guest id answer (do_guestID_info) names no platform: the account's warning shows
+                // the guest id answer (do_guestID_info) names the record's Facebook binding
+                object facebook = Field<object>(page, "m_Facebook");
+                Assert.Equal("fb-friend", Part<Text>(facebook, "Account").text);
+                Assert.False(Field<Text>(page, "m_AccountStatus").enabled);
+                // unbinding asks first; the server drops the binding and the account's warning shows
+                var unbind = ClientData.Instance.WaitCommand("do_guestID_unbind");
+                Part<Button>(facebook, "Button").onClick.Invoke();
+                Assert.True(Shown(LobbyModal.Instance.WarningPanel));
+                Tap(LobbyModal.Instance.WarningPanel, "m_ConfirmButton");
+                Frames(() => unbind.IsDone);
+                Assert.Equal("unbound", Message(LobbyModal.Instance.SystemMessageDialog));
                 Assert.True(Field<Text>(page, "m_AccountStatus").enabled);
+                Assert.Null(me["bind"]["fb"]);
+
                 // bind and switch go through the sign-ins, which cancel: nothing reaches the server
                 var bind = ClientData.Instance.WaitCommand("do_guestID_bind");
                 var change = ClientData.Instance.WaitCommand("do_guestID_switch");
-                Part<Button>(Field<object>(page, "m_Facebook"), "Button").onClick.Invoke();
+                Part<Button>(facebook, "Button").onClick.Invoke();
                 Part<Button>(Field<object>(page, "m_Google"), "Button").onClick.Invoke();
                 Tap(page, "m_SwitchAccBtn");
                 Assert.True(Shown(LobbyModal.Instance.SwitchAccPanel));
@@ -149,7 +171,7 @@ namespace Ixvirex.Tests.Lobby
                 Tap(LobbyModal.Instance.SwitchAccPanel, "m_GooglePlusBtn");
                 for (int i = 0; i < 30; i++) PlayerLoopDriver.Frame(Host.FrameTime);
                 Assert.False(bind.IsDone || change.IsDone);
-                Assert.Equal(Localization.Get("帳號設定/未綁定", "未綁定"), Part<Text>(Field<object>(page, "m_Facebook"), "Status").text);
+                Assert.Equal(Localization.Get("帳號設定/未綁定", "未綁定"), Part<Text>(facebook, "Status").text);
                 // the sign-in form opens and sends nothing
                 LobbyModal.Instance.SwitchAccPanel.Hide();
                 GlobalBack.OnBack();
@@ -220,7 +242,7 @@ namespace Ixvirex.Tests.Lobby
                 var wait = ClientData.Instance.WaitCommand("begin_bill");
                 Tap(cell, "m_BuyButton");
                 Frames(() => wait.IsDone);
-                Assert.True(Shown(LobbyModal.Instance.IapDialog));
+                Assert.Equal("unpaid", Message(LobbyModal.Instance.IapDialog));
                 Assert.Equal(diamonds, ClientData.Instance.Diamond);
                 Assert.Equal(diamonds, (int)me["user"]["money"][0]);
                 // the diamond "+" opens the same page
@@ -251,7 +273,7 @@ namespace Ixvirex.Tests.Lobby
                 var wait = ClientData.Instance.WaitCommand("buy_gamoney");
                 Tap(page, "m_ConfirmButton");
                 Frames(() => wait.IsDone);
-                Assert.True(Shown(LobbyModal.Instance.SystemMessageDialog));
+                Assert.Equal(Localization.Get("商店/購買成功"), Message(LobbyModal.Instance.SystemMessageDialog));
                 Assert.Equal(gold + 1000, ClientData.Instance.Gold);
                 Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
             });
