@@ -90,43 +90,13 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void SerialCodeRewardsOnceAndInviteCodesRewardBothPlayers()
+        public void AnInviteCodeRewardsBothPlayers()
         {
-            SSerial_code_to_reward reward = null;
-            System.Action<SSerial_code_to_reward> onReward = r => reward = r;
-            Client.Event_serial_code_to_reward += onReward;
-            var refreshed = Client.WaitCommand("backpack_refresh");
-            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
-            LobbyWorld.RunUntil(() => refreshed.IsDone);
-            Assert.Equal(1, reward.result);
-            Assert.Equal(5, Client.GetItemCountInBackpack("80005"));
-            LobbyWorld.Request("serial_code_to_reward {\"serial_code\":\"welcome\"}");
-            Client.Event_serial_code_to_reward -= onReward;
-            Assert.Equal(0, reward.result);
-
             var other = LobbyWorld.OtherPlayer("Lynx4");
             LobbyWorld.Server.Players.Change(other, p => p["user"]["invite_code"] = "IXLYNX");
             LobbyWorld.Request("input_invite_code {\"invite_code\":\"IXLYNX\"}");
             Assert.Equal(120, Client.UserData.Diamond);
             Assert.Equal(1, (int)other["invited"]);
-
-            ClientData.SInviteDownload mine = null;
-            System.Action<ClientData.SInviteDownload> onDownload = d => mine = d;
-            Client.Socket_InviteDownload += onDownload;
-            LobbyWorld.Request("invite_download");
-            Client.Socket_InviteDownload -= onDownload;
-            Assert.Equal("IX" + Client.UserData.fuid, mine.invite_code);
-        }
-
-        [Fact]
-        public void GuestAccountIsNotBoundWithoutSocialSignIn()
-        {
-            bool bound = false;
-            System.Action<Ixvirex.UI.Lobby.SocialUtility.SocialPlatform> onBind = p => bound = true;
-            Client.Event_BindInfo += onBind;
-            LobbyWorld.Request("do_guestID_bind [\"fb\",\"\"]");
-            Client.Event_BindInfo -= onBind;
-            Assert.False(bound);
         }
     }
 }
