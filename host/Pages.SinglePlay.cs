@@ -17,7 +17,8 @@ public static partial class Host
             Component chapters = pages[(int)LobbyPage.SinglePlayChapter];
             Component control = (Component)GetField(chapters, "m_ChapterScrollerControl"), detail = (Component)GetField(chapters, "m_DetailPanel");
             PlaceholderFill.FillArray((Component)GetField(control, "m_CellPrefab"), "m_Stars.m_Stars", 3);
-            // the stage detail follows the page's own list, its drops four a half, its medals three
+            // the stage detail follows the page's own list (the scene holds no second one), its drops four a half, its medals three
+            Object.DestroyImmediate(((Component)GetField(detail, "m_ChapterScrollerControl")).gameObject);
             SetField(detail, "m_ChapterScrollerControl", control);
             PlaceholderFill.FillArray(detail, "m_Unlock.ItemButtons", 4);
             PlaceholderFill.FillArray(detail, "m_Lock.ItemButtons", 4);

@@ -30,6 +30,7 @@ public static partial class Host
         SceneTable.Register("LobbyTutorial", LobbyTutorial);
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel)); // the pop-up the lobby's pages confirm through
         // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
         foreach (string map in Maps)
             SceneTable.Register(map, MapScene);
@@ -41,10 +42,11 @@ public static partial class Host
     {
         Prefab("Prefabs/GameLoadingPanelPVE", typeof(RectTransform), typeof(GameLoadingPanel_PVE));
         Prefab("Prefabs/GameLoadingPanelPVP", typeof(RectTransform), typeof(GameLoadingPanel_PVP));
-        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager), typeof(InteractionManager));
+        Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager), typeof(InteractionManager), typeof(SpawnManager));
         Prefab("Prefabs/CameraControlManager", typeof(CameraControlManager));
         Prefab("Prefabs/Status");
-        Prefab("Prefabs/PlayerPrefab", typeof(CharacterController), typeof(RoleController));
+        // the role's capsule stands on its feet
+        SceneTable.RegisterPrefab("Prefabs/PlayerPrefab", () => { GameObject role = new GameObject("PlayerPrefab", typeof(CharacterController), typeof(RoleController)); role.GetComponent<CharacterController>().center = Vector3.up; return role; });
         Prefab("Prefabs/RivalPrefab", typeof(CharacterController), typeof(RivalController));
         // bots of a single-player stage and the tutorial's monsters: the body with its controller, the behaviour tree's holder
         SceneTable.RegisterPrefab("Prefabs/PvE_BotPrefab", () =>
@@ -66,6 +68,7 @@ public static partial class Host
         // the monster bundle's models (art is not here: the scripts that find their parts)
         Prefab("monster_002_01", typeof(MonsterReferencePoints));
         Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
+        Prefab("SoundPlayUnit", typeof(AudioSource), typeof(SoundPlayUnit)); // the sound bundle's pooled player
         SceneTable.RegisterPrefab("Prefabs/Tutorials/GameTutorial", GameTutorial);
         Prefab(Ixvirex.UI.Lobby.Rename.NamedPanel.PREFAB_NAME, typeof(RectTransform), typeof(Ixvirex.UI.Lobby.Rename.NamedPanel));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
@@ -195,6 +198,11 @@ public static partial class Host
     private static void MapScene()
     {
         GameObject world = Scene("WorldRoot", typeof(WorldRoot), typeof(SpawnPointManager));
+        // the ground the map's art gives: a floor whose top is the points' level
+        GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+        ground.transform.SetParent(world.transform, false);
+        ground.GetComponent<BoxCollider>().center = Vector3.down;
+        ground.GetComponent<BoxCollider>().size = new Vector3(200, 2, 200);
         SpawnPointManager spawns = world.GetComponent<SpawnPointManager>();
         foreach (string team in new[] { "m_Team1List", "m_Team2List" })
         {

@@ -3,36 +3,33 @@ using Ixvirex.AI.Bots;
 using Ixvirex.Tests.Lobby;
 using UnityEngine;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>The bots that fill a single-player stage, through BotManager and their behaviour trees in the player loop.</summary>
-    public class BotTests : System.IDisposable
+    public class BotTests
     {
-        public void Dispose()
-        {
-            SinglePlayTests.Leave();
-        }
-
         [Fact]
         public void TheStagesFoeBotSpawnsAndItsTreeFollowsItsHealth()
         {
-            SinglePlayTests.Enter(60);
-            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
-            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
-            // the stage's foe group holds one bot that must appear: it takes the first foe seat
-            Assert.True(BotManager.IsAI(5));
-            Assert.Equal(new[] { 5 }, BotManager.Team2Datas.Select(b => b.RID));
-            var tree = GameObject.Find("bot_5").GetComponentInChildren<ParamAdapter>(true).BehaviorSource;
-            System.Func<float> treeHP = () => System.Convert.ToSingle(tree.GetVariable("CurrentHP").GetValue());
-            LobbyWorld.RunUntil(() => treeHP() == BotManager.BotDatas[5].HP);
-            float full = treeHP();
-            // the target is in the table and past its start-up protection
-            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
-            // a hit from the player takes a tenth of its health: the bot's tree reads it (in hundredths) on its next tick
-            CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true) / 10f);
-            LobbyWorld.RunUntil(() => treeHP() < full);
-            Assert.Equal(full - 10f, treeHP(), 3);
+            InLobby(p => { }, info =>
+            {
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                // the stage's foe group holds one bot that must appear: it takes the first foe seat
+                Assert.True(BotManager.IsAI(5));
+                Assert.Equal(new[] { 5 }, BotManager.Team2Datas.Select(b => b.RID));
+                var tree = GameObject.Find("bot_5").GetComponentInChildren<ParamAdapter>(true).BehaviorSource;
+                System.Func<float> treeHP = () => System.Convert.ToSingle(tree.GetVariable("CurrentHP").GetValue());
+                LobbyWorld.RunUntil(() => treeHP() == BotManager.BotDatas[5].HP);
+                float full = treeHP();
+                // the target is in the table and past its start-up protection
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
+                // a hit from the player takes a tenth of its health: the bot's tree reads it (in hundredths) on its next tick
+                CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true) / 10f);
+                LobbyWorld.RunUntil(() => treeHP() < full);
+                Assert.Equal(full - 10f, treeHP(), 3);
+            });
         }
     }
 }

@@ -2,16 +2,13 @@ using System.Linq;
 using Ixvirex.Tests.Lobby;
 using UnityEngine;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>Battle items in a single-player stage: bought on the spot from the HUD, used, and paid at the end; a quick respawn.</summary>
-    public class StageItemTests : System.IDisposable
+    public class StageItemTests
     {
-        public void Dispose()
-        {
-            SinglePlayTests.Leave();
-        }
 
         static object Field(object _o, string _name)
         {
@@ -19,57 +16,61 @@ namespace Ixvirex.Tests.Battle
         }
 
         /// <summary>The med packs (item 80025) in this player's record on the server.</summary>
-        static int MedPacks()
+        static int MedPacks(System.Text.Json.Nodes.JsonObject _me)
         {
-            return LobbyWorld.Me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == ItemManager.MED_PACK_ID).Sum(kv => (int)kv.Value["item_num"]);
+            return _me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == ItemManager.MED_PACK_ID).Sum(kv => (int)kv.Value["item_num"]);
         }
 
         [Fact]
         public void AMedPackBoughtInTheStageIsPaidUsedAndLeavesTheBackpackAtTheEnd()
         {
-            SinglePlayTests.Enter(60);
-            int diamonds = (int)LobbyWorld.Me["user"]["money"][0];
-            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
-            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
-            var hud = Object.FindObjectOfType<GameItemUI>();
-            var medButton = (UnityEngine.UI.Button)Field(Field(hud, "m_MedPackButton"), "mNormalButton");
-            // none carried in: the med pack button offers one for diamonds, and the purchase goes to the server
-            medButton.onClick.Invoke();
-            ((UnityEngine.UI.Button)Field(Field(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
-            LobbyWorld.RunUntil(() => ItemManager.Instance.MedKitNum == 1);
-            Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
-            Assert.Equal(diamonds - 10, (int)LobbyWorld.Me["user"]["money"][0]);
-            Assert.Equal(1, MedPacks());
-            // used at once; the stage's end reports it used up
-            medButton.onClick.Invoke();
-            Assert.Equal(0, ItemManager.Instance.MedKitNum);
-            ClientData.Instance.GameFinish = null;
-            StageTimer.TimeModel.Reset(0.1f);
-            LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
-            Assert.Equal(0, MedPacks());
+            System.Text.Json.Nodes.JsonObject me = null;
+            InLobby(p => me = p, info =>
+            {
+                int diamonds = (int)me["user"]["money"][0];
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                var hud = Object.FindObjectOfType<GameItemUI>();
+                var medButton = (UnityEngine.UI.Button)Field(Field(hud, "m_MedPackButton"), "mNormalButton");
+                // none carried in: the med pack button offers one for diamonds, and the purchase goes to the server
+                medButton.onClick.Invoke();
+                ((UnityEngine.UI.Button)Field(Field(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
+                LobbyWorld.RunUntil(() => ItemManager.Instance.MedKitNum == 1);
+                Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
+                Assert.Equal(diamonds - 10, (int)me["user"]["money"][0]);
+                Assert.Equal(1, MedPacks(me));
+                // used at once; the stage's end reports it used up
+                medButton.onClick.Invoke();
+                Assert.Equal(0, ItemManager.Instance.MedKitNum);
+                ClientData.Instance.GameFinish = null;
+                StageTimer.TimeModel.Reset(0.1f);
+                LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
+                Assert.Equal(0, MedPacks(me));
+            });
         }
 
         [Fact]
         public void AQuickRespawnInTheStageIsPaidInDiamondsAtTheEnd()
         {
-            SinglePlayTests.Enter(60);
-            int diamonds = (int)LobbyWorld.Me["user"]["money"][0];
-            Undead.StartCo(SinglePlayHelper.Create(SinglePlayTests.Stage()));
-            LobbyWorld.RunUntil(() => GameLogic.Instance != null && GameLogic.Instance.CurrentStep == GameLogic.Step.GameBegin, 40000);
-            int me = CharacterStatus.Instance.MinePlayerID;
-            // a direct hit of the whole health, past any protection, shield or revive the role may have at the start
-            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-            CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true), directDamage: true);
-            Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
-            // the reborn panel offers coming back at once for diamonds (no respawn item carried)
-            var reborn = Object.FindObjectOfType<WaitReborn>();
-            LobbyWorld.RunUntil(() => ((CanvasGroup)Field(reborn, "m_RootGroup")).interactable);
-            ((UnityEngine.UI.Button)Field(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
-            LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-            ClientData.Instance.GameFinish = null;
-            StageTimer.TimeModel.Reset(0.1f);
-            LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
-            Assert.Equal(diamonds - Data.Pay_Ui["立即復活"].總價, (int)LobbyWorld.Me["user"]["money"][0]);
+            System.Text.Json.Nodes.JsonObject record = null;
+            InLobby(p => record = p, info =>
+            {
+                int diamonds = (int)record["user"]["money"][0];
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                int me = CharacterStatus.Instance.MinePlayerID;
+                // a direct hit of the whole health, past any protection, shield or revive the role may have at the start
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
+                CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true), directDamage: true);
+                Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
+                // the reborn panel offers coming back at once for diamonds (no respawn item carried)
+                var reborn = Object.FindObjectOfType<WaitReborn>();
+                LobbyWorld.RunUntil(() => ((CanvasGroup)Field(reborn, "m_RootGroup")).interactable);
+                ((UnityEngine.UI.Button)Field(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
+                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
+                ClientData.Instance.GameFinish = null;
+                StageTimer.TimeModel.Reset(0.1f);
+                LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
+                Assert.Equal(diamonds - Data.Pay_Ui["立即復活"].總價, (int)record["user"]["money"][0]);
+            });
         }
     }
 }

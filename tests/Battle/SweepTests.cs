@@ -1,59 +1,48 @@
+using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Ixvirex.Tests.Lobby;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>Sweeping a stage cleared with every medal, from the sweep panel through the stand-in server.</summary>
-    public class SweepTests : System.IDisposable
+    /// <summary>Sweeping a stage cleared with every medal, from the chapter page's sweep panel through the stand-in server.</summary>
+    public class SweepTests
     {
-        public void Dispose()
-        {
-            SinglePlayTests.Leave();
-        }
-
-        /// <summary>The sweep tickets (item 80005) in this player's record on the server.</summary>
-        static int Tickets()
-        {
-            return LobbyWorld.Me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == "80005").Sum(kv => (int)kv.Value["item_num"]);
-        }
-
         [Fact]
-        public void ASweepSpendsEnergyATicketAndAnAttemptAndPaysTheStage()
+        public void ASweepSpendsEnergyATicketAndAnAttemptPaysTheStageAndShowsItsRewards()
         {
-            LobbyWorld.Enter();
-            if (LobbyModal.Instance == null) Object.DontDestroyOnLoad(SceneTable.Spawn("LobbyModal", typeof(LobbyModal)));
-            LobbyWorld.Server.Players.Change(LobbyWorld.Me, p =>
+            JsonObject me = null;
+            Func<int> tickets = () => me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == "80005").Sum(kv => (int)kv.Value["item_num"]);
+            InLobby(p =>
             {
-                p["stage"]["ace"]["1"]["1"]["medal"] = 7;
-                p["backpack"]["t1"] = new System.Text.Json.Nodes.JsonObject { ["item_type"] = new System.Text.Json.Nodes.JsonArray(2, 50), ["item_id"] = "80005", ["item_num"] = 2, ["ctime"] = 0, ["left_type"] = 0, ["left_time"] = 0 };
-                return 0;
+                me = p;
+                SinglePlayTests.SetStage(p, 7, 99);
+                p["backpack"]["t1"] = new JsonObject { ["item_type"] = new JsonArray(2, 50), ["item_id"] = "80005", ["item_num"] = 2, ["ctime"] = 0, ["left_type"] = 0, ["left_time"] = 0 };
+            }, info =>
+            {
+                int before = tickets();
+                ClientData.Instance.GameSweep = null;
+                // the detail's sweep button opens the sweep panel; its one-run button plays the sweeping and asks the server
+                SinglePlayTests.DetailButton(SinglePlayTests.ToChapter(), "掃蕩").onClick.Invoke();
+                var panel = UnityEngine.Object.FindObjectOfType<SweepPanel>();
+                Frames(() => Field<CanvasGroup>(panel, "m_CanvasGroup").interactable);
+                SinglePlayTests.Part<Button>(Field<object>(panel, "m_Buttons"), "Once").onClick.Invoke();
+                LobbyWorld.RunUntil(() => ClientData.Instance.GameSweep != null, 20000);
+                Assert.True(ClientData.Instance.GameSweep.IsSucceed);
+                // the run's reward row shows the stage's experience and gold
+                Component rewards = Field<Component>(panel, "m_RewardUI"), row = null;
+                LobbyWorld.RunUntil(() => (row = rewards.GetComponentsInChildren(Field<Component>(rewards, "m_RewardSetSample").GetType()).FirstOrDefault()) != null);
+                object texts = Field<object>(row, "m_Texts");
+                Assert.Equal("20", SinglePlayTests.Part<Text>(texts, "Exp").text);
+                Assert.Equal("100", SinglePlayTests.Part<Text>(texts, "Money").text);
+                Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
+                Assert.Equal(98, ClientData.Instance.Stages.GetStageData(SinglePlayTests.Stage()).Times);
+                Assert.Equal(before - 1 + ClientData.Instance.GameSweep.drop.Where(d => d.item_id == "80005").Sum(d => d.item_num), tickets());
             });
-            int tickets = Tickets();
-            var stage = Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1);
-            LobbyWorld.Request("get_player_initial_data");
-            LobbyWorld.RunUntil(() => ClientData.Instance.Stages.GetStageData(stage).Medal == 7);
-            // the sweep panel belongs to the lobby's chapter page
-            Host.Setup();
-            Application.LoadLevel("Lobby2");
-            LobbyWorld.RunUntil(() => Ixvirex.Lobby.Instance != null);
-            ClientData.Instance.GameSweep = null;
-            var panel = SceneTable.Spawn("SweepPanel", typeof(SweepPanel)).GetComponent<SweepPanel>();
-            panel.Show(stage);
-            object buttons = panel.GetType().GetField("m_Buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-            ((UnityEngine.UI.Button)buttons.GetType().GetField("Once").GetValue(buttons)).onClick.Invoke();
-            // the sweeping animation (art, not here) plays to its end
-            System.Type sweepingType = typeof(SweepPanel).Assembly.GetType("Ixvirex.LobbyUI.SweepingUI");
-            var sweeping = panel.GetComponentInChildren(sweepingType, true);
-            var ani = (UnityEngine.UI.UltraAnim)sweepingType.GetField("m_SweepingAni", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sweeping);
-            LobbyWorld.RunUntil(() => { ani.OnEnd.Invoke(ani, "play"); return ClientData.Instance.GameSweep != null; }, 20000);
-
-            Assert.True(ClientData.Instance.GameSweep.IsSucceed);
-            Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
-            Assert.Equal(98, ClientData.Instance.Stages.GetStageData(stage).Times);
-            Assert.Equal(tickets - 1 + ClientData.Instance.GameSweep.drop.Where(d => d.item_id == "80005").Sum(d => d.item_num), Tickets());
-            Object.Destroy(panel.gameObject);
         }
     }
 }

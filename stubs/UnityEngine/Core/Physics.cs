@@ -1,6 +1,6 @@
 // Stand-in for the engine's physics (engine not available): colliders, rigidbodies and the CharacterController hold their
 // values; queries answer "nothing hit" (Raycast/Linecast/SphereCast false, OverlapSphere empty). A CharacterController
-// moves its transform by the motion asked (no obstacles).
+// moves its transform by the motion asked; its foot stops on the top of a solid box collider it comes down on (the ground).
 using System;
 
 namespace UnityEngine
@@ -128,11 +128,23 @@ namespace UnityEngine
         public CollisionFlags collisionFlags { get; private set; }
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-            isGrounded = false;
+            Vector3 from = transform.position, to = from + motion;
+            float foot = center.y - height / 2f;
             collisionFlags = CollisionFlags.None;
-            return CollisionFlags.None;
+            foreach (BoxCollider box in FindObjectsOfType<BoxCollider>())
+            {
+                Bounds b = box.bounds;
+                if (!box.enabled || box.isTrigger || to.x < b.min.x || to.x > b.max.x || to.z < b.min.z || to.z > b.max.z) continue;
+                if (to.y + foot < b.max.y && from.y + foot >= b.max.y - stepOffset)
+                {
+                    to.y = b.max.y - foot;
+                    collisionFlags = CollisionFlags.Below;
+                }
+            }
+            transform.position = to;
+            velocity = Time.deltaTime > 0f ? (to - from) / Time.deltaTime : Vector3.zero;
+            isGrounded = collisionFlags == CollisionFlags.Below;
+            return collisionFlags;
         }
         public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return false; }
     }
