@@ -39,4 +39,29 @@ public static partial class Host
             SetField(GetField(GetField(rewards, "m_SweepingSample"), "m_SweepingAni"), "m_UltraAnimFile", clip);
         });
     }
+
+    /// <summary>The battle HUD's control layout (CustomizeGameUI) over a 1920x1080 screen: the buttons it places at the
+    /// points the player saved (the fire, dodge, three skill places, med pack, item, voice and emote buttons).</summary>
+    private static void ControlsLayout(GameObject ui)
+    {
+        GameObject root = new GameObject("CustomizeGameUI", typeof(RectTransform), typeof(Ixvirex.Game.CustomizeGameUI));
+        root.transform.SetParent(ui.transform, false);
+        ((RectTransform)root.transform).sizeDelta = new Vector2(1920, 1080);
+        Component layout = root.GetComponent<Ixvirex.Game.CustomizeGameUI>(), manager = ui.GetComponent<UIManager>(), items = ui.GetComponentInChildren<GameItemUI>(true);
+        System.Func<object, Transform> place = o =>
+        {
+            if (o != null) return ((Component)o).transform;
+            GameObject button = new GameObject("Button", typeof(RectTransform));
+            button.transform.SetParent(root.transform, false);
+            return button.transform;
+        };
+        SetField(layout, "m_RootRectTrans", root.transform);
+        SetField(layout, "m_SkillButtons", ((System.Collections.Generic.List<RectTransform>)GetField(ui.GetComponentInChildren<GameSkillUI>(true), "m_SkillButtonPos")).GetRange(0, 3).ToArray());
+        SetField(layout, "m_AttackButton", place(GetField(manager, "m_AttackButton")));
+        SetField(layout, "m_DodgeButton", place(GetField(manager, "m_ActionButton")));
+        SetField(layout, "m_MedKitButton", place(GetField(items, "m_MedPackButton")));
+        SetField(layout, "m_ItemButton", place(GetField(items, "m_ItemUseButton")));
+        SetField(layout, "m_VoiceButton", place(null));
+        SetField(layout, "m_EmotionButton", place(GetField(ui.GetComponentInChildren<GameEmoUI>(true), "m_EmotionSelectButton")));
+    }
 }

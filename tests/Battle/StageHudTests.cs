@@ -1,0 +1,37 @@
+using Ixvirex.Game;
+using Ixvirex.Tests.Lobby;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
+
+namespace Ixvirex.Tests.Battle
+{
+    /// <summary>A single-player stage played through the HUD's own controls, laid out as the player saved them.</summary>
+    public class StageHudTests
+    {
+        [Fact]
+        public void TheSavedLayoutPlacesTheFireButtonWhichShootsAndTheReloadButtonRefillsTheGun()
+        {
+            InLobby(p => { }, info =>
+            {
+                // the player's layout puts the fire button at a quarter of the screen's width, half its height
+                CustomizeGameUIModel.SaveRelativePoint(CustomizeGameUIModel.ElementType.AttackButton, new Vector2(0.25f, 0.5f));
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                CustomButton fire = UIManager.Instance.AttackButton;
+                Assert.Equal(new Vector2(1920 * 0.25f - 960, 0), ((RectTransform)fire.transform).anchoredPosition);
+                // held down, the fire button shoots; the reload button fills the gun again
+                var gun = (Gun_Base)AttackManager.Instance.Weapon;
+                int full = gun.RemainBullet;
+                var press = new PointerEventData(EventSystem.current);
+                ExecuteEvents.Execute(fire.gameObject, press, ExecuteEvents.pointerDownHandler);
+                LobbyWorld.RunUntil(() => gun.RemainBullet < full, 5000);
+                ExecuteEvents.Execute(fire.gameObject, press, ExecuteEvents.pointerUpHandler);
+                UIManager.Instance.ReloadButton.onClick.Invoke();
+                Assert.True(gun.IsReloading);
+                LobbyWorld.RunUntil(() => !gun.IsReloading, 10000);
+                Assert.Equal(full, gun.RemainBullet);
+            });
+        }
+    }
+}
