@@ -33,5 +33,24 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(full, gun.RemainBullet);
             });
         }
+
+        [Fact]
+        public void TheSkillsButtonUsesItsSkill()
+        {
+            InLobby(p => { }, info =>
+            {
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                // the role's learnt skill (one used on a tap) has its button in the HUD: a tap uses the skill
+                var skill = System.Linq.Enumerable.First(MonoSingletonBase<SkillManager>.Instance.SkillUIDict);
+                Assert.Equal(SkillData.TriggerType.FixedButton, skill.Key.SData.ActionType);
+                Assert.True(skill.Value.gameObject.activeInHierarchy);
+                int used = 0;
+                System.Action<SkillType> onUse = t => used++;
+                SkillManager.Event_MeUseSkill += onUse;
+                ExecuteEvents.Execute(skill.Value.UIButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                LobbyWorld.RunUntil(() => used > 0, 5000);
+                SkillManager.Event_MeUseSkill -= onUse;
+            });
+        }
     }
 }
