@@ -41,8 +41,8 @@ public static partial class Host
     }
 
     /// <summary>The battle HUD's control layout (CustomizeGameUI) over a 1920x1080 screen: the buttons it places at the
-    /// points the player saved (the fire, dodge, three skill places, med pack, item, voice and emote buttons); the skill
-    /// button templates' buttons of their kind.</summary>
+    /// points the player saved (the fire, dodge, three skill places, med pack, item, voice and emote buttons); the touch
+    /// input and its move stick; the skill button templates' buttons of their kind.</summary>
     private static void ControlsLayout(GameObject ui)
     {
         GameObject root = new GameObject("CustomizeGameUI", typeof(RectTransform), typeof(Ixvirex.Game.CustomizeGameUI));
@@ -64,6 +64,9 @@ public static partial class Host
         SetField(layout, "m_ItemButton", place(GetField(items, "m_ItemUseButton")));
         SetField(layout, "m_VoiceButton", place(null));
         SetField(layout, "m_EmotionButton", place(GetField(ui.GetComponentInChildren<GameEmoUI>(true), "m_EmotionSelectButton")));
+        // the touch input the move stick steers by, and the stick it shows
+        ui.AddComponent<InputManager>();
+        Child(ui, "JoyStick", typeof(JoyStick));
         // the skill buttons' templates hold the button of their kind: a tap uses a fixed skill, a release a held one
         foreach (var kind in new[] { ("m_FixedButton", typeof(Ixvirex.UI.Game.SkillButton_Fixed)), ("m_PassiveButton", typeof(Ixvirex.UI.Game.SkillButton_AttackHold)) })
         {

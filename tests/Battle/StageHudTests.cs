@@ -52,5 +52,32 @@ namespace Ixvirex.Tests.Battle
                 SkillManager.Event_MeUseSkill -= onUse;
             });
         }
+    
+        [Fact]
+        public void AFingerOnTheMoveStickWalksTheRoleOverTheGround()
+        {
+            InLobby(p => { }, info =>
+            {
+                SinglePlayTests.Play(SinglePlayTests.ToChapter());
+                Transform role = CharacterStatus.Instance.GetLocalPlayer().transform;
+                Vector3 from = role.position;
+                // a finger on the screen's left half, pushed up: the role walks on the map's ground
+                try
+                {
+                    foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Moved })
+                    {
+                        Input.Touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(200, phase == TouchPhase.Began ? 200 : 300) } };
+                        PlayerLoopDriver.Frame(Host.FrameTime);
+                    }
+                    Input.Touches[0].phase = TouchPhase.Stationary;
+                    LobbyWorld.RunUntil(() => Vector3.Distance(from, role.position) > 1, 5000);
+                }
+                finally
+                {
+                    Input.Touches = new Touch[0];
+                }
+                Assert.Equal(from.y, role.position.y, 3);
+            });
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input, Touch, KeyCode, LocationService, Microphone, Handheld, Ping (engine and device not
-// available). Plain: no touches, no keys, no buttons; location is disabled; no microphones; a Ping never answers.
+// available). Plain: no keys, no buttons; the touches are those put on the screen (Touches, none unless a host or test
+// puts some there); location is disabled; no microphones; a Ping never answers.
 using System;
 
 namespace UnityEngine
@@ -66,8 +67,10 @@ namespace UnityEngine
         public static bool anyKey { get { return false; } }
         public static bool anyKeyDown { get { return false; } }
         public static string inputString { get { return ""; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        /// <summary>The fingers on the screen this frame, as the device's screen reports them.</summary>
+        public static Touch[] Touches = new Touch[0];
+        public static int touchCount { get { return Touches.Length; } }
+        public static Touch[] touches { get { return (Touch[])Touches.Clone(); } }
         public static bool touchSupported { get { return false; } }
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
@@ -75,7 +78,7 @@ namespace UnityEngine
         public static IMECompositionMode imeCompositionMode { get; set; }
         public static string compositionString { get { return ""; } }
         public static Vector2 compositionCursorPos { get; set; }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        public static Touch GetTouch(int index) { if (index < 0 || index >= Touches.Length) throw new ArgumentException("Index out of bounds."); return Touches[index]; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
