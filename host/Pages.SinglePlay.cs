@@ -43,7 +43,7 @@ public static partial class Host
     /// <summary>The battle HUD's control layout (CustomizeGameUI) over a 1920x1080 screen: the buttons it places at the
     /// points the player saved (the fire, dodge, three skill places, med pack, item, voice and emote buttons); the touch
     /// input and its move stick; the skill button templates' buttons of their kind.</summary>
-    private static void ControlsLayout(GameObject ui)
+    private static void HudControls(GameObject ui)
     {
         GameObject root = new GameObject("CustomizeGameUI", typeof(RectTransform), typeof(Ixvirex.Game.CustomizeGameUI));
         root.transform.SetParent(ui.transform, false);

@@ -100,7 +100,7 @@ public static partial class Host
             foreach (string button in new[] { "m_BuyButton", "m_CancelButton" })
                 new GameObject("Text", typeof(RectTransform), typeof(UnityEngine.UI.Text)).transform.SetParent(((Component)GetField(buyBox, button)).transform, false);
             BattleUIParts(ui);
-            ControlsLayout(ui);
+            HudControls(ui);
             return ui;
         });
         BattleUIPrefabs();
