@@ -50,14 +50,6 @@ public static partial class Host
         });
     }
 
-    /// <summary>The battle HUD's layout script on its screen: it puts the skill buttons' places where the saved layout has them.</summary>
-    private static void BattleLayout(GameObject ui, System.Collections.Generic.List<RectTransform> skillPlaces)
-    {
-        var layout = Child(ui, "CustomizeGameUI", typeof(Ixvirex.Game.CustomizeGameUI));
-        ((RectTransform)GetField(layout, "m_RootRectTrans")).sizeDelta = new Vector2(1280, 720);
-        SetField(layout, "m_SkillButtons", skillPlaces.GetRange(0, 3).ToArray());
-    }
-
     /// <summary>The settings screen that the game settings page and the battle's menu
     /// load, and the debug window (its switch button, its window and its pages: the function list first, a button of it
     /// for each other page).</summary>

@@ -34,9 +34,8 @@ namespace Ixvirex.Tests.Battle
             // the tutorial's steps: its opening dialogue, the move tip (the role moves), the second dialogue, the naming
             // panel (the first name of the server's random list, confirmed twice), the closing dialogue
             Skip(TutorialStep.Game_Dialogue_1);
-            Transform role = CharacterStatus.Instance.GetPlayerObj(CharacterStatus.Instance.MinePlayerID).transform;
-            role.position += new Vector3(0, 0, 2);
-            LobbyWorld.RunUntil(() => Step() == TutorialStep.Game_Dialogue_2);
+            LobbyWorld.RunUntil(() => Step() == TutorialStep.Game_Move_Tip);
+            StageHudTests.Walk(() => Step() == TutorialStep.Game_Dialogue_2);
             Skip(TutorialStep.Game_Dialogue_2);
             Ixvirex.UI.Lobby.Rename.NamedPanel naming = null;
             LobbyWorld.RunUntil(() => (naming = Object.FindObjectOfType<Ixvirex.UI.Lobby.Rename.NamedPanel>()) != null);
