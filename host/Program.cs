@@ -220,6 +220,8 @@ public static partial class Host
     {
         GameObject go = new GameObject(typeof(T).Name + id);
         go.transform.SetParent(world.transform, false);
+        // a base's model (its first child) with the animator its broken state plays on
+        if (typeof(T) == typeof(BasePoint)) new GameObject("Model", typeof(Animator)).transform.SetParent(go.transform, false);
         T point = go.AddComponent<T>();
         PlaceholderFill.Fill(point);
         typeof(ModePoint).GetField("m_ID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(point, id);

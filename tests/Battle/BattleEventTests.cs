@@ -3,34 +3,19 @@ using Ixvirex.Tests.Lobby;
 using Ixvirex.Tutorials;
 using UnityEngine;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
     /// <summary>The server's battle events from its room state, applied by the mode's logic: this player against a second one (its own connection).</summary>
-    public class BattleEventTests : System.IDisposable
+    public class BattleEventTests
     {
-        public BattleEventTests()
-        {
-            SinglePlayTests.EnterWithHost();
-            ClientData.Instance.Final = null;
-        }
-
-        public void Dispose()
-        {
-            SinglePlayTests.Leave();
-        }
-
-        /// <summary>This player's room and the peer's are matched against each other; both load and the battle begins. The peer's rid.</summary>
+        /// <summary>This player's room from the lobby's pages and the peer's are matched against each other; both load and
+        /// the battle begins. The peer's rid.</summary>
         internal static int Fight(GameMode _mode, Peer _peer)
         {
-            RoleData role = ClientData.Instance.Roles["ace"];
-            var create = new CTeamCreate { mode = (int)_mode, weapon = role.Gun, role = role.Name, skin = role.Skin, friend = string.Empty, nteam = 2, team_size = 4, region = 1, map = "mp_1002" };
-            SocketRequestFactory.Create(SocketReqMode.Default, "team_create " + JsonTools.ToJson(create)).Send();
-            LobbyWorld.RunUntil(() => TeamInfo.Instance.IsTeamCreated);
-            bool waiting = false;
-            ClientData.Instance.WaitCommand("waiting_start").Event_OnDone += (c, v) => waiting = true;
-            CreateGameHelper.Battle();
-            LobbyWorld.RunUntil(() => waiting);
+            MultiPlayTests.Room(_mode);
+            MultiPlayTests.Start();
             // the peer's room of the same mode, all ready: the waiting room is its opponent
             string pick = "\"role\":\"ace\",\"skin\":\"001\",\"weapon\":\"" + (string)_peer.Record["roles"]["ace"]["gun"] + "\"";
             _peer.Send("team_create {\"mode\":" + (int)_mode + "," + pick + ",\"nteam\":2,\"team_size\":4,\"region\":1,\"map\":\"mp_1002\"}");
@@ -76,47 +61,53 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void AssaultHitsTakeHpAKillScoresAndTheVictimComesBackTheScoresDecideTheFinal()
         {
-            using (var peer = new Peer("Jay4"))
+            InLobby(p => { }, info =>
             {
-                int foe = Fight(GameMode.Assault, peer);
-                int me = ClientData.Instance.GameRoom.Rid;
-                LobbyWorld.RunUntil(() => Hp(foe) == 1000);
-                Shoot(foe);
-                // the kill: the victim is down, the shooter's record and its team's score count it
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.DIED);
-                LobbyWorld.RunUntil(() => ClientData.Instance.GameKD.ContainsKey(me) && ClientData.Instance.GameKD[me].Kill == 1);
-                Assert.Equal(1, ClientData.Instance.GameKD[foe].Die);
-                Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
-                Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
-                // a dead fighter takes no more hits; after the wait it is back with full hp
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
-                Assert.Equal(1000, Hp(foe));
-                // the time runs out: the side ahead wins
-                Ixvirex.Networking.NetworkManager.Instance.WriteSocket("gameTime {\"patch\":-9999999}");
-                LobbyWorld.RunUntil(() => ClientData.Instance.Final != null, 10000);
-                int myTeam = ClientData.Instance.GameRoom.RoleInfo[me].Team;
-                Assert.Equal(1, ClientData.Instance.Final.teamResult.Single(t => t.team == myTeam).result);
-                Assert.Equal(-1, ClientData.Instance.Final.teamResult.Single(t => t.team != myTeam).result);
-                Assert.Equal(1, ClientData.Instance.Final.personal.data.Single(p => p.who == me).kills);
-            }
+                using (var peer = new Peer("Jay4"))
+                {
+                    int foe = Fight(GameMode.Assault, peer);
+                    int me = ClientData.Instance.GameRoom.Rid;
+                    LobbyWorld.RunUntil(() => Hp(foe) == 1000);
+                    Shoot(foe);
+                    // the kill: the victim is down, the shooter's record and its team's score count it
+                    LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.DIED);
+                    LobbyWorld.RunUntil(() => ClientData.Instance.GameKD.ContainsKey(me) && ClientData.Instance.GameKD[me].Kill == 1);
+                    Assert.Equal(1, ClientData.Instance.GameKD[foe].Die);
+                    Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
+                    Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
+                    // a dead fighter takes no more hits; after the wait it is back with full hp
+                    LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
+                    Assert.Equal(1000, Hp(foe));
+                    // the time runs out: the side ahead wins
+                    Ixvirex.Networking.NetworkManager.Instance.WriteSocket("gameTime {\"patch\":-9999999}");
+                    LobbyWorld.RunUntil(() => ClientData.Instance.Final != null, 10000);
+                    int myTeam = ClientData.Instance.GameRoom.RoleInfo[me].Team;
+                    Assert.Equal(1, ClientData.Instance.Final.teamResult.Single(t => t.team == myTeam).result);
+                    Assert.Equal(-1, ClientData.Instance.Final.teamResult.Single(t => t.team != myTeam).result);
+                    Assert.Equal(1, ClientData.Instance.Final.personal.data.Single(p => p.who == me).kills);
+                }
+            });
         }
 
         [Fact]
         public void ADeathMatchRoundEndsWhenASideHasNobodyLeftAndEveryoneComesBack()
         {
-            using (var peer = new Peer("Rook5"))
+            InLobby(p => { }, info =>
             {
-                int foe = Fight(GameMode.DeathMatch, peer);
-                var mode = Object.FindObjectOfType<DeathMatchMode>();
-                Shoot(foe);
-                // the peer's side has nobody left: the round is this side's (changeRound), which the mode plays out
-                LobbyWorld.RunUntil(() => typeof(DeathMatchMode).GetField("mChangeRoundCo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mode) != null);
-                LobbyWorld.RunUntil(() => UIManager.Instance.ScoreUI.MyTeamScore == 1);
-                Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
-                // the next round: everyone back
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
-                Assert.Equal(1000, Hp(foe));
-            }
+                using (var peer = new Peer("Rook5"))
+                {
+                    int foe = Fight(GameMode.DeathMatch, peer);
+                    var mode = Object.FindObjectOfType<DeathMatchMode>();
+                    Shoot(foe);
+                    // the peer's side has nobody left: the round is this side's (changeRound), which the mode plays out
+                    LobbyWorld.RunUntil(() => typeof(DeathMatchMode).GetField("mChangeRoundCo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mode) != null);
+                    LobbyWorld.RunUntil(() => UIManager.Instance.ScoreUI.MyTeamScore == 1);
+                    Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
+                    // the next round: everyone back
+                    LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
+                    Assert.Equal(1000, Hp(foe));
+                }
+            });
         }
 
         [Fact]
@@ -124,43 +115,49 @@ namespace Ixvirex.Tests.Battle
         {
             // the start's audio manager, which the emote face's sound plays through
             if (!AudioMixerManager.IsExists) AudioMixerManager.Init();
-            using (var peer = new Peer("Moth6"))
+            InLobby(p => { }, info =>
             {
-                Fight(GameMode.Assault, peer);
-                int me = ClientData.Instance.GameRoom.Rid;
-                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-                // the channel buttons ask the server; the channel changes once it answers
-                GameChatUI chat = UIManager.Instance.ChatUI;
-                typeof(GameChatUI).GetMethod("SendNewChannel", flags).Invoke(chat, new object[] { GameChatUI.emChatChannel.AllPlayers });
-                LobbyWorld.RunUntil(() => (GameChatUI.emChatChannel)typeof(GameChatUI).GetField("mCurrentChannel", flags).GetValue(chat) == GameChatUI.emChatChannel.AllPlayers);
-                // an emote from the menu goes to every fighter of the room
-                GameEmoUI emo = UIManager.Instance.EmoUI;
-                typeof(GameEmoUI).GetField("mSelectEmotion", flags).SetValue(emo, (EmotionType)1);
-                typeof(GameEmoUI).GetMethod("SendEmotion", flags).Invoke(emo, null);
-                byte[] frame = peer.WaitRpc("RPC_EmotionFace");
-                int args = 14 + "RPC_EmotionFace".Length;
-                Assert.Equal(me, System.BitConverter.ToInt32(frame, args));
-                Assert.Equal(1, System.BitConverter.ToInt32(frame, args + 4));
-            }
+                using (var peer = new Peer("Moth6"))
+                {
+                    Fight(GameMode.Assault, peer);
+                    int me = ClientData.Instance.GameRoom.Rid;
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    // the channel buttons ask the server; the channel changes once it answers
+                    GameChatUI chat = UIManager.Instance.ChatUI;
+                    typeof(GameChatUI).GetMethod("SendNewChannel", flags).Invoke(chat, new object[] { GameChatUI.emChatChannel.AllPlayers });
+                    LobbyWorld.RunUntil(() => (GameChatUI.emChatChannel)typeof(GameChatUI).GetField("mCurrentChannel", flags).GetValue(chat) == GameChatUI.emChatChannel.AllPlayers);
+                    // an emote from the menu goes to every fighter of the room
+                    GameEmoUI emo = UIManager.Instance.EmoUI;
+                    typeof(GameEmoUI).GetField("mSelectEmotion", flags).SetValue(emo, (EmotionType)1);
+                    typeof(GameEmoUI).GetMethod("SendEmotion", flags).Invoke(emo, null);
+                    byte[] frame = peer.WaitRpc("RPC_EmotionFace");
+                    int args = 14 + "RPC_EmotionFace".Length;
+                    Assert.Equal(me, System.BitConverter.ToInt32(frame, args));
+                    Assert.Equal(1, System.BitConverter.ToInt32(frame, args + 4));
+                }
+            });
         }
 
         [Fact]
         public void TheModesPointsAreTheServersOccupyHoldsItsPointAndDeathMatchBothBases()
         {
-            using (var peer = new Peer("Hare7"))
+            InLobby(p => { }, info =>
             {
-                Fight(GameMode.Occupy, peer);
-                LobbyWorld.RunUntil(() => OccupyPointManager.Instance.GetNowPoint() != null && OccupyPointManager.Instance.GetNowPoint().Inited);
-                Assert.Equal(1, OccupyPointManager.Instance.GetNowPoint().ID);
-            }
-            SinglePlayTests.Leave();
-            LobbyWorld.Enter();
-            Host.Setup();
-            using (var peer = new Peer("Crow8"))
+                using (var peer = new Peer("Hare7"))
+                {
+                    Fight(GameMode.Occupy, peer);
+                    LobbyWorld.RunUntil(() => OccupyPointManager.Instance.GetNowPoint() != null && OccupyPointManager.Instance.GetNowPoint().Inited);
+                    Assert.Equal(1, OccupyPointManager.Instance.GetNowPoint().ID);
+                }
+            });
+            InLobby(p => { }, info =>
             {
-                Fight(GameMode.DeathMatch, peer);
-                LobbyWorld.RunUntil(() => BasePointManager.Instance.GetPoint(1).Inited && BasePointManager.Instance.GetPoint(2).Inited);
-            }
+                using (var peer = new Peer("Crow8"))
+                {
+                    Fight(GameMode.DeathMatch, peer);
+                    LobbyWorld.RunUntil(() => BasePointManager.Instance.GetPoint(1).Inited && BasePointManager.Instance.GetPoint(2).Inited);
+                }
+            });
         }
     }
 }
