@@ -30,6 +30,8 @@ public static partial class Host
             // the room's role cells and the invite page's rows, and the invite page's tabs in their group
             Component room = pages[(int)LobbyPage.GameSelectRole], invite = pages[(int)LobbyPage.MembersInvite];
             SetField(room, "m_MemberCellPrefab", CellPrefab(typeof(MemberCell)));
+            // the role list's view, four cells high
+            ((RectTransform)((Component)GetField(room, "m_EnhancedScroller")).transform).sizeDelta = new Vector2(1152, 1152);
             SetField(GetField(room, "m_RoleSkill"), "m_SkillCellPrefab", CellPrefab(typeof(MultiPlayRoleSkillCell)));
             SetField(invite, "m_CellPrefab", CellPrefab(typeof(MembersInviteCell)));
             foreach (string tab in new[] { "m_AllianceToggle", "m_NearbyFriendsToggle", "m_SnsToggle" })

@@ -30,6 +30,7 @@ public static partial class Host
         SceneTable.Register("LobbyTutorial", LobbyTutorial);
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel)); // the pop-up the error handler and the pages show
         // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
         foreach (string map in Maps)
             SceneTable.Register(map, MapScene);

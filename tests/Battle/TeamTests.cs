@@ -1,57 +1,33 @@
-using System.Linq;
+using System.Text.Json.Nodes;
 using Ixvirex.Tests.Lobby;
-using Ixvirex.Tutorials;
+using Ixvirex.UI.Lobby;
 using Ixvirex.UI.Lobby.Battle;
+using Ixvirex.UI.Lobby.Members.Invite;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>A PvP team with a second player (its own connection): invites, the join-team link, kick and leave, the custom room, cancelling matchmaking.</summary>
-    public class TeamTests : System.IDisposable
+    /// <summary>A PvP room's page with a second player (its own connection): the invite page, the kick, the join-team link,
+    /// the call to the lobby, the custom room's map and sides, cancelling the wait for a match.</summary>
+    public class TeamTests
     {
-        // the room as the client last heard it (team_info; null once left)
-        STeamInfo mTeam;
-
-        public TeamTests()
+        static void Back()
         {
-            SinglePlayTests.EnterWithHost();
-            TeamInfo.Instance.Clear();
-            ClientData.Instance.Socket_TeamInfo += OnTeamInfo;
+            Field<Button>(Ixvirex.Lobby.Instance, "m_BackButton").onClick.Invoke();
         }
 
-        public void Dispose()
+        static CustomGameRoomMain CustomRoom()
         {
-            ClientData.Instance.Socket_TeamInfo -= OnTeamInfo;
-            SinglePlayTests.Leave();
+            return Object.FindObjectOfType<CustomGameRoomMain>();
         }
 
-        void OnTeamInfo(STeamInfo _info)
+        /// <summary>A place of the room's first side (its button).</summary>
+        static Button Place(int _i)
         {
-            mTeam = _info;
-        }
-
-        int Members { get { return mTeam == null ? 0 : mTeam.members.Length; } }
-
-        const System.Reflection.BindingFlags ANY = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
-
-        static object Call(object _o, string _method, params object[] _args)
-        {
-            return _o.GetType().GetMethod(_method, ANY).Invoke(_o, _args);
-        }
-
-        static object Field(object _o, string _name)
-        {
-            return _o.GetType().GetField(_name, ANY).GetValue(_o);
-        }
-
-        /// <summary>A room of this mode made as the mode's page asks for it, this player its host.</summary>
-        void CreateRoom(GameMode _mode, int _region = 1)
-        {
-            RoleData role = ClientData.Instance.Roles["ace"];
-            var create = new CTeamCreate { mode = (int)_mode, weapon = role.Gun, role = role.Name, skin = role.Skin, friend = string.Empty, nteam = 2, team_size = 4, region = _region, map = "mp_1002" };
-            SocketRequestFactory.Create(SocketReqMode.Default, "team_create " + JsonTools.ToJson(create)).Send();
-            LobbyWorld.RunUntil(() => TeamInfo.Instance.IsTeamCreated && Members == 1);
+            return Field<Button>(Field<CustomGameRoomMember[]>(CustomRoom(), "m_Team1")[_i], "m_Button");
         }
 
         /// <summary>The peer's own room, as its client would ask for it.</summary>
@@ -62,150 +38,184 @@ namespace Ixvirex.Tests.Battle
             _peer.Wait("team_create");
         }
 
-        [Fact]
-        public void AnInvitedPlayerJoinsTheRoomAndTheHostKicksThemOut()
+        static string Pick(Peer _peer)
         {
-            using (var peer = new Peer("Kite1"))
-            {
-                CreateRoom(GameMode.Assault);
-                // the invite page's row button: the peer gets the invite and joins with its own role
-                var invitePage = SceneTable.Spawn("MembersInvitePanel", typeof(Ixvirex.UI.Lobby.Members.Invite.MembersInvitePanel)).GetComponent<Ixvirex.UI.Lobby.Members.Invite.MembersInvitePanel>();
-                Call(invitePage, "SendMemberInvite", peer.Fuid);
-                string team = (string)peer.Wait("team_invite")["team_id"];
-                string gun = (string)peer.Record["roles"]["ace"]["gun"];
-                peer.Send("team_join {\"team_id\":\"" + team + "\",\"role\":\"ace\",\"skin\":\"001\",\"weapon\":\"" + gun + "\"}");
-                LobbyWorld.RunUntil(() => Members == 2);
-                Assert.Equal(ClientData.Instance.UserData.fuid, mTeam.members[0].fuid);
-                Assert.Equal(peer.Fuid, mTeam.members[1].fuid);
-                // the room card's kick: the peer is told and the room is this player's alone again
-                var card = SceneTable.Spawn("CustomGameRoomMember", typeof(CustomGameRoomMember)).GetComponent<CustomGameRoomMember>();
-                Call(card, "Callback_Kick", peer.Fuid);
-                Assert.Equal(1, (int)peer.Wait("kicked_from_team")["result"]);
-                LobbyWorld.RunUntil(() => Members == 1);
-                Assert.True(TeamInfo.Instance.IsTeamCreated);
-                Object.Destroy(invitePage.gameObject);
-                Object.Destroy(card.gameObject);
-            }
+            return "\"role\":\"ace\",\"skin\":\"001\",\"weapon\":\"" + (string)_peer.Record["roles"]["ace"]["gun"] + "\"";
         }
 
         [Fact]
-        public void TheJoinTeamLinkBringsThePlayerIntoTheRoomAndLeavingTakesThemOut()
+        public void AFriendInvitedFromTheInvitePageJoinsAndTheHostKicksThemOut()
         {
-            // the start's audio manager, which the lobby plays its music through
-            if (!AudioMixerManager.IsExists) AudioMixerManager.Init();
-            Application.LoadLevel("Lobby2");
-            LobbyWorld.RunUntil(() => Ixvirex.Lobby.Instance != null);
-            using (var peer = new Peer("Wren2"))
+            InLobby(p => { }, info =>
             {
-                PeerRoom(peer);
-                peer.Send("get_team_invite_code");
-                string link = (string)peer.Wait("get_team_invite_code")["args"]["url"];
-                // the link reaches this device (the platform's message to Undead); the lobby joins by its code
-                LobbyWorld.RunUntil(() => Undead.Instance != null);
-                Undead.Instance.gameObject.SendMessage("ReceiveURIMessage", link);
-                LobbyWorld.RunUntil(() => TeamInfo.Instance.IsTeamCreated && Members == 2, 15000);
-                Assert.Equal(peer.Fuid, mTeam.members[0].fuid);
-                Assert.Equal(2, peer.Wait("team_info", i => i["members"].AsArray().Count == 2)["members"].AsArray().Count);
-                // leaving: the host's team is its own again
-                CreateGameHelper.LeaveBattle();
-                LobbyWorld.RunUntil(() => !TeamInfo.Instance.IsTeamCreated && mTeam == null);
-                var left = peer.Wait("team_info", i => i["members"].AsArray().Count == 1);
-                Assert.Equal(peer.Fuid, (string)left["members"][0]["fuid"]);
-                // a code no room has any more is refused
-                var joined = ClientData.Instance.WaitCommand("join_team_by_invite_code");
-                string reply = null;
-                joined.Event_OnDone += (c, v) => reply = v;
-                peer.Send("team_leave");
-                peer.Wait("team_leave");
-                Undead.Instance.gameObject.SendMessage("ReceiveURIMessage", link);
-                LobbyWorld.RunUntil(() => reply != null);
-                Assert.Contains("\"result\":0", reply);
-                Assert.False(TeamInfo.Instance.IsTeamCreated);
-            }
+                using (var peer = new Peer("Kite1"))
+                {
+                    Server.Players.Change(MultiPlayTests.Me(), p => p["relations"] = new JsonObject { [peer.Fuid] = 2 });
+                    MultiPlayTests.Room(GameMode.Assault);
+                    // the room's empty place opens the invite page; its friends' list has the peer online
+                    Place(1).onClick.Invoke();
+                    Assert.Equal(LobbyPage.MembersInvite, Ixvirex.Lobby.Instance.currentPage);
+                    MembersInviteCell row = null;
+                    Frames(() => (row = System.Array.Find(Object.FindObjectsOfType<MembersInviteCell>(), c => c.active)) != null);
+                    Field<Button>(row, "m_InviteButton").onClick.Invoke();
+                    string team = (string)peer.Wait("team_invite")["team_id"];
+                    peer.Send("team_join {\"team_id\":\"" + team + "\"," + Pick(peer) + "}");
+                    Frames(() => TeamInfo.Instance.TeamSize == 2);
+                    // back in the room the peer has the second place; its card's kick sends them out
+                    Back();
+                    Assert.Equal(LobbyPage.GameSelectRole, Ixvirex.Lobby.Instance.currentPage);
+                    Place(1).onClick.Invoke();
+                    Field<Button>(LobbyModal.Instance.PlayerOperationModal, "m_KickButton").onClick.Invoke();
+                    Assert.Equal(1, (int)peer.Wait("kicked_from_team")["result"]);
+                    Frames(() => TeamInfo.Instance.TeamSize == 1);
+                    Assert.True(TeamInfo.Instance.IsHost);
+                }
+            });
         }
 
         [Fact]
-        public void AHostsCallToTheLobbyReachesAPlayerThereWhoJoins()
+        public void TheJoinTeamLinkOpensTheRoomPageAndItsBackButtonLeavesTheRoom()
         {
-            using (var peer = new Peer("Finch4"))
+            InLobby(p => { }, info =>
             {
-                PeerRoom(peer);
-                // the call reaches this player in the lobby; the chat's notice joins with the player's last role
-                STeamInvite call = null;
-                ClientData.Instance.Socket_LobbyInviteBroadcast += d => call = d;
-                peer.Send("lobby_invite");
-                Assert.Equal(1, (int)peer.Wait("lobby_invite")["result"]);
-                LobbyWorld.RunUntil(() => call != null);
-                Assert.Equal("Finch4", call.name);
-                var panel = SceneTable.Spawn("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel)).GetComponent<Ixvirex.UI.Lobby.TeamInvitePanel>();
-                typeof(LobbyModal).GetField("m_TeamInvitePanel", ANY).SetValue(LobbyModal.Instance, panel);
-                Ixvirex.UI.Lobby.Chat.CallbackModel.ConfirmLobbyInvite(call.team_id);
-                LobbyWorld.RunUntil(() => Members == 2);
-                Assert.Equal(peer.Fuid, mTeam.members[0].fuid);
-                // a member who is not the host makes no call
-                string reply = null;
-                ClientData.Instance.WaitCommand("lobby_invite").Event_OnDone += (c, v) => reply = v;
-                SocketRequestFactory.Create(SocketReqMode.Background, "lobby_invite").Send();
-                LobbyWorld.RunUntil(() => reply != null);
-                Assert.Contains("\"result\":0", reply);
-                Object.Destroy(panel.gameObject);
-            }
+                using (var peer = new Peer("Wren2"))
+                {
+                    PeerRoom(peer);
+                    peer.Send("get_team_invite_code");
+                    string link = (string)peer.Wait("get_team_invite_code")["args"]["url"];
+                    // the link reaches this device (the platform's message to Undead); the lobby joins by its code
+                    Undead.Instance.gameObject.SendMessage("ReceiveURIMessage", link);
+                    Frames(() => TeamInfo.Instance.IsTeamCreated && TeamInfo.Instance.TeamSize == 2);
+                    Assert.Equal(LobbyPage.GameSelectRole, Ixvirex.Lobby.Instance.currentPage);
+                    Assert.False(TeamInfo.Instance.IsHost);
+                    // the back button: the room is the peer's alone again
+                    Back();
+                    Frames(() => !TeamInfo.Instance.IsTeamCreated);
+                    Assert.Equal(peer.Fuid, (string)peer.Wait("team_info", i => i["members"].AsArray().Count == 1)["members"][0]["fuid"]);
+                    // a code no room has any more is refused with its dialog, and no room is joined
+                    string reply = null;
+                    ClientData.Instance.WaitCommand("join_team_by_invite_code").Event_OnDone += (c, v) => reply = v;
+                    peer.Send("team_leave");
+                    peer.Wait("team_leave");
+                    Undead.Instance.gameObject.SendMessage("ReceiveURIMessage", link);
+                    Frames(() => reply != null);
+                    Assert.Contains("\"result\":0", reply);
+                    Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                    Assert.False(TeamInfo.Instance.IsTeamCreated);
+                }
+            });
         }
 
         [Fact]
-        public void TheCustomRoomsHostPicksTheMapAndAMemberChangesSides()
+        public void TheRoomsCallToTheLobbyReachesAPlayerThereWhoJoins()
         {
-            using (var peer = new Peer("Lark3"))
+            InLobby(p => { }, info =>
             {
-                CreateRoom(GameMode.Assault, 0);
-                var page = SceneTable.Spawn("CustomGameRoom", typeof(RectTransform), typeof(CustomGameRoomMain)).GetComponent<CustomGameRoomMain>();
-                page.Show(GameMode.Assault, true);
-                peer.Send("join_team_by_invite_code {\"code\":\"" + TeamInfo.Instance.TeamRoomID + "\",\"role\":\"ace\",\"skin\":\"001\",\"weapon\":\"" + (string)peer.Record["roles"]["ace"]["gun"] + "\"}");
-                var model = (CustomGameRoomModel)Field(page, "mModel");
-                LobbyWorld.RunUntil(() => model.Team1.Count == 2);
-                Assert.True(model.IsHost);
-                // the map arrow: the host's pick goes to the room, and the member is told it
-                CustomGameRoomEventDispatcher.NextMap();
-                Assert.Equal("mp_2001", model.CurrentMap);
-                Assert.Equal("mp_2001", (string)peer.Wait("team_info", i => (string)i["map"] == "mp_2001")["map"]);
-                // the member goes over to the other side: the host's room shows it there
-                peer.Send("team_change");
-                LobbyWorld.RunUntil(() => model.Team2.Count == 1);
-                Assert.Equal(peer.Fuid, model.Team2[0].FUID);
-                Assert.Single(model.Team1);
-                Object.Destroy(page.gameObject);
-            }
+                using (var peer = new Peer("Finch4"))
+                {
+                    // the host's room shows the call button while places are free
+                    MultiPlayTests.Room(GameMode.Occupy);
+                    var requester = Field<LobbyTeamRequester>(Object.FindObjectOfType<BattleMemberPanel>(), "m_LobbyTeamRequester");
+                    Assert.True(Field<GameObject>(requester, "m_Root").activeSelf);
+                    // (the button counts its cool-down from the game's time 0)
+                    LobbyWorld.RunUntil(() => Time.time > 10);
+                    Field<Button>(requester, "m_RequestButton").onClick.Invoke();
+                    JsonNode call = peer.Wait("wall", w => (int)w["type"] == 4);
+                    Assert.Equal((int)GameMode.Occupy, (int)call["mode"]);
+                    peer.Send("team_join {\"team_id\":\"" + (string)call["team_id"] + "\"," + Pick(peer) + "}");
+                    Frames(() => TeamInfo.Instance.TeamSize == 2);
+                    Assert.Equal(peer.Fuid, TeamInfo.Instance.TeamMate.fuid);
+                }
+            });
         }
 
         [Fact]
-        public void CancellingTheMatchWaitStopsTheMatching()
+        public void TheCustomRoomsHostPicksTheMapAndChangesSides()
         {
-            CreateRoom(GameMode.Escort);
-            bool cancelled = false, matched = false;
-            ClientData.Instance.Socket_MatchCancel += () => cancelled = true;
-            ClientData.Instance.Socket_MatchStart += d => matched = true;
-            CreateGameHelper.Battle();
-            var waitPanel = SceneTable.Spawn("MatchWaitPanel", typeof(MatchWaitPanel)).GetComponent<MatchWaitPanel>();
-            waitPanel.Show(1);
-            var wait = ClientData.Instance.WaitCommand("waiting_start");
-            bool waiting = false;
-            wait.Event_OnDone += (c, v) => waiting = true;
-            LobbyWorld.RunUntil(() => waiting);
-            // the wait panel's cancel: the server takes the room off the waiting list
-            ((UnityEngine.UI.Button)Field(Field(waitPanel, "m_Buttons"), "Cancel")).onClick.Invoke();
-            LobbyWorld.RunUntil(() => cancelled);
-            System.DateTime until = System.DateTime.UtcNow.AddSeconds(12);
-            LobbyWorld.RunUntil(() => System.DateTime.UtcNow > until, 15000);
-            Assert.False(matched);
-            // cancelling again finds nothing waiting
-            cancelled = false;
-            var again = ClientData.Instance.WaitCommand("match_cancel");
-            string reply = null;
-            again.Event_OnDone += (c, v) => reply = v;
-            SocketRequestFactory.Create(SocketReqMode.Background, "match_cancel").Send();
-            LobbyWorld.RunUntil(() => reply != null);
-            Assert.Contains("\"result\":0", reply);
-            Object.Destroy(waitPanel.gameObject);
+            InLobby(p => { }, info =>
+            {
+                using (var peer = new Peer("Lark3"))
+                {
+                    MultiPlayTests.Room(GameMode.Assault, true);
+                    peer.Send("join_team_by_invite_code {\"code\":\"" + TeamInfo.Instance.TeamRoomID + "\"," + Pick(peer) + "}");
+                    var model = Field<CustomGameRoomModel>(CustomRoom(), "mModel");
+                    Frames(() => model.Team1.Count == 2);
+                    Assert.True(model.IsHost);
+                    // the map picker's arrow: the host's pick goes to the room, and the member is told it
+                    Field<Button>(Field<CustomGameRoomMap>(CustomRoom(), "m_MapHandler"), "m_NextButton").onClick.Invoke();
+                    Assert.Equal("mp_2001", model.CurrentMap);
+                    Assert.Equal("mp_2001", (string)peer.Wait("team_info", i => (string)i["map"] == "mp_2001")["map"]);
+                    // the side button: the host goes over to the other side, the member stays
+                    Field<Button>(CustomRoom(), "m_TeamChangeButton").onClick.Invoke();
+                    Frames(() => model.Team2.Count == 1);
+                    Assert.Equal(ClientData.Instance.UserData.fuid, model.Team2[0].FUID);
+                    Assert.Equal(peer.Fuid, model.Team1[0].FUID);
+                }
+            });
+        }
+
+        [Fact]
+        public void ARoleChosenInTheRoomsListIsThePlayersRoleThere()
+        {
+            // a second role the player owns, its table row as the first one's
+            InLobby(p => p["roles"]["kite"] = p["roles"]["ace"].DeepClone(), info =>
+            {
+                Data_Character ace = Data.Character.rawData["1"];
+                var kite = (Data_Character)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ace, null);
+                kite.Id = "2";
+                kite.名稱 = "kite";
+                Data.Character.rawData["2"] = kite;
+                try
+                {
+                    STeamInfo team = null;
+                    System.Action<STeamInfo> onTeam = i => team = i;
+                    ClientData.Instance.Socket_TeamInfo += onTeam;
+                    MultiPlayTests.Room(GameMode.Assault);
+                    // the role's cell in the room's list: the room has the player with it (player_set)
+                    Ixvirex.UI.Lobby.Members.MemberCell cell = null;
+                    Frames(() => (cell = System.Array.Find(Object.FindObjectsOfType<Ixvirex.UI.Lobby.Members.MemberCell>(),
+                        c => c.active && Field<Ixvirex.UI.Lobby.Members.MemberCellData>(c, "mData").RoleName == "kite")) != null);
+                    Field<Button>(cell, "m_Button").onClick.Invoke();
+                    Frames(() => team != null && team.members[0].role == "kite");
+                    ClientData.Instance.Socket_TeamInfo -= onTeam;
+                }
+                finally
+                {
+                    Data.Character.rawData.Remove("2");
+                }
+            });
+        }
+
+        [Fact]
+        public void CancellingTheWaitForAMatchStopsTheMatching()
+        {
+            InLobby(p => { }, info =>
+            {
+                bool matched = false;
+                ClientData.Instance.Socket_MatchStart += d => matched = true;
+                var room = Object.FindObjectOfType<BattleMemberPanel>();
+                MultiPlayTests.Room(GameMode.Assault);
+                // the wait panel's cancel (waiting_cancel): the start button is back
+                MultiPlayTests.Start();
+                string cancelled = null;
+                ClientData.Instance.WaitCommand("waiting_cancel").Event_OnDone += (c, v) => cancelled = v;
+                Field<Button>(LobbyModal.Instance.MembersWaitReadyPanel, "m_CancelButton").onClick.Invoke();
+                Frames(() => cancelled != null);
+                Assert.Contains("\"result\":1", cancelled);
+                Assert.True(Field<Button>(room, "m_StartBattleButton").gameObject.activeSelf);
+                // started again, the room's own cancel (ready_cancel) takes the ready mark back
+                MultiPlayTests.Start();
+                cancelled = null;
+                ClientData.Instance.WaitCommand("ready_cancel").Event_OnDone += (c, v) => cancelled = v;
+                Field<Button>(room, "m_CancelButton").onClick.Invoke();
+                Frames(() => cancelled != null);
+                Assert.Contains("\"result\":1", cancelled);
+                // past the wait nobody is matched
+                System.DateTime until = System.DateTime.UtcNow.AddSeconds(12);
+                LobbyWorld.RunUntil(() => System.DateTime.UtcNow > until, 15000);
+                Assert.False(matched);
+                Assert.Equal(LobbyPage.GameSelectRole, Ixvirex.Lobby.Instance.currentPage);
+            });
         }
     }
 }

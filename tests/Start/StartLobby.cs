@@ -50,6 +50,8 @@ namespace Ixvirex.Tests.Start
             try
             {
                 if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) NetworkManager.Instance.Disconnect();
+                // the lobby dialogs another test's world kept across scenes are not the start's
+                foreach (LobbyModal kept in UnityEngine.Object.FindObjectsOfType<LobbyModal>()) UnityEngine.Object.DestroyImmediate(kept.gameObject);
                 Host.Setup();
                 Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
                 var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
