@@ -59,6 +59,11 @@ namespace Ixvirex.Tests.Battle
                     Frames(() => (row = System.Array.Find(Object.FindObjectsOfType<MembersInviteCell>(), c => c.active)) != null);
                     Field<Button>(row, "m_InviteButton").onClick.Invoke();
                     string team = (string)peer.Wait("team_invite")["team_id"];
+                    // its link tab: the room's code for the share text
+                    var page = Object.FindObjectOfType<MembersInvitePanel>();
+                    Field<ToggleEx>(page, "m_SnsToggle").isOn = true;
+                    Frames(() => Field<GameObject>(page, "m_SnsPanelGo").activeSelf);
+                    Assert.Equal(team, Field<SGetTeamInviteCode>(page, "mInviteData").args["code"]);
                     peer.Send("team_join {\"team_id\":\"" + team + "\"," + Pick(peer) + "}");
                     Frames(() => TeamInfo.Instance.TeamSize == 2);
                     // back in the room the peer has the second place; its card's kick sends them out
