@@ -38,11 +38,4 @@ public static partial class Host
                 SetField(GetField(invite, tab), "m_Group", GetField(invite, "m_ToggleGroup"));
         });
     }
-
-    /// <summary>A list's cell prefab: an asset (no Awake until a copy is made), its fields given placeholders.</summary>
-    private static UnityEngine.Object CellPrefab(Type cell)
-    {
-        Prefab("Cells/" + cell.Name, typeof(RectTransform), cell);
-        return Resources.Load("Cells/" + cell.Name, cell);
-    }
 }
