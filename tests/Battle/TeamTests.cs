@@ -55,17 +55,23 @@ namespace Ixvirex.Tests.Battle
                     // the room's empty place opens the invite page; its friends' list has the peer online
                     Place(1).onClick.Invoke();
                     Assert.Equal(LobbyPage.MembersInvite, Ixvirex.Lobby.Instance.currentPage);
+                    var page = Object.FindObjectOfType<MembersInvitePanel>();
                     MembersInviteCell row = null;
                     Frames(() => (row = System.Array.Find(Object.FindObjectsOfType<MembersInviteCell>(), c => c.active)) != null);
                     Field<Button>(row, "m_InviteButton").onClick.Invoke();
                     string team = (string)peer.Wait("team_invite")["team_id"];
                     // its link tab: the room's code for the share text
-                    var page = Object.FindObjectOfType<MembersInvitePanel>();
                     Field<ToggleEx>(page, "m_SnsToggle").isOn = true;
                     Frames(() => Field<GameObject>(page, "m_SnsPanelGo").activeSelf);
                     Assert.Equal(team, Field<SGetTeamInviteCode>(page, "mInviteData").args["code"]);
                     peer.Send("team_join {\"team_id\":\"" + team + "\"," + Pick(peer) + "}");
                     Frames(() => TeamInfo.Instance.TeamSize == 2);
+                    // an id nobody online has is refused with its pop-up
+                    Field<InputField>(page, "m_UserIdInputField").text = "nobody";
+                    Field<Button>(page, "m_InviteByIdButton").onClick.Invoke();
+                    Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                    object hint = Field<object>(HintPanel.Instance, "m_Buttons");
+                    ((Button)hint.GetType().GetField("確認").GetValue(hint)).onClick.Invoke();
                     // back in the room the peer has the second place; its card's kick sends them out
                     Back();
                     Assert.Equal(LobbyPage.GameSelectRole, Ixvirex.Lobby.Instance.currentPage);
