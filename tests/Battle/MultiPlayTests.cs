@@ -93,22 +93,35 @@ namespace Ixvirex.Tests.Battle
         [InlineData(GameMode.Assault, typeof(MultiPlay))]
         [InlineData(GameMode.Occupy, typeof(OccupyMode))]
         [InlineData(GameMode.DeathMatch, typeof(DeathMatchMode))]
+        [InlineData(GameMode.Escort, typeof(EscortMode))]
         public void ARoomOfEachModeIsMatchedLoadedPlayedAndEndsWithTheServersFinal(GameMode _mode, System.Type _logic)
         {
-            // nobody else waits: after the wait the room is matched alone, loads its map and begins
-            InLobby(p => { }, info =>
+            // nobody else waits: after the wait the room is matched alone, loads its map and begins (escort, which no
+            // mode button offers: the assault button's room as the debugger's custom battle turns it)
+            bool escort = _mode == GameMode.Escort;
+            PlayerPrefsManager.CustomBattleEnable.Value = escort;
+            PlayerPrefsManager.CustomBattleMode.Value = ((int)_mode).ToString();
+            PlayerPrefsManager.CustomBattleMap.Value = "mp_1002";
+            try
             {
-                Room(_mode);
-                Start();
-                Assert.True(Field<Canvas>(LobbyModal.Instance.MembersWaitReadyPanel, "m_Canvas").enabled);
-                UntilBegin();
-                Assert.Equal("mp_1002", Application.loadedLevelName);
-                Assert.Equal(_mode, ClientData.Instance.GameRoom.GameMode);
-                Assert.NotNull(GameLogic.Instance.GetComponentInChildren(_logic));
-                TimeUp();
-                Assert.Equal(GameLogic.Step.GameOver, GameLogic.Instance.CurrentStep);
-                Assert.Equal(50, ClientData.Instance.Final.reward.gamoney);
-            });
+                InLobby(p => { }, info =>
+                {
+                    Room(escort ? GameMode.Assault : _mode);
+                    Start();
+                    Assert.True(Field<Canvas>(LobbyModal.Instance.MembersWaitReadyPanel, "m_Canvas").enabled);
+                    UntilBegin();
+                    Assert.Equal("mp_1002", Application.loadedLevelName);
+                    Assert.Equal(_mode, ClientData.Instance.GameRoom.GameMode);
+                    Assert.NotNull(GameLogic.Instance.GetComponentInChildren(_logic));
+                    TimeUp();
+                    Assert.Equal(GameLogic.Step.GameOver, GameLogic.Instance.CurrentStep);
+                    Assert.Equal(50, ClientData.Instance.Final.reward.gamoney);
+                });
+            }
+            finally
+            {
+                PlayerPrefsManager.CustomBattleEnable.Value = false;
+            }
         }
     }
 }
