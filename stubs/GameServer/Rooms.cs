@@ -475,7 +475,7 @@ namespace GameServer
             if (up.Count > 1) _m.Send("level_up", up.ToJsonString());
             _m.Send("final", new JsonObject
             {
-                ["region"] = Int(_room.PicksOf(_room.All()[0]), "region", 1), ["partyRemainTime"] = Room.WAIT_SECONDS * 3, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
+                ["region"] = Int(_room.All().Select(_room.PicksOf).FirstOrDefault(), "region", 1), ["partyRemainTime"] = Room.WAIT_SECONDS * 3, ["multi_play_times"] = 1, ["personal"] = new JsonObject { ["data"] = personal },
                 ["teamResult"] = new JsonArray(new JsonObject { ["team"] = 1, ["result"] = Math.Sign(score[0] - score[1]) }, new JsonObject { ["team"] = 2, ["result"] = Math.Sign(score[1] - score[0]) }),
                 ["reward"] = new JsonObject { ["gamoney"] = TAKE_PART_GOLD, ["roleExp"] = TAKE_PART_ROLE_EXP, ["userExp"] = TAKE_PART_EXP, ["rankingScore"] = 0, ["drop"] = new JsonArray() },
             }.ToJsonString());

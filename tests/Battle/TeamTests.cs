@@ -30,6 +30,15 @@ namespace Ixvirex.Tests.Battle
             return Field<Button>(Field<CustomGameRoomMember[]>(CustomRoom(), "m_Team1")[_i], "m_Button");
         }
 
+        /// <summary>The error pop-up a refusal shows, closed by its confirm.</summary>
+        static void ClosePopUp()
+        {
+            Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+            object buttons = Field<object>(HintPanel.Instance, "m_Buttons");
+            ((Button)buttons.GetType().GetField("確認").GetValue(buttons)).onClick.Invoke();
+            Frames(() => !Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+        }
+
         /// <summary>The peer's own room, as its client would ask for it.</summary>
         static void PeerRoom(Peer _peer)
         {
@@ -67,11 +76,13 @@ namespace Ixvirex.Tests.Battle
                     peer.Send("team_join {\"team_id\":\"" + team + "\"," + Pick(peer) + "}");
                     Frames(() => TeamInfo.Instance.TeamSize == 2);
                     // an id nobody online has is refused with its pop-up
+                    string refused = null;
+                    ClientData.Instance.WaitCommand("member_invite").Event_OnDone += (c, v) => refused = v;
                     Field<InputField>(page, "m_UserIdInputField").text = "nobody";
                     Field<Button>(page, "m_InviteByIdButton").onClick.Invoke();
-                    Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
-                    object hint = Field<object>(HintPanel.Instance, "m_Buttons");
-                    ((Button)hint.GetType().GetField("確認").GetValue(hint)).onClick.Invoke();
+                    Frames(() => refused != null);
+                    Assert.Contains("\"result\":0", refused);
+                    ClosePopUp();
                     // back in the room the peer has the second place; its card's kick sends them out
                     Back();
                     Assert.Equal(LobbyPage.GameSelectRole, Ixvirex.Lobby.Instance.currentPage);
@@ -111,7 +122,7 @@ namespace Ixvirex.Tests.Battle
                     Undead.Instance.gameObject.SendMessage("ReceiveURIMessage", link);
                     Frames(() => reply != null);
                     Assert.Contains("\"result\":0", reply);
-                    Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+                    ClosePopUp();
                     Assert.False(TeamInfo.Instance.IsTeamCreated);
                 }
             });
