@@ -79,8 +79,7 @@ namespace Ixvirex.Tests.Battle
                     LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
                     Assert.Equal(1000, Hp(foe));
                     // the time runs out: the side ahead wins
-                    Ixvirex.Networking.NetworkManager.Instance.WriteSocket("gameTime {\"patch\":-9999999}");
-                    LobbyWorld.RunUntil(() => ClientData.Instance.Final != null, 10000);
+                    MultiPlayTests.TimeUp();
                     int myTeam = ClientData.Instance.GameRoom.RoleInfo[me].Team;
                     Assert.Equal(1, ClientData.Instance.Final.teamResult.Single(t => t.team == myTeam).result);
                     Assert.Equal(-1, ClientData.Instance.Final.teamResult.Single(t => t.team != myTeam).result);

@@ -53,8 +53,10 @@ namespace Ixvirex.Tests.Start
             try
             {
                 if (NetworkManager.Instance.ConnectionStatus != ConnectionState.Disconnected) NetworkManager.Instance.Disconnect();
-                // the lobby dialogs another test's world kept across scenes are not the start's
+                // the lobby dialogs another test's world kept across scenes are not the start's, and the scene loads it left
+                // pending end (in the empty scenes it left) before the start's scenes are there
                 foreach (LobbyModal kept in UnityEngine.Object.FindObjectsOfType<LobbyModal>()) UnityEngine.Object.DestroyImmediate(kept.gameObject);
+                for (int i = 0; i < 60; i++) PlayerLoopDriver.Frame(Host.FrameTime);
                 Host.Setup();
                 Host.Run(0, 50, () => Ixvirex.Lobby.Instance != null);
                 var info = UnityEngine.Object.FindObjectOfType<InformationManager>();
