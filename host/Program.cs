@@ -30,11 +30,12 @@ public static partial class Host
         SceneTable.Register("LobbyTutorial", LobbyTutorial);
         SceneTable.Register("GameLoading", () => Scene("GameLoading", typeof(GameLoading)));
         SceneTable.RegisterPrefab("LauncherUIManager", () => new GameObject("LauncherUIManager", typeof(LauncherUIManager)));
-        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel)); // the pop-up the lobby's pages confirm through
+        Prefab("Prefabs/HintPanel", typeof(RectTransform), typeof(HintPanel)); // the pop-up the error handler and the pages show
         // a map scene holds the world; GameLoading builds the GameLogic itself once the scene is in
         foreach (string map in Maps)
             SceneTable.Register(map, MapScene);
         BattlePrefabs();
+        SettingsPrefabs();
     }
 
     /// <summary>The battle's prefabs the code loads from Resources: each a root with the scripts its users find on it.</summary>
@@ -90,6 +91,7 @@ public static partial class Host
                 places.Add(new GameObject("m_SkillButtonPos" + i, typeof(RectTransform)).GetComponent<RectTransform>());
                 places[i].SetParent(skills.transform, false);
             }
+            BattleLayout(ui, places);
             Component items = ui.GetComponentInChildren<GameItemUI>(true);
             PlaceholderFill.Fill(items);
             ((Component)GetField(items, "m_MedPackButton")).gameObject.AddComponent<UnityEngine.UI.Button>();

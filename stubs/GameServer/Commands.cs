@@ -55,7 +55,6 @@ namespace GameServer
                 { "play_gasha", PlayGacha },
                 { "trigger_weapon_lock", WeaponLock },
                 { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind", a, 4) },
-                { "do_guestID_unbind", (s, a, raw) => NotSignedIn(s, "do_guestID_unbind", a, 3) },
                 { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch", a, 4) },
                 { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
                 { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
@@ -82,7 +81,6 @@ namespace GameServer
                 { "sell_item", SellItem },
                 { "equip_weapon", EquipWeapon },
                 { "change_skin", ChangeSkin },
-                { "do_guestID_info", (s, a, raw) => s.Send("do_guestID_info", new JsonArray(1, new JsonObject { ["google"] = "", ["fb"] = "" }).ToJsonString()) },
                 { "mall_buy", MallBuy },
                 { "get_mail_detail", MailDetail },
                 { "get_mail_reward", MailReward },
@@ -701,6 +699,9 @@ namespace GameServer
                 o["unequip"] = Str(r, "gun");
                 o["equiped"] = key;
                 o["role"] = role;
+                // the backpack entry names the role holding it, as the client reads it
+                if (p["backpack"][Str(r, "gun")] is JsonObject old) old["equiped"] = "";
+                gun["equiped"] = role;
                 r["gun"] = key;
                 return o;
             });

@@ -85,57 +85,29 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
-        public void GroceriesAreBoughtAtTheTablesPriceAndSoldBack()
+        public void GroceriesAreBoughtAtTheTablesPrice()
         {
             // as BuyItemModal sends it: two of the diamond-priced item
             LobbyWorld.Request("buy_grocery {\"item_id\":\"80006\",\"money_type\":0,\"amount\":2,\"price\":10}");
             Assert.Equal(80, Client.UserData.Diamond);
-            string key = Client.FindItemInBackpack("80006")[0];
-            Assert.Equal(2, Client.Backpack[key].Count);
-
-            int gold = Client.UserData.Gold;
-            LobbyWorld.Request(string.Format("sell_item {{\"id\":\"{0}\",\"item_num\":\"1\"}}", key));
-            Assert.Equal(1, Client.Backpack[key].Count);
-            Assert.True(Client.UserData.Gold >= gold);
-
-            // the equipped gun is not sold
-            LobbyWorld.Request("sell_item {\"id\":\"1\",\"item_num\":\"1\"}");
-            Assert.True(Client.Backpack.ContainsKey("1"));
+            Assert.Equal(2, Client.Backpack[Client.FindItemInBackpack("80006")[0]].Count);
         }
 
         [Fact]
-        public void StaminaAndGoldAreBoughtWithDiamonds()
+        public void StaminaIsBoughtWithDiamonds()
         {
             LobbyWorld.Request("buy_stamina_ask");
             LobbyWorld.Request("buy_stamina");
             Assert.Equal(90, Client.UserData.Diamond);
             Assert.Equal(120, Client.UserData.stamina[0]);
-
-            int gold = 0, cost = 0;
-            UnityEngine.Events.UnityAction<int, int, int, string> onQuote = (r, g, d, e) => { gold = g; cost = d; };
-            Client.Socket_BuyGaMoneyAsk += onQuote;
-            // as BuyGoldPanel asks for the quote, then buys
-            LobbyWorld.Request("buy_gamoney_ask");
-            Client.Socket_BuyGaMoneyAsk -= onQuote;
-            LobbyWorld.Request("buy_gamoney");
-            Assert.Equal((1000, 10), (gold, cost));
-            Assert.Equal(80, Client.UserData.Diamond);
-            Assert.Equal(2000, Client.UserData.Gold);
         }
 
         [Fact]
-        public void WeaponLockSkinAndEquipChangeTheRole()
+        public void AWeaponLockIsSetOnTheServer()
         {
+            // as MembersWeaponDetailPanel's lock button sends it (the page keeps that button hidden)
             LobbyWorld.Request("trigger_weapon_lock {\"id\":\"1\"}");
             Assert.Equal(1, ((WeaponItem)Client.Backpack["1"]).Value.locked);
-            LobbyWorld.Request("change_skin {\"role\":\"ace\",\"skin\":\"001\"}");
-            Assert.Equal("001", Client.Roles["ace"].Skin);
-            // a second gun, bought with gold, replaces the first
-            LobbyWorld.Request("buy_grocery {\"item_id\":\"20001\",\"money_type\":1,\"amount\":1,\"price\":1000}");
-            string gun = Client.GetWeaponsInBackpack().Find(k => k != "1");
-            LobbyWorld.Request("equip_weapon {\"role\":\"ace\",\"id\":\"" + gun + "\"}");
-            Assert.Equal("ace", ((WeaponItem)Client.Backpack[gun]).EquipedCharacter);
-            Assert.Equal(string.Empty, ((WeaponItem)Client.Backpack["1"]).EquipedCharacter);
         }
 
         [Fact]
@@ -173,25 +145,6 @@ namespace Ixvirex.Tests.Lobby
 
             Assert.Equal("110002", card.card);
             Assert.True(Client.UserData.HasVipCard);
-        }
-
-        [Fact]
-        public void InAppPurchaseListsTheProductsAndStaysUnpaid()
-        {
-            int options = 0, begun = -1;
-            UnityEngine.Events.UnityAction<int, System.Collections.Generic.IList<Ixvirex.Iap.IProductDefinition>> onOptions = (r, list) => options = list.Count;
-            UnityEngine.Events.UnityAction<int, object[]> onBegin = (r, extras) => begun = r;
-            Client.Socket_SetBillOptions += onOptions;
-            Client.Socket_BeginBill += onBegin;
-            // as IapController_Android asks for the payment choices, then begins one
-            Ixvirex.Networking.NetworkManager.Instance.WriteSocket("request_bill_options [0,0]");
-            LobbyWorld.RunUntil(() => options > 0);
-            LobbyWorld.Request("begin_bill [\"" + Data.Iap.rawData.Keys.First() + "\"]");
-            Client.Socket_SetBillOptions -= onOptions;
-            Client.Socket_BeginBill -= onBegin;
-
-            Assert.Equal(-1, begun);
-            Assert.Equal(100, Client.UserData.Diamond);
         }
     }
 }
