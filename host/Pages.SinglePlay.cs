@@ -7,7 +7,6 @@ public static partial class Host
 {
     static partial void SinglePlayPages(LobbyParts parts)
     {
-        parts.Pages[LobbyPage.GameMode] = typeof(Ixvirex.UI.Lobby.Battle.GameModePanel);
         parts.Pages[LobbyPage.SinglePlayRole] = typeof(Ixvirex.RoleSelectPanel);
         parts.Pages[LobbyPage.SinglePlayChapter] = typeof(Ixvirex.ChapterSelectPanel);
         parts.Fills.Add(pages =>
