@@ -12,8 +12,8 @@ public static partial class Host
     /// <summary>The tree as a sequence in the scenario's order: the naming (a player with no name yet), the daily login, the
     /// dialogues 1 to 5 each before the step it leads to (the menu's mission button, the mission page's achievement, the
     /// achievement's button, the multiplayer page's button), then the members page, whose begin completes the tutorial and
-    /// whose back button leaves for the lobby. The sixth dialogue (the player named, as the fifth) has no step left on this
-    /// way. Each step's page is named in the tree's variables and lets its buttons through the tutorial's input (its
+    /// whose battle button starts a PvP match (its back button leaves for the lobby). The sixth dialogue (the player named,
+    /// as the fifth) has no step left on this way. Each step's page is named in the tree's variables and lets its buttons through the tutorial's input (its
     /// LobbyPageSettings); the buttons the scene wires to StepEnd are wired here.</summary>
     private static void LobbyTutorialRoot()
     {
@@ -56,11 +56,12 @@ public static partial class Host
             page("Mission", typeof(Ixvirex.Tutorials.Lobby.Mission), "StepButton");
             page("Achievement", typeof(Ixvirex.Tutorials.Lobby.Achievement), "StepButton");
             page("MultiPlay", typeof(Ixvirex.Tutorials.Lobby.MultiPlay), "m_Button");
-            // the members page: its back button, and the list's cell (a role's row) as the page's prefab
+            // the members page: its back button and its battle button, and the list's cell (a role's row) as the page's prefab
             Component members = page("Members", typeof(Ixvirex.Tutorials.Lobby.Members), "StepButton");
             Component cell = Child(members.gameObject, "m_CellSample", typeof(Ixvirex.Tutorials.Lobby.MemberRoleCell));
             cell.gameObject.SetActive(false);
             SetField(members, "m_CellSample", cell);
+            SetField(members.GetComponent<LobbyPageSettings>(), "m_ActivatedButtons", new[] { members.transform.Find("StepButton").GetComponent<Button>(), (Button)GetField(members, "m_BattleButton") });
             SetField(main, "m_UIObjs", pages.ToArray());
 
             foreach (string name in new[] { "IsCompleted", "IsFailedEnd", "IsRestoring", "ShowRegisterName", "FirstPvPWon" })

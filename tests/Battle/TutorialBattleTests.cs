@@ -57,7 +57,7 @@ namespace Ixvirex.Tests.Battle
 
             // the lobby tutorial, each step through the button it points at: the daily login's reward dialog, the dialogues,
             // the mission menu button, the mission page's achievement, the achievement's button, the multiplayer page's
-            // button; the members page completes the tutorial and its back button leaves for the lobby
+            // button; the members page completes the tutorial and its battle button starts a PvP match
             LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_DailyLogin);
             var reward = LobbyModal.Instance.DailyLoginRewardModal;
             LobbyWorld.RunUntil(() => reward.Event_Confirm != null, 20000);
@@ -76,9 +76,22 @@ namespace Ixvirex.Tests.Battle
             Skip(TutorialStep.Lobby_MultiPlay_Members_Intro);
             Running();
             ((UnityEngine.UI.Button)Field(Page("MultiPlay").GetComponent<Ixvirex.Tutorials.Lobby.MultiPlay>(), "m_Button")).onClick.Invoke();
-            LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_MultiPlay_Members_Back && Page("Members").activeSelf);
-            Page("Members").transform.Find("StepButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2" && (int)LobbyWorld.Me["user"]["tutorial"] == (int)ServerTutorialStep.TutorialCompleted, 20000);
+            LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_MultiPlay_Members_Back && Page("Members").activeSelf && TeamInfo.Instance.IsTeamCreated, 20000);
+            // its battle button (the demo role chosen): the room alone is matched after its wait, the battle runs to the
+            // server's final, the result's reward page leads to the lobby
+            var battle = (UnityEngine.UI.Button)Field(Page("Members").GetComponent<Ixvirex.Tutorials.Lobby.Members>(), "m_BattleButton");
+            Assert.True(battle.interactable);
+            battle.onClick.Invoke();
+            MultiPlayTests.UntilBegin();
+            Assert.Equal(GameMode.Assault, ClientData.Instance.GameRoom.GameMode);
+            MultiPlayTests.TimeUp();
+            ResultPanel panel = UIManager.Instance.ResultPanel;
+            LobbyWorld.RunUntil(() => ((CanvasGroup)Field(panel, "m_CanvasGroup")).interactable, 20000);
+            ((UnityEngine.UI.Button)Field(panel, "m_ConfirmButton")).onClick.Invoke();
+            var back = (UnityEngine.UI.Button)Field(Field(Field(panel, "m_RewardUI"), "m_Buttons"), "BackLobby");
+            LobbyWorld.RunUntil(() => back.gameObject.activeSelf, 20000);
+            back.onClick.Invoke();
+            LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2" && Ixvirex.Lobby.Instance != null && (int)LobbyWorld.Me["user"]["tutorial"] == (int)ServerTutorialStep.TutorialCompleted, 20000);
 
             // a second start: the player's data says the tutorial is done, the login's route goes straight to the lobby
             LobbyWorld.Request("get_player_initial_data");
@@ -120,7 +133,7 @@ namespace Ixvirex.Tests.Battle
 
         private static object Field(object _o, string _name)
         {
-            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_o);
+            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
         }
     }
 }
