@@ -29,13 +29,7 @@ public static partial class Host
             Component runs = (Component)GetField(rewards, "m_RewardSetSample");
             PlaceholderFill.FillArray(runs, "m_DropItems", 4);
             runs.gameObject.SetActive(false);
-            UltraAnimFile clip = ScriptableObject.CreateInstance<UltraAnimFile>();
-            clip.FrameRate = 30;
-            clip.EndFrame = 2;
-            clip.Images = new[] { new UltraAnimImage { Sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero) } };
-            clip.Sections = new[] { new UltraAnimSection { Name = "play", EndFrame = 2 } };
-            clip.Frames = new[] { new UltraAnimFrame(), new UltraAnimFrame(), new UltraAnimFrame() };
-            SetField(GetField(GetField(rewards, "m_SweepingSample"), "m_SweepingAni"), "m_UltraAnimFile", clip);
+            SetField(GetField(GetField(rewards, "m_SweepingSample"), "m_SweepingAni"), "m_UltraAnimFile", AnimClip());
         });
     }
 
