@@ -309,6 +309,12 @@ public static partial class Host
         GameObject sample = new GameObject("EmoButtonSample", typeof(RectTransform), typeof(CustomButton), typeof(SlideButton));
         sample.transform.SetParent(emo.transform, false);
         SetField(emo, "m_EmoButtonSample", sample.GetComponent<SlideButton>());
+        // the emote menu's faces (their art is not here) and their places around its button
+        PlaceholderFill.FillArray(emo, "m_AllEmoSprites", 4);
+        var faces = new System.Collections.Generic.List<RectTransform>();
+        for (int i = 0; i < 4; i++)
+            faces.Add((RectTransform)new GameObject("EmoButtonPos" + i, typeof(RectTransform)).transform);
+        SetField(emo, "m_EmoButtonPos", faces);
 
         // the result panel's reward page and its retry button lie deeper than placeholders reach
         PlaceholderFill.Fill(manager);

@@ -112,10 +112,10 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void AnEmoteReachesTheOtherPlayerAndTheVoiceChannelIsTheServersChoice()
         {
-            // the start's audio manager, which the emote face's sound plays through
-            if (!AudioMixerManager.IsExists) AudioMixerManager.Init();
             InLobby(p => { }, info =>
             {
+                // the start's audio manager, which the emote face's sound plays through
+                if (!AudioMixerManager.IsExists) AudioMixerManager.Init();
                 using (var peer = new Peer("Moth6"))
                 {
                     Fight(GameMode.Assault, peer);
@@ -125,10 +125,12 @@ namespace Ixvirex.Tests.Battle
                     GameChatUI chat = UIManager.Instance.ChatUI;
                     typeof(GameChatUI).GetMethod("SendNewChannel", flags).Invoke(chat, new object[] { GameChatUI.emChatChannel.AllPlayers });
                     LobbyWorld.RunUntil(() => (GameChatUI.emChatChannel)typeof(GameChatUI).GetField("mCurrentChannel", flags).GetValue(chat) == GameChatUI.emChatChannel.AllPlayers);
-                    // an emote from the menu goes to every fighter of the room
+                    // an emote from the HUD's menu (its button opens it, a face is pressed) goes to every fighter of the room
                     GameEmoUI emo = UIManager.Instance.EmoUI;
-                    typeof(GameEmoUI).GetField("mSelectEmotion", flags).SetValue(emo, (EmotionType)1);
-                    typeof(GameEmoUI).GetMethod("SendEmotion", flags).Invoke(emo, null);
+                    var menu = (UnityEngine.UI.Button)typeof(GameEmoUI).GetField("m_EmotionSelectButton", flags).GetValue(emo);
+                    menu.onClick.Invoke();
+                    SlideButton face = menu.GetComponentsInChildren<SlideButton>()[1];
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(face.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
                     byte[] frame = peer.WaitRpc("RPC_EmotionFace");
                     int args = 14 + "RPC_EmotionFace".Length;
                     Assert.Equal(me, System.BitConverter.ToInt32(frame, args));
