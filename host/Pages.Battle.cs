@@ -34,8 +34,7 @@ public static partial class Host
             ((RectTransform)((Component)GetField(room, "m_EnhancedScroller")).transform).sizeDelta = new Vector2(1152, 1152);
             SetField(GetField(room, "m_RoleSkill"), "m_SkillCellPrefab", CellPrefab(typeof(MultiPlayRoleSkillCell)));
             SetField(invite, "m_CellPrefab", CellPrefab(typeof(MembersInviteCell)));
-            foreach (string tab in new[] { "m_AllianceToggle", "m_NearbyFriendsToggle", "m_SnsToggle" })
-                SetField(GetField(invite, tab), "m_Group", GetField(invite, "m_ToggleGroup"));
+            InGroup(invite, "m_AllianceToggle", "m_NearbyFriendsToggle", "m_SnsToggle");
         });
     }
 }

@@ -89,8 +89,7 @@ public static partial class Host
     private static void Friends(Component page)
     {
         object toggles = GetField(page, "m_Toggles");
-        Group(page, Array.ConvertAll(new[] { "Friend", "Recommand", "Invite", "WeaponMaterial", "FBInvite" }, t => toggles.GetType().GetField(t).GetValue(toggles)),
-            (ToggleExGroup)GetField(page, "m_ToggleGroup"));
+        InGroup(toggles, page, "Friend", "Recommand", "Invite", "WeaponMaterial", "FBInvite");
         foreach (string list in new[] { "m_FriendPage", "m_InviteListPage", "m_NearFriendPage" })
             SetCell(GetField(page, list), "m_CellPrefab", typeof(CommunityFriendCell));
         SetCell(GetField(GetField(page, "m_FbPage"), "m_FbPanel"), "m_CellPrefab", typeof(Ixvirex.UI.Lobby.Community.Facebook.CommunityFacebookCell));

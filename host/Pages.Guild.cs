@@ -21,7 +21,7 @@ public static partial class Host
             foreach (string part in new[] { "m_Icon", "m_IconFrame", "m_IconBackground" })
                 SetField(GetField(m.EditGuildIconPanel, part), "m_color", new[] { Color.white, Color.red, Color.blue });
             InGroup(m.EditGuildJobPanel, "m_JobButton", "m_KickButton");
-            CellPrefab(m.CheckApplyModal, typeof(ApplyInfoCell));
+            SetCell(m.CheckApplyModal, "m_CellPrefab", typeof(ApplyInfoCell));
         });
         parts.Fills.Add(pages =>
         {
@@ -29,7 +29,7 @@ public static partial class Host
             InGroup(GetField(none, "m_Toggle"), none, "GuildList", "GuildInvite", "GuildCreate");
             InGroup(GetField(guild, "m_Toggle"), guild, "GuildLobby", "GuildMembers", "GuildMission", "GuildSkill", "GroupMail");
             SetField(GetField(guild, "m_GuildLobbyPanel"), "m_GuildSettingPanel", GetField(guild, "m_GuildSettingPanel"));
-            CellPrefab((Component)GetField(guild, "m_GuildMemberPanel"), typeof(GuildMemberCell));
+            SetCell(GetField(guild, "m_GuildMemberPanel"), "m_CellPrefab", typeof(GuildMemberCell));
             // eight news cells, by the news' type (1 to 8), each with two content slots
             PlaceholderFill.FillArray(pages[(int)LobbyPage.News], "m_NewsCellPrefabs", 8);
             foreach (Component cell in (Component[])GetField(pages[(int)LobbyPage.News], "m_NewsCellPrefabs"))
@@ -40,16 +40,9 @@ public static partial class Host
     /// <summary>The toggles (fields of holder) in the group of owner's m_ToggleGroup.</summary>
     private static void InGroup(object holder, Component owner, params string[] toggles)
     {
-        foreach (string toggle in toggles)
-            SetField(holder.GetType().GetField(toggle, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(holder),
-                "m_Group", GetField(owner, "m_ToggleGroup"));
+        Group(owner, Array.ConvertAll(toggles, t => holder.GetType().GetField(t, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(holder)),
+            (ToggleExGroup)GetField(owner, "m_ToggleGroup"));
     }
 
     private static void InGroup(Component owner, params string[] toggles) { InGroup(owner, owner, toggles); }
-
-    /// <summary>A list's cell prefab (a plain cell view field) holding the cell script the list asks of it.</summary>
-    private static void CellPrefab(Component list, Type cell)
-    {
-        SetField(list, "m_CellPrefab", Child(list.gameObject, "m_CellPrefab", cell));
-    }
 }

@@ -13,11 +13,6 @@ namespace Ixvirex.Tests.Battle
     /// loading and the battle to its result, against the stand-in server.</summary>
     public class MultiPlayTests
     {
-        static T Page<T>() where T : Object
-        {
-            return Object.FindObjectOfType<T>();
-        }
-
         /// <summary>This player's record on the server of the start's lobby.</summary>
         internal static JsonObject Me()
         {

@@ -11,11 +11,6 @@ namespace Ixvirex.Tests.Battle
     /// <summary>A PvP game's end (its result panel, the reward page, the role's level-up, back to the lobby) and its battle items, this player against a second one.</summary>
     public class PvpEndTests
     {
-        static object Field(object _o, string _name)
-        {
-            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
-        }
-
         [Fact]
         public void TheResultPanelShowsTheServersResultAndItsRewardPageLeadsBackToTheLobby()
         {
@@ -28,15 +23,15 @@ namespace Ixvirex.Tests.Battle
                     MultiPlayTests.TimeUp();
                     // the final board: this side won, as the server's final says
                     ResultPanel panel = UIManager.Instance.ResultPanel;
-                    LobbyWorld.RunUntil(() => ((CanvasGroup)Field(panel, "m_CanvasGroup")).interactable, 20000);
-                    Assert.Equal(ResultPanel.GameResult.Win, (ResultPanel.GameResult)Field(panel, "mGameResult"));
+                    LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(panel, "m_CanvasGroup")).interactable, 20000);
+                    Assert.Equal(ResultPanel.GameResult.Win, (ResultPanel.GameResult)Field<object>(panel, "mGameResult"));
                     // its confirm opens the reward page with the server's pay; that page's button leads to the lobby
-                    ((UnityEngine.UI.Button)Field(panel, "m_ConfirmButton")).onClick.Invoke();
-                    object reward = Field(panel, "m_RewardUI"), buttons = Field(reward, "m_Buttons"), texts = Field(reward, "m_Texts");
-                    var back = (UnityEngine.UI.Button)Field(buttons, "BackLobby");
+                    ((UnityEngine.UI.Button)Field<object>(panel, "m_ConfirmButton")).onClick.Invoke();
+                    object reward = Field<object>(panel, "m_RewardUI"), buttons = Field<object>(reward, "m_Buttons"), texts = Field<object>(reward, "m_Texts");
+                    var back = (UnityEngine.UI.Button)Field<object>(buttons, "BackLobby");
                     LobbyWorld.RunUntil(() => back.gameObject.activeSelf, 20000);
-                    Assert.Equal("50", ((UnityEngine.UI.Text)Field(texts, "Money")).text);
-                    Assert.Equal("20", ((UnityEngine.UI.Text)Field(texts, "RoleExp")).text);
+                    Assert.Equal("50", ((UnityEngine.UI.Text)Field<object>(texts, "Money")).text);
+                    Assert.Equal("20", ((UnityEngine.UI.Text)Field<object>(texts, "RoleExp")).text);
                     back.onClick.Invoke();
                     LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2" && Ixvirex.Lobby.Instance != null, 20000);
                     Assert.Equal(LobbyPage.Main, Ixvirex.Lobby.Instance.currentPage);
@@ -55,11 +50,11 @@ namespace Ixvirex.Tests.Battle
                 MultiPlayTests.UntilBegin();
                 MultiPlayTests.TimeUp();
                 ResultPanel panel = UIManager.Instance.ResultPanel;
-                LobbyWorld.RunUntil(() => ((CanvasGroup)Field(panel, "m_CanvasGroup")).interactable, 20000);
+                LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(panel, "m_CanvasGroup")).interactable, 20000);
                 string retried = null;
                 ClientData.Instance.WaitCommand("retry_game").Event_OnDone += (c, v) => retried = v;
-                ((UnityEngine.UI.Button)Field(panel, "m_ConfirmButton")).onClick.Invoke();
-                var again = (UnityEngine.UI.Button)Field(Field(Field(Field(panel, "m_RewardUI"), "m_Buttons"), "TryAgain"), "m_Button");
+                ((UnityEngine.UI.Button)Field<object>(panel, "m_ConfirmButton")).onClick.Invoke();
+                var again = (UnityEngine.UI.Button)Field<object>(Field<object>(Field<object>(Field<object>(panel, "m_RewardUI"), "m_Buttons"), "TryAgain"), "m_Button");
                 LobbyWorld.RunUntil(() => again.gameObject.activeSelf, 20000);
                 again.onClick.Invoke();
                 LobbyWorld.RunUntil(() => retried != null && TeamInfo.Instance.TeamSize == 1, 20000);
@@ -80,7 +75,7 @@ namespace Ixvirex.Tests.Battle
                     BattleEventTests.Fight(GameMode.Assault, peer);
                     MultiPlayTests.TimeUp();
                     // the role's page of the level-up notice after the board: level 1 to 2 (character_rank), its hp with it
-                    LobbyWorld.RunUntil(() => Object.FindObjectOfType<LevelUp_Role>() != null && ((GameObject)Field(Object.FindObjectOfType<LevelUp_Role>(), "m_Root")).activeSelf, 20000);
+                    LobbyWorld.RunUntil(() => Object.FindObjectOfType<LevelUp_Role>() != null && ((GameObject)Field<object>(Object.FindObjectOfType<LevelUp_Role>(), "m_Root")).activeSelf, 20000);
                     Assert.Equal(new[] { 1, 2 }, ClientData.Instance.LevelUP.role.level);
                     Assert.Equal(new[] { 1000, 1034 }, ClientData.Instance.LevelUP.role.hp);
                     Assert.Null(ClientData.Instance.LevelUP.user);
@@ -92,11 +87,6 @@ namespace Ixvirex.Tests.Battle
         }
 
         /// <summary>The med packs (item 80025) in this player's record on the server.</summary>
-        static int MedPacks()
-        {
-            return MultiPlayTests.Me()["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == ItemManager.MED_PACK_ID).Sum(kv => (int)kv.Value["item_num"]);
-        }
-
         [Fact]
         public void AMedPackBroughtAlongHealsThroughTheServerTheOtherPlayerSeesItAndOneBoughtOnTheSpotFollows()
         {
@@ -113,23 +103,23 @@ namespace Ixvirex.Tests.Battle
                     LobbyWorld.RunUntil(() => BattleEventTests.Hp(me) < 1000 && BattleEventTests.Hp(me) > 0);
                     int hurt = BattleEventTests.Hp(me);
                     // the med pack: the use goes to the room, its buff's heal comes back as hp, and it leaves the backpack
-                    var medButton = (UnityEngine.UI.Button)Field(Field(Object.FindObjectOfType<GameItemUI>(), "m_MedPackButton"), "mNormalButton");
+                    var medButton = (UnityEngine.UI.Button)Field<object>(Field<object>(Object.FindObjectOfType<GameItemUI>(), "m_MedPackButton"), "mNormalButton");
                     medButton.onClick.Invoke();
                     Assert.Equal(me, (int)peer.Wait("useItem")["rid"]);
                     LobbyWorld.RunUntil(() => BattleEventTests.Hp(me) == System.Math.Min(1000, hurt + 300));
                     Assert.Equal(0, ItemManager.Instance.MedKitNum);
-                    Assert.Equal(0, MedPacks());
+                    Assert.Equal(0, StageItemTests.MedPacks(MultiPlayTests.Me()));
                     // none left: once its wait is over the button offers one for diamonds, bought into the battle's stock and used as well
                     float ready = Time.time + 1.1f;
                     LobbyWorld.RunUntil(() => Time.time > ready);
                     medButton.onClick.Invoke();
                     object hud = Object.FindObjectOfType<GameItemUI>();
-                    ((UnityEngine.UI.Button)Field(Field(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
+                    ((UnityEngine.UI.Button)Field<object>(Field<object>(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
                     LobbyWorld.RunUntil(() => ItemManager.Instance.MedKitNum == 1);
                     Assert.Equal(diamonds - 10, (int)MultiPlayTests.Me()["user"]["money"][0]);
                     medButton.onClick.Invoke();
                     Assert.Equal(me, (int)peer.Wait("useItem")["rid"]);
-                    LobbyWorld.RunUntil(() => MedPacks() == 0 && ItemManager.Instance.MedKitNum == 0);
+                    LobbyWorld.RunUntil(() => StageItemTests.MedPacks(MultiPlayTests.Me()) == 0 && ItemManager.Instance.MedKitNum == 0);
                 }
             });
         }

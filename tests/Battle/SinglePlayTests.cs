@@ -37,11 +37,6 @@ namespace Ixvirex.Tests.Battle
         }
 
         /// <summary>A field of a script or of its data objects (public or not).</summary>
-        internal static T Part<T>(object _o, string _name)
-        {
-            return (T)_o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
-        }
-
         internal static Data_Single_Section_2 Stage()
         {
             return Data.Single_section_2.rawData.Values.First(s => s.關卡章 == 1 && s.關卡節 == 1);
@@ -60,14 +55,14 @@ namespace Ixvirex.Tests.Battle
             Field<Button>(role, "m_ChooseChapterButton").onClick.Invoke();
             Assert.Equal(LobbyPage.SinglePlayChapter, Ixvirex.Lobby.Instance.currentPage);
             var detail = UnityEngine.Object.FindObjectOfType<ChapterDetailPanel>();
-            Frames(() => Part<CanvasGroup>(Field<object>(detail, "m_Unlock"), "Canvas").interactable);
+            Frames(() => Field<CanvasGroup>(Field<object>(detail, "m_Unlock"), "Canvas").interactable);
             return detail;
         }
 
         /// <summary>A button of the chapter detail's (闖關 play, 掃蕩 sweep).</summary>
         internal static Button DetailButton(ChapterDetailPanel _detail, string _name)
         {
-            return Part<Button>(Field<object>(_detail, "m_Buttons"), _name);
+            return Field<Button>(Field<object>(_detail, "m_Buttons"), _name);
         }
 
         /// <summary>The detail's play button: the stage's map scene up to its begin.</summary>
@@ -98,7 +93,7 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(0, ClientData.Instance.GameFinish.victory);
                 var failed = UnityEngine.Object.FindObjectOfType<SinglePlayFailedUI>();
                 LobbyWorld.RunUntil(() => Field<CanvasGroup>(failed, "m_RootCanvas").interactable);
-                Part<Button>(Field<object>(failed, "m_Buttons"), "Confirm").onClick.Invoke();
+                Field<Button>(Field<object>(failed, "m_Buttons"), "Confirm").onClick.Invoke();
                 LobbyWorld.RunUntil(() => Ixvirex.Lobby.Instance != null && Ixvirex.Lobby.Instance.currentPage == LobbyPage.SinglePlayChapter, 20000);
                 Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
                 Assert.Equal(98, ClientData.Instance.Stages.GetStageData(Stage()).Times);
@@ -139,10 +134,10 @@ namespace Ixvirex.Tests.Battle
                 Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable || Field<CanvasGroup>(sweep, "m_CanvasGroup").interactable);
                 if (!Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable)
                 {
-                    Part<Button>(Field<object>(sweep, "m_Buttons"), "Once").onClick.Invoke();
+                    Field<Button>(Field<object>(sweep, "m_Buttons"), "Once").onClick.Invoke();
                 }
                 Frames(() => LobbyWorld.HintText() == ErrorHandler.GetMessage(_error));
-                Part<Button>(Field<object>(HintPanel.Instance, "m_Buttons"), "確認").onClick.Invoke();
+                Field<Button>(Field<object>(HintPanel.Instance, "m_Buttons"), "確認").onClick.Invoke();
                 for (int i = 0; i < 20; i++) PlayerLoopDriver.Frame(Host.FrameTime);
                 Assert.False(asked);
                 Assert.Null(ClientData.Instance.GameSweep);

@@ -10,13 +10,8 @@ namespace Ixvirex.Tests.Battle
     public class StageItemTests
     {
 
-        static object Field(object _o, string _name)
-        {
-            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
-        }
-
         /// <summary>The med packs (item 80025) in this player's record on the server.</summary>
-        static int MedPacks(System.Text.Json.Nodes.JsonObject _me)
+        internal static int MedPacks(System.Text.Json.Nodes.JsonObject _me)
         {
             return _me["backpack"].AsObject().Where(kv => (string)kv.Value["item_id"] == ItemManager.MED_PACK_ID).Sum(kv => (int)kv.Value["item_num"]);
         }
@@ -30,10 +25,10 @@ namespace Ixvirex.Tests.Battle
                 int diamonds = (int)me["user"]["money"][0];
                 SinglePlayTests.Play(SinglePlayTests.ToChapter());
                 var hud = Object.FindObjectOfType<GameItemUI>();
-                var medButton = (UnityEngine.UI.Button)Field(Field(hud, "m_MedPackButton"), "mNormalButton");
+                var medButton = (UnityEngine.UI.Button)Field<object>(Field<object>(hud, "m_MedPackButton"), "mNormalButton");
                 // none carried in: the med pack button offers one for diamonds, and the purchase goes to the server
                 medButton.onClick.Invoke();
-                ((UnityEngine.UI.Button)Field(Field(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
+                ((UnityEngine.UI.Button)Field<object>(Field<object>(hud, "m_BuyCheck"), "m_BuyButton")).onClick.Invoke();
                 LobbyWorld.RunUntil(() => ItemManager.Instance.MedKitNum == 1);
                 Assert.Equal(diamonds - 10, ClientData.Instance.Diamond);
                 Assert.Equal(diamonds - 10, (int)me["user"]["money"][0]);
@@ -63,8 +58,8 @@ namespace Ixvirex.Tests.Battle
                 Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
                 // the reborn panel offers coming back at once for diamonds (no respawn item carried)
                 var reborn = Object.FindObjectOfType<WaitReborn>();
-                LobbyWorld.RunUntil(() => ((CanvasGroup)Field(reborn, "m_RootGroup")).interactable);
-                ((UnityEngine.UI.Button)Field(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
+                LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);
+                ((UnityEngine.UI.Button)Field<object>(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
                 ClientData.Instance.GameFinish = null;
                 StageTimer.TimeModel.Reset(0.1f);

@@ -31,8 +31,8 @@ namespace Ixvirex.Tests.Battle
                 // the result panel shows the reward and waits for the player's confirm
                 object result = Field<object>(Object.FindObjectOfType<SinglePlayUI>(), "m_Result");
                 LobbyWorld.RunUntil(() => Field<CanvasGroup>(result, "m_RootCanvas").interactable);
-                Assert.Equal("100", SinglePlayTests.Part<UnityEngine.UI.Text>(Field<object>(result, "m_Texts"), "Money").text);
-                Assert.Equal("20", SinglePlayTests.Part<UnityEngine.UI.Text>(Field<object>(result, "m_Texts"), "Exp").text);
+                Assert.Equal("100", Field<UnityEngine.UI.Text>(Field<object>(result, "m_Texts"), "Money").text);
+                Assert.Equal("20", Field<UnityEngine.UI.Text>(Field<object>(result, "m_Texts"), "Exp").text);
                 Field<UnityEngine.UI.Button>(result, "m_ConfirmBtn").onClick.Invoke();
                 LobbyWorld.RunUntil(() => Ixvirex.Lobby.Instance != null && Ixvirex.Lobby.Instance.currentPage == LobbyPage.SinglePlayChapter, 20000);
                 Assert.Equal(gold + 100, (int)me["user"]["money"][1]);

@@ -30,15 +30,15 @@ namespace Ixvirex.Tests.Battle
                 SinglePlayTests.DetailButton(SinglePlayTests.ToChapter(), "掃蕩").onClick.Invoke();
                 var panel = UnityEngine.Object.FindObjectOfType<SweepPanel>();
                 Frames(() => Field<CanvasGroup>(panel, "m_CanvasGroup").interactable);
-                SinglePlayTests.Part<Button>(Field<object>(panel, "m_Buttons"), "Once").onClick.Invoke();
+                Field<Button>(Field<object>(panel, "m_Buttons"), "Once").onClick.Invoke();
                 LobbyWorld.RunUntil(() => ClientData.Instance.GameSweep != null, 20000);
                 Assert.True(ClientData.Instance.GameSweep.IsSucceed);
                 // the run's reward row shows the stage's experience and gold
                 Component rewards = Field<Component>(panel, "m_RewardUI"), row = null;
                 LobbyWorld.RunUntil(() => (row = rewards.GetComponentsInChildren(Field<Component>(rewards, "m_RewardSetSample").GetType()).FirstOrDefault()) != null);
                 object texts = Field<object>(row, "m_Texts");
-                Assert.Equal("20", SinglePlayTests.Part<Text>(texts, "Exp").text);
-                Assert.Equal("100", SinglePlayTests.Part<Text>(texts, "Money").text);
+                Assert.Equal("20", Field<Text>(texts, "Exp").text);
+                Assert.Equal("100", Field<Text>(texts, "Money").text);
                 Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
                 Assert.Equal(98, ClientData.Instance.Stages.GetStageData(SinglePlayTests.Stage()).Times);
                 Assert.Equal(before - 1 + ClientData.Instance.GameSweep.drop.Where(d => d.item_id == "80005").Sum(d => d.item_num), tickets());

@@ -2,6 +2,7 @@ using Ixvirex.Tests.Lobby;
 using Ixvirex.Tutorials;
 using UnityEngine;
 using Xunit;
+using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
@@ -39,12 +40,12 @@ namespace Ixvirex.Tests.Battle
             Skip(TutorialStep.Game_Dialogue_2);
             Ixvirex.UI.Lobby.Rename.NamedPanel naming = null;
             LobbyWorld.RunUntil(() => (naming = Object.FindObjectOfType<Ixvirex.UI.Lobby.Rename.NamedPanel>()) != null);
-            object named = Field(naming, "m_NamedHandler");
-            var input = (UnityEngine.UI.InputField)Field(named, "m_Input");
+            object named = Field<object>(naming, "m_NamedHandler");
+            var input = (UnityEngine.UI.InputField)Field<object>(named, "m_Input");
             LobbyWorld.RunUntil(() => input.text.Length > 0);
             string name = input.text;
-            ((UnityEngine.UI.Button)Field(named, "m_ConfirmButton")).onClick.Invoke();
-            ((UnityEngine.UI.Button)Field(named, "m_ConfirmButton")).onClick.Invoke();
+            ((UnityEngine.UI.Button)Field<object>(named, "m_ConfirmButton")).onClick.Invoke();
+            ((UnityEngine.UI.Button)Field<object>(named, "m_ConfirmButton")).onClick.Invoke();
             LobbyWorld.RunUntil(() => Step() == TutorialStep.Game_Dialogue_3);
             Skip(TutorialStep.Game_Dialogue_3);
 
@@ -61,10 +62,10 @@ namespace Ixvirex.Tests.Battle
             LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_DailyLogin);
             var reward = LobbyModal.Instance.DailyLoginRewardModal;
             LobbyWorld.RunUntil(() => reward.Event_Confirm != null, 20000);
-            ((UnityEngine.UI.Button)Field(reward, "m_ConfirmButton")).onClick.Invoke();
+            ((UnityEngine.UI.Button)Field<object>(reward, "m_ConfirmButton")).onClick.Invoke();
             Skip(TutorialStep.Lobby_Dialogue_1);
             Skip(TutorialStep.Lobby_Mission);
-            var menu = (Ixvirex.Tutorials.Lobby.MenuButtonControl[])Field(Page("MissionMenu").GetComponent<LobbyPageSettings>(), "m_ActivatedMainMenuButtons");
+            var menu = (Ixvirex.Tutorials.Lobby.MenuButtonControl[])Field<object>(Page("MissionMenu").GetComponent<LobbyPageSettings>(), "m_ActivatedMainMenuButtons");
             Running();
             menu[0].ButtonTarget.GetComponent<UnityEngine.UI.ToggleEx>().isOn = true;
             Skip(TutorialStep.Lobby_Mission_Achievement);
@@ -75,20 +76,20 @@ namespace Ixvirex.Tests.Battle
             Page("Achievement").transform.Find("StepButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Skip(TutorialStep.Lobby_MultiPlay_Members_Intro);
             Running();
-            ((UnityEngine.UI.Button)Field(Page("MultiPlay").GetComponent<Ixvirex.Tutorials.Lobby.MultiPlay>(), "m_Button")).onClick.Invoke();
+            ((UnityEngine.UI.Button)Field<object>(Page("MultiPlay").GetComponent<Ixvirex.Tutorials.Lobby.MultiPlay>(), "m_Button")).onClick.Invoke();
             LobbyWorld.RunUntil(() => Step() == TutorialStep.Lobby_MultiPlay_Members_Back && Page("Members").activeSelf && TeamInfo.Instance.IsTeamCreated, 20000);
             // its battle button (the demo role chosen): the room alone is matched after its wait, the battle runs to the
             // server's final, the result's reward page leads to the lobby
-            var battle = (UnityEngine.UI.Button)Field(Page("Members").GetComponent<Ixvirex.Tutorials.Lobby.Members>(), "m_BattleButton");
+            var battle = (UnityEngine.UI.Button)Field<object>(Page("Members").GetComponent<Ixvirex.Tutorials.Lobby.Members>(), "m_BattleButton");
             Assert.True(battle.interactable);
             battle.onClick.Invoke();
             MultiPlayTests.UntilBegin();
             Assert.Equal(GameMode.Assault, ClientData.Instance.GameRoom.GameMode);
             MultiPlayTests.TimeUp();
             ResultPanel panel = UIManager.Instance.ResultPanel;
-            LobbyWorld.RunUntil(() => ((CanvasGroup)Field(panel, "m_CanvasGroup")).interactable, 20000);
-            ((UnityEngine.UI.Button)Field(panel, "m_ConfirmButton")).onClick.Invoke();
-            var back = (UnityEngine.UI.Button)Field(Field(Field(panel, "m_RewardUI"), "m_Buttons"), "BackLobby");
+            LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(panel, "m_CanvasGroup")).interactable, 20000);
+            ((UnityEngine.UI.Button)Field<object>(panel, "m_ConfirmButton")).onClick.Invoke();
+            var back = (UnityEngine.UI.Button)Field<object>(Field<object>(Field<object>(panel, "m_RewardUI"), "m_Buttons"), "BackLobby");
             LobbyWorld.RunUntil(() => back.gameObject.activeSelf, 20000);
             back.onClick.Invoke();
             LobbyWorld.RunUntil(() => Application.loadedLevelName == "Lobby2" && Ixvirex.Lobby.Instance != null && (int)LobbyWorld.Me["user"]["tutorial"] == (int)ServerTutorialStep.TutorialCompleted, 20000);
@@ -104,7 +105,7 @@ namespace Ixvirex.Tests.Battle
         /// <summary>Waits until the lobby tutorial's step after a dialogue waits for its button.</summary>
         private static void Running()
         {
-            var tree = (BehaviorDesigner.Runtime.BehaviorTree)Field(Object.FindObjectOfType<LobbyTutorialMain>(), "m_Behavior");
+            var tree = (BehaviorDesigner.Runtime.BehaviorTree)Field<object>(Object.FindObjectOfType<LobbyTutorialMain>(), "m_Behavior");
             LobbyWorld.RunUntil(() => !(bool)tree.GetVariable("IsCompleted").GetValue());
         }
 
@@ -123,17 +124,12 @@ namespace Ixvirex.Tests.Battle
         private static void Skip(TutorialStep _dialogue)
         {
             UnityEngine.UI.Button skip = null;
-            LobbyWorld.RunUntil(() => Step() == _dialogue && (skip = (UnityEngine.UI.Button)Field(Object.FindObjectOfType<TinyDrama>(), "m_SkipBtn")).gameObject.activeSelf, 20000);
+            LobbyWorld.RunUntil(() => Step() == _dialogue && (skip = (UnityEngine.UI.Button)Field<object>(Object.FindObjectOfType<TinyDrama>(), "m_SkipBtn")).gameObject.activeSelf, 20000);
             LobbyWorld.RunUntil(() =>
             {
                 skip.onClick.Invoke();
                 return !skip.gameObject.activeSelf;
             }, 20000);
-        }
-
-        private static object Field(object _o, string _name)
-        {
-            return _o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
         }
     }
 }

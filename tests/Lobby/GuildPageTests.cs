@@ -15,19 +15,12 @@ namespace Ixvirex.Tests.Lobby
     public class GuildPageTests
     {
         /// <summary>A public or private member of a page's data object.</summary>
-        static T Part<T>(object _o, string _name)
-        {
-            return (T)_o.GetType().GetField(_name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
-        }
-
-        static T Page<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-        static void Tap(object _o, string _button) { Part<Button>(_o, _button).onClick.Invoke(); }
+        static void Tap(object _o, string _button) { Field<Button>(_o, _button).onClick.Invoke(); }
 
         /// <summary>The pop-up's confirm button.</summary>
-        static void Confirm() { Tap(Part<object>(HintPanel.Instance, "m_Buttons"), "確認"); }
+        static void Confirm() { Tap(Field<object>(HintPanel.Instance, "m_Buttons"), "確認"); }
 
-        static string HintText() { return Part<Text>(Part<object>(HintPanel.Instance, "m_Texts"), "內文").text; }
+        static string HintText() { return Field<Text>(Field<object>(HintPanel.Instance, "m_Texts"), "內文").text; }
 
         static T Cell<T>(Func<T, bool> _which = null) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
         {
@@ -77,7 +70,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 GuildToggle.isOn = true;
                 Assert.Equal(LobbyPage.ChooseGuild, Ixvirex.Lobby.Instance.currentPage);
-                Part<ToggleEx>(Field<object>(Page<NoGuildPanel>(), "m_Toggle"), "GuildCreate").isOn = true;
+                Field<ToggleEx>(Field<object>(Page<NoGuildPanel>(), "m_Toggle"), "GuildCreate").isOn = true;
                 GuildCreatePanel form = Field<GuildCreatePanel>(Page<NoGuildPanel>(), "m_CreateGuildPanel");
                 Field<InputField>(form, "m_GuildNameInputField").text = "Falcons";
                 // the badge editor: the pattern's second choice (its second colour)
@@ -105,7 +98,7 @@ namespace Ixvirex.Tests.Lobby
             InLobby(p => p["user"]["money"][1] = 100, info =>
             {
                 GuildToggle.isOn = true;
-                Part<ToggleEx>(Field<object>(Page<NoGuildPanel>(), "m_Toggle"), "GuildCreate").isOn = true;
+                Field<ToggleEx>(Field<object>(Page<NoGuildPanel>(), "m_Toggle"), "GuildCreate").isOn = true;
                 GuildCreatePanel form = Field<GuildCreatePanel>(Page<NoGuildPanel>(), "m_CreateGuildPanel");
                 Field<InputField>(form, "m_GuildNameInputField").text = "Falcons";
                 Tap(form, "m_ConfirmButton");
@@ -154,7 +147,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 ToGuildPage();
                 GuildPanel page = Page<GuildPanel>();
-                Part<ToggleEx>(Field<object>(page, "m_Toggle"), "GuildMembers").isOn = true;
+                Field<ToggleEx>(Field<object>(page, "m_Toggle"), "GuildMembers").isOn = true;
                 GuildMemberPanel members = Field<GuildMemberPanel>(page, "m_GuildMemberPanel");
                 Cell<GuildMemberCell>(c => Field<Text>(c, "m_PlayerName").text == "Owl4");
                 // the applicants: the first is taken, the second turned away
@@ -186,7 +179,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 ToGuildPage();
                 GuildPanel page = Page<GuildPanel>();
-                Part<ToggleEx>(Field<object>(page, "m_Toggle"), "GuildMembers").isOn = true;
+                Field<ToggleEx>(Field<object>(page, "m_Toggle"), "GuildMembers").isOn = true;
                 Tap(Field<GuildMemberPanel>(page, "m_GuildMemberPanel"), "m_QuitGuildButton");
                 var leave = ClientData.Instance.WaitCommand("guild_leave");
                 Confirm();
@@ -206,7 +199,7 @@ namespace Ixvirex.Tests.Lobby
             }, info =>
             {
                 ToGuildPage();
-                Part<ToggleEx>(Field<object>(Page<GuildPanel>(), "m_Toggle"), "GuildMission").isOn = true;
+                Field<ToggleEx>(Field<object>(Page<GuildPanel>(), "m_Toggle"), "GuildMission").isOn = true;
                 var reward = ClientData.Instance.WaitCommand("get_mission_reward");
                 Tap(Cell<Ixvirex.UI.Lobby.Mission.DailyMission.MissionListCellView>(), "m_Button");
                 Frames(() => reward.IsDone);

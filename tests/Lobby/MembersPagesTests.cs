@@ -11,8 +11,6 @@ namespace Ixvirex.Tests.Lobby
     /// <summary>The role pages and the armory's pages, tapped through in the lobby the start opens (issue 20).</summary>
     public class MembersPagesTests
     {
-        static T Page<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
-
         static LobbyPage Current { get { return Ixvirex.Lobby.Instance.currentPage; } }
 
         /// <summary>The page shown, or a part of it.</summary>

@@ -30,11 +30,6 @@ namespace Ixvirex.Tests.Lobby
         }
 
         /// <summary>A serialized field of a data object (a page's button group, a setting's control).</summary>
-        static T Part<T>(object _o, string _name)
-        {
-            return (T)_o.GetType().GetField(_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(_o);
-        }
-
         static bool Shown(Component _dialog)
         {
             return Field<Canvas>(_dialog, "m_Canvas").enabled;
@@ -148,11 +143,11 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(ClientData.Instance.UserData.userid, Field<Text>(page, "m_AccountID").text);
                 // the guest id answer (do_guestID_info) names the record's Facebook binding
                 object facebook = Field<object>(page, "m_Facebook");
-                Assert.Equal("fb-friend", Part<Text>(facebook, "Account").text);
+                Assert.Equal("fb-friend", Field<Text>(facebook, "Account").text);
                 Assert.False(Field<Text>(page, "m_AccountStatus").enabled);
                 // unbinding asks first; the server drops the binding and the account's warning shows
                 var unbind = ClientData.Instance.WaitCommand("do_guestID_unbind");
-                Part<Button>(facebook, "Button").onClick.Invoke();
+                Field<Button>(facebook, "Button").onClick.Invoke();
                 Assert.True(Shown(LobbyModal.Instance.WarningPanel));
                 Tap(LobbyModal.Instance.WarningPanel, "m_ConfirmButton");
                 Frames(() => unbind.IsDone);
@@ -163,15 +158,15 @@ namespace Ixvirex.Tests.Lobby
                 // bind and switch go through the sign-ins, which cancel: nothing reaches the server
                 var bind = ClientData.Instance.WaitCommand("do_guestID_bind");
                 var change = ClientData.Instance.WaitCommand("do_guestID_switch");
-                Part<Button>(facebook, "Button").onClick.Invoke();
-                Part<Button>(Field<object>(page, "m_Google"), "Button").onClick.Invoke();
+                Field<Button>(facebook, "Button").onClick.Invoke();
+                Field<Button>(Field<object>(page, "m_Google"), "Button").onClick.Invoke();
                 Tap(page, "m_SwitchAccBtn");
                 Assert.True(Shown(LobbyModal.Instance.SwitchAccPanel));
                 Tap(LobbyModal.Instance.SwitchAccPanel, "m_FacebookBtn");
                 Tap(LobbyModal.Instance.SwitchAccPanel, "m_GooglePlusBtn");
                 for (int i = 0; i < 30; i++) PlayerLoopDriver.Frame(Host.FrameTime);
                 Assert.False(bind.IsDone || change.IsDone);
-                Assert.Equal(Localization.Get("帳號設定/未綁定", "未綁定"), Part<Text>(facebook, "Status").text);
+                Assert.Equal(Localization.Get("帳號設定/未綁定", "未綁定"), Field<Text>(facebook, "Status").text);
                 // the sign-in form opens and sends nothing
                 LobbyModal.Instance.SwitchAccPanel.Hide();
                 GlobalBack.OnBack();
@@ -202,12 +197,12 @@ namespace Ixvirex.Tests.Lobby
                     Assert.Equal(LobbyPage.GameSetting, Ixvirex.Lobby.Instance.currentPage);
 
                     bool music = PlayerPrefsManager.MusicActivated, aim = PlayerPrefsManager.AimAssistActivated;
-                    Part<Button>(Field<object>(main, "m_Music"), "m_Button").onClick.Invoke();
-                    Part<Button>(Field<object>(main, "m_AimAssist"), "m_Button").onClick.Invoke();
-                    Part<Button[]>(Field<object>(main, "m_Performance"), "m_Buttons")[(int)SystemSettings.PerformanceType.Low].onClick.Invoke();
+                    Field<Button>(Field<object>(main, "m_Music"), "m_Button").onClick.Invoke();
+                    Field<Button>(Field<object>(main, "m_AimAssist"), "m_Button").onClick.Invoke();
+                    Field<Button[]>(Field<object>(main, "m_Performance"), "m_Buttons")[(int)SystemSettings.PerformanceType.Low].onClick.Invoke();
                     LanguageType other = language == LanguageType.en_us.ToString() ? LanguageType.zh_tw : LanguageType.en_us;
-                    Part<Button[]>(Field<object>(main, "m_Language"), "m_Buttons")[(int)other].onClick.Invoke();
-                    Part<Slider>(Field<object>(main, "m_NormalSensitivity"), "m_Bar").value = 150;
+                    Field<Button[]>(Field<object>(main, "m_Language"), "m_Buttons")[(int)other].onClick.Invoke();
+                    Field<Slider>(Field<object>(main, "m_NormalSensitivity"), "m_Bar").value = 150;
 
                     // leaving the settings keeps them; the new language asks for a restart
                     GlobalBack.OnBack();

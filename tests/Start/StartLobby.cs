@@ -25,8 +25,11 @@ namespace Ixvirex.Tests.Start
 
         public static T Field<T>(object _o, string _name)
         {
-            return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_o);
+            return (T)_o.GetType().GetField(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(_o);
         }
+
+        /// <summary>The page (or any scene object) of the type.</summary>
+        public static T Page<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
