@@ -38,7 +38,7 @@ namespace Ixvirex.Tests.Lobby
             StoreModel.GetFreeChest();
             LobbyWorld.RunUntil(() => wait.IsDone);
             Assert.Equal(1, Client.GetItemCountInBackpack("90002"));
-            Assert.InRange(Client.FreeChestCD["90002"] - Client.NowUnixTime, 14000, 14400);
+            Assert.InRange(Client.FreeChestCD["90002"] - Client.NowUnixTime, 14000, 14401);  // the client knows the server's clock to the second
             Assert.Null(StoreModel.GetAvailableFreeChest());
 
             // a claim before the cooldown has passed (as a page still showing the chest as ready would send) is refused

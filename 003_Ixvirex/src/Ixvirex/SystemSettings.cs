@@ -30,8 +30,12 @@ namespace Ixvirex
 
         public static void Initialize()
         {
-            mNativeWidth = Screen.width;
-            mNativeHeight = Screen.height;
+            // the launcher comes back (a new login, a lost connection): the screen's own size is the one it first had
+            if (mNativeWidth == 0)
+            {
+                mNativeWidth = Screen.width;
+                mNativeHeight = Screen.height;
+            }
             Application.targetFrameRate = PlayerPrefsManager.FPS;
             RefreshResolution();
             ChangeTextureQuality();
