@@ -54,7 +54,7 @@ namespace Ixvirex.Tests.Battle
                 int me = CharacterStatus.Instance.MinePlayerID;
                 // a direct hit of the whole health, past any protection, shield or revive the role may have at the start
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-                CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0, true), directDamage: true);
+                CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0), directDamage: true);
                 Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
                 // the reborn panel offers coming back at once for diamonds (no respawn item carried)
                 var reborn = Object.FindObjectOfType<WaitReborn>();

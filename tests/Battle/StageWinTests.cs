@@ -21,7 +21,7 @@ namespace Ixvirex.Tests.Battle
                 // the target is in the table and past its start-up protection
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
                 // the player downs the stage's foe bot with a direct hit of its whole health (past a shield it may raise): one point to none
-                CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true), directDamage: true);
+                CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0), directDamage: true);
                 Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
                 Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
                 ClientData.Instance.GameFinish = null;

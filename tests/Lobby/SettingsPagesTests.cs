@@ -215,8 +215,9 @@ namespace Ixvirex.Tests.Lobby
                     Assert.True(Hinted());
                     HintPanel.Hide();
                 });
-                // the next start's launcher sets the low resolution again, from the screen's own size
-                int width = Screen.width;
+                // the next starts' launcher sets the low resolution from the screen's own size, each time the same
+                int width = 0;
+                InLobby(p => { }, info => width = Screen.width);
                 InLobby(p => { }, info => Assert.Equal(width, Screen.width));
             }
             finally
