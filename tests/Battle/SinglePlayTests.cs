@@ -50,8 +50,7 @@ namespace Ixvirex.Tests.Battle
             Assert.Equal(LobbyPage.GameMode, Ixvirex.Lobby.Instance.currentPage);
             Field<Button>(UnityEngine.Object.FindObjectOfType<GameModePanel>(), "m_SinglePlayButton").onClick.Invoke();
             Assert.Equal(LobbyPage.SinglePlayRole, Ixvirex.Lobby.Instance.currentPage);
-            RoleCellPanel role = null;
-            Frames(() => (role = Array.Find(UnityEngine.Object.FindObjectsOfType<RoleCellPanel>(), c => c.active)) != null);
+            RoleCellPanel role = Cell<RoleCellPanel>();
             Field<Button>(role, "m_ChooseChapterButton").onClick.Invoke();
             Assert.Equal(LobbyPage.SinglePlayChapter, Ixvirex.Lobby.Instance.currentPage);
             var detail = UnityEngine.Object.FindObjectOfType<ChapterDetailPanel>();
@@ -101,8 +100,7 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(MissionState.Complete, ClientData.Instance.Missions["1"].State);
                 Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_MissionToggle").isOn = true;
                 Field<Button>(UnityEngine.Object.FindObjectOfType<MissionPanel>(), "m_DailyMissionButton").onClick.Invoke();
-                MissionListCellView cell = null;
-                Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionListCellView>(), c => c.active)) != null);
+                MissionListCellView cell = Cell<MissionListCellView>();
                 var wait = ClientData.Instance.WaitCommand("get_mission_reward");
                 Field<Button>(cell, "m_Button").onClick.Invoke();
                 Frames(() => wait.IsDone);

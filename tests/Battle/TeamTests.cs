@@ -65,8 +65,7 @@ namespace Ixvirex.Tests.Battle
                     Place(1).onClick.Invoke();
                     Assert.Equal(LobbyPage.MembersInvite, Ixvirex.Lobby.Instance.currentPage);
                     var page = Object.FindObjectOfType<MembersInvitePanel>();
-                    MembersInviteCell row = null;
-                    Frames(() => (row = System.Array.Find(Object.FindObjectsOfType<MembersInviteCell>(), c => c.active)) != null);
+                    MembersInviteCell row = Cell<MembersInviteCell>();
                     Field<Button>(row, "m_InviteButton").onClick.Invoke();
                     string team = (string)peer.Wait("team_invite")["team_id"];
                     // its link tab: the room's code for the share text
@@ -194,9 +193,7 @@ namespace Ixvirex.Tests.Battle
                     ClientData.Instance.Socket_TeamInfo += onTeam;
                     MultiPlayTests.Room(GameMode.Assault);
                     // the role's cell in the room's list: the room has the player with it (player_set)
-                    Ixvirex.UI.Lobby.Members.MemberCell cell = null;
-                    Frames(() => (cell = System.Array.Find(Object.FindObjectsOfType<Ixvirex.UI.Lobby.Members.MemberCell>(),
-                        c => c.active && Field<Ixvirex.UI.Lobby.Members.MemberCellData>(c, "mData").RoleName == "kite")) != null);
+                    var cell = Cell<Ixvirex.UI.Lobby.Members.MemberCell>(c => Field<Ixvirex.UI.Lobby.Members.MemberCellData>(c, "mData").RoleName == "kite");
                     Field<Button>(cell, "m_Button").onClick.Invoke();
                     Frames(() => team != null && team.members[0].role == "kite");
                     ClientData.Instance.Socket_TeamInfo -= onTeam;

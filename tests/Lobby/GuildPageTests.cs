@@ -22,13 +22,6 @@ namespace Ixvirex.Tests.Lobby
 
         static string HintText() { return Field<Text>(Field<object>(HintPanel.Instance, "m_Texts"), "內文").text; }
 
-        static T Cell<T>(Func<T, bool> _which = null) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
-        {
-            T cell = null;
-            Frames(() => (cell = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.active && (_which == null || _which(c)))) != null);
-            return cell;
-        }
-
         /// <summary>Another player's record on the server; its fuid.</summary>
         static string Other(string _name)
         {

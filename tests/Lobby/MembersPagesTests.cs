@@ -28,8 +28,7 @@ namespace Ixvirex.Tests.Lobby
         /// <summary>Taps the shown cell of the list that matches.</summary>
         static void TapCell<T>(Func<T, bool> _match) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
         {
-            T cell = null;
-            Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.active && _match(c))) != null);
+            T cell = Cell(_match);
             var own = typeof(T).GetField("m_Button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             (own != null ? (Button)own.GetValue(cell) : View<Button>(cell, "button")).onClick.Invoke();
         }
@@ -294,7 +293,7 @@ namespace Ixvirex.Tests.Lobby
                 TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "3");
                 Reply("use_item", () => Field<Button>(Shown<Component>("m_LuckyBagPanel"), "m_OpenBagButton").onClick.Invoke());
                 Assert.NotNull(LobbyModal.Instance.ChestAnimModal.m_ChestStudio);
-                Frames(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<RewardItemCell>(), c => c.active && c.CellDataList[0].Id == "80005"));
+                Cell<RewardItemCell>(c => c.CellDataList[0].Id == "80005");
                 Assert.Equal(0, ClientData.Instance.GetItemCountInBackpack("90001"));
                 Assert.Equal(1, ClientData.Instance.GetItemCountInBackpack("80005"));
             });
@@ -308,7 +307,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 Field<ToggleEx>(Page<MainMenuPanel>(), "m_MembersToggle").isOn = true;
                 Assert.Equal(LobbyPage.Members, Current);
-                Frames(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<MemberCell>(), c => c.active));
+                Cell<MemberCell>();
                 foreach (var (button, page) in new[] { ("m_WeaponUpgradeButton", LobbyPage.MembersWeaponSelect), ("m_SkinChangeButton", LobbyPage.MembersSkinSelect), ("m_SkillUpgradeButton", LobbyPage.MembersSkillUpgrade) })
                 {
                     Tap(Page<MembersPanel>(), button);

@@ -17,8 +17,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 UnityEngine.Object.FindObjectOfType<MainMenuPanel>().NewsButton_OnClick();
                 Assert.Equal(LobbyPage.News, Ixvirex.Lobby.Instance.currentPage);
-                NewsCell cell = null;
-                Frames(() => (cell = UnityEngine.Object.FindObjectsOfType<NewsCell>().FirstOrDefault(c => c.active)) != null);
+                NewsCell cell = Cell<NewsCell>();
                 Assert.Equal("歡迎", Field<Text>(cell, "MainTitle").text);
                 object content = Field<System.Array>(cell, "m_Contents").GetValue(0);
                 ((Button)content.GetType().GetField("button").GetValue(content)).onClick.Invoke();

@@ -236,8 +236,7 @@ namespace Ixvirex.Tests.Lobby
                 int diamonds = ClientData.Instance.Diamond;
                 Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_PurchaseToggle").isOn = true;
                 Assert.Equal(LobbyPage.Iap, Ixvirex.Lobby.Instance.currentPage);
-                IapProductCell cell = null;
-                Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<IapProductCell>(), c => c.active)) != null);
+                IapProductCell cell = Cell<IapProductCell>();
                 var wait = ClientData.Instance.WaitCommand("begin_bill");
                 Tap(cell, "m_BuyButton");
                 Frames(() => wait.IsDone);

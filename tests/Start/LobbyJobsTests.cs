@@ -23,8 +23,7 @@ namespace Ixvirex.Tests.Start
         static void ClaimFinishedMission()
         {
             Assert.Equal(LobbyPage.MissionList, Ixvirex.Lobby.Instance.currentPage);
-            MissionListCellView cell = null;
-            Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionListCellView>(), c => c.active)) != null);
+            MissionListCellView cell = Cell<MissionListCellView>();
             var wait = ClientData.Instance.WaitCommand("get_mission_reward");
             Field<Button>(cell, "m_Button").onClick.Invoke();
             Frames(() => wait.IsDone);
@@ -63,8 +62,7 @@ namespace Ixvirex.Tests.Start
                 Assert.Equal(LobbyPage.Mission, Ixvirex.Lobby.Instance.currentPage);
                 Field<Button>(UnityEngine.Object.FindObjectOfType<MissionPanel>(), "m_DailyMissionButton").onClick.Invoke();
                 ClaimFinishedMission();
-                RewardItemCell row = null;
-                Frames(() => (row = Array.Find(UnityEngine.Object.FindObjectsOfType<RewardItemCell>(), c => c.active)) != null);
+                RewardItemCell row = Cell<RewardItemCell>();
                 Assert.True(Field<Canvas>(LobbyModal.Instance.RewardItemsDialog, "m_Canvas").enabled);
                 Assert.Equal("80005", row.CellDataList[0].Id);
                 Assert.Equal(1, row.CellDataList[0].Count);
@@ -104,8 +102,7 @@ namespace Ixvirex.Tests.Start
                 Assert.Equal(LobbyPage.Store, Ixvirex.Lobby.Instance.currentPage);
                 Field<Button>(UnityEngine.Object.FindObjectOfType<StoreCategoryPanel>(), "m_ConsumableButton").onClick.Invoke();
                 Assert.Equal(LobbyPage.StoreMallItem, Ixvirex.Lobby.Instance.currentPage);
-                StoreItemListCell row = null;
-                Frames(() => (row = Array.Find(UnityEngine.Object.FindObjectsOfType<StoreItemListCell>(), c => c.active)) != null);
+                StoreItemListCell row = Cell<StoreItemListCell>();
                 object item = Field<Array>(row, "m_StoreItems").GetValue(0);
                 ((Button)item.GetType().GetField("Button").GetValue(item)).onClick.Invoke();
                 var wait = ClientData.Instance.WaitCommand("mall_buy");

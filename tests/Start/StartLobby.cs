@@ -31,6 +31,14 @@ namespace Ixvirex.Tests.Start
         /// <summary>The page (or any scene object) of the type.</summary>
         public static T Page<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
+        /// <summary>The first cell of the type that its list shows (and that matches), once it shows one.</summary>
+        public static T Cell<T>(Func<T, bool> _which = null) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
+        {
+            T cell = null;
+            Frames(() => (cell = Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.active && (_which == null || _which(c)))) != null);
+            return cell;
+        }
+
         /// <summary>Runs frames (giving the socket time) until the condition holds.</summary>
         public static void Frames(Func<bool> _done)
         {
