@@ -95,6 +95,9 @@ public static partial class Host
         SetCell(GetField(GetField(page, "m_FbPage"), "m_FbPanel"), "m_CellPrefab", typeof(Ixvirex.UI.Lobby.Community.Facebook.CommunityFacebookCell));
         Component requests = (Component)GetField(GetField(page, "m_WeaponMaterialPage"), "m_WeaponMaterialRequestPanel");
         SetCell(requests, "m_Prefab", typeof(WeaponMaterialRequestCell));
+        ScrollRect requestList = ((EnhancedUI.EnhancedScroller.EnhancedScroller)GetField(requests, "m_EnhancedScroller")).ScrollRect;
+        requestList.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform; // where its cells are found
+        requestList.content.SetParent(requestList.transform, false);
         Component members = (Component)GetField(requests, "m_WeaponMaterialMemberPanel");
         SetCell(members, "m_MemberCellPrefab", typeof(Ixvirex.UI.Lobby.Members.MemberCell));
         Component ask = (Component)GetField(members, "m_WeaponMaterialAskPanel");

@@ -72,6 +72,12 @@ namespace Ixvirex.Tests.Lobby
             return Field<Canvas>(_dialog, "m_Canvas").enabled;
         }
 
+        /// <summary>Runs frames until the loading overlay is gone (a reply hides it within its first second), failing if it stays (its timeout then opens the retry dialog).</summary>
+        static void OverlayGone()
+        {
+            Frames(() => !Shown(LobbyModal.Instance.LoadingModal));
+        }
+
         /// <summary>Opens the player's own profile from the leaderboard (its own row's info button).</summary>
         static PlayerInfoMain OwnProfile()
         {
@@ -167,13 +173,17 @@ namespace Ixvirex.Tests.Lobby
                 FriendTab("Friend");
                 Field<Button>(FriendCell("Fox9"), "m_DetailButton").onClick.Invoke();
                 Frames(() => Ixvirex.Lobby.Instance.currentPage == LobbyPage.PlayerInfo);
+                var amount = ClientData.Instance.WaitCommand("piece_request_amount"); // asked as the page opens again (its reply hides the overlay)
                 Ixvirex.GlobalBack.OnBack();
                 Assert.Equal(LobbyPage.CommunityFriend, Ixvirex.Lobby.Instance.currentPage);
+                Frames(() => amount.IsDone);
 
                 Field<Button>(FriendCell("Fox9"), "m_FunctionButton").onClick.Invoke();
                 Assert.True(Shown(LobbyModal.Instance.CommunityFriendDeletePanel));
                 Tap(Field<Button>(LobbyModal.Instance.CommunityFriendDeletePanel, "m_ConfirmButton"), "del_friend");
                 Assert.False(ClientData.Instance.Friends.ContainsKey(fox[0]));
+                OverlayGone();
+                Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CommunityFriendCell>(), c => c.gameObject.activeInHierarchy && Field<Text>(c, "m_NameText").text == "Fox9");
             });
             Assert.Null(Server.Players.ByFuid(fox[0])["relations"][ClientData.Instance.UserData.fuid]);
         }
@@ -351,26 +361,21 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void ARecommendedPlayerIsInvitedFromTheList()
         {
-            // the player turned location on before (kept in the preferences): the recommended tab asks for its list
+            // the recommended tab's location button asks for the permission (the user allows), then for the list
             JsonObject deer = null;
-            PlayerPrefsManager.LocationActivated = true;
-            try
+            InLobby(p => deer = Other("Deer6"), info =>
             {
-                InLobby(p => deer = Other("Deer6"), info =>
-                {
-                    var recommended = ClientData.Instance.WaitCommand("recommend_friend");
-                    FriendTab("Recommand");
-                    Frames(() => recommended.IsDone);
-                    var cell = FriendCell("Deer6");
-                    Tap(Field<Button>(cell, "m_FunctionButton"), "invite_friend");
-                    Assert.False(Field<Button>(cell, "m_FunctionButton").interactable); // marked invited
-                    Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
-                });
-            }
-            finally
-            {
-                PlayerPrefsManager.LocationActivated = false;
-            }
+                var near = Field<object>(FriendTab("Recommand"), "m_NearFriendPage");
+                var recommended = ClientData.Instance.WaitCommand("recommend_friend");
+                Member<Button>(near, "m_Buttons", "Enable").onClick.Invoke();
+                for (int i = 0; i < 25 * 30 && !recommended.IsDone; i++) PlayerLoopDriver.Frame(Host.FrameTime); // the device's location is looked for (20 s: the device has none)
+                var cell = FriendCell("Deer6");
+                Tap(Field<Button>(cell, "m_FunctionButton"), "invite_friend");
+                OverlayGone();
+                Assert.False(Field<Button>(cell, "m_FunctionButton").interactable); // marked invited
+                Member<Button>(near, "m_Buttons", "Disable").onClick.Invoke();
+                Ixvirex.Lobby.Instance.SwitchPage(LobbyPage.Main);
+            });
             Assert.Equal(0, (int)deer["relations"][ClientData.Instance.UserData.fuid]);
         }
 
@@ -400,7 +405,9 @@ namespace Ixvirex.Tests.Lobby
                 Assert.Equal(5, ClientData.Instance.GetItemCountInBackpack("70001"));
                 int gold = ClientData.Instance.Gold;
                 var cell = Active<WeaponMaterialRequestCell>(c => Field<Text>(c, "m_Nickname").text == "Ram8");
+                Assert.StartsWith("0/5", Field<Text>(cell, "m_RequestAmount").text);
                 Tap(Field<Button>(cell, "m_SupportButton"), "support_piece_request");
+                Assert.StartsWith("1/5", Field<Text>(cell, "m_RequestAmount").text);
                 Active<WeaponMaterialRequestRewardItem>(c => true); // the gold flies from the cell
                 Assert.Equal(4, ClientData.Instance.GetItemCountInBackpack("70001"));
                 Assert.Equal(gold + 50, ClientData.Instance.Gold);

@@ -459,6 +459,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
                 {
                     ClientData.Instance.Socket_GetFriendList -= this.Socket_FriendGetList;
                     ClientData.Instance.Socket_InviteFriend -= this.Socket_FriendInvite;
+                    ClientData.Instance.Socket_DeleteFriend -= this.Socket_FriendGetList;
                 }
             }
 
@@ -478,6 +479,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends
                 this.m_PageRoot.SetActive(true);
                 ClientData.Instance.Socket_GetFriendList += this.Socket_FriendGetList;
                 ClientData.Instance.Socket_InviteFriend += this.Socket_FriendInvite;
+                ClientData.Instance.Socket_DeleteFriend += this.Socket_FriendGetList;
                 this.m_EnhancedScroller.ScrollRect.enabled = true;
                 this.m_Texts.MyName.text = ClientData.Instance.UserData.name;
                 this.m_Texts.MyFUId.text = ClientData.Instance.UserData.fuid;
@@ -1217,6 +1219,8 @@ namespace Ixvirex.UI.Lobby.Community.Friends
             /// </summary>
             private void Socket_FriendInvite(int result, string msg)
             {
+                LobbyModal.Instance.LoadingModal.Hide();
+
                 if (result != 1)
                 {
                     return;
