@@ -1,6 +1,6 @@
 // The lobby's guild pages (ChooseGuild, Guild) and news page (News): their scripts, the guild modals, and what their
-// scenes set (tab toggles in their groups, cell prefabs holding their cell scripts, the news cells by type, the badge
-// editor's colours).
+// scenes set (tab toggles in their groups, cell prefabs holding their cell scripts, the news cells by type, the main menu's
+// news button, the badge editor's colours).
 using System;
 using Ixvirex;
 using Ixvirex.UI.Lobby.Guild;
@@ -30,6 +30,9 @@ public static partial class Host
             InGroup(GetField(guild, "m_Toggle"), guild, "GuildLobby", "GuildMembers", "GuildMission", "GuildSkill", "GroupMail");
             SetField(GetField(guild, "m_GuildLobbyPanel"), "m_GuildSettingPanel", GetField(guild, "m_GuildSettingPanel"));
             SetCell(GetField(guild, "m_GuildMemberPanel"), "m_CellPrefab", typeof(GuildMemberCell));
+            // the main menu's news button (its scene calls NewsButton_OnClick)
+            MainMenuPanel menu = (MainMenuPanel)pages[(int)LobbyPage.Main];
+            ((Button)Child(menu.gameObject, "NewsButton", typeof(Button))).onClick.AddListener(menu.NewsButton_OnClick);
             // eight news cells, by the news' type (1 to 8), each with two content slots
             PlaceholderFill.FillArray(pages[(int)LobbyPage.News], "m_NewsCellPrefabs", 8);
             foreach (Component cell in (Component[])GetField(pages[(int)LobbyPage.News], "m_NewsCellPrefabs"))

@@ -15,7 +15,7 @@ namespace Ixvirex.Tests.Lobby
             // the main menu's news button opens the page; the news (type 1) has its cell, whose content (action 2) opens the store
             InLobby(p => { }, info =>
             {
-                UnityEngine.Object.FindObjectOfType<MainMenuPanel>().NewsButton_OnClick();
+                Page<MainMenuPanel>().transform.Find("NewsButton").GetComponent<Button>().onClick.Invoke();
                 Assert.Equal(LobbyPage.News, Ixvirex.Lobby.Instance.currentPage);
                 NewsCell cell = Cell<NewsCell>();
                 Assert.Equal("歡迎", Field<Text>(cell, "MainTitle").text);
