@@ -52,9 +52,10 @@ namespace Ixvirex.UI.Lobby.Guild
             m_CheckApplyButton.onClick.AddListener(CheckApplyButton_OnClick);
             m_QuitGuildButton.onClick.AddListener(QuitGuildButton_OnClick);
             // Subscribed in Awake rather than on show, so member lists pushed while the panel is
-            // hidden still update the list. OnDestroy removes the same three handlers.
+            // hidden still update the list. OnDestroy removes the same four handlers.
             ClientData.Instance.Socket_GuildMemberList += Socket_GuildMemberList;
             ClientData.Instance.Socket_GuildJob += Socket_GuildJob;
+            ClientData.Instance.Socket_GuildMemberKick += Socket_GuildMemberKick;
             ClientData.Instance.Socket_GuildLeave += Socket_GuildLeave;
 
         }
@@ -73,6 +74,7 @@ namespace Ixvirex.UI.Lobby.Guild
             ClientData.Instance.Socket_GuildMemberList -= Socket_GuildMemberList;
 
             ClientData.Instance.Socket_GuildJob -= Socket_GuildJob;
+            ClientData.Instance.Socket_GuildMemberKick -= Socket_GuildMemberKick;
             ClientData.Instance.Socket_GuildLeave -= Socket_GuildLeave;
         }
 
@@ -178,6 +180,13 @@ namespace Ixvirex.UI.Lobby.Guild
         }
 
 
+        /// <summary>
+        /// A kick answers with the full member list as a rank change does.
+        /// </summary>
+        private void Socket_GuildMemberKick(SMemberKick _data)
+        {
+            Socket_GuildJob(new SGuildJob { result = _data.result, members = _data.members });
+        }
 
         public void CheckApplyButton_OnClick()
         {
