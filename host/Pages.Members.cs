@@ -104,6 +104,18 @@ public static partial class Host
     /// <summary>A page's list is as large as its scene lays it out: five cells of 288.</summary>
     private static void ListSize(Component page, string scroller)
     {
-        ((RectTransform)((EnhancedUI.EnhancedScroller.EnhancedScroller)GetField(page, scroller)).ScrollRect.transform).sizeDelta = new Vector2(1440, 1440);
+        ListSize((EnhancedUI.EnhancedScroller.EnhancedScroller)GetField(page, scroller));
+    }
+
+    private static void ListSize(EnhancedUI.EnhancedScroller.EnhancedScroller list)
+    {
+        ((RectTransform)list.ScrollRect.transform).sizeDelta = new Vector2(1440, 1440);
+    }
+
+    /// <summary>Every list under the root as large, before the pages that lay theirs out otherwise set their own.</summary>
+    private static void ListSizes(GameObject root)
+    {
+        foreach (EnhancedUI.EnhancedScroller.EnhancedScroller list in root.GetComponentsInChildren<EnhancedUI.EnhancedScroller.EnhancedScroller>(true))
+            ListSize(list);
     }
 }

@@ -392,7 +392,7 @@ public static partial class Host
         BattlePages(parts);
         SinglePlayPages(parts);
         Scene("TeamInvitePanel", typeof(Ixvirex.UI.Lobby.TeamInvitePanel));
-        Scene("ChatPanel", typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
+        Scene("ChatPanel", ListSizes, typeof(Ixvirex.UI.Lobby.Chat.ChatPanel));
         LobbyModals(parts);
         Scene("Lobby", lobby =>
         {
@@ -439,6 +439,7 @@ public static partial class Host
         SetField(pages[(int)LobbyPage.Attendance], "m_GotAnimController", GotAnimController());
         PlaceholderFill.FillArray(pages[(int)LobbyPage.Store], "m_CategoryTexts", 6);
         PlaceholderFill.FillArray((Component)GetField(pages[(int)LobbyPage.StoreMallItem], "m_ItemCellPrefab"), "m_StoreItems", 6);
+        ListSizes(lobby);
         foreach (Action<UnityEngine.UI.PanelEx[]> fill in parts.Fills) fill(pages);
         typeof(Lobby).GetField("m_Pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lobby.GetComponent<Lobby>(), pages);
     }
@@ -461,6 +462,7 @@ public static partial class Host
         PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().RewardItemsDialog, "m_ItemCellPrefab"), "m_CellView", 5);
         PlaceholderFill.FillArray(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_Cells", 3);
         PlaceholderFill.FillArray((Component)GetField(modals.GetComponent<LobbyModal>().PurchaseItemModal, "m_WeaponDetail"), "m_Param", 9);
+        ListSizes(modals);
         foreach (Action<LobbyModal> fill in parts.ModalFills) fill(modals.GetComponent<LobbyModal>());
         modals.SetActive(true);
     }

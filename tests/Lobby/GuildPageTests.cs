@@ -40,6 +40,12 @@ namespace Ixvirex.Tests.Lobby
             };
         }
 
+        /// <summary>Runs frames until the list shows no cell of the type that matches.</summary>
+        static void NoCell<T>(Func<T, bool> _which) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
+        {
+            Frames(() => UnityEngine.Object.FindObjectsOfType<T>().All(c => !c.active || !_which(c)));
+        }
+
         static JsonObject Members(string _guild) { return (JsonObject)Server.Players.Guilds[_guild]["members"]; }
 
         static ToggleEx GuildToggle { get { return Field<ToggleEx>(Page<MainMenuPanel>(), "m_GuildToggle"); } }
@@ -106,12 +112,14 @@ namespace Ixvirex.Tests.Lobby
         {
             InLobby(p => { Guild("501", "Beavers", 1, new JsonObject { [Other("Kite1")] = 3 }); Guild("502", "Otters", 1, new JsonObject { [Other("Seal3")] = 3 }); }, info =>
             {
-                // the list opens on the first guild; the search finds the other
+                // the list shows both guilds; the search finds the second
                 GuildToggle.isOn = true;
                 Cell<GuildListCell>(c => Field<Text>(c, "m_GuildName").text == "Beavers");
+                Cell<GuildListCell>(c => Field<Text>(c, "m_GuildName").text == "Otters");
                 NoGuildPanel page = Page<NoGuildPanel>();
                 Field<InputField>(page, "m_SearchInputField").text = "Ott";
                 Tap(page, "m_FindGuildButton");
+                NoCell<GuildListCell>(c => Field<Text>(c, "m_GuildName").text == "Beavers");
                 GuildListCell otters = Cell<GuildListCell>(c => Field<Text>(c, "m_GuildName").text == "Otters");
                 Tap(otters, "m_DetailButton");
                 GuildDetailPanel detail = Field<GuildDetailPanel>(page, "m_GuildDetailPanel");
@@ -160,6 +168,7 @@ namespace Ixvirex.Tests.Lobby
                 Field<ToggleEx>(edit, "m_KickButton").isOn = true;
                 Tap(edit, "m_ConfirmButton");
                 Frames(() => !Members("501").ContainsKey(owl));
+                NoCell<GuildMemberCell>(c => Field<Text>(c, "m_PlayerName").text == "Owl4");
             });
             Assert.Equal(1, (int)Members("501")[kite]);
             Assert.False(Members("501").ContainsKey(crow));
