@@ -212,7 +212,7 @@ namespace Ixvirex.Tests.Lobby
         [Fact]
         public void AnOwnedSkinIsPutOnFromTheSkinPage()
         {
-            // the skin page lists the role's skins; the owned one's button puts it on, and the page goes back to the roles
+            // the skin page lists the role's skins; an owned one's button puts it on, and the page goes back to the roles
             InLobby(p => p["roles"]["ace"]["skin"]["002"] = 0, info =>
             {
                 RolePage("m_SkinChangeButton");
@@ -220,6 +220,11 @@ namespace Ixvirex.Tests.Lobby
                 Reply("change_skin", () => Tap(Shown<MembersSkinDetailPanel>("m_SkinDetail"), "m_ApplyButton"));
                 Assert.Equal("002", ClientData.Instance.Roles["ace"].Skin);
                 Assert.Equal(LobbyPage.Members, Current);
+                // the default skin is listed too, and put back on the same way
+                Tap(Page<MembersPanel>(), "m_SkinChangeButton");
+                TapCell<MemberSkinCell>(c => Field<SkinCellData>(c, "mCellData").id == "001");
+                Reply("change_skin", () => Tap(Shown<MembersSkinDetailPanel>("m_SkinDetail"), "m_ApplyButton"));
+                Assert.Equal("001", ClientData.Instance.Roles["ace"].Skin);
             });
         }
 

@@ -53,6 +53,18 @@ namespace Ixvirex.Tests.Start
         }
 
         [Fact]
+        public void AnOpenBattleMissionsButtonLeadsToTheBattlePages()
+        {
+            // the daily mission not done yet: its button goes where a battle is fought, the single-player role page
+            InLobby(p => { }, info =>
+            {
+                Field<Button>(info, "m_MissionListButton").onClick.Invoke();
+                Field<Button>(Cell<MissionListCellView>(), "m_Button").onClick.Invoke();
+                Assert.Equal(LobbyPage.SinglePlayRole, Ixvirex.Lobby.Instance.currentPage);
+            });
+        }
+
+        [Fact]
         public void TheMissionHubsClaimShowsTheRewardDialog()
         {
             // the main menu's mission toggle opens the hub, its daily button the list; the claim's rewards fill the dialog's row
