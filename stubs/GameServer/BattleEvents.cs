@@ -96,7 +96,7 @@ namespace GameServer
             int channel = Int(_arg, "channel");
             if (_s.Room == null || channel < 1 || channel > 2)
             {
-                _s.Send("voiceChannel", Fail("E0001").ToJsonString());
+                _s.Send("voiceChannel", Fail("E0002").ToJsonString());
                 return;
             }
             _s.Room.Set(_s, new JsonObject { ["voice"] = channel.ToString() });

@@ -33,7 +33,7 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null || room.Pick(_s, "ready") != "1")
             {
-                _s.Send("ready_cancel", Fail("E0001").ToJsonString());
+                _s.Send("ready_cancel", Fail("E0002").ToJsonString());
                 return;
             }
             room.Set(_s, new JsonObject { ["ready"] = "0" });
@@ -49,7 +49,7 @@ namespace GameServer
             lock (sLastBattle)
                 if (!sLastBattle.Remove(_s, out last) || _s.Room != null)
                 {
-                    _s.Send("retry_game", Fail("E0001").ToJsonString());
+                    _s.Send("retry_game", Fail("E0002").ToJsonString());
                     return;
                 }
             Room room;

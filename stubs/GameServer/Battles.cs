@@ -62,7 +62,7 @@ namespace GameServer
             {
                 JsonArray money = (JsonArray)p["user"]["money"];
                 int type = Str(price, "幣值") == "金幣" ? 1 : 0, cost = Int(price, "總價"), count = Int(price, "數量", 1);
-                if (price == null || _s.Room == null) return Fail("E0001");
+                if (price == null || _s.Room == null) return Fail("E0002");
                 if ((int)money[type] < cost) return Fail(type == 0 ? "E0014" : "E0001");
                 money[type] = (int)money[type] - cost;
                 AddItem(p, id, count, 0);

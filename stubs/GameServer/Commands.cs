@@ -56,7 +56,7 @@ namespace GameServer
                 { "trigger_weapon_lock", WeaponLock },
                 { "do_guestID_bind", (s, a, raw) => NotSignedIn(s, "do_guestID_bind", a, 4) },
                 { "do_guestID_switch", (s, a, raw) => NotSignedIn(s, "do_guestID_switch", a, 4) },
-                { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0001")).ToJsonString()); } },
+                { "update_birthday", (s, a, raw) => { Keep(s, "birthday", a); s.Send("update_birthday", (Str(a, "date").Length > 0 ? Ok() : Fail("E0002")).ToJsonString()); } },
                 { "invite_list", (s, a, raw) => { var r = Ok(); r["friend"] = new JsonArray(FriendList(s.Player).Where(f => (int)f["relationship"] == 2 && (int)f["online"] == 1).Select(f => f.DeepClone()).ToArray()); s.Send("invite_list", r.ToJsonString()); } },
                 { "hinetPing", (s, a, raw) => { } },
                 { "proxyPing", (s, a, raw) => { } },
@@ -270,7 +270,7 @@ namespace GameServer
             int step = Int(_arg, "step", -1);
             if (step < 0)
             {
-                _s.Send("set_tutorial", Fail("E0001").ToJsonString());
+                _s.Send("set_tutorial", Fail("E0002").ToJsonString());
                 return;
             }
             mServer.Players.Change(_s.Player, p => p["user"]["tutorial"] = step);
@@ -287,8 +287,8 @@ namespace GameServer
             {
                 JsonObject user = (JsonObject)p["user"];
                 bool first = Str(user, "name").Length == 0;
-                if (name.Length == 0 || name.Length > 12) return Fail("E0047");
-                if (!first && (int)user["money"][2] < 1) return Fail("E0146");
+                if (name.Length == 0 || name.Length > 12) return Fail("E0048");
+                if (!first && (int)user["money"][2] < 1) return Fail("E0147");
                 if (!first) user["money"][2] = (int)user["money"][2] - 1;
                 user["name"] = name;
                 var r = Ok();
@@ -331,7 +331,7 @@ namespace GameServer
             JsonObject other = mServer.Players.ByFuid(Str(_arg, "fuid"));
             if (other == null)
             {
-                _s.Send("player_data", Fail("E0001").ToJsonString());
+                _s.Send("player_data", Fail("E0002").ToJsonString());
                 return;
             }
             JsonObject r = mServer.Players.Change(other, p =>
@@ -409,9 +409,9 @@ namespace GameServer
             {
                 if (_rule != null)
                 {
-                    if (_other == null || _other == p) return Fail("E0001");
+                    if (_other == null || _other == p) return Fail("E0002");
                     int mine = _rule(p, _other, Relation(p, Str(_other["user"], "fuid")));
-                    if (mine == -9) return Fail("E0001");
+                    if (mine == -9) return Fail("E0002");
                     Relate(p, _other, mine);
                 }
                 var r = Ok();
@@ -463,18 +463,18 @@ namespace GameServer
                 JsonNode gun = backpack[key];
                 JsonObject use = _arg == null ? null : _arg["ability"] as JsonObject;
                 JsonObject gunRow;
-                if (gun == null || (int)gun["item_type"][0] != 11 || use == null || use.Count == 0 || !mItems.TryGetValue(Str(gun, "item_id"), out gunRow)) return Fail("E0001");
+                if (gun == null || (int)gun["item_type"][0] != 11 || use == null || use.Count == 0 || !mItems.TryGetValue(Str(gun, "item_id"), out gunRow)) return Fail("E0002");
                 int exp = 0, count = 0;
                 foreach (var kv in use)
                 {
                     JsonNode part = backpack[kv.Key];
                     JsonObject row;
                     int n = (int)kv.Value;
-                    if (part == null || n < 1 || Int(part, "item_num") < n || !mItems.TryGetValue(Str(part, "item_id"), out row) || Int(row, "道具類別") != 2) return Fail("E0001");
+                    if (part == null || n < 1 || Int(part, "item_num") < n || !mItems.TryGetValue(Str(part, "item_id"), out row) || Int(row, "道具類別") != 2) return Fail("E0002");
                     exp += Int(row, "道具常數2") * n;
                     count += n;
                 }
-                if (!Pay(p, 1, Int(gunRow, "升級價格") * count)) return Fail("E0014");
+                if (!Pay(p, 1, Int(gunRow, "升級價格") * count)) return Fail("E0146");
                 var changed = new JsonObject();
                 foreach (var kv in use)
                 {
@@ -529,11 +529,11 @@ namespace GameServer
             {
                 JsonNode gun = p["backpack"][key];
                 JsonObject star;
-                if (gun == null || (int)gun["item_type"][0] != 11 || !Table("star").TryGetValue(Str(gun, "item_id"), out star)) return Fail("E0001");
+                if (gun == null || (int)gun["item_type"][0] != 11 || !Table("star").TryGetValue(Str(gun, "item_id"), out star)) return Fail("E0002");
                 JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
                 int level = Int(extra, "level", 1);
                 JsonNode info = star["Info"].AsArray().Where(i => Int(i, "Level") >= level).OrderBy(i => Int(i, "Level")).FirstOrDefault();
-                if (info == null) return Fail("E0001");
+                if (info == null) return Fail("E0002");
                 JsonObject before = (JsonObject)p.DeepClone(), changed = new JsonObject();
                 bool ok = Pay(p, 1, Int(info, "Gold"));
                 foreach (JsonNode m in info["RequireMaterials"].AsArray())
@@ -541,7 +541,7 @@ namespace GameServer
                 if (!ok)
                 {
                     foreach (var kv in before) p[kv.Key] = kv.Value.DeepClone();
-                    return Fail("E0014");
+                    return Fail((int)p["user"]["money"][1] < Int(info, "Gold") ? "E0146" : "E0002");
                 }
                 gun = p["backpack"][key];
                 gun["item_extra"]["reinforce"] = Int(gun["item_extra"], "reinforce") + 1;
@@ -564,7 +564,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 var changed = new JsonObject();
-                if (row == null || Int(row, "是否開放兌換") != 1 || !TakeItem(p, Str(row, "兌換道具編號"), Int(row, "所需數量"), changed)) return Fail("E0001");
+                if (row == null || Int(row, "是否開放兌換") != 1 || !TakeItem(p, Str(row, "兌換道具編號"), Int(row, "所需數量"), changed)) return Fail("E0002");
                 var r = Ok();
                 r["backpack"] = AddItem(p, Str(row, "Id"), 1, 0, changed);
                 return r;
@@ -581,7 +581,7 @@ namespace GameServer
             {
                 JsonArray used = (JsonArray)(p["codes_used"] = p["codes_used"] ?? new JsonArray());
                 JsonArray items = codes[code] as JsonArray;
-                if (items == null || used.Any(u => u.ToString() == code)) return Fail("E0001");
+                if (items == null || used.Any(u => u.ToString() == code)) return Fail("E0002");
                 used.Add(code);
                 var given = new JsonArray();
                 foreach (JsonNode i in items)
@@ -611,13 +611,13 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode role = p["roles"][roleName];
-                if (role == null || skill == null || Int(skill, "enabled") != 1 || Int(role, "level", 1) < Int(skill, "require_level")) return Fail("E0001");
+                if (role == null || skill == null || Int(skill, "enabled") != 1 || Int(role, "level", 1) < Int(skill, "require_level")) return Fail("E0002");
                 JsonArray learnt = role["skill"] as JsonArray ?? new JsonArray();
                 var sameOrder = order.Select(k => Str(k, "pk")).ToList();
                 int had = learnt.Where(k => sameOrder.Contains(Str(k, "skill_id"))).Select(k => Int(order.First(o => Str(o, "pk") == Str(k, "skill_id")), "level")).DefaultIfEmpty(0).Max();
-                if (Int(skill, "level") != had + 1) return Fail("E0001");
+                if (Int(skill, "level") != had + 1) return Fail("E0002");
                 bool diamond = Str(_arg, "money_type") == "diamond"; // as the skill page sends it: "diamond" or "gamoney"
-                if (!Pay(p, diamond ? 0 : 1, Int(skill, diamond ? "require_diamond" : "require_gold"))) return Fail("E0014");
+                if (!Pay(p, diamond ? 0 : 1, Int(skill, diamond ? "require_diamond" : "require_gold"))) return Fail(diamond ? "E0014" : "E0146");
                 var skills = new JsonArray(learnt.Where(k => !sameOrder.Contains(Str(k, "skill_id"))).Select(k => k.DeepClone()).ToArray());
                 skills.Add(new JsonObject { ["skill_id"] = pk });
                 role["skill"] = skills;
@@ -673,7 +673,7 @@ namespace GameServer
             {
                 JsonNode item = p["backpack"][key];
                 bool equipped = p["roles"].AsObject().Any(r => Str(r.Value, "gun") == key) || Int(item == null ? null : item["item_extra"], "lock") == 1;
-                if (item == null || count < 1 || Int(item, "item_num") < count || equipped) return Fail("E0001");
+                if (item == null || count < 1 || Int(item, "item_num") < count || equipped) return Fail("E0002");
                 JsonObject row;
                 mItems.TryGetValue(Str(item, "item_id"), out row);
                 p["user"]["money"][1] = (int)p["user"]["money"][1] + Int(row, "回收價格") * count;
@@ -694,7 +694,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode r = p["roles"][role], gun = p["backpack"][key];
-                if (r == null || gun == null || (int)gun["item_type"][0] != 11) return Fail("E0001");
+                if (r == null || gun == null || (int)gun["item_type"][0] != 11) return Fail("E0002");
                 var o = Ok();
                 o["unequip"] = Str(r, "gun");
                 o["equiped"] = key;
@@ -715,7 +715,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonObject skins = p["roles"][role] == null ? null : p["roles"][role]["skin"] as JsonObject;
-                if (skins == null || skins[skin] == null) return Fail("E0001");
+                if (skins == null || skins[skin] == null) return Fail("E0002");
                 foreach (string k in skins.Select(kv => kv.Key).ToList()) skins[k] = k == skin ? 1 : 0;
                 var o = Ok();
                 o["role"] = role;
@@ -734,7 +734,7 @@ namespace GameServer
                 : mServer.Online().Where(o => o.Player != null && Str(o.Player["user"], "name") == to).ToArray();
             if (msg.Trim().Length == 0 || (_channel == 2 && targets.Length == 0))
             {
-                _s.Send(name, Fail("E0001").ToJsonString());
+                _s.Send(name, Fail("E0002").ToJsonString());
                 return;
             }
             var line = new JsonObject { ["talker"] = talker, ["to"] = to, ["msg"] = msg, ["chan"] = _channel };
@@ -753,7 +753,7 @@ namespace GameServer
             JsonObject to = mServer.Players.ByFuid(Str(_arg, "to_fuid"));
             if (to == null || Str(_arg, "subject").Trim().Length == 0)
             {
-                _s.Send("send_mail", Fail("E0001").ToJsonString());
+                _s.Send("send_mail", Fail("E0002").ToJsonString());
                 return;
             }
             string sender = Str(_s.Player["user"], "name");
@@ -797,10 +797,10 @@ namespace GameServer
             if (mItems == null) mItems = Table("item");
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
-                if (slot == null || (times != 1 && times != 10)) return Fail("E0001");
+                if (slot == null || (times != 1 && times != 10)) return Fail("E0002");
                 JsonObject cds = (JsonObject)(p["gacha_free"] = p["gacha_free"] ?? new JsonObject());
-                if (free && Now() < Int(cds, group) + Int(slot, "FreeDrawCD")) return Fail("E0001");
-                if (!free && !Pay(p, Str(slot, "Currency") == "鑽石" ? 0 : 1, Int(slot, "Cost"))) return Fail("E0014");
+                if (free && Now() < Int(cds, group) + Int(slot, "FreeDrawCD")) return Fail("E0002");
+                if (!free && !Pay(p, Str(slot, "Currency") == "鑽石" ? 0 : 1, Int(slot, "Cost"))) return Fail(Str(slot, "Currency") == "鑽石" ? "E0014" : "E0146");
                 if (free) cds[group] = Now();
                 var ids = new JsonArray();
                 var changed = new JsonObject();
@@ -827,7 +827,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode gun = p["backpack"][key];
-                if (gun == null || (int)gun["item_type"][0] != 11) return Fail("E0001");
+                if (gun == null || (int)gun["item_type"][0] != 11) return Fail("E0002");
                 JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
                 extra["lock"] = Int(extra, "lock") == 1 ? 0 : 1;
                 var r = Ok();
@@ -898,11 +898,11 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode item = p["mall"].AsObject().Select(c => c.Value[mallId]).FirstOrDefault(i => i != null);
-                if (item == null || Str(item, "item_id") != itemId) return Fail("E0001");
+                if (item == null || Str(item, "item_id") != itemId) return Fail("E0002");
                 JsonNode sell = item["sell"].AsArray().FirstOrDefault(o => Int(o, "amount") == amount);
                 int price = sell == null ? -1 : (int)sell["price"][moneyType];
-                if (price <= 0) return Fail("E0001");
-                if (!Pay(p, moneyType, price)) return Fail("E0014");
+                if (price <= 0) return Fail("E0002");
+                if (!Pay(p, moneyType, price)) return Fail(moneyType == 0 ? "E0014" : "E0146");
                 JsonObject r = Ok();
                 r["money_type"] = moneyType == 0 ? 2 : 1; // the reply names the Currency (2 diamond, 1 gold)
                 r["price"] = price;
@@ -921,7 +921,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode mail = p["mail"][id];
-                if (mail == null) return Fail("E0001");
+                if (mail == null) return Fail("E0002");
                 if (Int(mail, "rtime") == 0) mail["rtime"] = Now();
                 JsonObject r = Ok();
                 r["mail"] = mail.DeepClone();
@@ -938,7 +938,7 @@ namespace GameServer
             {
                 JsonNode mail = p["mail"][id];
                 JsonArray items = mail == null ? null : mail["item"] as JsonArray;
-                if (items == null || items.Count == 0) return Fail("E0001");
+                if (items == null || items.Count == 0) return Fail("E0002");
                 JsonObject changed = new JsonObject();
                 // each attachment is [item id, count, live time in seconds]
                 foreach (JsonNode i in items) AddItem(p, i[0].ToString(), (int)i[1], (int)i[2] / 86400, changed);
@@ -956,7 +956,7 @@ namespace GameServer
         {
             string id = Str(_arg, "mail_id");
             bool removed = mServer.Players.Change(_s.Player, p => p["mail"].AsObject().Remove(id));
-            JsonObject reply = removed ? Ok() : Fail("E0001");
+            JsonObject reply = removed ? Ok() : Fail("E0002");
             reply["mail_id"] = Int(_arg, "mail_id");
             _s.Send("del_mail", reply.ToJsonString());
         }
@@ -967,10 +967,10 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode att = p["attendance"];
-                if (Int(att, "got") == 1) return Fail("E0001");
+                if (Int(att, "got") == 1) return Fail("E0002");
                 int day = Int(att, "index") + 1;
                 JsonArray reward = att["days"][day.ToString()] as JsonArray;
-                if (reward == null) return Fail("E0001");
+                if (reward == null) return Fail("E0002");
                 att["got"] = 1;
                 att["day"] = DateTime.UtcNow.ToString("yyyyMMdd");
                 JsonObject r = Ok();

@@ -75,14 +75,14 @@ namespace GameServer
             return job == null ? 0 : (int)job;
         }
 
-        /// <summary>Runs a guild command on the player's own guild (null when none) under the record lock; a null answer is a refusal.</summary>
+        /// <summary>Runs a guild command on the player's own guild (null when none) under the record lock; a null answer is a refusal, a failed one its own.</summary>
         private void GuildReply(Session _s, string _name, Func<JsonObject, JsonObject> _answer)
         {
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonObject r = _answer(GuildOf(p));
-                if (r == null) return Fail("E0001");
-                r["result"] = 1;
+                if (r == null) return Fail("E0002");
+                r["result"] ??= 1;
                 return r;
             });
             _s.Send(_name, reply.ToJsonString());
@@ -145,7 +145,8 @@ namespace GameServer
             JsonArray money = (JsonArray)_s.Player["user"]["money"];
             GuildReply(_s, "guild_create", g =>
             {
-                if (g != null || name.Length == 0 || mServer.Players.Guilds.Any(x => Str(x.Value, "name") == name) || (int)money[1] < Int(price, "總價")) return null;
+                if (g != null || name.Length == 0 || mServer.Players.Guilds.Any(x => Str(x.Value, "name") == name)) return null;
+                if ((int)money[1] < Int(price, "總價")) return Fail("E0146");
                 money[1] = (int)money[1] - Int(price, "總價");
                 string id = (mServer.Players.Guilds.Select(x => int.Parse(x.Key)).DefaultIfEmpty(500).Max() + 1).ToString();
                 var guild = new JsonObject

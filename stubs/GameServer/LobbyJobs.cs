@@ -52,7 +52,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode offer = RenewOffers(p, key).FirstOrDefault(o => Int(o, "money_type") == Int(_arg, "money_type") && Int(o, "price") == Int(_arg, "price") && Int(o, "time_limit") == Int(_arg, "time_limit"));
-                if (offer == null) return Fail("E0001");
+                if (offer == null) return Fail("E0002");
                 bool diamond = Int(offer, "money_type") == 2;
                 if (!Pay(p, diamond ? 0 : 1, Int(offer, "price"))) return Fail(diamond ? "E0014" : "E0146");
                 JsonNode gun = p["backpack"][key];
@@ -77,7 +77,7 @@ namespace GameServer
             {
                 JsonObject skins = p["roles"][role] == null ? null : p["roles"][role]["skin"] as JsonObject;
                 var changed = new JsonObject();
-                if (row == null || skins == null || skins[skin] != null || !TakeItem(p, Str(row, "RequireMaterial"), Int(row, "RequireCount"), changed)) return Fail("E0001");
+                if (row == null || skins == null || skins[skin] != null || !TakeItem(p, Str(row, "RequireMaterial"), Int(row, "RequireCount"), changed)) return Fail("E0002");
                 skins[skin] = 0;
                 var r = Ok();
                 r["roles"] = new JsonObject { [role] = p["roles"][role].DeepClone() };
@@ -154,7 +154,7 @@ namespace GameServer
             JsonObject owner = mServer.Players.All().FirstOrDefault(o => code.Length > 0 && Str(o["user"], "invite_code") == code);
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
-                if (owner == null || owner == p || Int(p["user"], "invite_code_used") == 1) return Fail("E0001");
+                if (owner == null || owner == p || Int(p["user"], "invite_code_used") == 1) return Fail("E0002");
                 p["user"]["invite_code_used"] = 1;
                 p["user"]["money"][0] = (int)p["user"]["money"][0] + INVITE_REWARD_DIAMONDS;
                 if (Int(owner, "invited") < INVITE_MAX_TIMES)
@@ -183,7 +183,7 @@ namespace GameServer
             int price = row == null || Int(row, "購買幣值1") != (moneyType == 0 ? 2 : 1) ? -1 : Int(row, "購買單價1") * amount;
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
-                if (price <= 0 || amount < 1) return Fail("E0001");
+                if (price <= 0 || amount < 1) return Fail("E0002");
                 if (!Pay(p, moneyType, price)) return Fail(moneyType == 0 ? "E0014" : "E0146");
                 var r = Ok();
                 r["backpack"] = AddItem(p, Str(row, "Id"), amount, 0);
@@ -207,10 +207,10 @@ namespace GameServer
             {
                 JsonNode item = p["backpack"][key];
                 JsonObject row, bag = null, weapon = null;
-                if (item == null || Int(item, "item_num") < 1 || !mItems.TryGetValue(Str(item, "item_id"), out row)) return Fail("E0001");
+                if (item == null || Int(item, "item_num") < 1 || !mItems.TryGetValue(Str(item, "item_id"), out row)) return Fail("E0002");
                 if (Int(row, "道具類別") == 5) bags.TryGetValue(Str(row, "道具常數1"), out bag);
                 if (Int(row, "道具類別") == 14 && mItems.TryGetValue(Str(_arg, "weapon_id"), out weapon) && (Int(weapon, "道具類別") != 11 || Int(weapon, "品級") != Int(row, "品級"))) weapon = null;
-                if (bag == null && weapon == null) return Fail("E0001");
+                if (bag == null && weapon == null) return Fail("E0002");
                 item["item_num"] = Int(item, "item_num") - 1;
                 var changed = new JsonObject { [key] = item.DeepClone() };
                 JsonArray content = bag != null ? bag["content"].AsArray() : new JsonArray(new JsonObject { ["Value"] = Str(weapon, "Id") });
@@ -257,7 +257,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 JsonNode mission = p["mission"][id];
-                if (mission == null || row == null || Int(mission, "reward") == 1 || Int(mission, "progress") < Int(mission, "target")) return Fail("E0001");
+                if (mission == null || row == null || Int(mission, "reward") == 1 || Int(mission, "progress") < Int(mission, "target")) return Fail("E0002");
                 var items = new JsonArray();
                 var changed = new JsonObject();
                 for (int i = 1; i <= 3; i++)

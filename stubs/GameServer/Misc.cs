@@ -35,7 +35,7 @@ namespace GameServer
             {
                 JsonNode chest = p["mall"][FREE_CHEST_CATEGORY] == null ? null : p["mall"][FREE_CHEST_CATEGORY][mallId];
                 long free = chest == null ? 0 : (long)chest["free_time"];
-                if (chest == null || row == null || Str(chest, "item_id") != itemId || free == 0 || free > Now()) return Fail("E0001");
+                if (chest == null || row == null || Str(chest, "item_id") != itemId || free == 0 || free > Now()) return Fail("E0002");
                 chest["free_time"] = Now() + Int(row, "FreeCD");
                 JsonObject r = Ok();
                 r["money_type"] = -1;

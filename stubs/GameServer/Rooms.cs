@@ -21,7 +21,7 @@ namespace GameServer
             string role = Str(_arg, "role");
             if (_s.Player["roles"][role] == null)
             {
-                _s.Send("team_create", Fail("E0001").ToJsonString());
+                _s.Send("team_create", Fail("E0002").ToJsonString());
                 return;
             }
             Room room = new Room(Int(_arg, "mode"), Str(_arg, "map", "mp_1002"), role, Int(_arg, "chapter"), Int(_arg, "section"));
@@ -60,7 +60,7 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null || room.All()[0] != _s || room.Mode == 4 || room.Mode == 7)
             {
-                _s.Send("lobby_invite", Fail("E0001").ToJsonString());
+                _s.Send("lobby_invite", Fail("E0002").ToJsonString());
                 return;
             }
             var wall = new JsonObject { ["result"] = 1, ["type"] = 4, ["mode"] = room.Mode, ["name"] = Str(_s.Player["user"], "name"), ["team_id"] = room.Id, ["region"] = 1 };
@@ -84,7 +84,7 @@ namespace GameServer
             Session target = room == null ? null : room.All().FirstOrDefault(m => m != _s && Str(m.Player["user"], "fuid") == Str(_arg, "fuid"));
             if (target == null || room.All()[0] != _s)
             {
-                _s.Send("team_kick", Fail("E0001").ToJsonString());
+                _s.Send("team_kick", Fail("E0002").ToJsonString());
                 return;
             }
             room.Leave(target);
@@ -99,7 +99,7 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null || room.All()[0] != _s || Str(_arg, "map").Length == 0)
             {
-                _s.Send("team_set", Fail("E0001").ToJsonString());
+                _s.Send("team_set", Fail("E0002").ToJsonString());
                 return;
             }
             room.Map = Str(_arg, "map");
@@ -113,7 +113,7 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null)
             {
-                _s.Send("team_change", Fail("E0001").ToJsonString());
+                _s.Send("team_change", Fail("E0002").ToJsonString());
                 return;
             }
             room.Set(_s, new JsonObject { ["team"] = room.Pick(_s, "team") == "1" ? "0" : "1" });
@@ -129,7 +129,7 @@ namespace GameServer
         {
             if (_s.Room == null)
             {
-                _s.Send("get_team_invite_code", Fail("E0001").ToJsonString());
+                _s.Send("get_team_invite_code", Fail("E0002").ToJsonString());
                 return;
             }
             var r = Ok();
@@ -163,7 +163,7 @@ namespace GameServer
             JsonNode gun = _s.Player["backpack"][Str(_arg, "weapon")];
             if (_s.Room == null || _s.Player["roles"][role] == null)
             {
-                _s.Send("ready_start", Fail("E0001").ToJsonString());
+                _s.Send("ready_start", Fail("E0002").ToJsonString());
                 return;
             }
             _s.Room.Set(_s, _arg);
@@ -263,13 +263,13 @@ namespace GameServer
             Room room = _s.Room;
             if (room == null)
             {
-                _s.Send("team_start", Fail("E0001").ToJsonString());
+                _s.Send("team_start", Fail("E0002").ToJsonString());
                 return;
             }
             JsonObject stage = room.Mode == 4 ? Stage(room) : null;
             if (room.Mode == 4 && (stage == null || !mServer.Players.Change(_s.Player, p => UseStamina(p, Int(stage, "消耗能量")))))
             {
-                _s.Send("team_start", Fail(stage == null ? "E0001" : "E0014").ToJsonString());
+                _s.Send("team_start", Fail(stage == null ? "E0002" : "E0047").ToJsonString());
                 return;
             }
             JsonObject reply = Ok();
@@ -323,7 +323,7 @@ namespace GameServer
         private static void CancelWait(Session _s, string _name)
         {
             bool stopped = _s.Room != null && Room.StopWaiting(_s.Room);
-            foreach (Session m in _s.Room == null ? new[] { _s } : _s.Room.All()) m.Send(_name, (stopped ? Ok() : Fail("E0001")).ToJsonString());
+            foreach (Session m in _s.Room == null ? new[] { _s } : _s.Room.All()) m.Send(_name, (stopped ? Ok() : Fail("E0002")).ToJsonString());
         }
 
         /// <summary>member_invite {fuid} / member_invite_by_name {name}: an online player is asked to join this room.</summary>
@@ -332,7 +332,7 @@ namespace GameServer
             Session target = mServer.Online().FirstOrDefault(o => o.Player != null && o != _s && _who(o));
             if (_s.Room == null || target == null)
             {
-                _s.Send(_name, Fail("E0001").ToJsonString());
+                _s.Send(_name, Fail("E0002").ToJsonString());
                 return;
             }
             target.Send("team_invite", new JsonObject { ["result"] = 1, ["mode"] = _s.Room.Mode, ["team_id"] = _s.Room.Id, ["region"] = 1,
@@ -347,7 +347,7 @@ namespace GameServer
             string role = Str(_arg, "role");
             if (room == null || room.Mode == 4 || room.Mode == 7 || _s.Player["roles"][role] == null || room.All().Length >= 4)
             {
-                _s.Send(_name, Fail("E0001").ToJsonString());
+                _s.Send(_name, Fail("E0002").ToJsonString());
                 return;
             }
             if (_s.Room != null) _s.Room.Leave(_s);
@@ -396,7 +396,7 @@ namespace GameServer
             JsonObject stage = room == null ? null : Stage(room);
             if (stage == null)
             {
-                _s.Send("game_finish", Fail("E0001").ToJsonString());
+                _s.Send("game_finish", Fail("E0002").ToJsonString());
                 return;
             }
             JsonNode score = _arg == null ? null : _arg["score"], status = _arg == null ? null : _arg["gameStatus"];
@@ -543,16 +543,16 @@ namespace GameServer
             JsonObject stage = Stage(Str(_arg, "role"), Int(_arg, "chapter"), Int(_arg, "section"));
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
-                if (stage == null) return Fail("E0001");
+                if (stage == null) return Fail("E0002");
                 string owner = Str(stage, "誰的關卡"), chapter = Str(_arg, "chapter"), section = Str(_arg, "section");
                 JsonNode record = p["stage"][owner] == null || p["stage"][owner][chapter] == null ? null : p["stage"][owner][chapter][section];
                 int tickets = Int(stage, "消耗掃蕩券");
                 var backpack = p["backpack"].AsObject();
                 string ticketKey = backpack.Where(kv => Str(kv.Value, "item_id") == "80005").Select(kv => kv.Key).FirstOrDefault();
-                if (Int(record, "medal") != 7) return Fail("E0001");
+                if (Int(record, "medal") != 7) return Fail("E0087");
                 if (Int(record, "times") < 1) return Fail("E0082");
-                if (ticketKey == null || Int(backpack[ticketKey], "item_num") < tickets) return Fail("E0001");
-                if (!UseStamina(p, Int(stage, "消耗能量"))) return Fail("E0014");
+                if (ticketKey == null || Int(backpack[ticketKey], "item_num") < tickets) return Fail("E0088");
+                if (!UseStamina(p, Int(stage, "消耗能量"))) return Fail("E0047");
                 var changed = new JsonObject();
                 backpack[ticketKey]["item_num"] = Int(backpack[ticketKey], "item_num") - tickets;
                 changed[ticketKey] = backpack[ticketKey].DeepClone();

@@ -66,7 +66,7 @@ namespace GameServer
             JsonObject reply = mServer.Players.Change(_s.Player, p =>
             {
                 object r = _answer(p);
-                if (!(r is JsonObject)) return Fail(r as string ?? "E0001");
+                if (!(r is JsonObject)) return Fail(r as string ?? "E0002");
                 ((JsonObject)r)["result"] = 1;
                 return (JsonObject)r;
             });

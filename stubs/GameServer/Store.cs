@@ -15,8 +15,8 @@ namespace GameServer
             mHandlers["upgrade"] = Upgrade;
             mHandlers["begin_bill"] = (s, a, raw) => Unpaid(s, "begin_bill", raw, new JsonArray(-1, "unpaid")); // -1: the purchase failed
             mHandlers["iapp_bill_consume"] = (s, a, raw) => Unpaid(s, "iapp_bill_consume", raw, new JsonArray(new JsonArray())); // no receipt to consume
-            mHandlers["finish_bill"] = (s, a, raw) => Unpaid(s, "finish_bill", raw, Fail("E0001"));
-            mHandlers["ios_bill_done64"] = (s, a, raw) => Unpaid(s, "ios_bill_done64", raw, Fail("E0001"));
+            mHandlers["finish_bill"] = (s, a, raw) => Unpaid(s, "finish_bill", raw, Fail("E0002"));
+            mHandlers["ios_bill_done64"] = (s, a, raw) => Unpaid(s, "ios_bill_done64", raw, Fail("E0002"));
             mHandlers["ios_bill_pre"] = (s, a, raw) => Unpaid(s, "ios_bill_pre", raw, new JsonArray(0, "unpaid"));
             mHandlers["iapp_bill_plan"] = (s, a, raw) => s.Send("iapp_bill_plan", new JsonArray(Table("iap").Keys.Select(k => (JsonNode)k).ToArray()).ToJsonString());
         }
@@ -38,7 +38,7 @@ namespace GameServer
         /// upgrade {"id": gun's backpack key, "ability": parameter[, "all":"1"]}: a level of one parameter for the gold and
         /// the gun's pieces (its exchange item) the material table asks at the parameter's level (the table's row is the
         /// gun's weapon type). A parameter stays below the gun's level, the star rank (the gun's level itself) aside;
-        /// "all" upgrades while that holds and the player can pay. E0014 when the gold is short, E0001 for the rest.
+        /// "all" upgrades while that holds and the player can pay. E0146 when the gold is short, E0002 for the rest.
         /// </summary>
         private void Upgrade(Session _s, JsonNode _arg, string _raw)
         {
@@ -49,10 +49,10 @@ namespace GameServer
             {
                 JsonNode gun = p["backpack"][key];
                 JsonObject row = null, material = null;
-                if (gun == null || (int)gun["item_type"][0] != 11 || !PARAMETERS.ContainsKey(ability) || !mItems.TryGetValue(Str(gun, "item_id"), out row)) return Fail("E0001");
+                if (gun == null || (int)gun["item_type"][0] != 11 || !PARAMETERS.ContainsKey(ability) || !mItems.TryGetValue(Str(gun, "item_id"), out row)) return Fail("E0002");
                 materials.TryGetValue(gun["item_type"][1].ToString(), out material);
                 JsonNode option = material == null ? null : material["Parameter"]["ParamOptions"].AsArray().FirstOrDefault(o => Str(o, "Option") == PARAMETERS[ability]);
-                if (option == null) return Fail("E0001");
+                if (option == null) return Fail("E0002");
                 JsonObject extra = (JsonObject)(gun["item_extra"] = gun["item_extra"] as JsonObject ?? new JsonObject());
                 JsonObject levels = (JsonObject)(extra["extend_status_level"] = extra["extend_status_level"] as JsonObject ?? new JsonObject());
                 var changed = new JsonObject();
@@ -62,9 +62,9 @@ namespace GameServer
                 {
                     int level = ability == "star" ? Int(extra, "level", 1) : Int(levels, ability, 1);
                     JsonNode need = option["Levels"].AsArray().FirstOrDefault(l => Int(l, "Level") == level);
-                    if (need == null || (ability != "star" && level >= Int(extra, "level", 1))) err = "E0001";
-                    else if ((int)p["user"]["money"][1] < Int(need, "Gold")) err = "E0014";
-                    else if (!TakeItem(p, Str(row, "兌換道具編號"), Int(need, "Count"), changed)) err = "E0001";
+                    if (need == null || (ability != "star" && level >= Int(extra, "level", 1))) err = "E0002";
+                    else if ((int)p["user"]["money"][1] < Int(need, "Gold")) err = "E0146";
+                    else if (!TakeItem(p, Str(row, "兌換道具編號"), Int(need, "Count"), changed)) err = "E0002";
                     else
                     {
                         Pay(p, 1, Int(need, "Gold"));

@@ -109,11 +109,11 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Theory]
-        [InlineData("闖關", 0, 0, 99, 0, "E0047")]
-        [InlineData("闖關", 60, 0, 0, 0, "E0082")]
-        [InlineData("掃蕩", 60, 7, 99, 0, "E0088")]
-        [InlineData("掃蕩", 60, 1, 99, 2, "E0087")]
-        public void ARefusedStageOrSweepShowsItsDialogAndAsksTheServerNothing(string _button, int _stamina, int _medal, int _times, int _tickets, string _error)
+        [InlineData("闖關", 0, 0, 99, 0, "E0047", "體力不足。")]
+        [InlineData("闖關", 60, 0, 0, 0, "E0082", "今天的挑戰次數已用完。")]
+        [InlineData("掃蕩", 60, 7, 99, 0, "E0088", "掃蕩券不足。")]
+        [InlineData("掃蕩", 60, 1, 99, 2, "E0087", "取得這一關的全部勳章才能掃蕩。")]
+        public void ARefusedStageOrSweepShowsItsDialogAndAsksTheServerNothing(string _button, int _stamina, int _medal, int _times, int _tickets, string _error, string _text)
         {
             InLobby(p =>
             {
@@ -135,6 +135,7 @@ namespace Ixvirex.Tests.Battle
                     Field<Button>(Field<object>(sweep, "m_Buttons"), "Once").onClick.Invoke();
                 }
                 Frames(() => LobbyWorld.HintText() == ErrorHandler.GetMessage(_error));
+                Assert.Equal(_text, LobbyWorld.HintText());
                 Field<Button>(Field<object>(HintPanel.Instance, "m_Buttons"), "確認").onClick.Invoke();
                 for (int i = 0; i < 20; i++) PlayerLoopDriver.Frame(Host.FrameTime);
                 Assert.False(asked);

@@ -34,6 +34,7 @@ namespace Ixvirex.Tests.Battle
         static void ClosePopUp()
         {
             Frames(() => Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
+            Assert.Equal(Localization.Get("錯誤代碼/E0002"), LobbyWorld.HintText());
             object buttons = Field<object>(HintPanel.Instance, "m_Buttons");
             ((Button)buttons.GetType().GetField("確認").GetValue(buttons)).onClick.Invoke();
             Frames(() => !Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);

@@ -46,7 +46,7 @@ namespace Ixvirex.Tests.Lobby
             Client.Socket_IAppBillConsume -= onConsume;
 
             Assert.Equal(string.Empty, receipt);
-            Assert.Equal("操作失敗。", LobbyWorld.HintText());
+            Assert.Equal("這個要求未被接受。", LobbyWorld.HintText());
             Assert.Equal(100, Client.UserData.Diamond);
         }
     }

@@ -173,7 +173,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 Server.Players.Change(Me, p => p["user"]["money"][1] = 100);
                 UpgradeParameter();
-                Assert.Equal("貨幣不足。", LobbyWorld.HintText());
+                Assert.Equal("金幣不足。", LobbyWorld.HintText());
                 Assert.Equal(1, ((WeaponItem)ClientData.Instance.Backpack["1"]).GetParameterLevel("傷害力"));
             });
         }
@@ -283,7 +283,7 @@ namespace Ixvirex.Tests.Lobby
                 Field<Button>(Shown<Component>("m_NormalPanel"), "m_SellButton").onClick.Invoke();
                 Reply("sell_item", () => Field<Button>(LobbyModal.Instance.SellItemModal, "m_ConfirmButton").onClick.Invoke());
                 Assert.True(Field<CanvasGroup>(HintPanel.Instance, "m_CanvasGroup").interactable);
-                Assert.Equal(Localization.Get("錯誤代碼/E0001"), LobbyWorld.HintText());
+                Assert.Equal(Localization.Get("錯誤代碼/E0002"), LobbyWorld.HintText());
                 Assert.True(ClientData.Instance.Backpack.ContainsKey("1"));
             });
         }

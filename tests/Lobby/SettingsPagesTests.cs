@@ -67,9 +67,11 @@ namespace Ixvirex.Tests.Lobby
 
                 SendSerialCode(page, "welcome");
                 Frames(Hinted);
+                Assert.Equal(Localization.Get("錯誤代碼/E0002"), LobbyWorld.HintText());
                 HintPanel.Hide();
                 SendSerialCode(page, "nothing");
                 Frames(Hinted);
+                Assert.Equal(Localization.Get("錯誤代碼/E0002"), LobbyWorld.HintText());
                 HintPanel.Hide();
                 Assert.Equal(before + 5, ClientData.Instance.GetItemCountInBackpack("80005"));
             });

@@ -61,7 +61,7 @@ namespace Ixvirex.Tests.Lobby
             Client.Event_OnMallBuyFailed -= onFailed;
 
             Assert.Equal(1000, Client.UserData.Gold);
-            Assert.Equal("貨幣不足。", LobbyWorld.HintText());
+            Assert.Equal("金幣不足。", LobbyWorld.HintText());
         }
 
         [Fact]

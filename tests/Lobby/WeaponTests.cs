@@ -38,7 +38,7 @@ namespace Ixvirex.Tests.Lobby
         {
             LobbyWorld.Server.Players.Change(LobbyWorld.Me, p => p["user"]["money"][1] = 500);
             LobbyWorld.Request("reinforce {\"id\":\"1\"}");
-            Assert.Equal("貨幣不足。", LobbyWorld.HintText());
+            Assert.Equal("金幣不足。", LobbyWorld.HintText());
             Assert.Equal(0, Gun.Value.reinforce);
             Assert.Equal(3, Client.GetItemCountInBackpack("70001"));
 
