@@ -15,7 +15,7 @@ public static partial class Host
     /// <summary>The map scenes the code and the stand-in server's data name.</summary>
     public static readonly string[] Maps = { "mp_1002", "mp_2001" };
     /// <summary>The role models (role and skin) and weapon models the stand-in server's data names.</summary>
-    public static readonly string[] Models = { "ace_001" }, Weapons = { "ar_01" };
+    public static readonly string[] Models = { "ace_001", "kite_001" }, Weapons = { "ar_01" };
 
     /// <summary>Runs the start-up methods and fills the scene table.</summary>
     public static void Setup()

@@ -50,7 +50,7 @@ namespace Ixvirex.Tests.Battle
             Assert.Equal(LobbyPage.GameMode, Ixvirex.Lobby.Instance.currentPage);
             Field<Button>(UnityEngine.Object.FindObjectOfType<GameModePanel>(), "m_SinglePlayButton").onClick.Invoke();
             Assert.Equal(LobbyPage.SinglePlayRole, Ixvirex.Lobby.Instance.currentPage);
-            RoleCellPanel role = Cell<RoleCellPanel>();
+            RoleCellPanel role = Cell<RoleCellPanel>(c => c.dataIndex == 0); // the first role's, ace
             Field<Button>(role, "m_ChooseChapterButton").onClick.Invoke();
             Assert.Equal(LobbyPage.SinglePlayChapter, Ixvirex.Lobby.Instance.currentPage);
             var detail = UnityEngine.Object.FindObjectOfType<ChapterDetailPanel>();

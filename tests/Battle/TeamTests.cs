@@ -179,30 +179,23 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void ARoleChosenInTheRoomsListIsThePlayersRoleThere()
         {
-            // a second role the player owns, its table row as the first one's
-            InLobby(p => p["roles"]["kite"] = p["roles"]["ace"].DeepClone(), info =>
+            // the new player's second role, the stand-in server's data gives it
+            InLobby(p => { }, info =>
             {
-                Data_Character ace = Data.Character.rawData["1"];
-                var kite = (Data_Character)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ace, null);
-                kite.Id = "2";
-                kite.名稱 = "kite";
-                Data.Character.rawData["2"] = kite;
-                try
-                {
-                    STeamInfo team = null;
-                    System.Action<STeamInfo> onTeam = i => team = i;
-                    ClientData.Instance.Socket_TeamInfo += onTeam;
-                    MultiPlayTests.Room(GameMode.Assault);
-                    // the role's cell in the room's list: the room has the player with it (player_set)
-                    var cell = Cell<Ixvirex.UI.Lobby.Members.MemberCell>(c => Field<Ixvirex.UI.Lobby.Members.MemberCellData>(c, "mData").RoleName == "kite");
-                    Field<Button>(cell, "m_Button").onClick.Invoke();
-                    Frames(() => team != null && team.members[0].role == "kite");
-                    ClientData.Instance.Socket_TeamInfo -= onTeam;
-                }
-                finally
-                {
-                    Data.Character.rawData.Remove("2");
-                }
+                STeamInfo team = null;
+                System.Action<STeamInfo> onTeam = i => team = i;
+                ClientData.Instance.Socket_TeamInfo += onTeam;
+                MultiPlayTests.Room(GameMode.Assault);
+                // the other role's cell in the room's list: the room has the player with it (player_set)
+                var cell = Cell<Ixvirex.UI.Lobby.Members.MemberCell>(c => Field<Ixvirex.UI.Lobby.Members.MemberCellData>(c, "mData").RoleName != "ace");
+                string role = Field<Ixvirex.UI.Lobby.Members.MemberCellData>(cell, "mData").RoleName;
+                Field<Button>(cell, "m_Button").onClick.Invoke();
+                Frames(() => team != null && team.members[0].role == role);
+                ClientData.Instance.Socket_TeamInfo -= onTeam;
+                // its battle stands it on the map in its model, the host's as the first role's (its animator's fire pose)
+                MultiPlayTests.Start();
+                MultiPlayTests.UntilBegin();
+                Assert.NotNull(GameObject.Find(role + "_001").GetComponent<Animator>().runtimeAnimatorController);
             });
         }
 

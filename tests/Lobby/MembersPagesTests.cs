@@ -68,12 +68,12 @@ namespace Ixvirex.Tests.Lobby
         public void ASecondGunIsEquippedFromTheWeaponPage()
         {
             // the weapon page lists the role's guns, the equipped one first; the other one's equip button equips it
-            InLobby(p => { p["backpack"]["3"] = p["backpack"]["1"].DeepClone(); p["backpack"]["3"]["equiped"] = ""; }, info =>
+            InLobby(p => { p["backpack"]["4"] = p["backpack"]["1"].DeepClone(); p["backpack"]["4"]["equiped"] = ""; }, info =>
             {
                 RolePage("m_WeaponUpgradeButton");
-                TapCell<MembersWeaponCell>(c => Field<WeaponCellData>(c, "mCellData").backpackID == "3");
+                TapCell<MembersWeaponCell>(c => Field<WeaponCellData>(c, "mCellData").backpackID == "4");
                 Reply("equip_weapon", () => Tap(Shown<MembersWeaponDetailPanel>("m_WeaponDetail"), "m_EquipButton"));
-                Assert.Equal("3", ClientData.Instance.Roles["ace"].Gun);
+                Assert.Equal("4", ClientData.Instance.Roles["ace"].Gun);
                 Assert.Equal(MemberItemState.Equiped, Shown<MembersWeaponDetailPanel>("m_WeaponDetail").WeaponData.State);
             });
         }
@@ -104,7 +104,7 @@ namespace Ixvirex.Tests.Lobby
         public void AVoucherGetsTheWeaponOnTheWeaponPage()
         {
             // the weapon's voucher button opens the voucher dialog with the voucher chosen; its confirm uses it for the weapon
-            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(14, "", "60001", 1), info =>
+            InLobby(p => p["backpack"]["4"] = ItemTests.Entry(14, "", "60001", 1), info =>
             {
                 Tap(WeaponToGet(), "m_VoucherButton");
                 Reply("use_item", () => Field<Button>(LobbyModal.Instance.VoucherModel, "m_ConfirmButton").onClick.Invoke());
@@ -247,7 +247,7 @@ namespace Ixvirex.Tests.Lobby
         public void SkinPiecesAreExchangedForTheSkinInTheArmory()
         {
             // the armory's skin exchange shows the skin the pieces get; its exchange button gets it, and the page then says owned
-            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(6, "002", "60002", 5), info =>
+            InLobby(p => p["backpack"]["4"] = ItemTests.Entry(6, "002", "60002", 5), info =>
             {
                 ArmoryPage("m_SkinExchangeButton", LobbyPage.WarehouseExchangeSkin);
                 Reply("skin_exchange", () => Field<Button>(Shown<PanelEx>(), "m_BuyButton").onClick.Invoke());
@@ -292,10 +292,10 @@ namespace Ixvirex.Tests.Lobby
         public void ALuckyBagIsOpenedInTheArmory()
         {
             // the lucky bag's open button uses it; the chest animation plays, then the reward dialog shows what was in it
-            InLobby(p => p["backpack"]["3"] = ItemTests.Entry(5, "90001", "90001", 1), info =>
+            InLobby(p => p["backpack"]["4"] = ItemTests.Entry(5, "90001", "90001", 1), info =>
             {
                 ArmoryPage("m_ItemSellButton", LobbyPage.StoreItemSell);
-                TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "3");
+                TapCell<Ixvirex.UI.Lobby.Store.ItemBox.ItemList.ItemCellView>(c => View<Ixvirex.UI.Lobby.Store.ItemBox.ItemCellData>(c, "data").BackpackId == "4");
                 Reply("use_item", () => Field<Button>(Shown<Component>("m_LuckyBagPanel"), "m_OpenBagButton").onClick.Invoke());
                 Assert.NotNull(LobbyModal.Instance.ChestAnimModal.m_ChestStudio);
                 Cell<RewardItemCell>(c => c.CellDataList[0].Id == "80005");
