@@ -137,7 +137,7 @@ namespace Ixvirex.Tests.Lobby
             {
                 Tap(WeaponToGet(), "m_DirectBuyButton");
                 Field<Button>(LobbyModal.Instance.PurchaseItemModal, "m_ConfirmButton").onClick.Invoke();
-                Assert.Equal(Localization.Get("錯誤代碼/E0146"), LobbyWorld.HintText());
+                Assert.Equal("金幣不足。", LobbyWorld.HintText());
                 Assert.Equal(3, ClientData.Instance.GetItemCountInBackpack("70001"));
             });
         }
