@@ -44,27 +44,46 @@ public static partial class Host
         Prefab("Prefabs/GameLoadingPanelPVE", typeof(RectTransform), typeof(GameLoadingPanel_PVE));
         Prefab("Prefabs/GameLoadingPanelPVP", typeof(RectTransform), typeof(GameLoadingPanel_PVP));
         Prefab("Prefabs/Managers", typeof(AttackManager), typeof(CharacterStatus), typeof(SkillManager), typeof(BuffManager), typeof(ItemManager), typeof(InteractionManager), typeof(SpawnManager));
-        Prefab("Prefabs/CameraControlManager", typeof(CameraControlManager));
+        // the camera rig holds the battle's main camera (the map scene has none of its own)
+        SceneTable.RegisterPrefab("Prefabs/CameraControlManager", () =>
+        {
+            GameObject rig = new GameObject("CameraControlManager", typeof(CameraControlManager));
+            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.SetParent(rig.transform, false);
+            return rig;
+        });
         Prefab("Prefabs/Status");
-        // the role's capsule stands on its feet
+        // the role's and the rival's capsules stand on their feet
         SceneTable.RegisterPrefab("Prefabs/PlayerPrefab", () => { GameObject role = new GameObject("PlayerPrefab", typeof(CharacterController), typeof(RoleController)); role.GetComponent<CharacterController>().center = Vector3.up; return role; });
-        Prefab("Prefabs/RivalPrefab", typeof(CharacterController), typeof(RivalController));
+        SceneTable.RegisterPrefab("Prefabs/RivalPrefab", () => { GameObject rival = new GameObject("RivalPrefab", typeof(CharacterController), typeof(RivalController)); rival.GetComponent<CharacterController>().center = Vector3.up; return rival; });
         // bots of a single-player stage and the tutorial's monsters: the body with its controller, the behaviour tree's holder
         SceneTable.RegisterPrefab("Prefabs/PvE_BotPrefab", () =>
         {
             // the bot's motion drives the body it stands on
             GameObject bot = new GameObject("PvE_BotPrefab", typeof(CapsuleCollider), typeof(PartnerController), typeof(Ixvirex.AI.Bots.MotionAdapter), typeof(Ixvirex.AI.Bots.BotMain));
             SetField(bot.GetComponent<Ixvirex.AI.Bots.BotMain>(), "m_Motion", bot.GetComponent<Ixvirex.AI.Bots.MotionAdapter>());
+            bot.GetComponent<CapsuleCollider>().center = Vector3.up;
             return bot;
         });
         SceneTable.RegisterPrefab("Prefabs/AI/BotBehaviorMain", () =>
         {
-            GameObject main = BehaviorMain(typeof(Ixvirex.AI.Bots.ParamAdapter), new Ixvirex.AI.Bots.Behavior.RoleStatusUpdater());
+            // the bot's brain (its tree is an asset): its health kept, a foe in sight found, turned to, aimed at and shot after
+            // its reaction time
+            var brain = new BehaviorDesigner.Runtime.Tasks.Sequence();
+            brain.Children.AddRange(new BehaviorDesigner.Runtime.Tasks.Task[] { new Ixvirex.AI.Bots.Behavior.Initial(), new Ixvirex.AI.Bots.Behavior.RoleStatusUpdater(), new Ixvirex.AI.Bots.Behavior.ScanFoe(),
+                new Ixvirex.AI.Bots.Behavior.AimTarget { AimSpeed = 5f, Precision = new BehaviorDesigner.Runtime.SharedFloat { Name = "精準度" }, MinAngle = 1f, MaxAngle = 5f },
+                new Ixvirex.AI.Bots.Behavior.AttackTarget { RoleMotion = new BehaviorDesigner.Runtime.SharedMotionAdapter { Name = "MotionControl" }, TimeOutDuration = new BehaviorDesigner.Runtime.SharedFloat { Name = "搜索反應時間" } } });
+            GameObject main = BehaviorMain(typeof(Ixvirex.AI.Bots.ParamAdapter), brain);
+            var tree = main.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+            foreach (string point in new[] { "MyMainTrans", "MyHeadTrans", "MyBodyTrans" })
+                tree.SetVariable(point, new BehaviorDesigner.Runtime.SharedTransform());
+            tree.SetVariable("DetectedID", new BehaviorDesigner.Runtime.SharedInt());
+            tree.SetVariable("TargetDistance", new BehaviorDesigner.Runtime.SharedFloat());
+            tree.SetVariable("CurrentAimPoint", new BehaviorDesigner.Runtime.SharedVector3());
             // the skill trees by role (their tasks are assets too): one that runs nothing
             SetField(main.GetComponent<Ixvirex.AI.Bots.ParamAdapter>(), "m_SkillMapping", new[] { ScriptableObject.CreateInstance<BehaviorDesigner.Runtime.ExternalBehaviorTree>() });
             return main;
         });
-        Prefab("Prefabs/AI/Monsters/monster002_Tutorial", typeof(CapsuleCollider), typeof(Ixvirex.AI.Tutorial.TutorialAIMain));
+        SceneTable.RegisterPrefab("Prefabs/AI/Monsters/monster002_Tutorial", () => { GameObject monster = new GameObject("monster002_Tutorial", typeof(CapsuleCollider), typeof(Ixvirex.AI.Tutorial.TutorialAIMain)); monster.GetComponent<CapsuleCollider>().center = Vector3.up; return monster; });
         Prefab("Prefabs/AI/TutorialAIBehaviorMain", typeof(Ixvirex.AI.Tutorial.TutorialParamAdapter));
         // the monster bundle's models (art is not here: the scripts that find their parts)
         Prefab("monster_002_01", typeof(MonsterReferencePoints));
@@ -180,6 +199,10 @@ public static partial class Host
         controller.states.Add(new RuntimeAnimatorController.State { name = "Idle" });
         controller.states.Add(new RuntimeAnimatorController.State { name = "Fire", parameter = "isFire", value = true, behaviours = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<FireState>() } });
         go.GetComponent<Animator>().runtimeAnimatorController = controller;
+        // the points its art places up the body: the camera's look point, the head, chest and body, the hands that hold the weapon
+        PlaceholderFill.Fill(go.GetComponent<CharacterOperator>());
+        foreach (var point in new[] { ("RoleLookPt", 1.6f), ("RoleHeadPt", 1.7f), ("StandHead", 1.7f), ("RoleChestPt", 1.3f), ("RoleBodyPt", 1f), ("RightHandPt", 1.2f), ("LeftHandPt", 1.2f) })
+            go.transform.Find(point.Item1).localPosition = Vector3.up * point.Item2;
         return go;
     }
 
@@ -199,7 +222,7 @@ public static partial class Host
     /// <summary>A map scene: the world root, its spawn points (four a team), its mode points and the managers it starts.</summary>
     private static void MapScene()
     {
-        GameObject world = Scene("WorldRoot", typeof(WorldRoot), typeof(SpawnPointManager));
+        GameObject world = Scene("WorldRoot", typeof(WorldRoot), typeof(SpawnPointManager), typeof(WaitBattleEnd));
         // the ground the map's art gives: a floor whose top is the points' level
         GameObject ground = new GameObject("Ground", typeof(BoxCollider));
         ground.transform.SetParent(world.transform, false);
@@ -224,6 +247,14 @@ public static partial class Host
         typeof(OccupyPointManager).GetField("m_OccupyPointList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(occupy, new System.Collections.Generic.List<OccupyPoint> { Point<OccupyPoint>(world, 1) });
         typeof(BasePointManager).GetField("m_BasePointList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(bases, new System.Collections.Generic.List<BasePoint> { Point<BasePoint>(world, 1), Point<BasePoint>(world, 2) });
         typeof(WorldRoot).GetField("m_Managers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(world.GetComponent<WorldRoot>(), new SettingManagerBase[] { spawns, ItemPoints(world), occupy, bases });
+    }
+
+    /// <summary>The map's opening (its timeline, not here) hands the camera over to this player's role once the role is in.</summary>
+    private sealed class WaitBattleEnd : MonoBehaviour
+    {
+        private void OnEnable() { CharacterStatus.Event_MyRoleRegistered += Follow; }
+        private void OnDisable() { CharacterStatus.Event_MyRoleRegistered -= Follow; }
+        private static void Follow(int _rid) { CameraControlManager.Instance.SwitchAliveCamera(); }
     }
 
     private static T Point<T>(GameObject world, int id) where T : ModePoint
@@ -525,12 +556,12 @@ public static partial class Host
 
     private static GameObject Scene(string root, params Type[] components) { return Scene(root, null, components); }
 
-    /// <summary>A scene root (and a camera, as every scene has), built as SceneTable.Spawn does; content sets what the
-    /// scene file would have set beyond placeholders, before Awake.</summary>
+    /// <summary>A scene root (and a camera, as every scene but a map has: the camera rig brings that one), built as
+    /// SceneTable.Spawn does; content sets what the scene file would have set beyond placeholders, before Awake.</summary>
     private static GameObject Scene(string root, Action<GameObject> content, params Type[] components)
     {
         Debug.Log("[host] scene " + Application.loadedLevelName + ": " + root);
-        if (Camera.main == null) SceneTable.Spawn("Main Camera", typeof(Camera)).tag = "MainCamera";
+        if (Camera.main == null && !Maps.Contains(Application.loadedLevelName)) SceneTable.Spawn("Main Camera", typeof(Camera)).tag = "MainCamera";
         GameObject go = new GameObject(root);
         go.SetActive(false);
         foreach (Type t in components) go.AddComponent(t);

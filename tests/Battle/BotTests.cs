@@ -25,10 +25,10 @@ namespace Ixvirex.Tests.Battle
                 float full = treeHP();
                 // the target is in the table and past its start-up protection
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
-                // a hit from the player takes a tenth of its health: the bot's tree reads it (in hundredths) on its next tick
-                CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0, true) / 10f);
-                LobbyWorld.RunUntil(() => treeHP() < full);
-                Assert.Equal(full - 10f, treeHP(), 3);
+                // the player's shots from the HUD take its health: the bot's tree reads it on its next tick
+                StageHudTests.Fire(() => treeHP() < full);
+                LobbyWorld.RunUntil(() => treeHP() == BotManager.BotDatas[5].HP);
+                Assert.True(treeHP() < full);
             });
         }
     }

@@ -23,10 +23,7 @@ namespace Ixvirex.Tests.Battle
                 // held down, the fire button shoots; the reload button fills the gun again
                 var gun = (Gun_Base)AttackManager.Instance.Weapon;
                 int full = gun.RemainBullet;
-                var press = new PointerEventData(EventSystem.current);
-                ExecuteEvents.Execute(fire.gameObject, press, ExecuteEvents.pointerDownHandler);
-                LobbyWorld.RunUntil(() => gun.RemainBullet < full, 5000);
-                ExecuteEvents.Execute(fire.gameObject, press, ExecuteEvents.pointerUpHandler);
+                Fire(() => gun.RemainBullet < full);
                 UIManager.Instance.ReloadButton.onClick.Invoke();
                 Assert.True(gun.IsReloading);
                 LobbyWorld.RunUntil(() => !gun.IsReloading, 10000);
@@ -53,14 +50,24 @@ namespace Ixvirex.Tests.Battle
             });
         }
     
-        /// <summary>A finger on the screen's left half, pushed up (the HUD's move stick), until the condition holds.</summary>
-        internal static void Walk(System.Func<bool> _until)
+        /// <summary>The HUD's fire button held down until the condition holds.</summary>
+        internal static void Fire(System.Func<bool> _until, int _ms = 5000)
+        {
+            var press = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(UIManager.Instance.AttackButton.gameObject, press, ExecuteEvents.pointerDownHandler);
+            try { LobbyWorld.RunUntil(_until, _ms); }
+            finally { ExecuteEvents.Execute(UIManager.Instance.AttackButton.gameObject, press, ExecuteEvents.pointerUpHandler); }
+        }
+
+        /// <summary>A finger put on the screen and moved by the offset (on the left half the HUD's move stick, on the right
+        /// the camera's drag), then held until the condition holds.</summary>
+        internal static void Finger(Vector2 _at, Vector2 _move, System.Func<bool> _until)
         {
             try
             {
-                foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Moved })
+                for (int i = 0; i <= 4; i++)
                 {
-                    Input.Touches = new[] { new Touch { fingerId = 0, phase = phase, position = new Vector2(200, phase == TouchPhase.Began ? 200 : 300) } };
+                    Input.Touches = new[] { new Touch { fingerId = 0, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, position = _at + _move * (i / 4f) } };
                     PlayerLoopDriver.Frame(Host.FrameTime);
                 }
                 Input.Touches[0].phase = TouchPhase.Stationary;
@@ -73,15 +80,19 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Fact]
-        public void AFingerOnTheMoveStickWalksTheRoleOverTheGround()
+        public void AFingerOnTheMoveStickWalksTheRoleOverTheGroundAndTheCameraFollowsAndTurnsWithADrag()
         {
             InLobby(p => { }, info =>
             {
                 SinglePlayTests.Play(SinglePlayTests.ToChapter());
-                Transform role = CharacterStatus.Instance.GetLocalPlayer().transform;
+                Transform role = CharacterStatus.Instance.GetLocalPlayer().transform, view = CameraControlManager.Instance.MainCamTrans;
                 Vector3 from = role.position;
-                Walk(() => Vector3.Distance(from, role.position) > 1);
+                Finger(new Vector2(200, 200), Vector2.up * 100, () => Vector3.Distance(from, role.position) > 1);
                 Assert.Equal(from.y, role.position.y, 3);
+                // the camera stands behind the role as it goes, and a finger dragged across the screen's right half turns it
+                LobbyWorld.RunUntil(() => Vector3.Distance(view.position, role.position) < 5);
+                Vector3 facing = view.forward;
+                Finger(new Vector2(1500, 500), Vector2.right * 160, () => Vector3.Angle(facing, view.forward) > 30);
             });
         }
     }

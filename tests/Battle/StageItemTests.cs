@@ -44,7 +44,7 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Fact]
-        public void AQuickRespawnInTheStageIsPaidInDiamondsAtTheEnd()
+        public void TheFoeBotShootsTheRoleDownAndAQuickRespawnIsPaidInDiamondsAtTheEnd()
         {
             System.Text.Json.Nodes.JsonObject record = null;
             InLobby(p => record = p, info =>
@@ -52,10 +52,9 @@ namespace Ixvirex.Tests.Battle
                 int diamonds = (int)record["user"]["money"][0];
                 SinglePlayTests.Play(SinglePlayTests.ToChapter());
                 int me = CharacterStatus.Instance.MinePlayerID;
-                // a direct hit of the whole health, past any protection, shield or revive the role may have at the start
+                // the stage's foe bot shoots the role down
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-                CharacterStatus.Instance.DamagePlayer(me, 5, -CharacterStatus.Instance.GetPlayerEnergy(me, 0), directDamage: true);
-                Assert.False(CharacterStatus.Instance.IsPlayerAlive(me));
+                LobbyWorld.RunUntil(() => !CharacterStatus.Instance.IsPlayerAlive(me), 30000);
                 // the reborn panel offers coming back at once for diamonds (no respawn item carried)
                 var reborn = Object.FindObjectOfType<WaitReborn>();
                 LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);

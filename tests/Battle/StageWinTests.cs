@@ -6,7 +6,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>A single-player stage won from the chapter page: the foe bot down, the time up, the server's reward shown and
+    /// <summary>A single-player stage won from the chapter page: the foe bot shot down from the HUD, the time up, the server's reward shown and
     /// kept, back to the chapter page.</summary>
     public class StageWinTests
     {
@@ -18,10 +18,10 @@ namespace Ixvirex.Tests.Battle
             {
                 int gold = (int)me["user"]["money"][1], exp = (int)me["user"]["exp"];
                 SinglePlayTests.Play(SinglePlayTests.ToChapter());
-                // the target is in the table and past its start-up protection
+                // the target ahead, in the table and past its start-up protection: the fire button held down shoots it down, one
+                // point to none
                 LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
-                // the player downs the stage's foe bot with a direct hit of its whole health (past a shield it may raise): one point to none
-                CharacterStatus.Instance.DamagePlayer(5, 1, -CharacterStatus.Instance.GetPlayerEnergy(5, 0), directDamage: true);
+                StageHudTests.Fire(() => !CharacterStatus.Instance.IsPlayerAlive(5), 20000);
                 Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
                 Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
                 ClientData.Instance.GameFinish = null;

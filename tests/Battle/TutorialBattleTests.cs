@@ -36,7 +36,7 @@ namespace Ixvirex.Tests.Battle
             // panel (the first name of the server's random list, confirmed twice), the closing dialogue
             Skip(TutorialStep.Game_Dialogue_1);
             LobbyWorld.RunUntil(() => Step() == TutorialStep.Game_Move_Tip);
-            StageHudTests.Walk(() => Step() == TutorialStep.Game_Dialogue_2);
+            StageHudTests.Finger(new Vector2(200, 200), Vector2.up * 100, () => Step() == TutorialStep.Game_Dialogue_2);
             Skip(TutorialStep.Game_Dialogue_2);
             Ixvirex.UI.Lobby.Rename.NamedPanel naming = null;
             LobbyWorld.RunUntil(() => (naming = Object.FindObjectOfType<Ixvirex.UI.Lobby.Rename.NamedPanel>()) != null);

@@ -201,7 +201,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Camera c in s_All) if (c != null && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                foreach (Camera c in s_All) if (c != null && c.isActiveAndEnabled && !c.gameObject.m_IsAsset && c.CompareTag("MainCamera")) return c;
                 return null;
             }
         }
