@@ -13,7 +13,8 @@ namespace Ixvirex
 
         public void Serialize(ref UnityEngine.Vector3 d)
         {
-            if (this is GSActiveStream a) a.Serialize(ref d); else ((GSPassiveStream)this).Serialize(ref d);
+            // the reader has no Vector3 of its own: the writer's three floats
+            if (this is GSActiveStream a) a.Serialize(ref d); else { Serialize(ref d.x); Serialize(ref d.y); Serialize(ref d.z); }
         }
     }
 }
