@@ -41,25 +41,28 @@ namespace Ixvirex.Tests.Battle
             return Mathf.RoundToInt(CharacterStatus.Instance.GetPlayerEnergy(_rid, CharacterStatus.PlayerStatus.EnergyType.HP));
         }
 
-        /// <summary>This player's gun hits the peer (as the attack code reports a hit) until the server counts it dead.</summary>
-        internal static void Shoot(int _victim)
+        /// <summary>The peer's role steps into this player's sight (the peer's sync, as its client reports its moves); the HUD's
+        /// fire button is held in bursts, each once the sight is on the foe again (the gun climbs as it fires), until the
+        /// server counts the foe dead.</summary>
+        internal static void Shoot(Peer _peer, int _victim)
         {
-            int me = ClientData.Instance.GameRoom.Rid;
-            string gun = ClientData.Instance.Backpack[ClientData.Instance.Roles["ace"].Gun].Id;
+            Transform me = CharacterStatus.Instance.GetLocalPlayer().transform, view = CameraControlManager.Instance.MainCamTrans;
+            Transform foe = CharacterStatus.Instance.Table[_victim].Owner.transform;
+            Vector3 spot = view.position + view.forward * (Vector3.Distance(view.position, me.position) + 2);
+            spot.y = me.position.y;
             LobbyWorld.RunUntil(() => Hp(_victim) > 0);
-            int hp = Hp(_victim);
-            for (int i = 0; i < 100 && hp > 0; i++)
+            _peer.Move(_victim, spot, Mathf.PI);
+            LobbyWorld.RunUntil(() => Vector3.Distance(foe.position, spot) < 0.01f);
+            while (Hp(_victim) > 0)
             {
-                var hits = new csHitCollection();
-                hits.Players.Add(new csSingleHitResult(_victim));
-                ClientData.Instance.SendHitInfo(me, gun, DamageSource.Item, hits, Vector3.zero, Vector3.forward * 10);
-                int before = hp;
-                LobbyWorld.RunUntil(() => (hp = Hp(_victim)) < before);
+                int hp = Hp(_victim);
+                LobbyWorld.RunUntil(() => AttackManager.Instance.IsAimEnemy);
+                StageHudTests.Fire(() => Hp(_victim) < hp);
             }
         }
 
         [Fact]
-        public void AssaultHitsTakeHpAKillScoresAndTheVictimComesBackTheScoresDecideTheFinal()
+        public void AssaultHitsTakeHpAKillScoresAndTheVictimComesBack()
         {
             InLobby(p => { }, info =>
             {
@@ -68,7 +71,7 @@ namespace Ixvirex.Tests.Battle
                     int foe = Fight(GameMode.Assault, peer);
                     int me = ClientData.Instance.GameRoom.Rid;
                     LobbyWorld.RunUntil(() => Hp(foe) == 1000);
-                    Shoot(foe);
+                    Shoot(peer, foe);
                     // the kill: the victim is down, the shooter's record and its team's score count it
                     LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.DIED);
                     LobbyWorld.RunUntil(() => ClientData.Instance.GameKD.ContainsKey(me) && ClientData.Instance.GameKD[me].Kill == 1);
@@ -78,12 +81,6 @@ namespace Ixvirex.Tests.Battle
                     // a dead fighter takes no more hits; after the wait it is back with full hp
                     LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
                     Assert.Equal(1000, Hp(foe));
-                    // the time runs out: the side ahead wins
-                    MultiPlayTests.TimeUp();
-                    int myTeam = ClientData.Instance.GameRoom.RoleInfo[me].Team;
-                    Assert.Equal(1, ClientData.Instance.Final.teamResult.Single(t => t.team == myTeam).result);
-                    Assert.Equal(-1, ClientData.Instance.Final.teamResult.Single(t => t.team != myTeam).result);
-                    Assert.Equal(1, ClientData.Instance.Final.personal.data.Single(p => p.who == me).kills);
                 }
             });
         }
@@ -97,7 +94,7 @@ namespace Ixvirex.Tests.Battle
                 {
                     int foe = Fight(GameMode.DeathMatch, peer);
                     var mode = Object.FindObjectOfType<DeathMatchMode>();
-                    Shoot(foe);
+                    Shoot(peer, foe);
                     // the peer's side has nobody left: the round is this side's (changeRound), which the mode plays out
                     LobbyWorld.RunUntil(() => typeof(DeathMatchMode).GetField("mChangeRoundCo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mode) != null);
                     LobbyWorld.RunUntil(() => UIManager.Instance.ScoreUI.MyTeamScore == 1);

@@ -18,10 +18,11 @@ namespace Ixvirex.Tests.Battle
             {
                 using (var peer = new Peer("Wren9"))
                 {
-                    BattleEventTests.Shoot(BattleEventTests.Fight(GameMode.Assault, peer));
+                    BattleEventTests.Shoot(peer, BattleEventTests.Fight(GameMode.Assault, peer));
                     LobbyWorld.RunUntil(() => UIManager.Instance.ScoreUI.MyTeamScore == 1);
                     MultiPlayTests.TimeUp();
-                    // the final board: this side won, as the server's final says
+                    // the final board: this side won, as the server's final says, with this player's kill
+                    Assert.Equal(1, ClientData.Instance.Final.personal.data.Single(p => p.who == ClientData.Instance.GameRoom.Rid).kills);
                     ResultPanel panel = UIManager.Instance.ResultPanel;
                     LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(panel, "m_CanvasGroup")).interactable, 20000);
                     Assert.Equal(ResultPanel.GameResult.Win, (ResultPanel.GameResult)Field<object>(panel, "mGameResult"));

@@ -39,6 +39,15 @@ namespace Ixvirex.Tests.Lobby
             mClient.GetStream().Write(frame, 0, frame.Length);
         }
 
+        /// <summary>The peer's role moved as its client's sync reports it: a Sync frame [0x82][int32 size][int32 rid][position][yaw in radians].</summary>
+        public void Move(int _rid, UnityEngine.Vector3 _position, float _yaw)
+        {
+            var body = new List<byte>();
+            foreach (float f in new[] { _position.x, _position.y, _position.z, _yaw }) body.AddRange(BitConverter.GetBytes(f));
+            byte[] frame = new byte[] { 0x82 }.Concat(BitConverter.GetBytes(body.Count + 4)).Concat(BitConverter.GetBytes(_rid)).Concat(body).ToArray();
+            mClient.GetStream().Write(frame, 0, frame.Length);
+        }
+
         /// <summary>Sends a command and returns the payload of the first line of that name the server sends back.</summary>
         public string Ask(string _cmd)
         {
