@@ -69,11 +69,13 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void AGameThatLiftsTheRolesLevelShowsTheRolesLevelUpAndTheLobbyHasTheNewLevel()
         {
-            InLobby(p => p["roles"]["ace"]["exp"] = 90, info =>
+            // each role near its next level: the room's role is the one last used on this device
+            InLobby(p => { foreach (var role in p["roles"].AsObject()) role.Value["exp"] = 90; }, info =>
             {
                 using (var peer = new Peer("Lark10"))
                 {
                     BattleEventTests.Fight(GameMode.Assault, peer);
+                    string played = PlayerPrefsManager.LatestUsedRole;
                     MultiPlayTests.TimeUp();
                     // the role's page of the level-up notice after the board: level 1 to 2 (character_rank), its hp with it
                     LobbyWorld.RunUntil(() => Object.FindObjectOfType<LevelUp_Role>() != null && ((GameObject)Field<object>(Object.FindObjectOfType<LevelUp_Role>(), "m_Root")).activeSelf, 20000);
@@ -81,8 +83,8 @@ namespace Ixvirex.Tests.Battle
                     Assert.Equal(new[] { 1000, 1034 }, ClientData.Instance.LevelUP.role.hp);
                     Assert.Null(ClientData.Instance.LevelUP.user);
                     // the player's data fetched after the board carries the role's new level
-                    LobbyWorld.RunUntil(() => ClientData.Instance.Roles["ace"].Level == 2, 20000);
-                    Assert.Equal(110, ClientData.Instance.Roles["ace"].Exp);
+                    LobbyWorld.RunUntil(() => ClientData.Instance.Roles[played].Level == 2, 20000);
+                    Assert.Equal(110, ClientData.Instance.Roles[played].Exp);
                 }
             });
         }
