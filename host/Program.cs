@@ -130,7 +130,13 @@ public static partial class Host
             SceneTable.RegisterPrefab(model, () =>
             {
                 GameObject weapon = new GameObject(model, typeof(WeaponOperator));
-                new GameObject("RagDoll", typeof(Rigidbody)).transform.SetParent(weapon.transform, false);
+                // the gun held in the right hand, its muzzle at its front, its physics copy beside it
+                Transform gun = new GameObject("Model").transform, muzzle = new GameObject("ShootPt").transform, ragDoll = new GameObject("RagDoll", typeof(Rigidbody)).transform;
+                gun.SetParent(weapon.transform, false);
+                muzzle.SetParent(gun, false);
+                muzzle.localPosition = new Vector3(0f, 0f, 0.6f);
+                ragDoll.SetParent(weapon.transform, false);
+                SetField(weapon.GetComponent<WeaponOperator>(), "mRightHand", new WeaponOperator.WeaponStruct { WeaponModel = gun, ShootPt = muzzle, RagDoll = ragDoll });
                 return weapon;
             });
     }
