@@ -79,6 +79,31 @@ namespace Ixvirex.Tests.Battle
             }
         }
 
+        /// <summary>A finger held on the screen's right half and dragged a little each frame towards that player's body (the camera's
+        /// drag), until the aim is on a foe or the condition holds.</summary>
+        internal static void Aim(int _rid, System.Func<bool> _or, int _ms = 10000)
+        {
+            var until = System.DateTime.UtcNow.AddMilliseconds(_ms);
+            Vector2 at = new Vector2(1500, 500);
+            Input.Touches = new[] { new Touch { fingerId = 0, phase = TouchPhase.Began, position = at } };
+            try
+            {
+                while (!AttackManager.Instance.IsAimEnemy && !_or())
+                {
+                    if (System.DateTime.UtcNow > until) throw new System.TimeoutException();
+                    PlayerLoopDriver.Frame(Host.FrameTime);
+                    Vector3 to = CameraControlManager.Instance.MainCamTrans.InverseTransformPoint(CharacterStatus.Instance.Table[_rid].CharacterOper.RoleBodyPt.position);
+                    Vector2 turn = new Vector2(Mathf.Atan2(to.x, to.z), Mathf.Atan2(to.y, new Vector2(to.x, to.z).magnitude)) * Mathf.Rad2Deg;
+                    at += Vector2.ClampMagnitude(turn, 10);
+                    Input.Touches = new[] { new Touch { fingerId = 0, phase = TouchPhase.Moved, position = at } };
+                }
+            }
+            finally
+            {
+                Input.Touches = new Touch[0];
+            }
+        }
+
         [Fact]
         public void AFingerOnTheMoveStickWalksTheRoleOverTheGroundAndTheCameraFollowsAndTurnsWithADrag()
         {

@@ -6,7 +6,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>Battle items in a single-player stage: bought on the spot from the HUD, used, and paid at the end; a quick respawn.</summary>
+    /// <summary>Battle items in a single-player stage: bought on the spot from the HUD, used, and paid at the end.</summary>
     public class StageItemTests
     {
 
@@ -40,30 +40,6 @@ namespace Ixvirex.Tests.Battle
                 StageTimer.TimeModel.Reset(0.1f);
                 LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
                 Assert.Equal(0, MedPacks(me));
-            });
-        }
-
-        [Fact]
-        public void TheFoeBotShootsTheRoleDownAndAQuickRespawnIsPaidInDiamondsAtTheEnd()
-        {
-            System.Text.Json.Nodes.JsonObject record = null;
-            InLobby(p => record = p, info =>
-            {
-                int diamonds = (int)record["user"]["money"][0];
-                SinglePlayTests.Play(SinglePlayTests.ToChapter());
-                int me = CharacterStatus.Instance.MinePlayerID;
-                // the stage's foe bot shoots the role down
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-                LobbyWorld.RunUntil(() => !CharacterStatus.Instance.IsPlayerAlive(me), 30000);
-                // the reborn panel offers coming back at once for diamonds (no respawn item carried)
-                var reborn = Object.FindObjectOfType<WaitReborn>();
-                LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);
-                ((UnityEngine.UI.Button)Field<object>(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(me));
-                ClientData.Instance.GameFinish = null;
-                StageTimer.TimeModel.Reset(0.1f);
-                LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
-                Assert.Equal(diamonds - Data.Pay_Ui["立即復活"].總價, (int)record["user"]["money"][0]);
             });
         }
     }

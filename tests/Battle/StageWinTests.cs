@@ -6,8 +6,9 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>A single-player stage won from the chapter page: the foe bot shot down from the HUD, the time up, the server's reward shown and
-    /// kept, back to the chapter page.</summary>
+    /// <summary>A single-player stage played out from the chapter page: the foe bot shoots the role down and a quick respawn is
+    /// bought, then the bot is shot down from the HUD each time it is up until the time is up; the server's reward shown and kept,
+    /// the respawn paid, back to the chapter page.</summary>
     public class StageWinTests
     {
         [Fact]
@@ -16,18 +17,30 @@ namespace Ixvirex.Tests.Battle
             JsonObject me = null;
             InLobby(p => me = p, info =>
             {
-                int gold = (int)me["user"]["money"][1], exp = (int)me["user"]["exp"];
+                int gold = (int)me["user"]["money"][1], exp = (int)me["user"]["exp"], diamonds = (int)me["user"]["money"][0];
                 SinglePlayTests.Play(SinglePlayTests.ToChapter());
-                // the target ahead, in the table and past its start-up protection: the fire button held down shoots it down, one
-                // point to none
-                LobbyWorld.RunUntil(() => CharacterStatus.Instance.IsPlayerAlive(5) && !CharacterStatus.Instance.IsInvincible(5));
-                StageHudTests.Fire(() => !CharacterStatus.Instance.IsPlayerAlive(5), 20000);
-                Assert.Equal(1, UIManager.Instance.ScoreUI.MyTeamScore);
-                Assert.Equal(0, UIManager.Instance.ScoreUI.FoeScore);
+                CharacterStatus status = CharacterStatus.Instance;
+                int mine = status.MinePlayerID;
+                // the stage's foe bot shoots the role down
+                LobbyWorld.RunUntil(() => status.IsPlayerAlive(mine));
+                LobbyWorld.RunUntil(() => !status.IsPlayerAlive(mine), 30000);
+                // the reborn panel offers coming back at once for diamonds (no respawn item carried)
+                var reborn = Object.FindObjectOfType<WaitReborn>();
+                LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);
+                ((UnityEngine.UI.Button)Field<object>(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
+                LobbyWorld.RunUntil(() => status.IsPlayerAlive(mine));
+                // the bot shot down from the HUD each time it is up, the camera dragged onto it, until the stage's time is up
                 ClientData.Instance.GameFinish = null;
-                StageTimer.TimeModel.Reset(0.1f);
-                LobbyWorld.RunUntil(() => ClientData.Instance.GameFinish != null, 20000);
+                System.Func<bool> over = () => ClientData.Instance.GameFinish != null, lull = () => over() || !status.IsPlayerAlive(mine) || !status.IsPlayerAlive(5);
+                while (!over())
+                {
+                    LobbyWorld.RunUntil(() => over() || status.IsPlayerAlive(mine) && status.IsPlayerAlive(5) && !status.IsInvincible(5), 40000);
+                    StageHudTests.Aim(5, lull);
+                    StageHudTests.Fire(() => lull() || !AttackManager.Instance.IsAimEnemy, 20000);
+                }
+                // the server's result: a win, the role's downing counted for the foe
                 Assert.Equal(1, ClientData.Instance.GameFinish.victory);
+                Assert.InRange(UIManager.Instance.ScoreUI.FoeScore, 1, UIManager.Instance.ScoreUI.MyTeamScore - 1);
                 // the result panel shows the reward and waits for the player's confirm
                 object result = Field<object>(Object.FindObjectOfType<SinglePlayUI>(), "m_Result");
                 LobbyWorld.RunUntil(() => Field<CanvasGroup>(result, "m_RootCanvas").interactable);
@@ -41,6 +54,7 @@ namespace Ixvirex.Tests.Battle
                 Assert.NotEqual(exp, ClientData.Instance.UserData.exp);
                 Assert.Equal(1, ClientData.Instance.Stages.GetStageData(SinglePlayTests.Stage()).Medal & 1);
                 Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
+                Assert.Equal(diamonds - Data.Pay_Ui["立即復活"].總價, (int)me["user"]["money"][0]);
             });
         }
     }
