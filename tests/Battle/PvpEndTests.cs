@@ -69,13 +69,13 @@ namespace Ixvirex.Tests.Battle
         [Fact]
         public void AGameThatLiftsTheRolesLevelShowsTheRolesLevelUpAndTheLobbyHasTheNewLevel()
         {
-            // each role near its next level: the room's role is the one last used on this device
+            // each role near its next level: the room's role is the one last used on this device (another test may choose the second)
             InLobby(p => { foreach (var role in p["roles"].AsObject()) role.Value["exp"] = 90; }, info =>
             {
                 using (var peer = new Peer("Lark10"))
                 {
                     BattleEventTests.Fight(GameMode.Assault, peer);
-                    string played = PlayerPrefsManager.LatestUsedRole;
+                    string played = ClientData.Instance.GameRoom.RoleInfo[ClientData.Instance.GameRoom.Rid].RoleList[0];
                     MultiPlayTests.TimeUp();
                     // the role's page of the level-up notice after the board: level 1 to 2 (character_rank), its hp with it
                     LobbyWorld.RunUntil(() => Object.FindObjectOfType<LevelUp_Role>() != null && ((GameObject)Field<object>(Object.FindObjectOfType<LevelUp_Role>(), "m_Root")).activeSelf, 20000);
