@@ -31,6 +31,8 @@ namespace Ixvirex.Tests.Lobby
         /// <summary>Types the line and presses send once the button takes it (after the cooldown between lines), as the player does.</summary>
         void Say(string _line)
         {
+            // a line typed within the cooldown's 3 s of the game's start doesn't turn the button on
+            LobbyWorld.RunUntil(() => UnityEngine.Time.time > 3f);
             Field<InputField>(mChat, "m_Input").text = _line;
             var send = Field<Button>(mChat, "m_SendButton");
             LobbyWorld.RunUntil(() => send.interactable);
