@@ -3,8 +3,9 @@
 // names (hp); a fighter brought to 0 is killed (kill, personal), revived after a wait (revive), and scores for the
 // killer's team where kills count (Assault, DoA: score, the battle ends at the winning score). In Death Match nobody
 // is revived: a side with no one left loses the round (changeRound, score); all come back for the next, and the
-// first to win ROUNDS_TO_WIN rounds wins the battle. Occupy's point (capturePoint) and Death Match's base points
-// (basePoint) are given at the start; the battle's state (gameState) is sent on the server's clock. A member picks the
+// first to win ROUNDS_TO_WIN rounds wins the battle. A fighter comes back at the first place its client reported.
+// Occupy's point (capturePoint) and Death Match's base points (basePoint) are given at the start; the battle's state
+// (gameState) is sent on the server's clock, with each fighter's last reported place. A member picks the
 // voice channel it talks on (voiceChannel). A battle item from the member's stock is used (useItem): it leaves the
 // backpack, every member sees the use, and a healing item gives hp back.
 using System;
@@ -138,19 +139,22 @@ namespace GameServer
                 while (!fight.Over && _room.All().Length > 0)
                 {
                     await System.Threading.Tasks.Task.Delay(STATE_SECONDS * 1000);
-                    if (!fight.Over) _room.Others(null, "gameState", GameState(fight));
+                    if (!fight.Over) _room.Others(null, "gameState", GameState(_room, fight));
                 }
             });
         }
 
-        /// <summary>gameState: the scores, each fighter's record and hp, the time left.</summary>
-        private static JsonObject GameState(Fight _fight)
+        /// <summary>gameState: the scores, each fighter's record, the hp and last place of those whose clients reported one (the
+        /// client puts a fighter without a place at the origin), the time left.</summary>
+        private static JsonObject GameState(Room _room, Fight _fight)
         {
             lock (_fight)
+            lock (_room.LastPlace)
                 return new JsonObject
                 {
                     ["score"] = Scores(_fight), ["personal"] = Personal(_fight),
-                    ["player"] = new JsonArray(_fight.Hp.Select(kv => (JsonNode)new JsonObject { ["who"] = kv.Key, ["hp"] = kv.Value }).ToArray()),
+                    ["player"] = new JsonArray(_fight.Hp.Where(kv => _room.LastPlace.ContainsKey(kv.Key)).Select(kv => (JsonNode)new JsonObject { ["who"] = kv.Key, ["hp"] = kv.Value,
+                        ["position"] = new JsonArray(_room.LastPlace[kv.Key].Take(3).Select(f => (JsonNode)f).ToArray()), ["orientation"] = new JsonArray(_room.LastPlace[kv.Key][3]) }).ToArray()),
                     ["remainingTime"] = Math.Max(0, (int)(_fight.End - DateTime.UtcNow).TotalSeconds),
                 };
         }
@@ -230,7 +234,16 @@ namespace GameServer
                         if (_fight.Over) return;
                         _fight.Hp[rid] = _fight.MaxHp[rid];
                     }
-                    _room.Others(null, "revive", new JsonObject { ["who"] = rid, ["hp"] = _fight.MaxHp[rid] });
+                    var revive = new JsonObject { ["who"] = rid, ["hp"] = _fight.MaxHp[rid] };
+                    float[] place;
+                    lock (_room.LastPlace) _room.FirstPlace.TryGetValue(rid, out place);
+                    if (place != null)
+                    {
+                        // the quaternion (x, y, z, w) of a turn by the yaw about the up axis
+                        revive["position"] = new JsonArray(place[0], place[1], place[2]);
+                        revive["orientation"] = new JsonArray(0, (float)Math.Sin(place[3] / 2), 0, (float)Math.Cos(place[3] / 2));
+                    }
+                    _room.Others(null, "revive", revive);
                 }
             });
         }

@@ -3,7 +3,7 @@
 // start_loading, loading progress, scene_transition, player_info, game_begin, game_over, final, game_finish,
 // game_sweep); a PvP room's host invites (member_invite, lobby_invite, the invite code and its join-team link), kicks,
 // picks the custom room's map (team_set), members join, change sides and leave; battle frames are passed between the
-// members of a room.
+// members of a room, each member's first and last reported place kept.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -699,8 +699,19 @@ namespace GameServer
                 if (m != _but) m.Send(_name, _payload.ToJsonString());
         }
 
+        /// <summary>Each member's place by rid (x, y, z, yaw in radians) from its client's position frames: the first and the last reported.</summary>
+        public readonly Dictionary<int, float[]> FirstPlace = new Dictionary<int, float[]>(), LastPlace = new Dictionary<int, float[]>();
+
+        /// <summary>Passes a battle frame to the other members; a position frame ([0x82][size][rid][x][y][z][yaw]) is kept as its rid's place.</summary>
         public void Relay(Session _from, byte[] _frame)
         {
+            if (_frame[0] == 0x82 && _frame.Length == 25)
+                lock (LastPlace)
+                {
+                    int rid = BitConverter.ToInt32(_frame, 5);
+                    LastPlace[rid] = Enumerable.Range(0, 4).Select(i => BitConverter.ToSingle(_frame, 9 + 4 * i)).ToArray();
+                    if (!FirstPlace.ContainsKey(rid)) FirstPlace[rid] = LastPlace[rid];
+                }
             Session[] others;
             lock (Members) others = Members.Where(m => m != _from).ToArray();
             foreach (Session m in others) m.Write(_frame);

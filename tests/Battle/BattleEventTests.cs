@@ -71,7 +71,23 @@ namespace Ixvirex.Tests.Battle
                     int foe = Fight(GameMode.Assault, peer);
                     int me = ClientData.Instance.GameRoom.Rid;
                     LobbyWorld.RunUntil(() => Hp(foe) == 1000);
+                    // the peer's client puts its role beside this one; the server's state tick (gameState) leaves both where they were put
+                    Transform mine = CharacterStatus.Instance.GetLocalPlayer().transform, his = CharacterStatus.Instance.Table[foe].Owner.transform;
+                    Vector3 put = mine.position, home = put + new Vector3(8, 0, 0);
+                    peer.Move(foe, home, Mathf.PI / 2);
+                    LobbyWorld.RunUntil(() => Vector3.Distance(his.position, home) < 0.01f);
+                    var tick = ClientData.Instance.WaitCommand("gameState");
+                    LobbyWorld.RunUntil(() => tick.IsDone, 15000);
+                    for (int i = 0; i < 10; i++) PlayerLoopDriver.Frame(Host.FrameTime);
+                    Assert.True(Vector3.Distance(mine.position, put) < 0.01f && put != Vector3.zero, "this player's role at " + mine.position + ", put at " + put);
+                    Assert.True(Vector3.Distance(his.position, home) < 0.01f, "the peer's role at " + his.position);
                     Shoot(peer, foe);
+                    // the victim comes back where its client first put it, turned as it was
+                    var back = ClientData.Instance.WaitCommand("revive");
+                    NetworkFrame frame = CharacterStatus.Instance.GetNetworkFrame(foe);
+                    Vector3 at = Vector3.zero;
+                    Quaternion turn = Quaternion.identity;
+                    back.Event_OnDone += (c, v) => { at = Field<Vector3>(frame, "mEndPosition"); turn = Field<Quaternion>(frame, "mEndQuaternion"); };
                     // the kill: the victim is down, the shooter's record and its team's score count it
                     LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.DIED);
                     LobbyWorld.RunUntil(() => ClientData.Instance.GameKD.ContainsKey(me) && ClientData.Instance.GameKD[me].Kill == 1);
@@ -81,6 +97,9 @@ namespace Ixvirex.Tests.Battle
                     // a dead fighter takes no more hits; after the wait it is back with full hp
                     LobbyWorld.RunUntil(() => CharacterStatus.Instance.GetAliveState(foe) == CharacterStatus.PlayerStatus.AliveState.ALIVE, 10000);
                     Assert.Equal(1000, Hp(foe));
+                    LobbyWorld.RunUntil(() => back.IsDone);
+                    Assert.True(Vector3.Distance(at, home) < 0.01f, "the peer's role back at " + at);
+                    Assert.True(Quaternion.Angle(turn, Quaternion.Euler(0, 90, 0)) < 0.5f, "the peer's role back turned " + turn.eulerAngles);
                 }
             });
         }
