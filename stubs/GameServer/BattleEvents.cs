@@ -153,8 +153,11 @@ namespace GameServer
                 return new JsonObject
                 {
                     ["score"] = Scores(_fight), ["personal"] = Personal(_fight),
-                    ["player"] = new JsonArray(_fight.Hp.Where(kv => _room.LastPlace.ContainsKey(kv.Key)).Select(kv => (JsonNode)new JsonObject { ["who"] = kv.Key, ["hp"] = kv.Value,
-                        ["position"] = new JsonArray(_room.LastPlace[kv.Key].Take(3).Select(f => (JsonNode)f).ToArray()), ["orientation"] = new JsonArray(_room.LastPlace[kv.Key][3]) }).ToArray()),
+                    ["player"] = new JsonArray(_fight.Hp.Where(kv => _room.LastPlace.ContainsKey(kv.Key)).Select(kv =>
+                    {
+                        float[] p = _room.LastPlace[kv.Key];
+                        return (JsonNode)new JsonObject { ["who"] = kv.Key, ["hp"] = kv.Value, ["position"] = new JsonArray(p[0], p[1], p[2]), ["orientation"] = new JsonArray(p[3]) };
+                    }).ToArray()),
                     ["remainingTime"] = Math.Max(0, (int)(_fight.End - DateTime.UtcNow).TotalSeconds),
                 };
         }
