@@ -89,6 +89,7 @@ public static partial class Host
         Prefab("monster_002_01", typeof(MonsterReferencePoints));
         Prefab("Ragdoll_monster_002_01", typeof(MonsterRagdoll));
         Prefab("SoundPlayUnit", typeof(AudioSource), typeof(SoundPlayUnit)); // the sound bundle's pooled player
+        Prefab("EF_Buff", typeof(FollowBuff)); // the buff effect bundle's default effect, a buff's commands on it
         SceneTable.RegisterPrefab("Prefabs/Tutorials/GameTutorial", GameTutorial);
         Prefab(Ixvirex.UI.Lobby.Rename.NamedPanel.PREFAB_NAME, typeof(RectTransform), typeof(Ixvirex.UI.Lobby.Rename.NamedPanel));
         SceneTable.RegisterPrefab("Prefabs/UI", () =>
@@ -125,7 +126,16 @@ public static partial class Host
         });
         BattleUIPrefabs();
         foreach (string model in Models)
+        {
             SceneTable.RegisterPrefab(model, () => RoleModel(model));
+            // its ragdoll in the same bundle: the same points, the body's rigidbody the one a hit pushes
+            SceneTable.RegisterPrefab(model + "_RagDoll", () =>
+            {
+                GameObject ragDoll = RoleModel(model);
+                SetField(ragDoll.GetComponent<CharacterOperator>().RagDollPt, "mRigidbodyList", new[] { ragDoll.transform.Find("RoleBodyPt").gameObject.AddComponent<Rigidbody>() });
+                return ragDoll;
+            });
+        }
         foreach (string model in Weapons)
             SceneTable.RegisterPrefab(model, () =>
             {

@@ -6,9 +6,9 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Battle
 {
-    /// <summary>A single-player stage played out from the chapter page: the foe bot shoots the role down and a quick respawn is
-    /// bought, then the bot is shot down from the HUD each time it is up until the time is up; the server's reward shown and kept,
-    /// the respawn paid, back to the chapter page.</summary>
+    /// <summary>A single-player stage played out from the chapter page: the foe bot shoots the role down (the death camera on
+    /// its ragdoll) and a quick respawn is bought (the role protected for a while), then the bot is shot down from the HUD each
+    /// time it is up until the time is up; the server's reward shown and kept, the respawn paid, back to the chapter page.</summary>
     public class StageWinTests
     {
         [Fact]
@@ -24,11 +24,20 @@ namespace Ixvirex.Tests.Battle
                 // the stage's foe bot shoots the role down
                 LobbyWorld.RunUntil(() => status.IsPlayerAlive(mine));
                 LobbyWorld.RunUntil(() => !status.IsPlayerAlive(mine), 30000);
+                // the death camera turns toward the role's ragdoll
+                Transform body = status.GetRagDollLookPt(mine), view = CameraControlManager.Instance.CachedTrans;
+                Assert.Equal(CameraType.Death, CameraControlManager.Instance.CameraType);
+                LobbyWorld.RunUntil(() => Vector3.Angle(view.forward, body.position - view.position) < 1f);
                 // the reborn panel offers coming back at once for diamonds (no respawn item carried)
                 var reborn = Object.FindObjectOfType<WaitReborn>();
                 LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);
                 ((UnityEngine.UI.Button)Field<object>(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
                 LobbyWorld.RunUntil(() => status.IsPlayerAlive(mine));
+                // the role comes back protected: the bot's fire harms it only once the 4 s buff is over
+                float back = Time.time, full = status.GetPlayerEnergy(mine, CharacterStatus.PlayerStatus.EnergyType.HP);
+                Assert.True(status.IsInvincible(mine));
+                LobbyWorld.RunUntil(() => status.GetPlayerEnergy(mine, CharacterStatus.PlayerStatus.EnergyType.HP) < full, 30000);
+                Assert.InRange(Time.time - back, 4f, 30f);
                 // the bot shot down from the HUD each time it is up, the camera dragged onto it, until the stage's time is up
                 ClientData.Instance.GameFinish = null;
                 System.Func<bool> over = () => ClientData.Instance.GameFinish != null, lull = () => over() || !status.IsPlayerAlive(mine) || !status.IsPlayerAlive(5);
