@@ -33,9 +33,12 @@ namespace Ixvirex.Tests.Battle
                 LobbyWorld.RunUntil(() => ((CanvasGroup)Field<object>(reborn, "m_RootGroup")).interactable);
                 ((UnityEngine.UI.Button)Field<object>(reborn, "m_ImmediatelyRebornBtn")).onClick.Invoke();
                 LobbyWorld.RunUntil(() => status.IsPlayerAlive(mine));
-                // the role comes back protected: the bot's fire harms it only once the 4 s buff is over
-                float back = Time.time, full = status.GetPlayerEnergy(mine, CharacterStatus.PlayerStatus.EnergyType.HP);
-                Assert.True(status.IsInvincible(mine));
+                // the role comes back protected for 4 s, played in the host's frames, the stage's clock counting down as long
+                float back = Time.time, full = status.GetPlayerEnergy(mine, CharacterStatus.PlayerStatus.EnergyType.HP), left = StageTimer.TimeModel.Time;
+                for (var until = System.DateTime.UtcNow.AddSeconds(30); status.IsInvincible(mine) && System.DateTime.UtcNow < until; ) PlayerLoopDriver.Frame(Host.FrameTime);
+                Assert.InRange(Time.time - back, 4f - Host.FrameTime, 4f + 2 * Host.FrameTime);
+                Assert.InRange(left - StageTimer.TimeModel.Time, Time.time - back - 2 * Host.FrameTime, Time.time - back + 2 * Host.FrameTime);
+                // the bot's fire harms it only once the buff is over
                 LobbyWorld.RunUntil(() => status.GetPlayerEnergy(mine, CharacterStatus.PlayerStatus.EnergyType.HP) < full, 30000);
                 Assert.InRange(Time.time - back, 4f, 30f);
                 // the bot shot down from the HUD each time it is up, the camera dragged onto it, until the stage's time is up

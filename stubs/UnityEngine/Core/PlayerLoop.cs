@@ -1,6 +1,7 @@
 // Stand-in for the engine's player loop and UnityEngine.Time (engine not available). PlayerLoopDriver is driven frame by
-// frame by a host: each Frame runs pending scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
-// end-of-frame yields and then the destroy queue. It also sends the lifecycle messages (Awake, OnEnable, OnDisable, OnDestroy).
+// frame by a host: each Frame runs pending scene loads, Start, FixedUpdate (once per whole fixed step of the frame's
+// scaled time, the rest carried on), Update, Invoke, coroutines, LateUpdate, end-of-frame yields and then the destroy
+// queue. It also sends the lifecycle messages (Awake, OnEnable, OnDisable, OnDestroy).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +43,8 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
+        private static float s_FixedLeft; // the frames' scaled time not yet run as fixed steps
+        private static int s_FixedSteps;
 
         /// <summary>Set by Application.Quit; the host stops driving frames.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -63,6 +66,7 @@ namespace UnityEngine
             SceneLoader.Clear();
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
+            s_FixedLeft = 0f;
             QuitRequested = false;
         }
         /// <summary>Runs once a frame after the scripts' Update (stand-ins of plugins that tick over the loop hook in here).</summary>
@@ -103,8 +107,15 @@ namespace UnityEngine
 
             SceneLoader.ApplyPending();
             RunStarts();
-            if (Time.deltaTime > 0f) Broadcast("FixedUpdate");
-            StepCoroutines(Phase.Fixed);
+            float frame = Time.deltaTime;
+            for (s_FixedLeft += frame; s_FixedLeft >= Time.fixedDeltaTime; s_FixedLeft -= Time.fixedDeltaTime)
+            {
+                s_FixedSteps++;
+                Time.deltaTime = Time.fixedDeltaTime;
+                Broadcast("FixedUpdate");
+                StepCoroutines(Phase.Fixed);
+            }
+            Time.deltaTime = frame;
             RunStarts();
             Broadcast("Update");
             RunInvokes();
@@ -247,7 +258,7 @@ namespace UnityEngine
         {
             object w = c.m_Wait;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed && Time.frameCount > c.m_WaitFrame;
+            if (w is WaitForFixedUpdate) return phase == Phase.Fixed && s_FixedSteps > c.m_WaitFrame;
             if (phase != Phase.Update) return false;
             if (w is Coroutine) return ((Coroutine)w).m_Done;
             if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
@@ -292,7 +303,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator) { c.m_Stack.Push((IEnumerator)y); continue; }
                 c.m_Wait = y;
-                c.m_WaitFrame = Time.frameCount;
+                c.m_WaitFrame = y is WaitForFixedUpdate ? s_FixedSteps : Time.frameCount;
                 if (y is WaitForSeconds) c.m_WaitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
                 return;
             }
