@@ -128,6 +128,8 @@ namespace Ixvirex.Networking
                     throw new SocketException((int)SocketError.TimedOut);
                 }
                 
+                tcpClient.EndConnect(result);
+                
                 NetworkStream stream = tcpClient.GetStream();
                 
                 int recvSize;
@@ -156,12 +158,17 @@ namespace Ixvirex.Networking
                     
                     
                     // then read
-                    if (stream.DataAvailable)
+                    if (stream.DataAvailable || tcpClient.Client.Poll(0, SelectMode.SelectRead))
                     {
                         // read data server send as ping
                         if ((recvSize = stream.Read(buffer, 0, RECV_BUFFER_SIZE)) > 0)
                         {
                             that.mCallback.DidReceiveData(tcpClient, recvSize, buffer);
+                        }
+                        else
+                        {
+                            // zero bytes read: the server closed the connection
+                            break;
                         }
                     }
                     
@@ -175,7 +182,7 @@ namespace Ixvirex.Networking
                 exception = e;
                 // Every exit, including an error, runs the finally block. It always runs
                 // WillDisconnect, then close, then DidDisconnect, in that order and on this
-                // thread. The loop has no normal end.
+                // thread. The loop ends normally only when the server closes the connection.
                 return;
             }
             finally
