@@ -223,6 +223,7 @@ namespace Ixvirex.Networking
 
         public void Disconnect()
         {
+            mReconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
             EndConnection(TERMINATE_BOTH, false);
         }
 
@@ -776,9 +777,9 @@ namespace Ixvirex.Networking
 							if (size <= memoryLength - markIndex)
 							{
 								markIndex += size;
-								// The segment points into the shared receive buffer. That buffer
-								// is compacted and overwritten on later reads, so a queued
-								// BinaryCommand should be consumed before the next DidReceiveData.
+								// The segment points into the shared receive buffer, which is
+								// compacted and overwritten on later reads; the queued
+								// BinaryCommand copies it before that.
 								Instance.DispatchBinaryCommand(
 									type, new ArraySegment<byte>(memoryBuffer, index + 1 + 4, size));
 
