@@ -797,7 +797,7 @@ namespace Ixvirex
                     ;
                 return result;
             }
-            return LongDefault;
+            return _default;
         }
         public static float ToSingle(string _txt)
         {
