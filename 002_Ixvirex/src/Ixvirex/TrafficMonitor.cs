@@ -166,9 +166,19 @@ namespace Ixvirex
             TrafficCallBack _callback = new TrafficCallBack();
 
             // GetRequestStream blocks the calling thread until the connection is made.
-            using (Stream dataStream = webRequest.GetRequestStream())
+            try
             {
-                dataStream.Write(byteArray, 0, byteArray.Length);
+                using (Stream dataStream = webRequest.GetRequestStream())
+                {
+                    dataStream.Write(byteArray, 0, byteArray.Length);
+                }
+            }
+            catch (Exception e)
+            {
+                if (!(e is WebException) && !(e is IOException)) throw;
+                _callback.DidConnectFail(webRequest, e);
+                mIsWorking = false;
+                return;
             }
 
             HttpWebRequestHelper httpWebRequestHelper = new HttpWebRequestHelper(webRequest, _callback);
