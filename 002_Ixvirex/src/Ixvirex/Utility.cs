@@ -87,8 +87,7 @@ namespace Ixvirex
 
             // Tail
             k1 = 0;
-            // Only 1 to 3 trailing bytes run the finalization; with len a multiple of 4, including
-            // 0, the length mix and fmix32 are skipped.
+            // Mixes 1 to 3 trailing bytes; the finalization below runs for every length.
             switch (len & 3)
             {
                 case 3:
@@ -103,12 +102,12 @@ namespace Ixvirex
                     k1 = rotl32(k1, 15);
                     k1 *= c2;
                     h1 ^= k1;
-
-                    // Finalization
-                    h1 ^= (uint)len;
-                    h1 = fmix32(h1);
                     break;
             }
+
+            // Finalization
+            h1 ^= (uint)len;
+            h1 = fmix32(h1);
 
             return h1;
         }
