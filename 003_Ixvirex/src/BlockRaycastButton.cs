@@ -118,8 +118,9 @@ public class BlockRaycastButton : CustomButton, ICanvasRaycastFilter
     /// </summary>
     public bool IsRaycastLocationValid(Vector2 screenPos, Camera eventCamera)
     {
-        // Set before the touchable check, so the flag follows mIsInside on every raycast.
-        TouchRayBlockButton = mIsInside && m_IsBlockFire;
+        // Set before the touchable check; only raised here, the end handlers clear it.
+        if (mIsInside && m_IsBlockFire)
+            TouchRayBlockButton = true;
 
         if (!mIsTouchable)
         {
