@@ -98,8 +98,8 @@ public class DatePicker : UIBehaviour
         mMonth = month +1; 
         mDay = day;
 
-        // Runs from the Android callback, so listeners run off Unity's main thread.
-        m_OnDateSet.Invoke(mYear, mMonth, mDay);
+        // Runs from the Android callback, so listeners are dispatched to Unity's main thread.
+        UnityThreadHelper.Dispatcher.Dispatch(() => m_OnDateSet.Invoke(mYear, mMonth, mDay));
     }
 
 
