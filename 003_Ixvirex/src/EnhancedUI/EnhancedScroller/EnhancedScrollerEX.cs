@@ -42,6 +42,10 @@ namespace EnhancedUI.EnhancedScroller
 		/// </summary>
 		public void JumpTo(int dataIndex, float scrollerOffset = 0, float cellOffset = 0, bool useSpacing = true, TweenType tweenType = TweenType.immediate, float tweenTime = 0, Action jumpComplete = null)
 		{
+			if (mJumpCoroutine != null)
+			{
+				StopCoroutine(mJumpCoroutine);
+			}
 			_snapJumping = true;
 			_contentOffset = ContentOffset;
 			JumpToDataIndex(dataIndex, scrollerOffset, cellOffset, useSpacing, tweenType, tweenTime, jumpComplete);
