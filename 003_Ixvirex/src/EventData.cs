@@ -95,9 +95,9 @@ public class EventMgr
 		if (list == null || list.Count <= 0)
 			return;
 
-		// A listener that adds or removes a handler for the same event while running makes this
-		// foreach throw, because the list changes during enumeration.
-		foreach (var listener in list)
+		// A copy of the list is enumerated, so a listener may add or remove a handler for the same
+		// event while running.
+		foreach (var listener in list.ToArray())
 		{
 			if (listener != null)
 				listener(_evt);
