@@ -44,7 +44,7 @@ public class FloatCode
         // A new key is drawn on every write, so the stored number changes even when the same value
         // is written again.
         mKey = GetNewKey();
-        mValue = _value + mKey;
+        mValue = (double)_value + mKey;
     }
 
     /// <summary>
