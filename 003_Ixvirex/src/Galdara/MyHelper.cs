@@ -63,7 +63,13 @@ namespace Galdara
         {
             var buffer = new byte[4];
 
-            if (stream.Read(buffer, 0, 4) < 4)
+            int read = 0, n;
+            while (read < 4 && (n = stream.Read(buffer, read, 4 - read)) > 0)
+            {
+                read += n;
+            }
+
+            if (read < 4)
             {
                 throw new Exception("ReadInt32 got uncompleted Int32");
             }
