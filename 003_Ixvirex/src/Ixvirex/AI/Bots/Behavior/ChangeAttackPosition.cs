@@ -59,7 +59,7 @@ namespace Ixvirex.AI.Bots.Behavior
             //目標的位置
             var targetPos = targetRoot.transform.position;
             //新的方向
-            var newDir = (targetPos - myPos);
+            var newDir = (targetPos - myPos).normalized;
             //角度
             float angle = Random.Range(rotateMin.Value, rotateMax.Value);
             // The sign is random so the bot may turn either way; the magnitude stays between
