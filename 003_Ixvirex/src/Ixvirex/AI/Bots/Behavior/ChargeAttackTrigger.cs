@@ -48,21 +48,21 @@ namespace Ixvirex.AI.Bots.Behavior
             var targetRoot = _target.Root;
 
             RaycastHit hitInfo;
-            // A ray counts as a hit on the target only when the collider it hits belongs to the
-            // target's Root object.
-            if (Physics.Raycast(bodyTrans.position, targetTrans.position - bodyTrans.position, out hitInfo, mMaxRange, (int)global::LayerManager.SkillObstacleLayer)
+            // The rays also meet the target's own layer. A ray counts as a hit on the target only
+            // when the collider it hits belongs to the target's Root object.
+            if (Physics.Raycast(bodyTrans.position, targetTrans.position - bodyTrans.position, out hitInfo, mMaxRange, (int)global::LayerManager.SkillObstacleLayer | (1 << targetRoot.layer))
                 && (hitInfo.collider.gameObject == targetRoot))
             {
                 return true;
             }
 
-            if (Physics.Raycast(mainTrans.position, targetTrans.position - mainTrans.position, out hitInfo, mMaxRange, (int)global::LayerManager.SkillObstacleLayer)
+            if (Physics.Raycast(mainTrans.position, targetTrans.position - mainTrans.position, out hitInfo, mMaxRange, (int)global::LayerManager.SkillObstacleLayer | (1 << targetRoot.layer))
                 && (hitInfo.collider.gameObject == targetRoot))
             {
                 return true;
             }
 
-            return true;
+            return false;
         }
     }
 }
