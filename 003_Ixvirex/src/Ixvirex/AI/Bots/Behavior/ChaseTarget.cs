@@ -62,7 +62,7 @@ namespace Ixvirex.AI.Bots.Behavior
         public override void OnStart()
         {
             // With no target the task fails in OnUpdate. If the ID is missing from BotDatas, it
-            // keeps running with a null target.
+            // also fails there.
             mIsCompleted = false;
             //判斷是否有偵測到任何人
             if (DetectedID.Value == 0)
@@ -97,7 +97,7 @@ namespace Ixvirex.AI.Bots.Behavior
 
         public override TaskStatus OnUpdate()
         {
-            if (DetectedID.Value == 0)
+            if (DetectedID.Value == 0 || mTargetData == null)
             {
                 return TaskStatus.Failure;
             }
