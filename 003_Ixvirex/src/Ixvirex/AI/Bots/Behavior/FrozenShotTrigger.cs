@@ -62,6 +62,11 @@ namespace Ixvirex.AI.Bots.Behavior
             Transform _mainTrans = MyMainTrans.Value;
             var _targetBodyTrans = _target.Body;
             RaycastHit _rayhit;
+            if (Vector3.Distance(_bodyTrans.position, _targetBodyTrans.position) > mMaxRange || Vector3.Distance(_mainTrans.position, _targetBodyTrans.position) > mMaxRange)
+            {
+                return false;
+            }
+
             if (Physics.Raycast(_bodyTrans.position, _targetBodyTrans.position - _bodyTrans.position, out _rayhit, mMaxRange, LayerManager.SkillObstacleLayer))
             {
                 return false;

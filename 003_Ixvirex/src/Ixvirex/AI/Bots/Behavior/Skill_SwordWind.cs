@@ -44,8 +44,8 @@ namespace Ixvirex.AI.Bots.Behavior
     }
 
     /// <summary>
-    /// Passes only when neither ray toward the target hits anything on the skill obstacle layer
-    /// within the skill's table length.
+    /// Passes only when the target is within the skill's table length and neither ray toward it
+    /// hits anything on the skill obstacle layer.
     /// </summary>
     [TaskCategory("單人Bot對戰/Musashi專用")]
     [TaskDescription("是否發動Musashi技能")]
@@ -89,8 +89,13 @@ namespace Ixvirex.AI.Bots.Behavior
             var targetTrans = _target.Body;
 
             RaycastHit hitInfo;
+            if (Vector3.Distance(leftTrans.position, targetTrans.position) > mMaxRange || Vector3.Distance(rightTrans.position, targetTrans.position) > mMaxRange)
+            {
+                return false;
+            }
+
             // Any hit, including the target's own collider, counts as blocked. The ray length is
-            // capped at the table length, so a target beyond it is never hit and passes.
+            // capped at the table length; a target beyond it fails the check above.
             if (Physics.Raycast(leftTrans.position, targetTrans.position - leftTrans.position, out hitInfo, mMaxRange, (int)global::LayerManager.SkillObstacleLayer))
             {
                 return false;
