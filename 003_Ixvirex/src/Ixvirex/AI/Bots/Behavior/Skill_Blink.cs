@@ -114,8 +114,8 @@ namespace Ixvirex.AI.Bots.Behavior
                     // 路徑轉折點超出太多，忽略。
                     var targetPos = targetMainTrans.position;
                     // The second argument is used as the ray's direction, so the point is 0.5
-                    // units from the target along the normalised position vector of the bot.
-                    Ray ray = new Ray(targetPos, MyMainTrans.Value.position);
+                    // units from the target along the normalised vector from the target to the bot.
+                    Ray ray = new Ray(targetPos, MyMainTrans.Value.position - targetPos);
                     viaPos = ray.GetPoint(0.5f);
                 }
 
