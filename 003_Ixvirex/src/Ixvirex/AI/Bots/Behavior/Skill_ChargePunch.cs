@@ -50,6 +50,15 @@ namespace Ixvirex.AI.Bots.Behavior
             return TaskStatus.Running;
         }
 
+        public override void OnEnd()
+        {
+            if (mIsCompleted == false)
+            {
+                Motion.Value.SetAttackType(Ixvirex.Role.AttackType.NormalShoot);
+                Motion.Value.SetAction(Ixvirex.Role.ActionState.Idle);
+            }
+        }
+
         IEnumerator SkillTrigger()
         {
             Motion.Value.SetAttackType(Ixvirex.Role.AttackType.CantMove);
