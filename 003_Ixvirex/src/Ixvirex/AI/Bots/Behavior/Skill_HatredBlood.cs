@@ -20,6 +20,8 @@ namespace Ixvirex.AI.Bots.Behavior
 
         private SkillItem_HatredBlood mSkillItem;
 
+        private bool mDone;
+
         public Skill_HatredBlood()
             : base()
         {
@@ -36,13 +38,14 @@ namespace Ixvirex.AI.Bots.Behavior
             Motion.Value.SetAttackType(AttackType.AreaEffect);
             Motion.Value.SetAction(ActionState.Skill);
             mSkillItem = null;
+            mDone = false;
 
             StartCoroutine(SkillTrigger());
         }
 
         public override TaskStatus OnUpdate()
         {
-            return TaskStatus.Success;
+            return mDone ? TaskStatus.Success : TaskStatus.Running;
         }
 
         public override void OnEnd()
@@ -91,6 +94,8 @@ namespace Ixvirex.AI.Bots.Behavior
                     mSkillItem.OnAttack(aimPos);
                 }
             }
+
+            mDone = true;
         }
     }
 }
