@@ -83,6 +83,10 @@ namespace Ixvirex.AI.Bots
 
             // Drops any cached objects that were not used, for example when role data was missing
             // for an id.
+            foreach (var unusedObj in mCachedList)
+            {
+                GameObject.Destroy(unusedObj);
+            }
             mCachedList.Clear();
 
             if (CreateCompletedCallback != null)
