@@ -165,7 +165,7 @@ namespace Ixvirex.AI.Bots
                 statusMain.SetPlayerSP(mPlayerData.RID, energyData.SP);
             }
 
-            CharacterStatus.Instance.SetPlayerFreeze(mPlayerData.RID, true);
+            CharacterStatus.Instance.SetPlayerFreeze(mPlayerData.RID, false);
             if(TimeRevertCallback != null)
                 TimeRevertCallback();
         }
