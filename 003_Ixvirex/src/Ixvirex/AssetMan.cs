@@ -574,10 +574,12 @@ namespace Ixvirex {
 						ex = _ex;
 					}
 
-					// When decryption throws, the failure is reported and execution continues with
-					// abCreateRequest still null.
+					// When decryption throws, the failure is reported and the unit finishes with a
+					// null Target.
 					if (ex != null) {
 						yield return Undead.StartCo(DownloadFailedHandle_co());
+						Done(null);
+						yield break;
 					}
 
 					yield return abCreateRequest;
@@ -779,7 +781,7 @@ namespace Ixvirex {
 			/// </summary>
 			protected virtual void Record() {
 				// -- 紀錄
-				if (IsNeedSave) {
+				if (IsNeedSave && TempForProcess != null) {
 					HoldAsset(mName, TempForProcess);
 				// -- 卸裝不儲存的::
                 // -- 對於同樣東西多重下載的情況,來說, 只做 unload bundle. 因為 Resources 類的東西應常駐在記憶體.
