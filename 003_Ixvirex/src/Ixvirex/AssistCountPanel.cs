@@ -63,13 +63,13 @@ namespace Ixvirex
 
         private void Awake()
         {
-            // Every tween is joined at time zero. Only the hide tween's 2 second delay separates
+            // Every tween is joined at time zero. Only the hide tweens' 2 second delay separates
             // showing from hiding, so the sequence lasts about 2.3 seconds.
             Tween backgroundImageTween = DOTween.To(BackgroundShowTween_Execute, BACKGROUND_IMAGE_OFFSET, 0, 0.1f);
             Tween assistTween = DOTween.To(AssistShowTween_Execute, 0, 1, TWEEN_DURATION).SetEase(Ease.OutBack);
             Tween handPrintTween = DOTween.To(HandPrintShowTween_Execute, 0, 1, 0.1f);
             Tween handPrintHideTween = DOTween.To(HandPrintHideTween_Execute, 0, 1, TWEEN_DURATION).SetDelay(PENDING_HIDE_DURATION);
-            Tween assistHideTween = DOTween.To(AssistHideTween_Execute, 0, 1, TWEEN_DURATION);
+            Tween assistHideTween = DOTween.To(AssistHideTween_Execute, 0, 1, TWEEN_DURATION).SetDelay(PENDING_HIDE_DURATION);
 
             mShowTween = DOTween.Sequence();
 
