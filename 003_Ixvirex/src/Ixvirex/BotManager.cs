@@ -110,10 +110,10 @@ namespace Ixvirex
 
             var playerLevel = ClientData.Instance.battleRole.Level;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 3; i++)
             {
-                // A value above 4 in either total has no further effect, because only four slots
-                // are looped.
+                // A value above 3 for allies or 4 for foes has no further effect, because only that
+                // many slots are looped.
                 if (i + 1 > mTotalAllies)
                 {   //剩餘的將會以玩家去構建
                     break;
