@@ -56,15 +56,15 @@ namespace Ixvirex
                 return;
             }
 
-            // The negated value is passed as damage, in contrast to the signed roll used by the
-            // regenerate buff.
+            // A player is passed the positive value as damage and a monster the negated one, in
+            // contrast to the signed roll used by the regenerate buff.
             if ( isMonster )
             {
                 TutorialMonsterCore.DebuffDamage( mOwner.Sender, mOwner.Owner, -mDamagePerTimes );
             }
             else
             {
-                CharacterStatus.Instance.SetPlayerDamage( mOwner.Owner, mOwner.Sender, -mDamagePerTimes, string.Empty, emHitType.Buff );
+                CharacterStatus.Instance.SetPlayerDamage( mOwner.Owner, mOwner.Sender, mDamagePerTimes, string.Empty, emHitType.Buff );
             }
         }
 
