@@ -41,7 +41,11 @@ namespace Ixvirex
             }
         }
 
-        public float RotSpeed_Sniper { get; private set; }
+        public float RotSpeed_Sniper
+        {
+            get { return mSniperSensitivity * Time.deltaTime; }
+        }
+        private float mSniperSensitivity;
 
         #endregion
 
@@ -283,9 +287,9 @@ namespace Ixvirex
 
         private void SetOptionSetting()
         {
-            // Sensitivity is scaled by the deltaTime of the frame in which options are read. The
-            // stored speed then stays fixed until options change.
-            RotSpeed_Sniper = PlayerPrefsManager.SniperSensitivity * Time.deltaTime;
+            // Sensitivity is stored here and scaled by the current frame's deltaTime whenever the
+            // speed is read.
+            mSniperSensitivity = PlayerPrefsManager.SniperSensitivity;
             IsLockModeOn = PlayerPrefsManager.AimAssistActivated;
         }
 
