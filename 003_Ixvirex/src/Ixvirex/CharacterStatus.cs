@@ -2554,7 +2554,7 @@ namespace Ixvirex
         /// <returns></returns>
         private void CheckLockBlood(ref float _currentHp, int _playerID)
         {
-            float blood = Mathf.Min(_currentHp, GetLockBlood(_playerID));
+            float blood = Mathf.Min(GetPlayerStatus(_playerID).GetCurEnergy(PlayerStatus.EnergyType.HP), GetLockBlood(_playerID));
             if (_currentHp < blood)
             {
                 _currentHp = blood;
@@ -3376,6 +3376,11 @@ namespace Ixvirex
             WeaponOperator operNew = WeaponTable.LoadRes(_status.WeaponID);
             if (operNew != null)
             {
+                if (_status.WeaponOper != null && _status.WeaponOper != operNew)
+                {
+                    _status.WeaponOper.Clear();
+                    WeaponTable.RecycleRes(_status.WeaponOper.gameObject.name, _status.WeaponOper);
+                }
                 _status.WeaponOper = operNew;
             }
             else
