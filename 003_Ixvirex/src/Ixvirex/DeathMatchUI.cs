@@ -470,8 +470,8 @@ namespace Ixvirex
         public void SetBasepointHP( int _teamID, float _hp )
         {
 
-            // The own team's base uses the team 1 widget, which Start placed on the left.
-            if( this.mMyTeam == _teamID )
+            // Each team's base uses its own widget; Start placed the own team's widget on the left.
+            if( _teamID == 1 )
             {
                 m_Team1BasePoint.SetHP(_hp);
             }
