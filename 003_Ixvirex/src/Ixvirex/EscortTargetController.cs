@@ -42,6 +42,7 @@ namespace Ixvirex
 
         private void Awake()
         {
+            this.animator = base.GetComponentInChildren<Animator>();
             base.StartCoroutine(Init());
         }
 
@@ -60,6 +61,7 @@ namespace Ixvirex
 
         public void RPC_SetEscortTargetState(GSRPCInfo _info, int _sender, int _state)
         {
+            this.mState = (State)_state;
             switch (this.mState)
             {
                 case State.Stop:
