@@ -266,6 +266,8 @@ namespace Ixvirex
 
             m_SpeakButton.gameObject.SetActive(true);
             m_SpeakButton.onPointerDown.AddListener(PressRecording);
+            m_SpeakButton.onPointerUp.AddListener(ReleaseRecording);
+            m_SpeakButton.onPointerExit.AddListener(ReleaseRecording);
  
             //設定禁言button
             this.mRadioSet.Add(emChatChannel.None, this.m_NoneChannel);
@@ -308,12 +310,13 @@ namespace Ixvirex
 
             if (isVoiceChatActivated)
             {
-                // With || this condition holds for every channel value, so newChannel always
-                // becomes mCurrentChannel here.
-                if (mCurrentChannel != emChatChannel.None || this.mCurrentChannel != emChatChannel.NotSet)
+                // A talk channel already in use is kept; otherwise MyTeam is requested.
+                if (mCurrentChannel != emChatChannel.None && this.mCurrentChannel != emChatChannel.NotSet)
                 {
                     newChannel = mCurrentChannel;
                 }
+                else
+                    newChannel = emChatChannel.MyTeam;
             }
 
             this.SendNewChannel(newChannel);
@@ -370,8 +373,8 @@ namespace Ixvirex
             this.m_MyTeamChannel.ChannelButton.onClick.RemoveAllListeners();
             this.m_AllPlayersChannel.ChannelButton.onClick.RemoveAllListeners();
 
-            // Only pointer-down is added in OnPlayerInfo; up and exit are cleared too so none are
-            // left from elsewhere.
+            // Pointer-down, up and exit are added in OnPlayerInfo; all three are cleared so none
+            // stack.
             m_SpeakButton.onPointerUp.RemoveAllListeners();
             m_SpeakButton.onPointerExit.RemoveAllListeners();
             m_SpeakButton.onPointerDown.RemoveAllListeners();
