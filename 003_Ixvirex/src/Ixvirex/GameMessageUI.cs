@@ -219,10 +219,10 @@ namespace Ixvirex
           break;
       }
       // Button callbacks set isReact; the dialog closes on the next frame after that.
-      while (!isReact)
+      do
       {
         yield return null;
-      }
+      } while (!isReact);
       m_BlockRoot.SetActive(false);
       mBlockMsg = null;
       CheckNewTask();
