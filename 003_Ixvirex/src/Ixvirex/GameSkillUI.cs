@@ -42,7 +42,7 @@ namespace Ixvirex
             if (mLinkSkillIcon != null)
             {
                 SkillLink.enabled = true;
-                Quaternion rotation = Quaternion.LookRotation(SkillLink.rectTransform.position, mLinkSkillIcon.rectTransform.position);
+                Quaternion rotation = Quaternion.LookRotation(Vector3.forward, mLinkSkillIcon.rectTransform.position - SkillLink.rectTransform.position);
                 Quaternion result = Quaternion.Euler(new Vector3(0,0,rotation.eulerAngles.z));
                 SkillLink.rectTransform.localRotation = result;
             }
