@@ -87,6 +87,10 @@ namespace Ixvirex
 				UpdateOutOfRange(gun);
 				UpdateSight(gun);
 			}
+			else if (m_OutOfRange != null)
+			{
+				m_OutOfRange.gameObject.SetActive(false);
+			}
 		}
 
 		/// <summary>
