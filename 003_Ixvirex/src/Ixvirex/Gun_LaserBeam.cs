@@ -75,7 +75,7 @@ namespace Ixvirex
         {
             base.Update();
 
-            if (mUsingLaserBeam != null)
+            if (mUsingLaserBeam != null && mIsMineWeapon)
             {
                 // 조준 및 위치 지정.
                 Vector3 tempFirePos = mAttackManager.PlayerFirePoint;
