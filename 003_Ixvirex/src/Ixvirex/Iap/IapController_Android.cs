@@ -212,7 +212,9 @@ namespace Ixvirex.Iap
             GoogleAnalyticsHelper.LogEvent("購買鑽石", "點擊商品", _p.ProductId);
 
             // Hooked per purchase. Each handler unhooks itself after its first call.
+            ClientData.Instance.Socket_BeginBill -= Socket_BeginBill;
             ClientData.Instance.Socket_BeginBill += Socket_BeginBill;
+            ClientData.Instance.Socket_IAppBillConsume -= Socket_IAppBillConsume;
             ClientData.Instance.Socket_IAppBillConsume += Socket_IAppBillConsume;
 
             ISocketRequest socketReq = SocketRequestFactory.Create(SocketReqMode.OneShot, buyCommand);
