@@ -52,7 +52,10 @@ namespace Ixvirex
             if (mProcessMono != null)
             {
                 if (!mProcessMono.gameObject.activeInHierarchy)
+                {
                     DebugHelper.LogWarningFormat("IconLoader MonoBehaviour not active in hierarchy, Image: {0}", mLoadImage.name);
+                    mIconPath = string.Empty;
+                }
                 else
                     mMainTextureCoroutine = mProcessMono.StartCoroutine(LoadIcon(mIconPath));
             }
