@@ -110,12 +110,15 @@ namespace Ixvirex
                         }
                     }
                 }
-                // Remove Line Renderer List
+                // Hide Line Renderer List
                 else
                 {
-                    // Hidden buffs drop all lines, and they are not rebuilt until Begin runs
-                    // again.
-                    RecycleAllLineTrail();
+                    // Hidden buffs hide all lines until they are visible again.
+                    for (int i = 0; i < mLineTrailPlugInList.Length; i++)
+                    {
+                        if (mLineTrailPlugInList[i] != null)
+                            mLineTrailPlugInList[i].gameObject.SetActive(false);
+                    }
                 }
             }
         }
@@ -123,6 +126,12 @@ namespace Ixvirex
         public override void Begin()
         {
             base.Begin();
+
+            if (mCreateLineCo != null)
+            {
+                StopCoroutine(mCreateLineCo);
+                mCreateLineCo = null;
+            }
 
             if (mIsTutorial)
                 TutorialCreateLine();
