@@ -72,11 +72,12 @@ namespace Ixvirex
                     }
                 }
             }
-            // Remove Line Renderer List
+            // Hide Line Renderer List
             else
             {
-                // A hidden buff destroys its line, and it is only created again in Begin.
-                RecycleLineTrail();
+                // A hidden buff hides its line until it is visible again.
+                if (mLineTrail != null)
+                    mLineTrail.gameObject.SetActive(false);
             }
         }
 
