@@ -45,8 +45,8 @@ namespace Ixvirex
 		}
 		private void ShowHideTween_Completed()
 		{
-			// Disables the canvas only when rewinding finishes while not playing backwards.
-			if (!mShowHideTween.isBackwards)
+			// Disables the canvas only when rewinding finishes while playing backwards.
+			if (mShowHideTween.isBackwards)
 			{
 				m_Canvas.enabled = false;
 			}
