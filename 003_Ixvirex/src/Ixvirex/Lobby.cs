@@ -635,6 +635,7 @@ namespace Ixvirex
                 mCurrentPage != LobbyPage.GameSelectRole &&
                 mCurrentPage != LobbyPage.GameSkinSelect &&
                 mCurrentPage != LobbyPage.GameWeaponSelect &&
+                mCurrentPage != LobbyPage.GameMapSelect &&
                 mCurrentPage != LobbyPage.MembersInvite &&
                 mCurrentPage != LobbyPage.MembersWeaponParameterUpgrade)
             {
