@@ -118,8 +118,7 @@ namespace Ixvirex {
             // uses it without a null check.
             mFBLinkButton = m_FacebookLinkButton.GetComponent<Button>();
             mShowTweener.Show();
-            // Subscribed once in Awake but removed in Hide, so after the first Hide guild updates
-            // stop reaching this panel even when it is shown again.
+            // Subscribed in Awake, removed in Hide and added again in Show.
             ClientData.Instance.Socket_GuildDetail += Socket_GuildDetail;
         }
         
@@ -134,6 +133,8 @@ namespace Ixvirex {
             m_BlackHoverImage.enabled = false;
             m_GetChipAnim.PlaySection("play", -1);
             m_InfoPanel.Show();
+            ClientData.Instance.Socket_GuildDetail -= Socket_GuildDetail;
+            ClientData.Instance.Socket_GuildDetail += Socket_GuildDetail;
         }
 
         public override void Hide() {
