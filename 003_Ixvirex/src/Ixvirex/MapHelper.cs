@@ -52,14 +52,14 @@ namespace Ixvirex
 				
 				try
 				{
-					// Only '\n' is split, so a "\r\n" file keeps a trailing '\r' on each name;
+					// Split on '\n' and strip a trailing '\r' from each name;
 					// blank lines are skipped.
 					string[] refAssets = refInfoAsset.text.Split('\n');
 					if (refAssets != null && refAssets.Length > 0)
 					{
 						for (int i = 0; i < refAssets.Length; ++i)
 						{
-							string asset = refAssets[i];
+							string asset = refAssets[i].TrimEnd('\r');
 							if (!string.IsNullOrEmpty(asset))
 							{
 								var newAssetName = string.Format("map/{0}", asset.ToLower());
