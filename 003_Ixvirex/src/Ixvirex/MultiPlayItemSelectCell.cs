@@ -85,6 +85,8 @@ namespace Ixvirex
 
         private void SetTakeButton(Data_Mall _mall)
         {
+            mItem.Name.text = Localization.Get(string.Format("道具名稱/{0}", _mall.ItemID));
+            mItem.Context.text = string.Format("{0}", Localization.Get(string.Format("tip/{0}", _mall.ItemID)));
             mButton.Context.text = string.Format("攜帶");
 
             mItem.Context.color = new Color(1.0f, 1.0f, 1.0f);
