@@ -225,6 +225,9 @@ namespace Ixvirex
                             button.gameObject.SetActive(true);
                             nameText.enabled = true;
                             rankImage.enabled = true;
+                            tagImage.enabled = true;
+                            priceIconImage.enabled = true;
+                            priceText.enabled = true;
                             // Diamond price wins over gold; if both are zero the text keeps
                             // whatever the reused cell showed before.
                             if (data.mall.Sells[0].PriceDiamond > 0)
@@ -270,6 +273,7 @@ namespace Ixvirex
             private IEnumerator LoadIcon(CellView view)
             {
                 Data_Item item = null;
+                var requested = view.data;
 
                 if (view.data.mall == null)
                 {
@@ -292,12 +296,12 @@ namespace Ixvirex
 
                     // The texture is stored on the CellData it was requested for, so a later
                     // redraw of that entry uses it even if this view moved on.
-                    view.data.icon = loadUnit.Texture;
+                    requested.icon = loadUnit.Texture;
 
-                    if (string.Equals(view.data.id, data.id))
+                    if (view.data != null && string.Equals(requested.id, view.data.id))
                     {
                         iconImage.enabled = true;
-                        iconImage.texture = this.data.icon;
+                        iconImage.texture = requested.icon;
                         iconImage.color = Color.white;
                     }
                 }
