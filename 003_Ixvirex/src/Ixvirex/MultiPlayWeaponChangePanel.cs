@@ -316,6 +316,8 @@ namespace Ixvirex
                         levelText.text = data.mall.Detail.起始等級.ToString();
                         equipButton.gameObject.SetActive(false);
                         buyButton.gameObject.SetActive(true);
+                        renewButton.gameObject.SetActive(false);
+                        m_RemainTimeBg.gameObject.SetActive(false);
                         rankImage.sprite = Lobby.GetWeaponRankSprite(data.mall.Detail.品級);
                         Lobby.SetStarSpritesByWeaponLevel(1, starImages);
                     }
