@@ -45,9 +45,15 @@ namespace Ixvirex
     public static int ReadInt32(Stream stream)
     {
       byte[] b = new byte[4];
-      if (stream.Read(b, 0, 4) < 4)
+      int total = 0;
+      while (total < 4)
       {
-        throw new Exception("ReadInt32 got uncompleted Int32");
+        int n = stream.Read(b, total, 4 - total);
+        if (n <= 0)
+        {
+          throw new Exception("ReadInt32 got uncompleted Int32");
+        }
+        total += n;
       }
       return MyHelper.UnsafeToInt32(b, 0);
     }
