@@ -714,15 +714,15 @@ namespace Ixvirex
         private void OnRoleAliveChanged(int _playerID, CharacterStatus.PlayerStatus.AliveState _status)
         {
             PlayerTitle playerTitle = null;
+            // Any alive-state change of the local player restarts the 4 s hide window in
+            // UpdateNameVisible.
+            if (mStatusMain != null && _playerID == mStatusMain.MinePlayerID)
+            {
+                mRebornTime = Time.time;
+            }
             if (TitleTable.TryGetValue(_playerID, out playerTitle))
             {
                 playerTitle.IsAlive = (_status != CharacterStatus.PlayerStatus.AliveState.DIED);
-                // Any alive-state change of the local player restarts the 4 s hide window in
-                // UpdateNameVisible.
-                if (_playerID == mStatusMain.MinePlayerID)
-                {
-                    mRebornTime = Time.time;
-                }
                 playerTitle.Unit.TeamWarMark.Reset();
             }
         }
