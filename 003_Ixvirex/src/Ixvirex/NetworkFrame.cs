@@ -428,7 +428,7 @@ namespace Ixvirex
             return;
         }
 
-        GameNetwork.RPC("RPC_SetActionState", GSRPCMode.Others, PlayerID, (int)mActionState);
+        GameNetwork.RPC("RPC_SetActionState", GSRPCMode.Others, PlayerID, (int)_state);
     }
 
     public bool RecvActionState(Role.ActionState _state)
@@ -442,7 +442,7 @@ namespace Ixvirex
 
         if (Event_RoleActionChange != null)
         {
-            Event_RoleActionChange(PlayerID, mActionState);
+            Event_RoleActionChange(PlayerID, _state);
         }
 
         return true;
