@@ -37,8 +37,8 @@ namespace Ixvirex
             mEndTime = ObjectUtility.GetFloatValue(dict, "end_timeleft", float.MinValue);
             // The server gives seconds left; these become absolute unix times from the device
             // clock.
-            mStartUnixTime = Utility.GetUnixTime(DateTime.Now.AddSeconds(mStartTime));
-            mEndUnixTime = Utility.GetUnixTime(DateTime.Now.AddSeconds(mEndTime));
+            mStartUnixTime = Utility.GetUnixTime(AddSecondsClamped(DateTime.Now, mStartTime));
+            mEndUnixTime = Utility.GetUnixTime(AddSecondsClamped(DateTime.Now, mEndTime));
             // Turned into absolute unscaled game time, so StartTime and EndTime compare with
             // Time.unscaledTime.
             mStartTime += unscaledTime;
@@ -68,6 +68,13 @@ namespace Ixvirex
                 }
             }
             else { DebugHelper.LogErrorFormat("最新消息[{0}]沒有欄位資料(column_data)", mId); }
+        }
+
+        private static DateTime AddSecondsClamped(DateTime baseTime, double seconds)
+        {
+            if (seconds >= (DateTime.MaxValue - baseTime).TotalSeconds) return DateTime.MaxValue;
+            if (seconds <= (DateTime.MinValue - baseTime).TotalSeconds) return DateTime.MinValue;
+            return baseTime.AddSeconds(seconds);
         }
         #endregion
 
