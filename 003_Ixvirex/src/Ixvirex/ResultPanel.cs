@@ -71,8 +71,9 @@ namespace Ixvirex
         }
 
         /// <summary>
-        /// Static, so the team grouping survives the panel being recreated; it is rebuilt only when
-        /// empty, so ClearKdCache must be called before a new match or stale teams are shown.
+        /// Static, so the team grouping survives the panel being recreated; it is rebuilt when empty
+        /// or when a player with stats is missing from it, so ClearKdCache must be called before a
+        /// new match or stale teams are shown.
         /// </summary>
         private static Dictionary<int, List<PlayerKD>> mCachedKdData;
 
@@ -237,7 +238,11 @@ namespace Ixvirex
         /// </summary>
         private Coroutine GetGameOverAniCo(SFinal _f)
         {
-            // This dereferences _f.teamResult without the null check FinalHandle_co makes later.
+            // Without team result data there is no animation to pick.
+            if (_f.teamResult == null)
+            {
+                return null;
+            }
             for (int i = 0; i < _f.teamResult.Length; ++i) 
             {
                 SFinal.TeamResultUnit myResult = _f.teamResult[i];
@@ -305,7 +310,7 @@ namespace Ixvirex
         private void Refresh(bool _isFinal)
         {
             // 分隊伍
-            if (mCachedKdData == null || mCachedKdData.Count == 0) {
+            if (mCachedKdData == null || mCachedKdData.Count == 0 || HasUncachedPlayer()) {
                 mCachedKdData = new Dictionary<int, List<PlayerKD>>();
                 foreach (KeyValuePair<int, PlayerKD> pair in ClientData.Instance.GameKD) {
                     // Slots not holding a player are left out of the scoreboard.
@@ -347,6 +352,21 @@ namespace Ixvirex
                 aResult.IsMyTeam = (i + 1) == myTeam;
                 aResult.UpdatePlayerResult(list, _isFinal);
             }
+        }
+
+        private static bool HasUncachedPlayer()
+        {
+            foreach (KeyValuePair<int, PlayerKD> pair in ClientData.Instance.GameKD) {
+                if (RidManager.IsNoOne(pair.Key)) {
+                    continue;
+                }
+                List<PlayerKD> list;
+                int rid = pair.Value.Rid;
+                if (!mCachedKdData.TryGetValue(pair.Value.RoleData.Team, out list) || !list.Exists(k => k.Rid == rid)) {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private void OnConfirmBtnClick()
