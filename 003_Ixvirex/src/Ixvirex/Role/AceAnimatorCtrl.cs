@@ -98,9 +98,8 @@ namespace Ixvirex.Role
                     state = "UpperBody.Throw.WallRight";
                     break;
             }
-            // Throw plays on layer 0, while A_UpperThrowEnd resets layer 1, so the two layers are
-            // handled separately.
-            PlayState(state, 0, true, false);
+            // Throw plays on layer 1, which A_UpperThrowEnd resets when the throw ends.
+            PlayState(state, 1, true, false);
 
         }
 
@@ -180,10 +179,10 @@ namespace Ixvirex.Role
             switch (rolePose)
             {
                 case RolePose.AgainstL:
-                    PlayState("UpperBody.Attack.WallLShootTree", 3, true, false);
+                    PlayState("UpperBody.Attack.WallLShootTree", 1, true, false);
                     break;
                 case RolePose.AgainstR:
-                    PlayState("UpperBody.Attack.WallRShootTree", 3, true, false);
+                    PlayState("UpperBody.Attack.WallRShootTree", 1, true, false);
                     break;
             }
         }
@@ -258,7 +257,7 @@ namespace Ixvirex.Role
         private void A_UpperThrowEnd(object _obj)
         {
             actionState = ActionState.Idle;
-            // Only layer 1 is reset here; layer 0 keeps whatever Throw left on it.
+            // Only layer 1, where Throw plays, is reset here.
             PlayState("UpperBody.Default", 1, true, false);
         }
     }
