@@ -873,6 +873,10 @@ namespace Ixvirex.Role
                 return false;
             }
 
+            if (!curStateDict.ContainsKey(_layer))
+            {
+                curStateDict[_layer] = new State { Name = string.Empty };
+            }
             State _curState = curStateDict[_layer];
             bool _valid = stateMgr.IsValidTransition(_curState.Name, _newState);
             if (!_valid && !_force)
