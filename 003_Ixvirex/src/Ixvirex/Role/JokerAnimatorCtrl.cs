@@ -65,9 +65,9 @@ namespace Ixvirex.Role
             canAttack = false;
             switch (rolePose)
             {
-                // Standing fires on the upper-body layer (1 is the upper layer elsewhere here, but
-                // 0 is passed); other poses enter the attack-in state on the base layer.
-                case RolePose.Stand: PlayState(JokerAnimatorStateMgr.UPPERBODY_ATTACK_A, 0); break;
+                // Standing fires on the upper-body layer (1, the upper layer used elsewhere here);
+                // other poses enter the attack-in state on the base layer.
+                case RolePose.Stand: PlayState(JokerAnimatorStateMgr.UPPERBODY_ATTACK_A, 1); break;
                 default: PlayAttackInState(0, false); break;
             }
         }
@@ -124,7 +124,7 @@ namespace Ixvirex.Role
             else
             {
                 PlayState(JokerAnimatorStateMgr.UPPERBODY_DEFAULT, 1);
-                PlayState("Primary.WallRight.AttackOut", 0);
+                PlayAttackOutState(0, true);
             }
         }
 
