@@ -1084,7 +1084,7 @@ namespace Ixvirex
 
         private void OnRoleBuffChanged(int _playerID, BuffStatus _buffType, bool _isApply)
         {
-            if (!_isApply)
+            if (!_isApply || _playerID != PlayerID)
             {
                 return;
             }
