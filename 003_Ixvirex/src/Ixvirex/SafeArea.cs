@@ -35,6 +35,7 @@ namespace Ixvirex
                 mBlockAttackWall.transform.position = this.transform.position;
                 mBlockAttackWall.transform.rotation = this.transform.rotation;
                 mBlockAttackWall.transform.parent = this.transform;
+                mBlockAttackWall.transform.localScale = Vector3.one;
                 mBlockAttackWall.gameObject.layer = LayerManager.BlockAttackLayerValue;
                 var org = GetComponent<BoxCollider>();
                 mBlockAttackWall.center = org.center;
