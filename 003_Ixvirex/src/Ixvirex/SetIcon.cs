@@ -110,9 +110,10 @@ namespace Ixvirex
 						}
 					}
 					//Android can't load Texture, load TextAsset instead;
-					if (tex == null)
+					var texAsset = tex == null ? mDLUnit.Target.LoadAsset<TextAsset>(assetName) : null;
+					if (texAsset != null)
 					{
-						var texInByte = mDLUnit.Target.LoadAsset<TextAsset>(assetName).bytes;
+						var texInByte = texAsset.bytes;
 						yield return null;
 						tex = new Texture2D(1,1);
 						tex.Apply(false, true);
