@@ -115,7 +115,7 @@ namespace Ixvirex
                 for (int j = 0; j < 3; ++j)
                 {
                     Data_CharacterSkill table = skillgroup[j];
-                    if (table.技能群組 == id)
+                    if (table != null && table.技能群組 == id)
                     {
                         tables[i] = table;
                         break;
