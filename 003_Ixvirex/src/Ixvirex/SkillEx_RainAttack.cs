@@ -8,6 +8,7 @@ namespace Ixvirex
 	public class SkillEx_RainAttack : SkillExDetail
 	{
 		private bool mIsRaining;	//是否已經生成下雨光柱
+		private float mRainRadius;	//天花板調整後的光柱半徑
 
 		public SkillEx_RainAttack()
 		{}
@@ -36,7 +37,7 @@ namespace Ixvirex
 		{
 			base.Update();
 			if( Time.time < this.mAttackStartTime ){ return; }
-			float radius = this.mRawData.影響半徑;
+			float radius = this.mIsRaining ? this.mRainRadius : this.mRawData.影響半徑;
 			float rainHeight = 5f;
 			if ( this.mIsRaining == false )
 			{
@@ -49,6 +50,7 @@ namespace Ixvirex
 
 				ParticleScalerUnit rainEffectObj = SpawnManager.Instance.SpawnUnit("effect/hit_effect" , this.mEffect, this.mTransform.position + Vector3.up * (radius - rainHeight) , mTransform.rotation, null, 30f) as ParticleScalerUnit ;
 				this.mIsRaining = true;
+				this.mRainRadius = radius;
 				if (null != rainEffectObj) rainEffectObj.SetParam( this.mRawData.影響半徑 * 2f , this.mRawData.效果時間 * 0.001f);
 			}
 			
