@@ -101,10 +101,13 @@ namespace Ixvirex
             //最後一發必須等另外四發擊發後才能召喚
             if (mMissileCount > 0)
             {
-                // Only missiles still shown are fired, one per interval, in array order.
+                // One shot per missile still shown, one per interval.
+                int shotsLeft = 0;
                 foreach (var missile in m_MissileList)
-                {
                     if (missile.gameObject.activeInHierarchy)
+                        shotsLeft++;
+                for (int i = 0; i < shotsLeft; i++)
+                {
                     {
                         // Only the local owner sends shots; other clients just wait out the same
                         // timing.
