@@ -274,10 +274,17 @@ namespace Ixvirex
 			// The goal is one unit in front of the master, not the master's position.
 			var targetPos   = targetTrans.position + targetTrans.rotation * Vector3.forward;
 			
+			mPath = null;
 			MonoSingletonBase<SkillManager>.Instance.SeekPath(transform.position, targetPos, OnPathComplete);
 
-			// mPath is filled asynchronously by OnPathComplete, so the loop can exit at once if no
-			// path has arrived yet, leaving the timer to force a re-plan.
+			// mPath is filled asynchronously by OnPathComplete, so the coroutine waits for it until
+			// the timer runs out, then the timer forces a re-plan.
+			while (HP > 0 && mPath == null && mStatusTimer > 0f)
+			{
+				mStatusTimer = Mathf.Max(0f, mStatusTimer - Time.deltaTime);
+				yield return null;
+			}
+
 			while (HP > 0 && mPath != null)
 			{
 				if (mCurrentPathIndex >= mPath.vectorPath.Count) break;
@@ -320,7 +327,13 @@ namespace Ixvirex
 			var          rPos      = Random.insideUnitCircle * RawData.偵測半徑;
 			targetPos             += new Vector3(rPos.x, 0f, rPos.y);
 
+			mPath = null;
 			MonoSingletonBase<SkillManager>.Instance.SeekPath(transform.position, targetPos, OnPathComplete);
+			while (HP > 0 && mPath == null && mStatusTimer > 0f)
+			{
+				mStatusTimer = Mathf.Max(0f, mStatusTimer - Time.deltaTime);
+				yield return null;
+			}
 			while (HP > 0 && mPath != null)
 			{
 				// Unlike FollowMaster, this loop keeps idling after the last waypoint until the
@@ -461,6 +474,7 @@ namespace Ixvirex
 		private void ShootAttack()
 		{
 			if (mController == emControlMaster.MePlayer) return;
+			if (mFireTrans.Count == 0) return;
 			
 			Vector3      firePos     = mFireTrans[mFireIndex].position;
 			Quaternion   fireRot     = Quaternion.LookRotation(mAimPoint - firePos);
