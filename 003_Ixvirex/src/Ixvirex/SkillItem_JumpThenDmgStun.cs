@@ -106,8 +106,8 @@ namespace Ixvirex
             dict = dict ?? new Dictionary<ILockableTarget, csData>();
             foreach (var cs in enemyList)
             {
-                // Reuses existing entries and resets their state and hit flag. CheckDistance
-                // indexes dict directly, so every current enemy must be added here.
+                // Reuses existing entries and resets their state and hit flag. Enemies that join
+                // later are added by CheckDistance.
                 csData temp = dict.ContainsKey(cs) ? dict[cs] : new csData();
                 if (!dict.ContainsKey(cs))
                 {
@@ -137,6 +137,10 @@ namespace Ixvirex
             // as the starting state.
             foreach(var item in LockItemList)
             {
+                if (item.GetTargetType() != LockTargetType.MimicPlayer)
+                {
+                    continue;
+                }
                 Vector3 itemPos = item.TargetGameObj().transform.position;
                 csData temp = null;
                 if (mimicDict.ContainsKey(item))
@@ -173,7 +177,14 @@ namespace Ixvirex
             foreach (var item in enemyList)
             {
                 Vector3 enemyPos = item.Frame.transform.position;
-                csData temp = dict[item];
+                csData temp;
+                if (!dict.TryGetValue(item, out temp))
+                {
+                    temp = new csData();
+                    temp.mState = (Vector3.Distance(transform.position, enemyPos)
+                            <= (RawData.偵測半徑 / 2 - 0.2f)) ? csData.state.Inside : csData.state.Outside;
+                    dict.Add(item, temp);
+                }
 
                 //engage: 使子彈在誤差處保持一次
                 if (temp.isHit)
