@@ -91,7 +91,7 @@ namespace Ixvirex
 			{
 				// Sorted farthest first from the owner, so the first match found is the farthest
 				// valid enemy.
-				foreach (var _other_player in CharacterStatus.Instance.Table.Values.OrderByDescending(c => (c.networkFrame.transform.position - _own_player.transform.position).magnitude))
+				foreach (var _other_player in CharacterStatus.Instance.Table.Values.Where(c => c.networkFrame != null).OrderByDescending(c => (c.networkFrame.transform.position - _own_player.transform.position).magnitude))
 				{
 					var distance = Vector3.Distance(transform.position, _other_player.transform.position);
 
