@@ -188,7 +188,7 @@ namespace Ixvirex
 			if(mEnergyRecordList.Count > 0)
 				revertEnergy = (GameLogic.IsSingleMode)? mEnergyRecordList[0] : null;
 			GameObject myObj = CharacterStatus.Instance.GetPlayerObj(CharacterStatus.Instance.MinePlayerID);
-			List<csTransRecord> revertData = mTransRecordList;
+			List<csTransRecord> revertData = new List<csTransRecord>(mTransRecordList);
 			
 			// 血量要先恢復，以免被攻擊中斷
 			if(CharacterStatus.Instance.IsMineAlive())
