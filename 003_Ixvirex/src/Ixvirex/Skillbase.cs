@@ -141,7 +141,7 @@ namespace Ixvirex
 
         protected void OnMineBuffChanged(string _buffID, int _senderRID, bool _isON)
         {
-            if (mUI.UIBlockImage != null)
+            if (mUI != null && mUI.UIBlockImage != null)
             {
                 // The block image shows the force block or the ProhibitSkill buff, but only the
                 // UI; CanUseSkill checks the buff itself.
