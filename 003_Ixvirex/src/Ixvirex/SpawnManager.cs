@@ -159,7 +159,7 @@ namespace Ixvirex
             }
 
             /// <summary>
-            /// A unit despawned twice is queued twice and can then be handed out twice.
+            /// A unit that is already idle is not queued a second time.
             /// </summary>
             void OnUnitDespawn( SpawnUnit _u )
             {
@@ -171,6 +171,7 @@ namespace Ixvirex
 						DebugHelper.LogWarningFormat( "Despawn 時並不再 alive 清單中 {0} : {1}" , _u.Tag , _u.FromAsset );
                     }
                     catch{}
+					if( IdleQueue.Contains(_u) ) return ;
 				}
                     
 
