@@ -33,9 +33,9 @@ namespace Ixvirex
 
         public override void ChangeMaterial(MaterialHandlerPair[] _handlePair)
         {
-            // The callback is not passed here, so materials rebuilt after a model change get no
-            // noise texture.
-            Initial(Shader.Find("Shader Forge/SaxEffect/Mobile_Stealth"), _handlePair);
+            // The callback is passed here too, so materials rebuilt after a model change also get
+            // the noise texture.
+            Initial(Shader.Find("Shader Forge/SaxEffect/Mobile_Stealth"), _handlePair, StealthMaterialSetting);
         }
 
         public void StealthMaterialSetting(ref Material _mat)
