@@ -95,7 +95,12 @@ namespace Ixvirex {
             //仍在掃蕩時，停止掃蕩
             RewardUI_Event_OnStopSweepLooping();
 
+            var rewardOpen = m_RewardUI.IsOpen;
             OnBack();
+            if (rewardOpen) {
+                GlobalBack.RemoveListener(OnBack);
+                m_CanvasGroup.SetActiveWithAlpha(false);
+            }
         }
 
         /// <summary>
@@ -290,12 +295,12 @@ namespace Ixvirex {
 
             // 符合需求星數
             var stageData = ClientData.Instance.Stages.GetStageData(mData);
-            // A missing stage shows error C0002 but does not return, and the next line reads
-            // stageData.Medal.
+            // A missing stage shows error C0002 and stops the checks.
             if (stageData == null) {
-                //教學引導第劇情後沒有戰鬥的關卡，所以這邊沒有返回yield break也是正常的
+                //教學引導第劇情後沒有戰鬥的關卡，所以這邊找不到關卡資料也是正常的
                 var errUnit = ErrorHandler.ShowError("C0002");
                 yield return errUnit.Wait();
+                yield break;
             }
             {
                 var unit = PreCheck.StageMedalCheck(stageData.Medal, 7);
