@@ -40,7 +40,7 @@ namespace Ixvirex
                 for (int j = 0; j < 3; j++)
                 {
                     var skill = skillList[j];
-                    if (skill.技能群組 == skillGroupId)
+                    if (skill != null && skill.技能群組 == skillGroupId)
                     {
                         ret[i] = skill;
                         break;
