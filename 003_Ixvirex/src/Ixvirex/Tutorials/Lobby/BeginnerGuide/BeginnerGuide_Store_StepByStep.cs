@@ -51,8 +51,11 @@ namespace Ixvirex.Tutorials.Lobby.BeginnerGuide
 					m_StoreMain.Show();
 					m_StepTip.Load(TutorialStep.BeginnerGuide_Store_GoTo_LuckyBag);
 					break;
-				// On the mall item page the overlay opens with no step shown.
+				// On the mall item page the overlay opens on the back step.
 				case LobbyPage.StoreMallItem:
+					m_Back.StepCompleted = StepCompleted_Back;
+					m_Back.Show();
+					m_StepTip.Load(TutorialStep.BeginnerGuide_Back);
 					break;
 				// On any other page the overlay is closed again at once, restoring the listeners
 				// just saved.
