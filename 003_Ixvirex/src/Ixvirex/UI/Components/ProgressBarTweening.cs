@@ -60,7 +60,8 @@ namespace Ixvirex.UI.Components
 
         public void Interrupt()
         {
-            // Shows the running tween's end value at once; the Tweening coroutine keeps running.
+            // Stops the running Tweening coroutine and shows its end value at once.
+            StopAllCoroutines();
             ShowImmediately(mStartPercent, mIncreasePercent);
         }
 
@@ -68,8 +69,8 @@ namespace Ixvirex.UI.Components
         {
             mStartPercent = _startPercent;
 
+            ShowTween(_startPercent + _increasePercent, _maximizePercent);
             mIncreasePercent = _increasePercent;
-            StartCoroutine(Tweening(_startPercent + _increasePercent, _maximizePercent));
         }
 
         public void ShowTween(float _percent, float _maximizePercent)
@@ -77,10 +78,10 @@ namespace Ixvirex.UI.Components
             mIncreasePercent = _percent;
             if (m_TweenDuration > 0)
             {
-                float updateRate = m_TweenUpdateRate == 0 ? 60 : m_TweenUpdateRate;
+                float updateRate = m_TweenUpdateRate == 0 ? 1f / 60 : m_TweenUpdateRate;
                 // The step per tick keeps the total near m_TweenDuration: 150 over 2 s at 60 ticks
-                // gives 1.25. A zero update rate uses 60 here but ticks every frame.
-                m_BarIncreaseRate = _percent / (m_TweenDuration * updateRate);
+                // gives 1.25. A zero update rate assumes 60 ticks per second here but ticks every frame.
+                m_BarIncreaseRate = _percent * updateRate / m_TweenDuration;
             }
             StartCoroutine(Tweening(_percent, _maximizePercent));
         }
