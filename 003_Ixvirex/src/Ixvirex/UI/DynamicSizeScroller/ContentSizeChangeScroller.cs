@@ -215,6 +215,11 @@ namespace Ixvirex.UI.DynamicSizeScroller
 			// The prefab's view must derive from ScrollerContent. Otherwise the as-cast yields
 			// null and SetData throws.
 			ScrollerContent _cellView = m_Scroller.GetCellView(m_CellViewPrefab) as ScrollerContent;
+			if(!mCellList.Contains(_cellView))
+			{
+				mCellList.Add(_cellView);
+				_cellView.Event_OnClick += OnClick;
+			}
 			ContentBaseData _data = mData[_dataIndex];
 			_cellView.SetData(_data);
 
