@@ -346,7 +346,7 @@ namespace Ixvirex.UI.Lobby.Battle
             if (mSelectedData.character.是否開放 == 1)
             {
                 m_RoleSkill.Show(mSelectedData.character.Id);
-                m_StartBattleButton.gameObject.SetActive(!mSelectedData.IsLock);
+                m_StartBattleButton.gameObject.SetActive(!mSelectedData.IsLock && !m_CancelButton.gameObject.activeSelf);
                 m_WeaponUpgradeButton.Button.gameObject.SetActive(true);
                 m_SkinChangeButton.Button.gameObject.SetActive(true);
                 m_RoleParameter.Show(mSelectedData.role);
