@@ -142,10 +142,9 @@ namespace Ixvirex.UI.Lobby.Battle
 					TimeSpan end = TimeSpan.Parse(_data.LimitEnd);
 					TimeSpan now = Utility.GetDateTime(ClientData.Instance.NowUnixTime).TimeOfDay;
 
-					// Both bounds are exclusive, and a window that wraps past midnight (start
-					// later than end) never opens; e.g. start 20:00, end 02:00 fails for every
-					// time.
-					if (now > start && now < end)
+					// Both bounds are exclusive, and a window whose start is later than its end
+					// wraps past midnight; e.g. start 20:00, end 02:00 is open overnight.
+					if (start <= end ? (now > start && now < end) : (now > start || now < end))
 					{
 						_btn.SetBtnActive(true);
 						_btn.description.text = Localization.Get(desc);
