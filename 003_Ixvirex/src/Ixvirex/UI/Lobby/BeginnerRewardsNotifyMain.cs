@@ -137,7 +137,10 @@ namespace Ixvirex.UI.Lobby
 				case LobbyPage.SinglePlayChapter:
 				{
 					// 過關時立即通知
-					CheckNextReward();
+					if (!mIsShow)
+					{
+						CheckNextReward();
+					}
 				}
 					break;
 			}
@@ -145,7 +148,7 @@ namespace Ixvirex.UI.Lobby
 
 		void Event_CloseLevelSweep()
 		{
-			if (Ixvirex.Lobby.Instance.currentPage == LobbyPage.SinglePlayChapter)
+			if (!mIsShow && Ixvirex.Lobby.Instance.currentPage == LobbyPage.SinglePlayChapter)
 			{
 				CheckNextReward();
 			}
