@@ -36,6 +36,8 @@ namespace Ixvirex
 		
 		public event UnityAction<int> onChapterButtonClick = delegate { };
 
+		private FastestIconLoader mBackgroundImageLoader;
+
 		private void Awake()
 		{
 			m_ChooseChapterButton.onClick.AddListener(ChooseChapterButton_OnClick);
@@ -83,8 +85,12 @@ namespace Ixvirex
 			string iconKey = string.Format("pic/pve/role/pic_stage_{0}", _data.Name);
 			// The background key is built from the role name, so each role needs a matching stage
 			// picture.
-			FastestIconLoader m_BackgroundImageLoader = new FastestIconLoader(m_BackgroundImage, Undead.Instance, IconLoadPreAction.Keep);
-			m_BackgroundImageLoader.Load(iconKey, string.Empty);
+			// One loader a cell, so a load still pending for the row's previous role is stopped.
+			if (mBackgroundImageLoader == null)
+			{
+				mBackgroundImageLoader = new FastestIconLoader(m_BackgroundImage, Undead.Instance, IconLoadPreAction.Keep);
+			}
+			mBackgroundImageLoader.Load(iconKey, string.Empty);
 
 			m_PlayerNameImage.sprite = SpriteSheet.GetSprite(string.Format("word_{0}", _data.Name));
 

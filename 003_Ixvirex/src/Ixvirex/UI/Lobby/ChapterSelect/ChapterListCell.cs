@@ -33,6 +33,7 @@ namespace Ixvirex.UI.Lobby.ChapterSelect
 
         string mTitle = string.Empty;
         private SetIconFromBoundleUnit mLastSetIconUnit;
+        private FastestIconLoader mBgLoader;
         private int mRoleFirePower;
         public event Action<ChapterListCell> Event_OnClick = a => { };
 
@@ -80,14 +81,18 @@ namespace Ixvirex.UI.Lobby.ChapterSelect
             this.mRoleFirePower = _roleFirePower;
 
             // Cells are reused, so an icon load still pending for the row's previous stage is
-            // cancelled.
+            // cancelled: the row keeps one loader, and its Load stops the load before.
             if(mLastSetIconUnit != null)
             {
                 mLastSetIconUnit.Cancel();
             }
 
             string file_path = string.Format("pic/pve/pic_{0}", sectionData.小節插圖);
-            new FastestIconLoader(m_BgImage, Undead.Instance, IconLoadPreAction.Keep).Load(file_path, string.Empty);
+            if (mBgLoader == null)
+            {
+                mBgLoader = new FastestIconLoader(m_BgImage, Undead.Instance, IconLoadPreAction.Keep);
+            }
+            mBgLoader.Load(file_path, string.Empty);
 
 
             mTitle = Localization.Utility.GetSectionName(sectionData);
