@@ -118,10 +118,12 @@ namespace Ixvirex.UI.Lobby.Chat
             if (TeamInfo.Instance.IsTeamCreated)
             {
                 mChannelDatas.Add(teamTitle, SpeakerValue(SpeakerType.Team));
+                mSpeakerType = SpeakerType.Team;
                 SetSpeakerChannel(SpeakerType.Team);
             }
             else
             {
+                mSpeakerType = SpeakerType.All;
                 SetSpeakerChannel(SpeakerType.All);
             }
 
@@ -289,8 +291,11 @@ namespace Ixvirex.UI.Lobby.Chat
 
                 // The loading modal is hidden by the echo of our own message, a failure event, or
                 // the 15 s timeout.
-                LobbyModal.Instance.LoadingModal.Show(Localization.Get("系統訊息/處理中"), 15.0f, TimeOut);
-                ClientData.Instance.WriteSocket(packet);
+                if (!string.IsNullOrEmpty(packet))
+                {
+                    LobbyModal.Instance.LoadingModal.Show(Localization.Get("系統訊息/處理中"), 15.0f, TimeOut);
+                    ClientData.Instance.WriteSocket(packet);
+                }
             }
             // Input is cleared and the cooldown started on every path, including spam and the
             // self-whisper warning.
