@@ -137,16 +137,20 @@ namespace Ixvirex.UI.Lobby.Community.Facebook
 
 		private IEnumerator DownloadProcess(RawImage img, string url)
 		{
+			FbFriendData data = mData;
 			WWW www = new WWW(url);
 			while (!www.isDone)
 			{
 				yield return null;
 			}
 
-			img.texture = www.texture;
-			// mData is read when the download ends, so if the cell was reused meanwhile, the image
-			// and cached texture go to the newer friend.
-			mData.mTexture = www.texture;
+			if (mData == data)
+			{
+				img.texture = www.texture;
+			}
+			// The friend is captured when the download starts, so the cached texture stays with
+			// that friend and a reused cell keeps the newer friend's image.
+			data.mTexture = www.texture;
 		}
 	}
 }
