@@ -41,8 +41,8 @@ namespace Ixvirex.UI.Lobby.Community.Friends.WeaponMaterial
             // 飛行道具的秀圖
             var disableItems = mItems.FindAll(i => !i.gameObject.activeInHierarchy);
 
-            // Base step; item i waits and flies for 0.125 * i seconds, so item 0 gets a
-            // zero-length path and items 1 and 2 wait 0.125 and 0.25.
+            // Base step; item i waits and flies for 0.125 * (i + 1) seconds, so items 0, 1
+            // and 2 wait 0.125, 0.25 and 0.375.
             float tweenTime = 0.1f;
             // 幫獎勵道具補足數量
             while (mItems.Count < rewards.Count)
@@ -82,7 +82,7 @@ namespace Ixvirex.UI.Lobby.Community.Friends.WeaponMaterial
                 mItems[i].ShowReward(tmpReward);
 
                 mItems[i].transform.DOKill(true);
-                float thisTime = tweenTime * (1.25f * i);
+                float thisTime = tweenTime * (1.25f * (i + 1));
                 // The first reward grows to 1.35, the others to 0.9.
                 mItems[i].transform.DOScale((i == 0) ? 1.35f : 0.9f, tweenTime);
                 mItems[i].transform.DOLocalPath(new Vector3[] {
