@@ -155,9 +155,9 @@ namespace Ixvirex.UI.Lobby.Community.Mail {
             mPage = Page.Write;
             Ixvirex.Lobby.SetTapOffButton(m_ReceiveMailButtonText, m_ReceiveMailButton.image);
             Ixvirex.Lobby.SetTapOnButton(m_WriteMailButtonText, m_WriteMailButton.image);
+            m_MailViewPanel.Hide();
             m_MailScroller.SetActive(false);
             m_MailTipText.enabled = false;
-            m_MailViewPanel.Hide();
             m_MailSendPanel.Show();
         }
 
@@ -195,10 +195,13 @@ namespace Ixvirex.UI.Lobby.Community.Mail {
         }
 
         private void OnSocketGetMailDetail(int ret) {
-            // 1 means success; on any other result the list stays hidden, but the loading UI is
+            // 1 means success; on any other result the list is shown again, and the loading UI is
             // still dismissed and the badge updated.
             if (ret == 1) {
                 OnReceiveMail();
+            } else {
+                m_MailScroller.SetActive(true);
+                RefreshMailContent();
             }
             StopWaitGetMailDetail();
 
