@@ -214,6 +214,7 @@ namespace Ixvirex.UI.Lobby.Community.Mail {
             mReceiver = _friend;
 
             m_ReceiverInput.text = _friend.Name;
+            CheckInputStatus();
         }
 
         private void OnSocketSendMail(int arg0) {
