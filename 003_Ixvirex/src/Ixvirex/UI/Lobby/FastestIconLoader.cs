@@ -44,6 +44,14 @@ namespace Ixvirex.UI.Lobby {
                 mProcessMono.StopCoroutine(mCoroutine);
                 mCoroutine = null;
             }
+            if (mLoadUnit != null) {
+                mLoadUnit.Cancel();
+                mLoadUnit = null;
+            }
+            if (mPreLoadUnit != null) {
+                mPreLoadUnit.Cancel();
+                mPreLoadUnit = null;
+            }
 
             // An empty path logs an error and still fires Event_Loaded, so listeners are never
             // left waiting.
@@ -120,6 +128,7 @@ namespace Ixvirex.UI.Lobby {
             else {
                 SetIconFromBoundleUnit defUnit = AssetManUtility.SetIconFromBundle(mLoadImage,
                     _lowResolutionDefault);
+                mPreLoadUnit = defUnit;
                 yield return mProcessMono.StartCoroutine(defUnit.Wait_co());
                 isSucceed = mLoadImage.texture != null;
                 IconLoadOverHandle(isSucceed);
@@ -130,7 +139,8 @@ namespace Ixvirex.UI.Lobby {
 
             // The full icon loads even when both low-resolution tries failed. After it, only the
             // requested low texture is unloaded.
-            yield return mProcessMono.StartCoroutine(LoadIcon(_iconPath));
+            mCoroutine = mProcessMono.StartCoroutine(LoadIcon(_iconPath));
+            yield return mCoroutine;
             AssetMan.Unload(_lowResolutionPath);
             mPreLoadCoroutine = null;
             mPreLoadUnit = null;
@@ -147,6 +157,7 @@ namespace Ixvirex.UI.Lobby {
             if (!isSucceed && mFailHandle == IconLoadFailHandle.LoadDefaultIcon) {
                 SetIconFromBoundleUnit defUnit = AssetManUtility.SetIconFromBundle(mLoadImage,
                     mDefaultIconPath);
+                mLoadUnit = defUnit;
                 yield return mProcessMono.StartCoroutine(defUnit.Wait_co());
                 isSucceed = mLoadImage.texture != null;
             }
@@ -176,6 +187,7 @@ namespace Ixvirex.UI.Lobby {
                 mLoadImage.enabled = true;
                 switch (mLoadingAction) {
                     case IconLoadPreAction.Default:
+                    case IconLoadPreAction.ToBlack:
                         mLoadImage.color = Color.white;
                         break;
                 }
