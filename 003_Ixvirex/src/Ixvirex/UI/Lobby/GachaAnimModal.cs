@@ -66,7 +66,15 @@ namespace Ixvirex.UI.Lobby
 			// the caller is not left waiting.
 			try
 			{
-				PlayTenAnim(ActionDone);
+				if (reward_item_list != null && reward_item_list.Count == 1)
+				{
+					PreLoadIcon(reward_item_list[0]);
+					PlayOneAnim(ActionDone);
+				}
+				else
+				{
+					PlayTenAnim(ActionDone);
+				}
 			}
 			catch
 			{
