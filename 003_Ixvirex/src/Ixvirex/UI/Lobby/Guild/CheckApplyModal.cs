@@ -123,8 +123,8 @@ namespace Ixvirex.UI.Lobby.Guild
 
         private void Socket_GuildApplyList(MemberApply[] _data)
         {
-            // A null reply clears the data but does not reload the scroller or change the
-            // empty-list text.
+            // A null reply clears the data, reloads the scroller and shows the empty-list
+            // text.
             if (_data != null)
             {
                 var dataList = new List<ApplyMemberData>();
@@ -139,7 +139,7 @@ namespace Ixvirex.UI.Lobby.Guild
             }
             else
             {
-                mDisplayData.Clear();
+                SetDisplayData(new List<ApplyMemberData>());
             }
         }
 
