@@ -167,9 +167,11 @@ namespace Ixvirex.UI.Lobby.Guild
 			m_CanvasGroup.SetActiveWithAlpha(true);
 
 			// Both toggles reset to on at each opening without calling their callbacks, so
-			// mApplyFor and mMemberInvite keep their last values.
+			// mApplyFor and mMemberInvite are reset here to match.
 			m_OpenInviteToggle.SetValue(true);
 			m_OpenJoinToggle.SetValue(true);
+			mApplyFor = 1;
+			mMemberInvite = 1;
 			int page = (int)args[0];
 			mPreviousPage = page;
 			switch (page)
