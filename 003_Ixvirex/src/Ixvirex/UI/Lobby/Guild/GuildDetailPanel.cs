@@ -74,6 +74,7 @@ namespace Ixvirex.UI.Lobby.Guild
             GuildData data = args[1] as GuildData;
             mPreviousPage = previousPage;
             mGuildId = data.Guild_Id;
+            m_ApplyButton.enabled = true;
 
             m_GuildName.text = data.Name;
             m_LevelTitle.text = string.Format("Lv.{0}", data.Level);
@@ -146,8 +147,8 @@ namespace Ixvirex.UI.Lobby.Guild
         void ApplyButton_Onclick()
         {
             GuildUtility.GuildApplyFor(mGuildId);
-            // Only the component is disabled, so the button stays visible; it is never re-enabled
-            // in this class.
+            // Only the component is disabled, so the button stays visible; it is re-enabled on the
+            // next Show.
             m_ApplyButton.enabled = false;
         }
 
