@@ -41,7 +41,7 @@ namespace Ixvirex.UI.Lobby.Guild
 		private                  ChatCellData              mMessageCellData = new ChatCellData();
 
 		// test
-		private bool isLeader = true; // server資料有喔
+		private bool isLeader = false; // server資料有喔
 
 		protected override void Awake()
 		{
