@@ -73,6 +73,11 @@ namespace Ixvirex.UI.Lobby.Guild
             base.Show();
             m_Canvas.enabled = true;
 
+            if (m_EnhancedScroller.ScrollRect != null)
+            {
+                m_EnhancedScroller.ScrollRect.enabled = true;
+            }
+
             // Each Show argument must be a boxed int mission type; any other type throws on the
             // cast. With no arguments the set stays empty.
             mMissionType.Clear();
