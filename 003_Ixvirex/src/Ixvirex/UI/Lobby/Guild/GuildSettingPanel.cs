@@ -175,6 +175,8 @@ namespace Ixvirex.UI.Lobby.Guild
             m_CanvasGroup.SetActiveWithAlpha(true);
             m_OpenInviteToggle.SetValue(true);
             m_OpenJoinToggle.SetValue(true);
+            mMemberInvite = 1;
+            mApplyFor = 1;
             // The first argument picks the mode: 1 means create, and any other value means edit,
             // which shows save.
             var _type = DataExtension.GetInt(args, 0);
