@@ -188,7 +188,7 @@ namespace Ixvirex.UI.Lobby.Guild
 
         /// <summary>
         /// Serves both the list and search replies. Invite data is never filled from here, and a
-        /// null reply empties the data without reloading the scroller.
+        /// null reply empties the data and reloads the scroller.
         /// </summary>
         void Socket_UpdataGuildList(Guilds[] _data)
         {
@@ -213,6 +213,7 @@ namespace Ixvirex.UI.Lobby.Guild
             else
             {
                 mDisplayData.Clear();
+                m_EnhancedScroller.ReloadData();
             }
 
         }
