@@ -94,7 +94,7 @@ namespace Ixvirex.UI.Lobby.HeadIconUpload
                 //横長
                 return new Size
                 {
-                    Width = Mathf.RoundToInt(cMakeWidth * _ratio),
+                    Width = Mathf.RoundToInt(cMakeHeight * _ratio),
                     Height = cMakeHeight
                 };
             }
@@ -104,7 +104,7 @@ namespace Ixvirex.UI.Lobby.HeadIconUpload
                 return new Size
                 {
                     Width = cMakeWidth,
-                    Height = Mathf.RoundToInt(cMakeHeight / _ratio)
+                    Height = Mathf.RoundToInt(cMakeWidth / _ratio)
                 };
             }
         }
@@ -120,8 +120,8 @@ namespace Ixvirex.UI.Lobby.HeadIconUpload
                 return _sourceTexture;
 
             //最大可用長度
-            var cToWidth = _sourceTexture.width < WIDTH ? _sourceTexture.width : WIDTH;
-            var cToHeight = _sourceTexture.height < HEIGHT ? _sourceTexture.height : HEIGHT;
+            var cToWidth = Mathf.Min(Mathf.Min(_sourceTexture.width, _sourceTexture.height), WIDTH);
+            var cToHeight = Mathf.Min(Mathf.Min(_sourceTexture.width, _sourceTexture.height), HEIGHT);
             var cToMaxLength = cToWidth * cToHeight;
 
             // An odd margin is split with floor on the start and ceil on the end, so exactly
