@@ -43,9 +43,18 @@ namespace Ixvirex.UI.Lobby.HeadIconUpload
 
             if (_handler.isDone && string.IsNullOrEmpty(_handler.error))
             {
-                // The reply is expected to be a JSON object. If the body is not one, dict is null
-                // and the lookups below throw.
-                var dict = JsonFx.Json.JsonReader.Deserialize(_handler.text) as System.Collections.Generic.Dictionary<string, object>;
+                // The reply is expected to be a JSON object. If the body is not one, dict is empty
+                // and the reply counts as failure below.
+                System.Collections.Generic.Dictionary<string, object> dict = null;
+                try
+                {
+                    dict = JsonFx.Json.JsonReader.Deserialize(_handler.text) as System.Collections.Generic.Dictionary<string, object>;
+                }
+                catch (Exception)
+                {
+                }
+                if (dict == null)
+                    dict = new System.Collections.Generic.Dictionary<string, object>();
                 // Only a result of exactly 1 counts as success. A missing result defaults to 0,
                 // which counts as failure.
                 var _result = dict.GetIntValue("result", 0) == 1 ? true : false;
