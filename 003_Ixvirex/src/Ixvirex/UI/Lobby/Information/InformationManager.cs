@@ -390,7 +390,7 @@ namespace Ixvirex.UI.Lobby.Information
         /// <summary>
         /// Picks the first IAP mission that is neither Disable nor at GotReward or later. If none
         /// qualifies, mIapMissionData is left as the last mission looked at, and mHasIapMission
-        /// keeps whatever the loop last set.
+        /// is false.
         /// </summary>
         void CheckIapMissionStatus()
         {
@@ -402,6 +402,7 @@ namespace Ixvirex.UI.Lobby.Information
                 return;
             }
 
+            mHasIapMission = false;
             for(int i = 0; i < mIapMissionList.Count; i++)
             {
                 mIapMissionData = mIapMissionList[i];
@@ -500,6 +501,7 @@ namespace Ixvirex.UI.Lobby.Information
         /// </summary>
         private void CheckDailyReward()
         {
+            IsShowIapMissionUI = false;
             if (ClientData.Instance.ChekInAvailable)
             {
                 IsShowBillDoubleUI = false;
