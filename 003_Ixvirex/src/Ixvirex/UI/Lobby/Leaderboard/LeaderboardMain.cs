@@ -41,6 +41,7 @@ namespace Ixvirex.UI.Lobby.Leaderboard
         /// </summary>
         private bool mIsDisplay = false;
         private CurrentPageType mCurrentPage = CurrentPageType.WorldLeaderboard;
+        private bool mIsOpeningDefaultPage = false;
 
         private LobbyPageTweener mShowTween = null;
 
@@ -127,7 +128,9 @@ namespace Ixvirex.UI.Lobby.Leaderboard
                 }
                 else
                 {
+                    mIsOpeningDefaultPage = true;
                     m_DefaultToggle.isOn = true;
+                    mIsOpeningDefaultPage = false;
                 }
             }
         }
@@ -203,8 +206,9 @@ namespace Ixvirex.UI.Lobby.Leaderboard
             switch ((CurrentPageType)index)
             {
                 case CurrentPageType.WorldLeaderboard:
-                    // Toggle switches keep current list data rather than forcing a reload.
-                    OpenWorldLeaderboardPage(true);
+                    // Toggle switches keep current list data rather than forcing a reload,
+                    // except when Show opens the default page through the toggle.
+                    OpenWorldLeaderboardPage(!mIsOpeningDefaultPage);
                     break;
 
                 case CurrentPageType.FriendLeaderboard:
