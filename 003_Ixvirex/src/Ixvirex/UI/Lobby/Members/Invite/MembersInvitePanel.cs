@@ -153,13 +153,12 @@ namespace Ixvirex.UI.Lobby.Members.Invite
             m_EnhancedScroller.Delegate = this;
             if(ClientData.Instance != null)
             {
-                bool _enable = true;
-                ClientData.Instance.Toggle.TryGetValue(ServerToggleType.snsInvite.ToString(), out _enable);
+                bool _enable = ClientData.Instance.IsToggle(ServerToggleType.snsInvite.ToString(), true);
                 m_SnsToggle.gameObject.SetActive(_enable);
             }
             // The review flag runs after the server toggle and overrides it; in review mode the
             // SNS tab is always hidden.
-            m_SnsToggle.gameObject.SetActive( ClientData.ReviewFlag ? false : true);
+            if (ClientData.ReviewFlag) m_SnsToggle.gameObject.SetActive(false);
         }
 
         /// <summary>
@@ -513,12 +512,13 @@ namespace Ixvirex.UI.Lobby.Members.Invite
         }
 
         /// <summary>
-        /// Reads mCurrentPage both before and after the 10-second wait. If the tab changes in
-        /// between, the lock that was set stays on and another lock is cleared.
+        /// Reads mCurrentPage once before the 10-second wait, so the same lock that was set is
+        /// cleared even if the tab changes in between.
         /// </summary>
         IEnumerator SetBoolTimeOut_co()
         {
-            switch (mCurrentPage)
+            InvitePage _page = mCurrentPage;
+            switch (_page)
             {
                 case InvitePage.Alliance:
                     mLockAllianceUpdate = true;
@@ -533,7 +533,7 @@ namespace Ixvirex.UI.Lobby.Members.Invite
             }
             yield return new WaitForSeconds(10);
 
-            switch (mCurrentPage)
+            switch (_page)
             {
                 case InvitePage.Alliance:
                     mLockAllianceUpdate = false;
