@@ -215,7 +215,7 @@ namespace Ixvirex.UI.Lobby.Members
                     float currentWidth = m_SkinNameImg.sprite.texture.width;
 
                     float _changeHeihgt = 120F;
-                    float per = currentHeight / (float)_changeHeihgt;
+                    float per = _changeHeihgt / currentHeight;
                     m_SkinNameImg.rectTransform.SetHeight(120);
                     m_SkinNameImg.rectTransform.SetWidth(currentWidth * per);
                 }
