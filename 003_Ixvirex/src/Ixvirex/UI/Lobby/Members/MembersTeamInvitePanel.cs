@@ -45,6 +45,7 @@ namespace Ixvirex.UI.Lobby.Members
         {
             this.m_ConfirmButton.onClick.RemoveListener(new UnityAction(this.OnClick_Confirm));
             this.m_CloseButton.onClick.RemoveListener(new UnityAction(this.OnClick_Close));
+            GlobalBack.RemoveListener(new Action(this.OnClick_Close));
         }
 
         private void CheckQueue()
@@ -113,14 +114,15 @@ namespace Ixvirex.UI.Lobby.Members
         {
             try
             {
-                // If the handler throws, the exception is swallowed and Hide is skipped. The
-                // invite then stays shown and the queue stops moving.
+                // If the handler throws, the exception is logged and the invite is still hidden,
+                // so the queue keeps moving.
                 this.Event_OnClickConfirm();
-                this.Hide();
             }
-            catch
+            catch (Exception exception)
             {
+                Debug.LogException(exception);
             }
+            this.Hide();
         }
 
         private void OnClick_Close()
@@ -128,11 +130,12 @@ namespace Ixvirex.UI.Lobby.Members
             try
             {
                 this.Event_OnClickClose();
-                this.Hide();
             }
-            catch
+            catch (Exception exception)
             {
+                Debug.LogException(exception);
             }
+            this.Hide();
         }
 
         public override void Show(params object[] args)
