@@ -161,6 +161,7 @@ namespace Ixvirex.UI.Lobby.Members
             if(mCellData.Detail != null)
             {
                 m_BackgroundImage.sprite = Ixvirex.Lobby.GetBGRankSprite(mCellData.Detail.品級);
+                m_BackgroundImage.color = Color.white;
                 m_RankImage.sprite = Ixvirex.Lobby.GetWeaponRankSprite(mCellData.Detail.品級);
                 m_NameText.text = Localization.Get(string.Format("道具名稱/{0}", mCellData.Detail.Id));
 
