@@ -512,11 +512,11 @@ namespace Ixvirex.UI.Lobby.Members
             // can be bought.
             bool enoughToExchange = mWeaponCell.State == MemberItemState.EnoughToExchange;
             m_ExchangeButton.ButtonRoot.SetActive(enoughToExchange);
-            m_DirectBuyButton.ButtonRoot.SetActive(!enoughToExchange && mRequireItemData.IsBuyAvailable());
+            m_DirectBuyButton.ButtonRoot.SetActive(!enoughToExchange && mRequireItemData != null && mRequireItemData.IsBuyAvailable());
 
             // A positive BuyPath always shows direct buy, overriding the line above; items sold
             // through an event keep it visible but not clickable.
-            if (mRequireItemData.IGrocery.BuyPath > 0)
+            if (mRequireItemData != null && mRequireItemData.IGrocery.BuyPath > 0)
             {
                 m_DirectBuyButton.ButtonRoot.SetActive(true);
                 m_DirectBuyButton.Button.interactable = !mRequireItemData.IsBuyFromActivity();
