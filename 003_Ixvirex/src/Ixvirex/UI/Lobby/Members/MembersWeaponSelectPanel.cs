@@ -389,9 +389,16 @@ namespace Ixvirex.UI.Lobby.Members
                     var req = SocketRequestFactory.Create(SocketReqMode.Default, _arg);
                     req.SetContent(string.Empty);
                     req.Send();
-                    break;
+                    return;
                 }
             }
+
+            int _cd = GetLastSelectedCell();
+            SetCellSeleted(_cd);
+
+            ReloadScroller(_cd);
+
+            RefreshDetail();
         }
 
         /// <summary>
@@ -683,11 +690,11 @@ namespace Ixvirex.UI.Lobby.Members
                 var aWeapon = ClientData.Instance.GetItemInBackpack(_aData.backpackID) as WeaponItem;
                 var bWeapon = ClientData.Instance.GetItemInBackpack(_bData.backpackID) as WeaponItem;
 
-                if (aWeapon.IsExpired())
+                if (aWeapon.IsExpired() && !bWeapon.IsExpired())
                 {
                     return 1;
                 }
-                if (bWeapon.IsExpired())
+                if (bWeapon.IsExpired() && !aWeapon.IsExpired())
                 {
                     return -1;
                 }
