@@ -163,7 +163,7 @@ namespace Ixvirex.UI.Lobby.Members
 
             if (mExpRoutine != null)
             {
-                StopCoroutine(mExpRoutine);
+                ClientData.Instance.StopCoroutine(mExpRoutine);
                 mExpRoutine = null;
             }
 
@@ -317,7 +317,7 @@ namespace Ixvirex.UI.Lobby.Members
             // slider.
             if (mExpRoutine != null)
             {
-                StopCoroutine(mExpRoutine);
+                ClientData.Instance.StopCoroutine(mExpRoutine);
                 mExpRoutine = null;
             }
 
