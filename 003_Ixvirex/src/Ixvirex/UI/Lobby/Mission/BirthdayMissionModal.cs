@@ -118,6 +118,7 @@ namespace Ixvirex.UI.Lobby.Mission
             // unchanged.
             if (m_YearInput.value == 0)
             {
+                m_ConfirmButton.interactable = false;
                 m_YearInput.captionText.text = Localization.Get("帳號設定/生日_年");
                 m_YearInput.captionText.color = Ixvirex.Lobby.GRAY_COLOR;
             }
@@ -140,7 +141,8 @@ namespace Ixvirex.UI.Lobby.Mission
                 // 設定選單
                 m_MonthInput.SetDropdownContent(mMonths);
                 // Changing the year resets month to "---"; if a month had been chosen before, the
-                // day list is rebuilt too, so February follows a leap-year change.
+                // day list is cleared too and rebuilt once a month is picked again, so February
+                // follows a leap-year change.
                 m_MonthInput.value = 0;
 
                 if (m_MonthInput.IsChanged)
@@ -149,10 +151,17 @@ namespace Ixvirex.UI.Lobby.Mission
         }
         void SetupDayInput()
         {
+            m_ConfirmButton.interactable = false;
             if (m_MonthInput.value == 0)
             {
                 m_MonthInput.captionText.text = Localization.Get("帳號設定/生日_月");
                 m_MonthInput.captionText.color = Ixvirex.Lobby.GRAY_COLOR;
+
+                m_DayInput.interactable = false;
+                m_DayInput.IsChanged = false;
+                m_DayInput.Clear();
+                m_DayInput.captionText.text = Localization.Get("帳號設定/生日_日");
+                m_DayInput.captionText.color = Ixvirex.Lobby.GRAY_COLOR;
             }
             else
             {
@@ -185,6 +194,7 @@ namespace Ixvirex.UI.Lobby.Mission
         {
             if (m_DayInput.value == 0)
             {
+                m_ConfirmButton.interactable = false;
                 m_DayInput.captionText.text = Localization.Get("帳號設定/生日_日");
                 m_DayInput.captionText.color = Ixvirex.Lobby.GRAY_COLOR;
             }
@@ -193,7 +203,7 @@ namespace Ixvirex.UI.Lobby.Mission
                 m_DayInput.IsChanged = true;
                 m_DayInput.captionText.color = Color.black;
 
-                m_ConfirmButton.interactable = true;
+                m_ConfirmButton.interactable = m_YearInput.value != 0 && m_MonthInput.value != 0;
             }
         }
 
