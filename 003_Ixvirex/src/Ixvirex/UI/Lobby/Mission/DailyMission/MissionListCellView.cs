@@ -161,24 +161,29 @@ namespace Ixvirex.UI.Lobby.Mission.DailyMission
                         {
                             MissionData preMission = null;
                             string preMissionIdStr = mMissionTableData.mission.前置任務;
+                            bool needPreMission = false;
                             // An empty prerequisite field, an unknown prerequisite id or a null
                             // entry all fall through to GotoMission.
-                            if (!string.IsNullOrEmpty(preMissionIdStr) &&
-                                ClientData.Instance.Missions.TryGetValue(preMissionIdStr, out preMission) &&
-                                preMission != null)
+                            if (!string.IsNullOrEmpty(preMissionIdStr))
                             {
-                                // A prerequisite counts as met once it is complete, whether or not
-                                // its reward has been taken.
-                                if (preMission.State == MissionState.Complete ||
-                                    preMission.State == MissionState.GotReward)
+                                foreach (string preMissionId in preMissionIdStr.Split('\n'))
                                 {
-                                    mMissionState = MissionProgress.GotoMission;
+                                    // A prerequisite counts as met once it is complete, whether or not
+                                    // its reward has been taken.
+                                    if (ClientData.Instance.Missions.TryGetValue(preMissionId, out preMission) &&
+                                        preMission != null &&
+                                        preMission.State != MissionState.Complete &&
+                                        preMission.State != MissionState.GotReward)
+                                    {
+                                        needPreMission = true;
+                                    }
                                 }
-                                else
-                                {
-                                    mMissionState = MissionProgress.NeedPreMission;
-                                    SetAsNeedOtherMission();
-                                }
+                            }
+
+                            if (needPreMission)
+                            {
+                                mMissionState = MissionProgress.NeedPreMission;
+                                SetAsNeedOtherMission();
                             }
                             else
                             {
@@ -403,8 +408,7 @@ namespace Ixvirex.UI.Lobby.Mission.DailyMission
                 case MissionProgress.NeedPreMission:
 
                     mFrontDataLists.Clear();
-                    // The prerequisite field may hold several ids, one per line, though the row
-                    // state checks only the field as a single id.
+                    // The prerequisite field may hold several ids, one per line.
                     string[] allMissionIdStrs = mMissionTableData.mission.前置任務.Split('\n');
                     MissionData data2 = null;
 
