@@ -17,14 +17,15 @@ namespace Ixvirex.UI.Lobby.Mission
 		}
 
 		/// <summary>
-		/// Complete is gray, Progressing is green, NotComplete is white; any other state keeps the
-		/// previous colors of a reused cell.
+		/// Complete and GotReward are gray, Progressing is green, NotComplete and any other state are
+		/// white, so a reused cell does not keep its previous colors.
 		/// </summary>
 		void SetColor(MissionState _state)
 		{
 			switch(_state)
 			{
 				case MissionState.Complete:
+				case MissionState.GotReward:
 				{
 					m_MissionDescription.color = m_MissionName.color = new Color(120f/255, 120f/255, 120f/255, 1);
 				}
@@ -35,6 +36,7 @@ namespace Ixvirex.UI.Lobby.Mission
 	            }
 	            break;
 	            case MissionState.NotComplete:
+	            default:
 				{
 
 					m_MissionDescription.color = m_MissionName.color = Color.white;
