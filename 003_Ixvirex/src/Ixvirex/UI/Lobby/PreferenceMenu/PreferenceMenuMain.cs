@@ -67,7 +67,7 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
             m_RewardSNButton.gameObject.SetActive(!ClientData.ReviewFlag);
             m_CustomerServiceButton.gameObject.SetActive(!ClientData.ReviewFlag);
             m_AccountSettingButton.gameObject.SetActive(!ClientData.ReviewFlag);
-            m_InviteCodeButton.gameObject.SetActive(!ClientData.ReviewFlag);
+            m_InviteCodeButton.gameObject.SetActive(m_InviteCodeButton.gameObject.activeSelf && !ClientData.ReviewFlag);
             LocalizeText();
         }
 
