@@ -11,6 +11,7 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
     {
         [SerializeField] private CanvasGroup m_CanvasGroup;
         [SerializeField] private CommonWebViewPage m_WebView;
+        private Coroutine m_EscapeUrlRoutine;
 
         protected override void Awake() 
         {
@@ -29,7 +30,7 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
             // The previous page is cleared first, so old content is not shown while the new URL
             // loads.
             m_WebView.Clear();
-            StartCoroutine(EscapeUrl_co(ClientData.Instance.GetServiceReportURL()));
+            m_EscapeUrlRoutine = StartCoroutine(EscapeUrl_co(ClientData.Instance.GetServiceReportURL()));
             // Team invites are blocked while the support page is open, and Hide turns them back
             // on.
             TeamInvitePanel.CanBeInvited = false;
@@ -40,6 +41,11 @@ namespace Ixvirex.UI.Lobby.PreferenceMenu
 
         public override void Hide ()
         {
+            if (m_EscapeUrlRoutine != null)
+            {
+                StopCoroutine(m_EscapeUrlRoutine);
+                m_EscapeUrlRoutine = null;
+            }
             m_WebView.Hide();
 
             m_Canvas.enabled = false;
