@@ -80,6 +80,7 @@ namespace Ixvirex.UI.Lobby.Store.Gatcha
 		{
 			mNormalSlot = _data;
 			mFreeSlot = _freeSlot;
+			mCDTime = 0.0;
 			if (mFreeSlot != null && mFreeSlot.NowFreeDraw > 0 && mFreeSlot.NowFreeDrawCD <= 0)
 			{
 				mCDTime = 0.0;
