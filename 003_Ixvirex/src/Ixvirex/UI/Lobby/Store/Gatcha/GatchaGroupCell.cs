@@ -27,6 +27,7 @@ namespace Ixvirex.UI.Lobby.Store.Gatcha
         private float mOffset;
         private bool mIsDrawing = false;
         private IconLoader mBannerLoader;
+        private string mBannerPath;
 
         private const float START_POS = -1800;
 		private const float TWEEN_DURATION = 0.4f;
@@ -68,11 +69,12 @@ namespace Ixvirex.UI.Lobby.Store.Gatcha
             m_TitleText.text = Localization.Get(string.Format("轉蛋/{0}名稱_{1}", mGroupData.Name, mGroupData.TypeTxt));
             m_DescriptionText.text = Localization.Get(string.Format("轉蛋/{0}說明_{1}", mGroupData.Name, mGroupData.TypeTxt));
             SetupGachaButton();
-            // The banner is loaded only while the texture is empty, so a recycled cell keeps the
-            // banner it already loaded.
-            if (m_Banner.texture == null)
+            // The banner is loaded while the texture is empty or the group's banner path changes,
+            // so a recycled cell showing the same group keeps the banner it already loaded.
+            var path = "pic/gacha/" + mGroupData.Icon;
+            if (m_Banner.texture == null || path != mBannerPath)
             {
-                var path = "pic/gacha/" + mGroupData.Icon;
+                mBannerPath = path;
 
                 mBannerLoader.Load(path, string.Empty);
             }
