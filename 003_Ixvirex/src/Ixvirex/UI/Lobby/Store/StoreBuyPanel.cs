@@ -59,6 +59,7 @@ namespace Ixvirex.UI.Lobby.Store
 			base.Show();
 			try
 			{
+				mNowSelectedData = default(StoreItemBuyData);
 				mBuyItemData = (StoreItemCellViewData)args[0];
 				if(mBuyItemData == null)
 				{
@@ -153,7 +154,8 @@ namespace Ixvirex.UI.Lobby.Store
 		/// </summary>
 		protected override void ConfirmButton_OnClick()
 		{
-            // A selection with no count just closes the dialog and sends nothing.
+            // No selection (a Show that ended early), or a selection with no count, just closes the
+            // dialog and sends nothing.
             if (string.IsNullOrEmpty(mNowSelectedData.Count))
             {
                 base.ConfirmButton_OnClick();
