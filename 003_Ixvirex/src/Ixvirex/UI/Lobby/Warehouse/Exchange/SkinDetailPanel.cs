@@ -126,6 +126,7 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
                 this.m_ExchangeBtn.ButtonRoot.SetActive(false);
 
                 this.SetMaterialInfo();
+                this.ShowGetRankupItem();
             }
             catch (System.Exception ex)
             {
