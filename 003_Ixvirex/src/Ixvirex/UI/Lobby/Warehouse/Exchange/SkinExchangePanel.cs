@@ -108,9 +108,9 @@ namespace Ixvirex.UI.Lobby.Warehouse.Exchange
             bool reSelect = true;
             for (int i = 0; i < this.mData.Count; i++)
             {
-                // Throws if nothing was selected before the exchange, since lastSelectedData would
+                // Skipped if nothing was selected before the exchange, since lastSelectedData would
                 // be null.
-                if (lastSelectedData.ID.Equals(this.mData[i].ID))
+                if (lastSelectedData != null && lastSelectedData.ID.Equals(this.mData[i].ID))
                 {
                     reSelect = false;
                     // Uses the new instance from the rebuilt list so its Selected flag affects the
