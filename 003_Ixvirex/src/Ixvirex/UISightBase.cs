@@ -156,12 +156,9 @@ namespace Ixvirex
                 // the lock point.
                 Vector3 direct = (camCtrl.LockTarget.LockTrans.position - camCtrl.MainCamTrans.position).normalized;
                 Vector3 camDir = camCtrl.MainCamTrans.forward;
-                // Once the camera drifts off a lock that still exists, nothing here sets
-                // NearTarget back to false; only losing the lock target does that.
-                if (Vector3.Dot(direct, camDir) > 0.9998f)
-                {
-                    NearTarget = true;
-                }
+                // Once the camera drifts off a lock that still exists, NearTarget goes back to
+                // false, as it does when the lock target is lost.
+                NearTarget = Vector3.Dot(direct, camDir) > 0.9998f;
             }
             else
             {
