@@ -162,6 +162,7 @@ namespace Ixvirex
 
                 // Remove before add so repeated checks never stack duplicate listeners.
                 m_Button.onClick.RemoveListener(Event_GoToStore);
+                m_Button.onClick.RemoveListener(Event_ShowDetail);
                 m_Button.onClick.AddListener(Event_ShowDetail);
 				m_ButtonIcon.sprite = m_ItemImage[index];
 				StartCountDown();
@@ -169,6 +170,7 @@ namespace Ixvirex
 			else
 			{
                 m_Button.onClick.RemoveListener(Event_ShowDetail);
+                m_Button.onClick.RemoveListener(Event_GoToStore);
                 m_Button.onClick.AddListener(Event_GoToStore);
                 m_ButtonIcon.sprite = m_BuyImage;
 				m_RemainTime.enabled = false;
