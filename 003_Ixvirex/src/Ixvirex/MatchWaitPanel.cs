@@ -116,6 +116,7 @@ namespace Ixvirex
         public void Show(int waitPeople = 1)
         {
             m_Canvas.enabled = true;
+            m_Buttons.Cancel.gameObject.SetActive(true);
             m_CanvasGroup.SetActiveWithAlpha(true);
             PlayWaitAnim(waitPeople);
             // wait start loading

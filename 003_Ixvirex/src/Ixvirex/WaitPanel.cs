@@ -90,6 +90,7 @@ namespace Ixvirex
         public void Show(bool autoDetectMatchCancel = false)
         {
             m_Canvas.enabled = true;
+            m_Buttons.Cancel.gameObject.SetActive(true);
             m_CanvasGroup.SetActiveWithAlpha(true);
             mWait_start_loading = ClientData.Instance.WaitCommand("start_loading");
             mWait_start_loading.Event_OnDone += OnStartLoading;
