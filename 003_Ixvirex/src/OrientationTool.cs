@@ -105,7 +105,7 @@ public class OrientationTool
     public static int RightBottom(int _width, int _height, int _hIndex, int _vIndex)
     {
         var from = _height - 1 - _vIndex;
-        var to = _height - 1 - _hIndex;
+        var to = _width - 1 - _hIndex;
         return from + _height * to;
     }
 
