@@ -9,7 +9,7 @@ public class RepeatTimer : TimerBase
 		// A loop is used so one large AddTime fires once for every whole interval it covers. For
 		// example, with a pass time of 2.5 and an interval of 1, the event fires twice and 0.5 is
 		// left over.
-		while (mPassTime >= mIntervalTime) {
+		while (mIntervalTime > 0f && mPassTime >= mIntervalTime) {
 			mPassTime -= mIntervalTime;
 			ExecuteIntervalEvent_();
 		}
