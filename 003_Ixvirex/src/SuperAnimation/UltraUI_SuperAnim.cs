@@ -355,10 +355,17 @@ namespace SuperAnimation
 
 							SuperAnimFrameDetail detail1, detail2;
 
-							// Moves for an id not currently present are skipped, but their payload
-							// bytes are not, so the following moves are read from the wrong
+							// Moves for an id not currently present are skipped together with their
+							// payload bytes, so the following moves are read from the right
 							// offset.
-							if (!details.TryGetValue((int)scripts32, out detail1)) continue;
+							if (!details.TryGetValue((int)scripts32, out detail1))
+							{
+								start += ((flags2 & FrameMovesFlag.Matrix) != 0 ? 16
+									: (flags2 & FrameMovesFlag.Rotate) != 0 ? 2 : 0)
+									+ ((flags2 & FrameMovesFlag.LongCoords) != 0 ? 8 : 4)
+									+ ((flags2 & FrameMovesFlag.Color) != 0 ? 4 : 0);
+								continue;
+							}
 
 							// Earlier frames hold references to the same detail objects, so the
 							// detail is cloned before changing it to keep their snapshots intact.
