@@ -31,12 +31,12 @@ public class TimeTool
 
     public static int GetMinutes(long _unixTime)
     {
-        return Mathf.FloorToInt((float)(_unixTime / 60f));
+        return (int)Math.Floor(_unixTime / 60d);
     }
 
     public static int GetMinutes(double _unixTime)
     {
-        return Mathf.FloorToInt((float)(_unixTime / 60d));
+        return (int)Math.Floor(_unixTime / 60d);
     }
 
     public static long ConvertToUnixTime(DateTime _dateTime)
