@@ -6,14 +6,13 @@ using UnityEngine;
 public class TouchTool
 {
     /// <summary>
-    /// 最新手指觸控的fingersID與目前手指數量做比較(fingerId表示手指觸控的id，照raycast的檢查方向編排，最後一組id會等於目前手指數量-1;)
+    /// 以目前手指數量判斷是否為多指觸控(手指數量大於1即為多指觸控)
     /// </summary>
     public static bool IsMultiTouch()
     {
         Touch[] fingers = Input.touches;
-        // True when the newest touch has a fingerId above 0, meaning an earlier finger is still
-        // down.
-        if (fingers.Length > 0 && fingers[fingers.Length - 1].fingerId > 0)
+        // True when more than one finger is currently down.
+        if (fingers.Length > 1)
         {
             return true;
         }
