@@ -27,8 +27,7 @@ namespace UnityEngine.UI
             get { return m_Group; }
             set
             {
-                m_Group = value;
-                SetToggleGroup(m_Group, true);
+                SetToggleGroup(value, true);
                 PlayEffect();
             }
         }
