@@ -42,6 +42,10 @@ namespace Ixvirex.Tests.Battle
                 Assert.Equal(55, ClientData.Instance.UserData.stamina[0]);
                 Assert.Equal(98, ClientData.Instance.Stages.GetStageData(SinglePlayTests.Stage()).Times);
                 Assert.Equal(before - 1 + ClientData.Instance.GameSweep.drop.Where(d => d.item_id == "80005").Sum(d => d.item_num), tickets());
+                // leaving the chapter page (the main menu's mission toggle) while the run's rewards show closes the panel too
+                Field<ToggleEx>(UnityEngine.Object.FindObjectOfType<MainMenuPanel>(), "m_MissionToggle").isOn = true;
+                Assert.Equal(LobbyPage.Mission, Ixvirex.Lobby.Instance.currentPage);
+                Assert.False(Field<CanvasGroup>(panel, "m_CanvasGroup").interactable);
             });
         }
     }
