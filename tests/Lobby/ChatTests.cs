@@ -94,5 +94,27 @@ namespace Ixvirex.Tests.Lobby
                 LobbyWorld.Request("team_leave");
             }
         }
+
+        [Fact]
+        public void ChatFirstOpenedInATeamSendsToTheTeamChannel()
+        {
+            LobbyWorld.Request("team_create {\"mode\":1,\"role\":\"ace\",\"nteam\":2,\"team_size\":4,\"region\":1,\"map\":\"mp_1002\"}");
+            LobbyWorld.RunUntil(() => TeamInfo.Instance.IsTeamCreated);
+            string said = null;
+            UnityEngine.Events.UnityAction<string, string> onTalk = (t, m) => said = m;
+            Client.Socket_TeamTalk += onTalk;
+            try
+            {
+                mChat.SpeakerChannelBtnInit(); // the chat's first opening, with the team there: the team channel is chosen
+                Say("on my way");
+                LobbyWorld.RunUntil(() => said != null);
+                Assert.Equal("on my way", said);
+            }
+            finally
+            {
+                Client.Socket_TeamTalk -= onTalk;
+                LobbyWorld.Request("team_leave");
+            }
+        }
     }
 }
