@@ -92,6 +92,32 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void AnOptionTurnedOffBeforeTheFormClosedIsOnAgainWhenItReopens()
+        {
+            InLobby(p => { }, info =>
+            {
+                GuildToggle.isOn = true;
+                var tabs = Field<object>(Page<NoGuildPanel>(), "m_Toggle");
+                GuildCreatePanel form = Field<GuildCreatePanel>(Page<NoGuildPanel>(), "m_CreateGuildPanel");
+                Field<ToggleEx>(tabs, "GuildCreate").isOn = true;
+                Tap(Field<object>(form, "m_OpenInviteToggle"), "m_Button");
+                Tap(Field<object>(form, "m_OpenJoinToggle"), "m_Button");
+                // the list's tab closes the form; the create tab opens it again, both options shown on
+                Field<ToggleEx>(tabs, "GuildList").isOn = true;
+                Field<ToggleEx>(tabs, "GuildCreate").isOn = true;
+                Field<InputField>(form, "m_GuildNameInputField").text = "Falcons";
+                Tap(form, "m_ConfirmButton");
+                var create = ClientData.Instance.WaitCommand("guild_create");
+                Confirm();
+                Frames(() => create.IsDone);
+            });
+
+            JsonObject guild = (JsonObject)Server.Players.Guilds.Single().Value;
+            Assert.Equal(1, (int)guild["apply_for"]);
+            Assert.Equal(1, (int)guild["member_invite"]);
+        }
+
+        [Fact]
         public void WithTooLittleGoldNoGuildIsAskedFor()
         {
             InLobby(p => p["user"]["money"][1] = 100, info =>
