@@ -96,6 +96,18 @@ namespace Ixvirex.Tests.Battle
         }
 
         [Fact]
+        public void AServerThatTurnsSnsInvitesOffHidesTheInvitePagesLinkTab()
+        {
+            InLobby(p => p["toggle"] = new JsonObject { ["snsInvite"] = 0 }, info =>
+            {
+                MultiPlayTests.Room(GameMode.Assault);
+                Place(1).onClick.Invoke();
+                Assert.Equal(LobbyPage.MembersInvite, Ixvirex.Lobby.Instance.currentPage);
+                Assert.False(Field<ToggleEx>(Object.FindObjectOfType<MembersInvitePanel>(), "m_SnsToggle").gameObject.activeSelf);
+            });
+        }
+
+        [Fact]
         public void TheJoinTeamLinkOpensTheRoomPageAndItsBackButtonLeavesTheRoom()
         {
             InLobby(p => { }, info =>
