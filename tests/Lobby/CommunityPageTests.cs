@@ -165,6 +165,30 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void TheLeaderboardReopenedAfterAnotherTabAsksAgainForThePlayersTier()
+        {
+            // paged to silver, then the reward tab and back to the main page: the rank button opens the world list anew, at
+            // the player's tier (bronze), asked of the server again
+            InLobby(p => { }, info =>
+            {
+                var list = ClientData.Instance.WaitCommand("ranking_list");
+                Field<Button>(info, "m_RankGroupButton").onClick.Invoke();
+                Frames(() => list.IsDone);
+                var board = UnityEngine.Object.FindObjectOfType<LeaderboardMain>();
+                var wait = ClientData.Instance.WaitCommand("ranking_list_by_group");
+                Field<Button>(Field<LeaderboardListMenu>(Field<LeaderboardListPanel>(board, "m_ListPanel"), "m_ListMenu"), "m_NextButton").onClick.Invoke();
+                Frames(() => wait.IsDone);
+                Field<System.Collections.Generic.List<MenuToggleStyle1>>(board, "m_MenuToggles")[2].isOn = true;
+                Ixvirex.GlobalBack.OnBack();
+                Assert.Equal(LobbyPage.Main, Ixvirex.Lobby.Instance.currentPage);
+                list = ClientData.Instance.WaitCommand("ranking_list");
+                Field<Button>(info, "m_RankGroupButton").onClick.Invoke();
+                Frames(() => list.IsDone);
+                Assert.Equal(RankGroupType.Bronze, LeaderboardRankModel.Instance.CurrentGroupPage);
+            });
+        }
+
+        [Fact]
         public void AFriendsProfileOpensFromTheListAndTheFriendIsDeleted()
         {
             string[] fox = null;
