@@ -258,6 +258,18 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void AnOwnedSkinsDetailInTheArmoryShowsItsExchangeButton()
+        {
+            // the armory's skin exchange lists a skin the role owns: its detail offers the exchange of its pieces
+            InLobby(p => p["roles"]["ace"]["skin"]["002"] = 0, info =>
+            {
+                ArmoryPage("m_SkinExchangeButton", LobbyPage.WarehouseExchangeSkin);
+                object exchange = Field<object>(Shown<Component>("m_SkinDetailPanel"), "m_ExchangeBtn");
+                Assert.True(Field<GameObject>(exchange, "ButtonRoot").activeSelf);
+            });
+        }
+
+        [Fact]
         public void ItemsAreSoldInTheArmory()
         {
             // the armory's item list: the pieces' sell button opens the sell dialog (all of them), its confirm sells them
