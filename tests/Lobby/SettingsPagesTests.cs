@@ -136,6 +136,22 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void TheReportPageLeftBeforeItsRequestIsAnsweredOpensNoWebPage()
+        {
+            JsonObject me = null;
+            InLobby(p => me = p, info =>
+            {
+                var page = Open<ReportMenuMain>("m_CustomerServiceButton", LobbyPage.Report);
+                // back to the menu at once, while the request is on its way
+                GlobalBack.OnBack();
+                Assert.Equal(LobbyPage.PreferenceMenu, Ixvirex.Lobby.Instance.currentPage);
+                Frames(() => me["reports"] != null);
+                for (int i = 0; i < 30; i++) PlayerLoopDriver.Frame(Host.FrameTime);
+                Assert.Equal(string.Empty, Field<string>(Field<CommonWebViewPage>(page, "m_WebView"), "mCachedURL"));
+            });
+        }
+
+        [Fact]
         public void TheGuestAccountsBindingIsShownAndUnboundAndTheCancelledSignInsBindNothing()
         {
             JsonObject me = null;
