@@ -16,6 +16,7 @@ namespace Ixvirex.Tests.Lobby
     {
         static void Tap(object _page, string _button)
         {
+            Assert.True(Field<Button>(_page, _button).gameObject.activeInHierarchy, _button + " is hidden");
             Field<Button>(_page, _button).onClick.Invoke();
         }
 
