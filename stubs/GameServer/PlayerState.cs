@@ -1,6 +1,6 @@
 // Stand-in for the game server's player records (not available): one JSON object per account, in memory, started
 // from data/new_player.json and kept (with the guilds) in an optional JSON file so a second start finds the same
-// player. The keys are those of get_player_initial_data: user, roles, backpack, mall, mail, ... (see ClientData.5.cs).
+// player. The keys are those of get_player_initial_data: user, roles, backpack, mall, mail, ... (see ClientData.PlayerData.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,7 @@
 // Stand-in for the game server's weapon parameter upgrades and payment ends (not available): upgrade answered from
 // the player's record and the material table as MembersWeaponParametersUpgradePanel reads it; every payment stays
 // unpaid, each answered under its own name in the shape its com_* handler reads (ClientData_Payment.cs,
-// ClientData1.cs, ClientData.LobbyJobs.cs).
+// ClientData.Battle.cs, ClientData.LobbyJobs.cs).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
