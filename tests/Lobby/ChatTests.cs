@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Whispers and team chat sent from ChatProgressor through the stand-in server (issue 13).</summary>
+    /// <summary>Whispers and team chat sent from ChatProgressor through the stand-in server.</summary>
     public class ChatTests : System.IDisposable
     {
         readonly ChatProgressor mChat;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The free chest, the lobby's information panel and the rating prompt through the stand-in server (issue 14).</summary>
+    /// <summary>The free chest, the lobby's information panel and the rating prompt through the stand-in server.</summary>
     public class ChestTests : System.IDisposable
     {
         public ChestTests()

@@ -16,7 +16,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The community pages (hub, leaderboard, friends, mail, profile) tapped through in the lobby the start opens (issue 21).</summary>
+    /// <summary>The community pages (hub, leaderboard, friends, mail, profile) tapped through in the lobby the start opens.</summary>
     public class CommunityPageTests
     {
         /// <summary>Another player's record on the lobby's server, named.</summary>

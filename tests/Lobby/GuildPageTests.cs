@@ -11,7 +11,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 namespace Ixvirex.Tests.Lobby
 {
     /// <summary>The guild pages from the lobby the start opens: the main menu's guild toggle, the pages' tabs, cells and
-    /// modals, against the stand-in server's records (issue 22).</summary>
+    /// modals, against the stand-in server's records.</summary>
     public class GuildPageTests
     {
         /// <summary>A public or private member of a page's data object.</summary>

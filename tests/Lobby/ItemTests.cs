@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The payment ends through the stand-in server (issue 12); the record helpers the lobby tests share.</summary>
+    /// <summary>The payment ends through the stand-in server; the record helpers the lobby tests share.</summary>
     public class ItemTests : System.IDisposable
     {
         public ItemTests()

@@ -8,7 +8,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The role pages and the armory's pages, tapped through in the lobby the start opens (issue 20).</summary>
+    /// <summary>The role pages and the armory's pages, tapped through in the lobby the start opens.</summary>
     public class MembersPagesTests
     {
         static LobbyPage Current { get { return Ixvirex.Lobby.Instance.currentPage; } }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Missions, attendance and the app-update reward through the stand-in server (issue 14).</summary>
+    /// <summary>Missions, attendance and the app-update reward through the stand-in server.</summary>
     public class MissionTests : System.IDisposable
     {
         public MissionTests()

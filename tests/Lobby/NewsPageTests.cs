@@ -6,7 +6,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The news page from the lobby the start opens (issue 22).</summary>
+    /// <summary>The news page from the lobby the start opens.</summary>
     public class NewsPageTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The lobby's banners, asking for their list as they start (issue 13).</summary>
+    /// <summary>The lobby's banners, asking for their list as they start.</summary>
     public class NewsTests : System.IDisposable
     {
         public NewsTests()

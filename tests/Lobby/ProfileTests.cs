@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The location for nearby players (issue 13).</summary>
+    /// <summary>The location for nearby players.</summary>
     public class ProfileTests : System.IDisposable
     {
         public ProfileTests()

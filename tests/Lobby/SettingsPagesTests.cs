@@ -11,7 +11,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>The settings menu's pages and the payment pages, tapped through in the lobby the start opens (issue 22).</summary>
+    /// <summary>The settings menu's pages and the payment pages, tapped through in the lobby the start opens.</summary>
     public class SettingsPagesTests
     {
         static void Tap(object _page, string _button)

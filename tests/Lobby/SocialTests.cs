@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Friends, leaderboard and profile through the stand-in server (issue 13).</summary>
+    /// <summary>Friends, leaderboard and profile through the stand-in server.</summary>
     public class SocialTests : System.IDisposable
     {
         public SocialTests()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Store, gacha, items, currency, weapons and skins through the stand-in server (issue 12).</summary>
+    /// <summary>Store, gacha, items, currency, weapons and skins through the stand-in server.</summary>
     public class StoreTests : System.IDisposable
     {
         public StoreTests()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ixvirex.Tests.Lobby
 {
-    /// <summary>Weapon exchange, levels, ranks, parameters, skills and time-limited weapons through the stand-in server (issue 12).</summary>
+    /// <summary>Weapon exchange, levels, ranks, parameters, skills and time-limited weapons through the stand-in server.</summary>
     public class WeaponTests : System.IDisposable
     {
         public WeaponTests()

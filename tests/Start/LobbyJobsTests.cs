@@ -16,7 +16,7 @@ using static Ixvirex.Tests.Start.StartLobby;
 
 namespace Ixvirex.Tests.Start
 {
-    /// <summary>A lobby job from the lobby the start opens (issue 14): the host's lobby scene, the stand-in server in-process.</summary>
+    /// <summary>A lobby job from the lobby the start opens: the host's lobby scene, the stand-in server in-process.</summary>
     public class LobbyJobsTests
     {
         /// <summary>Claims the first finished mission's reward on the mission list page.</summary>
