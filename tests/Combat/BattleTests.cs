@@ -4,7 +4,7 @@ using Ixvirex.Buff;
 using UnityEngine;
 using Xunit;
 
-namespace Ixvirex.Tests.PartB
+namespace Ixvirex.Tests.Combat
 {
     /// <summary>A single-play room with a CharacterStatus holding the players the tests hit.</summary>
     internal static class Battle

@@ -3,7 +3,7 @@ using System.Linq;
 using Ixvirex;
 using Xunit;
 
-namespace Ixvirex.Tests.PartC
+namespace Ixvirex.Tests.AI
 {
     /// <summary>Which AI rows a single-play stage draws from, and who is spawned.</summary>
     [Collection("Engine")]

@@ -3,7 +3,7 @@ using Ixvirex.Tutorials;
 using UnityEngine;
 using Xunit;
 
-namespace Ixvirex.Tests.PartC
+namespace Ixvirex.Tests.AI
 {
     /// <summary>How far the player got in the tutorial, saved at its checkpoints.</summary>
     [Collection("Engine")]

@@ -7,14 +7,14 @@ using System.Threading;
 using Ixvirex;
 using UnityEngine;
 
-namespace Ixvirex.Tests.PartA
+namespace Ixvirex.Tests.Launch
 {
     /// <summary>
-    /// The running game for part A's tests: one world (the coroutine host, asset manager and
+    /// The running game for the launch tests: one world (the coroutine host, asset manager and
     /// ClientData live for the whole run), frames driven by hand, and a small HTTP server on
     /// 127.0.0.1 that the code's *.example hosts are sent to.
     /// </summary>
-    static class PartAWorld
+    static class LaunchWorld
     {
         static readonly object sLock = new object();
         static HttpListener sListener;

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Ixvirex.Tests.PartE
+namespace Ixvirex.Tests.CommonUI
 {
     public class ToggleExGroupTests
     {

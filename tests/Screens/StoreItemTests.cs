@@ -3,7 +3,7 @@ using Ixvirex.UI.Lobby.Store;
 using Ixvirex.UI.Lobby.Store.Purchase;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     [Collection("NetworkManager")]
     public class StoreItemTests

@@ -8,7 +8,7 @@ using System.Threading;
 using Ixvirex.Networking;
 using UnityEngine;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     /// <summary>
     /// A game server on a loopback port that the client has logged in to: the lobby's commands

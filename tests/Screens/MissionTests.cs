@@ -3,7 +3,7 @@ using System.Linq;
 using Ixvirex.UI.Lobby.Mission;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     [Collection("NetworkManager")]
     public class MissionTests

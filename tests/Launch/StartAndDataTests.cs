@@ -3,30 +3,30 @@ using JsonFx.Json;
 using Ixvirex;
 using Xunit;
 
-namespace Ixvirex.Tests.PartA
+namespace Ixvirex.Tests.Launch
 {
     [Collection("NetworkManager")]
     public class StartAndDataTests : System.IDisposable
     {
         public StartAndDataTests()
         {
-            PartAWorld.Start();
+            LaunchWorld.Start();
         }
 
         public void Dispose()
         {
-            PartAWorld.Leave();
+            LaunchWorld.Leave();
         }
 
         [Fact]
         public void ConfigIsReadFromTheParamReply()
         {
-            PartAWorld.Serve("/param.php", "{\"bundle\":[\"http://bundle.example/b\"],\"icon\":[\"http://icon.example/i\"],"
+            LaunchWorld.Serve("/param.php", "{\"bundle\":[\"http://bundle.example/b\"],\"icon\":[\"http://icon.example/i\"],"
                 + "\"mapList\":[\"mp_1002\"],\"testServer\":\"http://list.example/servers\",\"crcCheck\":0,"
                 + "\"bundle_mapping\":[{\"ver\":\"1.1\",\"bundle\":\"v11\"},{\"ver\":\"1.0\",\"bundle\":\"v10\"}],"
                 + "\"exerciseMap\":{\"8\":[\"mp_2001\",\"mp_2002\"]}}");
             Param.GetParam();
-            PartAWorld.RunUntil(() => Param.Data.testServer == "http://list.example/servers");
+            LaunchWorld.RunUntil(() => Param.Data.testServer == "http://list.example/servers");
 
             Assert.Equal(new[] { "http://icon.example/i" }, Param.Data.icon);
             Assert.Equal(new[] { "mp_1002" }, Param.Data.mapList);
@@ -72,7 +72,7 @@ namespace Ixvirex.Tests.PartA
         public void TablesLoadFromTheirBundles()
         {
             Data.Load();
-            PartAWorld.RunUntil(() => Data.HasFailures || Data.DirectPurchase.rawData.Count > 0, 30000);
+            LaunchWorld.RunUntil(() => Data.HasFailures || Data.DirectPurchase.rawData.Count > 0, 30000);
 
             Assert.False(Data.HasFailures);
             Assert.Equal("ar_01", Data.Item["20001"].名稱);
@@ -85,7 +85,7 @@ namespace Ixvirex.Tests.PartA
         public void LocalizationAnswersKeysAndFallsBack()
         {
             Localization.Set("en_us");
-            PartAWorld.RunUntil(() => Localization.CurrentLanguage == "en_us");
+            LaunchWorld.RunUntil(() => Localization.CurrentLanguage == "en_us");
 
             Assert.False(Localization.HasFailures);
             Assert.Equal("Daily missions give rewards.", Localization.Get("小提示/001"));

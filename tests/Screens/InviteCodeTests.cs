@@ -1,7 +1,7 @@
 using Ixvirex.UI.Lobby.PreferenceMenu.InviteCode;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     [Collection("NetworkManager")]
     public class InviteCodeTests

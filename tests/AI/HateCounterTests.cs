@@ -7,7 +7,7 @@ using Ixvirex.AI.Bots.Behavior;
 using UnityEngine;
 using Xunit;
 
-namespace Ixvirex.Tests.PartC
+namespace Ixvirex.Tests.AI
 {
     /// <summary>A bot's HateCounter task, ticked in a behaviour tree, picks whom to go after.</summary>
     [Collection("Engine")]

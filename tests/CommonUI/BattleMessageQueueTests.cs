@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Ixvirex.Tests.PartE
+namespace Ixvirex.Tests.CommonUI
 {
     public class BattleMessageQueueTests
     {

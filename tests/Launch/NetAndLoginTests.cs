@@ -4,7 +4,7 @@ using Ixvirex;
 using UnityEngine;
 using Xunit;
 
-namespace Ixvirex.Tests.PartA
+namespace Ixvirex.Tests.Launch
 {
     [Collection("NetworkManager")]
     public class NetAndLoginTests : System.IDisposable
@@ -17,12 +17,12 @@ namespace Ixvirex.Tests.PartA
 
         public NetAndLoginTests()
         {
-            PartAWorld.Start();
+            LaunchWorld.Start();
         }
 
         public void Dispose()
         {
-            PartAWorld.Leave();
+            LaunchWorld.Leave();
         }
 
         static LoopbackGameServer LogIn(out LoginResult result, out string[] message, string reply)
@@ -38,11 +38,11 @@ namespace Ixvirex.Tests.PartA
             var server = new LoopbackGameServer();
             try
             {
-                PartAWorld.RunUntil(() => connectInfo == 1);
+                LaunchWorld.RunUntil(() => connectInfo == 1);
                 ClientData.Instance.StartLogin(2);
-                PartAWorld.RunUntil(() => server.HasReceived("login "));
+                LaunchWorld.RunUntil(() => server.HasReceived("login "));
                 server.Send("login", reply);
-                PartAWorld.RunUntil(() => answered);
+                LaunchWorld.RunUntil(() => answered);
             }
             catch
             {
@@ -65,7 +65,7 @@ namespace Ixvirex.Tests.PartA
             UnityEngine.Events.UnityAction<int> onData = r => received = r;
             ClientData.Instance.Socket_GetPlayerInitialData += onData;
             server.Send("get_player_initial_data", PlayerData.Replace("TUT", tutorial.ToString()));
-            PartAWorld.RunUntil(() => received != 0);
+            LaunchWorld.RunUntil(() => received != 0);
             ClientData.Instance.Socket_GetPlayerInitialData -= onData;
             Assert.Equal(1, received);
         }
@@ -118,7 +118,7 @@ namespace Ixvirex.Tests.PartA
                 Assert.True(ClientData.Instance.ChekInAvailable);
                 Assert.Equal(1, ClientData.Instance.TodayLoginIndex);
                 // Commands written while the data was on its way go out once it has arrived.
-                PartAWorld.RunUntil(() => server.HasReceived("do_guestID_info"));
+                LaunchWorld.RunUntil(() => server.HasReceived("do_guestID_info"));
             }
         }
 
@@ -132,7 +132,7 @@ namespace Ixvirex.Tests.PartA
                 ReceivePlayerData(server, 4);
                 var gold = PreCheck.GoldCheck(5000);
                 var stamina = PreCheck.EnergyCheck(10);
-                PartAWorld.RunUntil(() => gold.IsDone && stamina.IsDone);
+                LaunchWorld.RunUntil(() => gold.IsDone && stamina.IsDone);
                 Assert.True(gold.IsOkay);
                 Assert.True(stamina.IsOkay);
                 Assert.False(PreCheck.Directly.Diamond(121));
@@ -150,12 +150,12 @@ namespace Ixvirex.Tests.PartA
                 ReceivePlayerData(server, (int)ServerTutorialStep.TutorialCompleted);
                 Assert.True(TutorialSwitch.IsTutorialCompleted());
                 TutorialSwitch.Launch();
-                PartAWorld.RunUntil(() => Application.loadedLevelName == "Lobby2");
+                LaunchWorld.RunUntil(() => Application.loadedLevelName == "Lobby2");
 
                 ReceivePlayerData(server, (int)ServerTutorialStep.GameTutorialCompleted);
                 Assert.False(TutorialSwitch.IsTutorialCompleted());
                 TutorialSwitch.Launch();
-                PartAWorld.RunUntil(() => Application.loadedLevelName == "LobbyTutorial");
+                LaunchWorld.RunUntil(() => Application.loadedLevelName == "LobbyTutorial");
             }
         }
 

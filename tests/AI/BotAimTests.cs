@@ -5,7 +5,7 @@ using Ixvirex.Role;
 using UnityEngine;
 using Xunit;
 
-namespace Ixvirex.Tests.PartC
+namespace Ixvirex.Tests.AI
 {
     /// <summary>The bots' aim and target maths: aim pitch, player ranking, cover zones.</summary>
     [Collection("Engine")]

@@ -2,7 +2,7 @@ using Ixvirex.UI.Lobby;
 using Ixvirex.UI.Lobby.Guild;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     [Collection("NetworkManager")]
     public class CommandBuilderTests

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Ixvirex.UI.Lobby.Leaderboard;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     [Collection("NetworkManager")]
     public class LeaderboardTests

@@ -1,7 +1,7 @@
 using Ixvirex.UI.Lobby.Chat;
 using Xunit;
 
-namespace Ixvirex.Tests.PartD
+namespace Ixvirex.Tests.Screens
 {
     public class ChatSpamTests
     {

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Ixvirex.Tests.PartE
+namespace Ixvirex.Tests.CommonUI
 {
     public class LobbyPageTests
     {
