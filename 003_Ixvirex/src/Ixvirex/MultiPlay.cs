@@ -400,11 +400,11 @@ namespace Ixvirex
                             DebugHelper.Log("[GameServer No Response...Plz Restart APP.]");
                             string title = Localization.GetFormat("錯誤代碼/標題/{0}", new object[] { "C0018" });
                             string content = Localization.GetFormat("錯誤代碼/{0}", new object[] { "C0018" });
-                            string text3 = Localization.GetFormat("介面文字/確認", new object[0]);
-                            UnityAction event2 = delegate {
+                            string yesText = Localization.GetFormat("介面文字/確認", new object[0]);
+                            UnityAction onYes = delegate {
                                 SceneSwitch.SwitchTo("Launcher", "GameSignalUI, CheckGameServer");
                             };
-                            MonoSingletonBase<UIManager>.Instance.MessageUI.BlockScreenMsg(GameMessageUI.emGameMsgType.OnlyYes, title, content, text3, event2, string.Empty, null, null, 0f);
+                            MonoSingletonBase<UIManager>.Instance.MessageUI.BlockScreenMsg(GameMessageUI.emGameMsgType.OnlyYes, title, content, yesText, onYes, string.Empty, null, null, 0f);
                             // Turned off so the blocking message is raised only once.
                             this.mNeedCheck = false;
                         }

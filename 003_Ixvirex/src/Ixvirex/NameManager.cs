@@ -365,14 +365,14 @@ namespace Ixvirex
         private bool IsNameVisible()
         {
             bool result = false;
-            bool flag = mStatusMain.HasBuff(mMyStatusData, BuffStatus.Radar);
-            bool flag2 = mStatusMain.HasBuff(mTempTitle.PlayerID, BuffStatus.Stealth);
+            bool hasRadar = mStatusMain.HasBuff(mMyStatusData, BuffStatus.Radar);
+            bool isStealthed = mStatusMain.HasBuff(mTempTitle.PlayerID, BuffStatus.Stealth);
             bool IsCrouch = mTempFrame == null ? false : mTempFrame.IsCrouch;
-            if (flag)
+            if (hasRadar)
             {
                 result = true;
             }
-            else if (!flag2 && !IsCrouch && mTempTitle.CheckObstaclePt != null)
+            else if (!isStealthed && !IsCrouch && mTempTitle.CheckObstaclePt != null)
             {
                 RaycastHit raycastHitTemp = new RaycastHit();
                 Vector3 position = mCameraManager.MainCamTrans.position;
@@ -380,9 +380,9 @@ namespace Ixvirex
                 float magnitude = dir.magnitude;
                 // Hit means blocked. The ray stops at the target's distance, so obstacles behind
                 // the target don't count.
-                bool flag3 = !Physics.Raycast(new Ray(position, dir.normalized), out raycastHitTemp, magnitude, LayerManager.CameraObstacleLayer);
-                result = flag3;
-                if (flag3)
+                bool isInSight = !Physics.Raycast(new Ray(position, dir.normalized), out raycastHitTemp, magnitude, LayerManager.CameraObstacleLayer);
+                result = isInSight;
+                if (isInSight)
                 {
                     mTempTitle.LastVisibleTime = mCurrentTime;
                 }
@@ -419,29 +419,29 @@ namespace Ixvirex
                             Transform transform = mCameraManager.MainCam.transform;
                             // Target is behind or almost level with the camera when the forward
                             // dot product falls under 0.15.
-                            bool flag = Vector3.Dot(transform.forward, playerTitle.TracePt.position - transform.position) < 0.15;
+                            bool isBehindCamera = Vector3.Dot(transform.forward, playerTitle.TracePt.position - transform.position) < 0.15;
                             // With radar, plates are kept on screen: clamped 120 units in from the
                             // sides and 70 from top and bottom, e.g. on a 1920-wide canvas x stays
                             // within ±840.
                             if (mStatusMain.HasBuff(mStatusMain.MinePlayerID, BuffStatus.Radar))
                             {
-                                float num = -(mNameRootTrans.sizeDelta.x * 0.5f) + 120f;
-                                float num2 = mNameRootTrans.sizeDelta.x * 0.5f - 120f;
-                                float num3 = -(mNameRootTrans.sizeDelta.y * 0.5f) + 70f;
-                                float num4 = mNameRootTrans.sizeDelta.y * 0.5f - 70f;
-                                if (flag)
+                                float minX = -(mNameRootTrans.sizeDelta.x * 0.5f) + 120f;
+                                float maxX = mNameRootTrans.sizeDelta.x * 0.5f - 120f;
+                                float minY = -(mNameRootTrans.sizeDelta.y * 0.5f) + 70f;
+                                float maxY = mNameRootTrans.sizeDelta.y * 0.5f - 70f;
+                                if (isBehindCamera)
                                 {
                                     // Targets behind the camera are pinned to the bottom edge; x
                                     // still comes from the projection.
-                                    vector.y = num3;
+                                    vector.y = minY;
                                 }
                                 else
                                 {
-                                    vector.x = Mathf.Clamp(vector.x, num, num2);
-                                    vector.y = Mathf.Clamp(vector.y, num3, num4);
+                                    vector.x = Mathf.Clamp(vector.x, minX, maxX);
+                                    vector.y = Mathf.Clamp(vector.y, minY, maxY);
                                 }
                             }
-                            else if (flag)
+                            else if (isBehindCamera)
                             {
                                 vector = mOutScreenPos;
                             }

@@ -76,19 +76,19 @@ namespace Ixvirex
 		public int CompareTo(WeaponMaterialRequestData other)
 		{
 			int itemCountInBackpack = ClientData.Instance.GetItemCountInBackpack(this.ItemId, null);
-			bool flag = itemCountInBackpack > 0 && this.Support[0] < this.Support[1];
-			int itemCountInBackpack2 = ClientData.Instance.GetItemCountInBackpack(other.ItemId, null);
-			bool flag2 = itemCountInBackpack2 > 0 && other.Support[0] < other.Support[1];
-			if (flag)
+			bool canSupportThis = itemCountInBackpack > 0 && this.Support[0] < this.Support[1];
+			int otherItemCountInBackpack = ClientData.Instance.GetItemCountInBackpack(other.ItemId, null);
+			bool canSupportOther = otherItemCountInBackpack > 0 && other.Support[0] < other.Support[1];
+			if (canSupportThis)
 			{
-				if (flag2)
+				if (canSupportOther)
 				{
-					int num = itemCountInBackpack2.CompareTo(itemCountInBackpack);
-					if (num == 0)
+					int byCount = otherItemCountInBackpack.CompareTo(itemCountInBackpack);
+					if (byCount == 0)
 					{
 						return other.CreateUnixTime.CompareTo(this.CreateUnixTime);
 					}
-					return num;
+					return byCount;
 				}
 				else
 				{
@@ -97,7 +97,7 @@ namespace Ixvirex
 			}
 			else
 			{
-				if (flag2)
+				if (canSupportOther)
 				{
 					return 1;
 				}
