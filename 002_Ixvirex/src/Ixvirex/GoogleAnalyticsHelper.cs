@@ -122,9 +122,8 @@ namespace Ixvirex
         return;
       }
 
-      // This literal equals EventCategory.GameMode. The action saved here becomes the action of
-      // the next LogMatchStart. If one of the two strings changes, the other must change with it.
-      if (_category == "模式選擇事件" && _label == "Click")
+      // The action saved here becomes the action of the next LogMatchStart.
+      if (_category == EventCategory.GameMode && _label == "Click")
       {
         mLastChooseGameMode = _action;
       }
@@ -286,27 +285,27 @@ namespace Ixvirex
         {
           if (mLastGameType == GAME_TYPE_SINGLE)
           {
-            screenName = "單人遊戲返回大廳";
+            screenName = ScreenName.SingleGameToLobby;
           }
           else if (mLastGameType == GAME_TYPE_MULTI)
           {
-            screenName = "多人遊戲返回大廳";
+            screenName = ScreenName.MultiGameToLobby;
           }
         }
         else 
         {
-          screenName = "登入至大廳";
+          screenName = ScreenName.LoginToLobby;
         }
       }
       else 
       {
         if (mEnteredGameScene)
         {
-          screenName = "[新手]遊戲結束返回大廳";
+          screenName = ScreenName.NewUser_GameToLobby;
         }
         else
         {
-          screenName = "[新手]登入至大廳";
+          screenName = ScreenName.NewUser_LoginToLobby;
         }
       }
       // Clears the game-scene state before sending, so each game return is reported once. A later
@@ -339,7 +338,7 @@ namespace Ixvirex
       }
 
       m_GoogleAnalytics.LogScreen(new AppViewHitBuilder()
-        .SetScreenName("LAUNCHER 畫面")
+        .SetScreenName(ScreenName.Launcher)
         .SetCustomDimension(2, Platform.getUUID())
         .SetCustomDimension(4, SystemInfo.processorType)
         .SetCustomDimension(5, SystemInfo.systemMemorySize.ToString())
@@ -366,11 +365,11 @@ namespace Ixvirex
       string screenName = string.Empty;
       if (_isTutorialCompleted)
       {
-        screenName = "登入完成";
+        screenName = ScreenName.LoginComplete;
       }
       else
       {
-        screenName = "[新手]登入完成";
+        screenName = ScreenName.NewUser_LoginComplete;
       }
 
       m_GoogleAnalytics.LogScreen(new AppViewHitBuilder()
@@ -408,7 +407,7 @@ namespace Ixvirex
       }
 
       m_GoogleAnalytics.LogScreen(new AppViewHitBuilder()
-        .SetScreenName("客製化參數")
+        .SetScreenName(ScreenName.Custom)
         .SetCustomDimension(1, _year)
         );
 
@@ -440,8 +439,8 @@ namespace Ixvirex
         UnityEngine.PlayerPrefs.SetInt("UserDiamondCount", _value);
         m_GoogleAnalytics.LogEvent(
           new EventHitBuilder()
-          .SetEventCategory("使用者資料變動")
-          .SetEventAction("鑽石數量變動")
+          .SetEventCategory(EventCategory.UserDataUpdate)
+          .SetEventAction(EventAction.UserDiamondUpdate)
           .SetEventLabel(null)
           .SetCustomDimension(10, _value.ToString())
         );
@@ -464,9 +463,9 @@ namespace Ixvirex
         return;
       }
 
-      // Goes through LogEvent, so the category must match EventCategory.WaitingMatch. The ELO
+      // Goes through LogEvent under EventCategory.WaitingMatch. The ELO
       // becomes the action text, for example 1500 gives "1500".
-      LogEvent("等待配桌", _elo.ToString());
+      LogEvent(EventCategory.WaitingMatch, _elo.ToString());
 
       if (LogGA)
       {
@@ -524,9 +523,8 @@ namespace Ixvirex
       }
       var eventHitBuilder = new EventHitBuilder();
 
-      eventHitBuilder.SetEventCategory("下載來源事件");
-      // This format text must stay equal to EventAction.MarketAction.
-      eventHitBuilder.SetEventAction(string.Format("來自{0}的下載", _mediaSource));
+      eventHitBuilder.SetEventCategory(EventCategory.MarketCategory);
+      eventHitBuilder.SetEventAction(string.Format(EventAction.MarketAction, _mediaSource));
       eventHitBuilder.SetEventLabel(string.Format("{0}/{1}", _mediaSource, _campaign));
       eventHitBuilder.SetCampaignSource(_mediaSource);
       eventHitBuilder.SetCampaignMedium(_campaign);

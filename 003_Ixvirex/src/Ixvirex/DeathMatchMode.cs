@@ -76,7 +76,7 @@ namespace Ixvirex
         /// </summary>
         private void LoadModeUI()
         {
-            DeathMatchUI component = Res.InstantiateComponent<DeathMatchUI>("Prefabs/UI/Game/GameMode/DeathMatchMode/DeathMatchUI", null);
+            DeathMatchUI component = Res.InstantiateComponent<DeathMatchUI>(OLM_UI_PATH, null);
             if (component != null)
             {
                 RectTransform transform = component.GetComponent<RectTransform>();
@@ -88,7 +88,7 @@ namespace Ixvirex
             }
             else
             {
-                DebugHelper.LogErrorFormat("死鬥模式UI讀取失敗: {0}", new object[] { "Prefabs/UI/Game/GameMode/DeathMatchMode/DeathMatchUI" });
+                DebugHelper.LogErrorFormat("死鬥模式UI讀取失敗: {0}", new object[] { OLM_UI_PATH });
             }
         }
 
@@ -116,7 +116,7 @@ namespace Ixvirex
                 {
                     // Uses the default stove model unless the server names another model in the
                     // extra data.
-                    string assetName = "EF_MineralStove01";
+                    string assetName = PointPrefabName;
                     BasePointData.ExtraData extra = _pointData.points[i].extra;
                     if ((extra != null) && !string.IsNullOrEmpty(extra.model))
                     {

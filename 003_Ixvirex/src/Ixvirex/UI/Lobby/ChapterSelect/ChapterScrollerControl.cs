@@ -163,7 +163,7 @@ namespace Ixvirex.UI.Lobby.ChapterSelect {
         /// Must match CELL_HEIGHT, which the padding in Start is based on.
         /// </summary>
         public float GetCellViewSize(EnhancedScroller scroller, int dataIndex) {
-            return 440;
+            return CELL_HEIGHT;
         }
         /// <summary>
         /// Each new cell is hooked to the click handler once here; recycled views keep that
