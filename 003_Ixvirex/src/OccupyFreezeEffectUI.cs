@@ -42,7 +42,7 @@ public class OccupyFreezeEffectUI : MonoBehaviour
 
 			// The animator is added at runtime, so without an assigned animation file every Play
 			// call below skips the animation but still records the state.
-			mAnim = this.gameObject.AddComponent<UltraAnim>() as UltraAnim;
+			mAnim = this.gameObject.AddComponent<UltraAnim>();
 
 			mAnim.UpdateAnimFile( m_FreezeEffectAnimation as UltraAnimFile );
 

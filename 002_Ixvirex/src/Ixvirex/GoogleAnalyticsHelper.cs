@@ -46,7 +46,7 @@ namespace Ixvirex
       }
 
       mEnteredGameScene = false;
-      m_GoogleAnalytics = (new GameObject("GoogleAnalytics(DontDestroyOnLoad)")).AddComponent<GoogleAnalyticsV4>() as GoogleAnalyticsV4;
+      m_GoogleAnalytics = (new GameObject("GoogleAnalytics(DontDestroyOnLoad)")).AddComponent<GoogleAnalyticsV4>();
       // Keeps the tracker alive across scene loads. Without it the next scene load would destroy
       // it and leave m_GoogleAnalytics pointing at a destroyed object.
       GameObject.DontDestroyOnLoad(m_GoogleAnalytics.gameObject);

@@ -231,7 +231,7 @@ namespace Ixvirex
 
 			if( AssetMan.TryGetAsset( _type , out bundle ) && bundle != null )
 			{
-				var req = bundle.LoadAssetAsync( _musicName , typeof(AudioClip) ) as AssetBundleRequest;
+				var req = bundle.LoadAssetAsync( _musicName , typeof(AudioClip) );
 				
 				yield return req;
 

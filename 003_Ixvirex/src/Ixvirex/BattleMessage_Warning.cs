@@ -102,7 +102,7 @@ namespace Ixvirex
 
         private void Done()
         {
-            Event_OnDone((IBattleMessage)this);
+            Event_OnDone(this);
         }
 
         private void Init()

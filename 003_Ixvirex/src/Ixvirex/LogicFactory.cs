@@ -30,7 +30,7 @@ namespace Ixvirex
             // Each mode logic gets its own GameObject under _parent, named after the mode.
             UnityEngine.GameObject logicGo = new UnityEngine.GameObject(string.Format("game logic - {0}", _mode));
             logicGo.transform.SetParent(_parent);
-            IModeLogic logic = logicGo.AddComponent<T>() as IModeLogic;
+            IModeLogic logic = logicGo.AddComponent<T>();
             return logic;
         }
     }

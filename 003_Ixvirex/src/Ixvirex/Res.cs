@@ -15,7 +15,7 @@ namespace Ixvirex
 		{
 			T obj = Load<T>( _key );
 			if (obj != null) {
-				return GameObject.Instantiate<T> (obj) as T;
+				return GameObject.Instantiate<T> (obj);
 			}
 			return null;
 		}

@@ -241,7 +241,7 @@ namespace Ixvirex
 			if (MyBattleSkillList == null)
 				return -1;
 
-			return MyBattleSkillList.IndexOf((ISkill)LinkAttackSkill);
+			return MyBattleSkillList.IndexOf(LinkAttackSkill);
 		}
 		
 		/// <summary>

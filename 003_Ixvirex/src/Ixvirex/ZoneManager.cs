@@ -90,12 +90,12 @@ namespace Ixvirex
         {
             // A duplicate ID is logged and the zone stays unregistered, but Init_co still
             // initializes it.
-            if (Table.ContainsKey((int)_ID))
+            if (Table.ContainsKey(_ID))
             {
                 DebugHelper.LogErrorFormat("Existed Zone ID : {0}", _ID);
                 return;
             }
-            Table.Add((int)_ID, _zone);
+            Table.Add(_ID, _zone);
         }
 
 

@@ -74,7 +74,7 @@ namespace Ixvirex.UI.Lobby.Chat
 				if (mScrollerLayoutGroup == null)
 				{
 					var content = m_EnhancedScroller.ScrollRect.content;
-					mScrollerLayoutGroup = ((Component)content).GetComponent<VerticalLayoutGroup>();
+					mScrollerLayoutGroup = content.GetComponent<VerticalLayoutGroup>();
 				}
 				return mScrollerLayoutGroup;
 			}

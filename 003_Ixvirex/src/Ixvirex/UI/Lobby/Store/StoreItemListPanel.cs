@@ -569,7 +569,7 @@ namespace Ixvirex.UI.Lobby.Store
         {
             StoreItemCellViewData itemData = new StoreItemCellViewData();
 
-            var category = (StoreCategory)(int)data.Category;
+            var category = (StoreCategory)data.Category;
             switch (category)
             {
                 case StoreCategory.CashItem:
