@@ -119,7 +119,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>A yield that keeps the coroutine waiting while keepWaiting is true (checked once a frame).</summary>
     public abstract partial class CustomYieldInstruction : IEnumerator

@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public static partial class PlayerLoopDriver
     {
-        private enum Phase { Fixed, Update, EndOfFrame }
+        private enum Phase { Update, EndOfFrame }
         private sealed class InvokeEntry { public MonoBehaviour target; public string method; public float at, repeat; }
 
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
@@ -44,7 +44,6 @@ namespace UnityEngine
         private static readonly List<Tuple<Func<bool>, Action, int>> s_Waits = new List<Tuple<Func<bool>, Action, int>>();
         internal static float s_LevelLoadTime;
         private static float s_FixedLeft; // the frames' scaled time not yet run as fixed steps
-        private static int s_FixedSteps;
 
         /// <summary>Set by Application.Quit; the host stops driving frames.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -110,10 +109,8 @@ namespace UnityEngine
             float frame = Time.deltaTime;
             for (s_FixedLeft += frame; s_FixedLeft >= Time.fixedDeltaTime; s_FixedLeft -= Time.fixedDeltaTime)
             {
-                s_FixedSteps++;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
-                StepCoroutines(Phase.Fixed);
             }
             Time.deltaTime = frame;
             RunStarts();
@@ -258,7 +255,6 @@ namespace UnityEngine
         {
             object w = c.m_Wait;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed && s_FixedSteps > c.m_WaitFrame;
             if (phase != Phase.Update) return false;
             if (w is Coroutine) return ((Coroutine)w).m_Done;
             if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
@@ -303,7 +299,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator) { c.m_Stack.Push((IEnumerator)y); continue; }
                 c.m_Wait = y;
-                c.m_WaitFrame = y is WaitForFixedUpdate ? s_FixedSteps : Time.frameCount;
+                c.m_WaitFrame = Time.frameCount;
                 if (y is WaitForSeconds) c.m_WaitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
                 return;
             }
