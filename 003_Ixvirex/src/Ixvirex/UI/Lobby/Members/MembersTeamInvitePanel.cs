@@ -120,7 +120,7 @@ namespace Ixvirex.UI.Lobby.Members
             }
             catch (Exception exception)
             {
-                Debug.LogException(exception);
+                DebugHelper.LogException(exception);
             }
             this.Hide();
         }
@@ -133,7 +133,7 @@ namespace Ixvirex.UI.Lobby.Members
             }
             catch (Exception exception)
             {
-                Debug.LogException(exception);
+                DebugHelper.LogException(exception);
             }
             this.Hide();
         }
