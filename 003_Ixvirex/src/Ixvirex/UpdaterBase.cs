@@ -112,14 +112,13 @@ namespace Ixvirex
                 return;
             }
 
-            // Indexes the list as if it had one entry per pair; skipped pairs still advance the
+            // Skipped pairs have no entry in the list, as in Initial, so they don't advance the
             // index.
             int     applyMatIndex       = 0;
             for(int i = 0; i < _handlePair.Length; ++i)
             {
                 if(_handlePair[i] == null || _handlePair [ i ].MaterialList == null)
                 {
-                    ++applyMatIndex;
                     continue;
                 }
 

@@ -33,7 +33,7 @@ namespace Ixvirex.AI.Monsters {
 
 		/// <summary>
 		/// Table times are in milliseconds and are turned into seconds by × 0.001, e.g. 1500 gives
-		/// 1.5 s. BuffTime uses × 0.0001, so 30000 gives 3.
+		/// 1.5 s.
 		/// </summary>
 		private static WeaponData GetWeaponData(Data_Monster_Skill _table) {
 			WeaponData data = new WeaponData {
@@ -74,7 +74,7 @@ namespace Ixvirex.AI.Monsters {
 				RecoilRecoverSpeed = 0f,
 				
 				Buff = _table.Nbuff編號,
-				BuffTime = _table.效果時間 * 0.0001f,
+				BuffTime = _table.效果時間 * 0.001f,
 
 				CapRadius = 0f,
 				FireMoveSpeed = 3f,
