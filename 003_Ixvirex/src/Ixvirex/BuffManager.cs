@@ -570,12 +570,13 @@ namespace Ixvirex
                         }
                     );
 
-                // This runs while the closing unit is still in the table, so a grouped unit with a
-                // newer Stamp can stay the only visible one.
-                UpdateEffectVisbled(dict, unit.Group);
-
                 //移出表格
                 dict.Remove(id);
+
+                // This runs once the closing unit is out of the table, so the newest remaining unit
+                // of its group becomes the visible one.
+                UpdateEffectVisbled(dict, unit.Group);
+
                 //移除更新
                 mUpdateBuffList.Remove(unit);
                 //清理
