@@ -55,12 +55,13 @@ namespace Ixvirex
                 transform.rotation = mFireTrans.rotation;
             }
 
-            if (mController == emControlMaster.SingleAI)
+            // Only this player's own item fires here: a locally run AI fires it from its tree, and
+            // a remote copy is fired by its owner's client.
+            if (mController != emControlMaster.MePlayer)
             {
                 return;
             }
 
-            // A locally run AI never fires this item itself.
             OnHoldAttack();
         }
 
