@@ -201,6 +201,38 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void AKickChosenForOneMemberAndClosedIsNotCarriedToTheNext()
+        {
+            // kick chosen on one member's edit, closed; the next member's edit confirmed with nothing chosen sends nothing
+            string kite = null, owl = null;
+            InLobby(p =>
+            {
+                kite = Other("Kite1");
+                owl = Other("Owl4");
+                Guild("501", "Falcons", 0, new JsonObject { [owl] = 1, [kite] = 1, [(string)p["user"]["fuid"]] = 3 });
+            }, info =>
+            {
+                ToGuildPage();
+                Field<ToggleEx>(Field<object>(Page<GuildPanel>(), "m_Toggle"), "GuildMembers").isOn = true;
+                EditGuildJobPanel edit = LobbyModal.Instance.EditGuildJobPanel;
+                Tap(Cell<GuildMemberCell>(c => Field<Text>(c, "m_PlayerName").text == "Owl4"), "m_EditButton");
+                Field<ToggleEx>(edit, "m_KickButton").isOn = true;
+                Tap(edit, "m_CloseButton");
+                Tap(Cell<GuildMemberCell>(c => Field<Text>(c, "m_PlayerName").text == "Kite1"), "m_EditButton");
+                Assert.False(Field<Image>(edit, "m_KickBorder").gameObject.activeSelf);
+                Tap(edit, "m_ConfirmButton");
+                // the same member's promotion next: its answer comes after any the empty confirm asked for
+                Tap(Cell<GuildMemberCell>(c => Field<Text>(c, "m_PlayerName").text == "Kite1"), "m_EditButton");
+                Field<ToggleEx>(edit, "m_JobButton").isOn = true;
+                var job = ClientData.Instance.WaitCommand("guild_job");
+                Tap(edit, "m_ConfirmButton");
+                Frames(() => job.IsDone);
+            });
+            Assert.Equal(1, (int?)Members("501")[owl]);
+            Assert.Equal(2, (int?)Members("501")[kite]);
+        }
+
+        [Fact]
         public void AMemberLeavesTheGuildAndTheMainPageOpens()
         {
             InLobby(p => Guild("501", "Falcons", 1, new JsonObject { [Other("Seal3")] = 3, [(string)p["user"]["fuid"]] = 1 }), info =>

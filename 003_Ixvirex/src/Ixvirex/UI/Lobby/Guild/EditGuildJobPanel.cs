@@ -89,8 +89,12 @@ namespace Ixvirex.UI.Lobby.Guild
             mFuid = _data.Fuid;
             mJob = _data.Job;
 
-            // All toggles are cleared so the choice from an earlier member is not shown again.
+            // The toggles, the choice and its border are cleared so an earlier member's choice is
+            // neither shown nor sent again.
             m_ToggleGroup.SetAllTogglesOff();
+            mChooseAction = -1;
+            m_JobBorder.gameObject.SetActive(false);
+            m_KickBorder.gameObject.SetActive(false);
 
             m_JobButton.gameObject.SetActive(true);
             m_KickButton.gameObject.SetActive(true);
