@@ -179,6 +179,21 @@ namespace Ixvirex.Tests.Lobby
         }
 
         [Fact]
+        public void WithPiecesShortTheParameterPagesChestButtonOpensTheStoresChests()
+        {
+            // one piece where the next level takes two: the page offers the chests, whose button opens the store's chest list
+            InLobby(p => p["backpack"]["2"]["item_num"] = 1, info =>
+            {
+                RolePage("m_WeaponUpgradeButton");
+                Tap(Shown<MembersWeaponDetailPanel>("m_WeaponDetail"), "m_UpgradeButton");
+                Assert.True(Field<LobbyButton>(Shown<PanelEx>(), "m_ChestBuyButton").ButtonRoot.activeSelf);
+                Tap(Shown<PanelEx>(), "m_ChestBuyButton");
+                Assert.Equal(LobbyPage.StoreMallItem, Current);
+                Assert.Equal(new[] { StoreCategory.Chests }, Ixvirex.UI.Lobby.Store.StoreItemListPanel.CategoryList);
+            });
+        }
+
+        [Fact]
         public void ASkillIsUpgradedWithDiamondsOnTheSkillPage()
         {
             // the skill page's diamond button opens the confirm dialog; once the level-up plays, the page says so

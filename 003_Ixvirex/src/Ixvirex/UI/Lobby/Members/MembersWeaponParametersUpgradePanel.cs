@@ -395,9 +395,6 @@ namespace Ixvirex.UI.Lobby.Members
                 m_UpgradeConsumeTitleText.gameObject.SetActive(false);
                 SetSimpleMaterialInfo();
             }
-            // Runs after SetFullMaterialInfo, so the chest button is always hidden whatever that
-            // method chose.
-            m_ChestBuyButton.ButtonRoot.SetActive(false);
         }
 
         private void SetParameterTitleText()
