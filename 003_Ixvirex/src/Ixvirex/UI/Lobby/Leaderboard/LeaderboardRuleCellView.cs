@@ -28,8 +28,10 @@ namespace Ixvirex.UI.Lobby.Leaderboard
         /// </summary>
         public override void RefreshCellView()
         {
-            // Only StartRank is shown, so a range row such as 11–20 appears as 11.
-            m_Rank.text = Localization.GetFormat("共用排名/{0}", mData.StartRank);
+            // A range row such as 11–20 shows both ranks; a single rank (or EndRank 0) shows one.
+            m_Rank.text = mData.StartRank == mData.EndRank || mData.EndRank == 0
+                ? Localization.GetFormat("共用排名/{0}", mData.StartRank)
+                : Localization.GetFormat("共用排名/{0}_{1}", mData.StartRank, mData.EndRank);
             SetReward(m_RewardRoots[0], m_RewardCounts[0], mData.Diamonds);
             SetReward(m_RewardRoots[1], m_RewardCounts[1], mData.Coins);
             SetReward(m_RewardRoots[2], m_RewardCounts[2], mData.Items);
