@@ -179,8 +179,8 @@ namespace Ixvirex
         public int 排序;
 
         /// <summary>
-        /// Version strings are compared as integers with the dots removed, e.g. "1.2.3" gives 123;
-        /// an empty value or "0" always passes.
+        /// Version strings are compared part by part, e.g. "1.10" is newer than "1.9"; an empty
+        /// value or "0" always passes.
         /// </summary>
         public bool IsVersionValid()
         {
@@ -190,12 +190,7 @@ namespace Ixvirex
             }
             else
             {
-                // Removing the dots breaks when segment widths differ: "1.10" gives 110, yet "2.0"
-                // gives 20.
-                int nowver = Tools.ToInt32(Platform.getAppVersion().Replace(".", string.Empty));
-                int modeVer = Tools.ToInt32(版號判斷.Replace(".", string.Empty));
-
-                return nowver >= modeVer;
+                return Utility.CompareVersion(Platform.getAppVersion(), 版號判斷);
             }
         }
 
